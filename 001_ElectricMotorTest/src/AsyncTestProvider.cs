@@ -1,0 +1,235 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using MilliohmTester;
+using Velbebex.Development.Devices;
+
+namespace ElectricMotorTest
+{
+    public partial class AsyncTestProvider : ITestProvider
+    {
+        public event EventHandler<TestCompleteEventArgs> TestCompleted;
+        public event EventHandler TestEnded;
+        public event EventHandler<TestStartingEventArgs> TestStarting;
+        public bool IsRunning { get; private set; }
+        public IQuarovel Device { get; init; }
+        public int InductancePassCount { get; set; } = 20;
+        public double InductanceTolerance { get; set; } = 0.2;
+        public int InductanceWaitTimeout { get; set; } = 10;
+        public bool MeasureTemperature { get; set; } = true;
+        public bool PerformPreTestChecks { get; set; } = true;
+        public Conductor Conductor { get; set; } = Conductor.Aluminum;
+
+        /// <summary>
+        /// A timeout is logged and returned as an empty array instead of being thrown, so callers
+        /// cannot tell a timeout from a channel with no matches.
+        /// </summary>
+        private int[][] DetectInductance(int channel, CancellationToken cancellationToken) { try { cancellationToken.ThrowIfCancellationRequested(); return MilliohmTester.InductanceMatcher.Measure(this.Device, channel, this.InductancePassCount, this.InductanceTolerance, new TimeSpan(0, 0, 0, this.InductanceWaitTimeout), cancellationToken); } 
+            catch (TimeoutException ex) { ElectricMotorTest.AsyncTestProvider.log.Error(ex); return Array.Empty<int[]>(); } } 
+        private static readonly NLog.Logger log = NLog.LogManager.GetCurrentClassLogger();
+
+        public async Task<TestResult> TestAsync(IProgress<TestProgress> progress, CancellationToken cancellationToken)
+        {
+            // The whole procedure runs on a pool thread, so the blocking device reads below never
+            // hold the caller's context. The token passed to Task.Run also means a token that is
+            // already cancelled stops the body from ever starting.
+            return await Task.Run(async delegate
+            {
+                try
+                {
+                    var o = NLog.LogEventInfo.CreateNullEvent();
+                    o.Level = NLog.LogLevel.Info;
+                    if (PerformPreTestChecks)
+                    {
+                        o.Message = "Beginning connection check procedure.";
+                        log.Log(o);
+                        var m = new[] {
+                            new TestProgress(1f, TestType.None, null, null, TestType.UV_ConnectionCheck),
+                            new TestProgress(1f, TestType.None, null, null, TestType.VW_ConnectionCheck),
+                            new TestProgress(1f, TestType.None, null, null, TestType.WU_ConnectionCheck)
+                        };
+                        var error = ElectricMotorTest.TestProvider.ErrorChannel.None;
+                        progress.Report(m[0]);
+                        var inductanceV = HasInductance(RelaySetting.DisconnectPhaseV, cancellationToken);
+                        progress.Report(m[1]);
+                        var inductanceW = HasInductance(RelaySetting.DisconnectPhaseW, cancellationToken);
+                        progress.Report(m[2]);
+                        var inductanceU = HasInductance(RelaySetting.DisconnectPhaseU, cancellationToken);
+                        string tMessage = string.Empty;
+                        // A connector pair is flagged only when neither of its two phases showed
+                        // inductance. So one missing phase alone sets no error, and the flags
+                        // combine as bits in ErrorChannel.
+                        if (!inductanceV && !inductanceU)
+                        {
+                            error |= ElectricMotorTest.TestProvider.ErrorChannel.UV_Connector;
+                            tMessage += " " + "Please ensure both UV connectors are firmly plugged into the device.";
+                        }
+                        if (!inductanceV && !inductanceW)
+                        {
+                            error |= ElectricMotorTest.TestProvider.ErrorChannel.VW_Connector;
+                            tMessage += " " + "Please ensure both VW connectors are firmly plugged into the device.";
+                        }
+                        if (!inductanceW && !inductanceU)
+                        {
+                            error |= ElectricMotorTest.TestProvider.ErrorChannel.WU_Connector;
+                            tMessage += " " + "Please ensure both WU connectors are firmly plugged into the device.";
+                        }
+
+                        if (error != ElectricMotorTest.TestProvider.ErrorChannel.None)
+                        {
+                            var tMessageLocal = "Error detecting inductance on one or more channels. " +
+                                                "Please check motor connections and try again." +
+                                                tMessage;
+                            progress.Report(new TestProgress(tMessageLocal, error));
+                            // On a failed connection check the result carries zero temperature and
+                            // zero readings, and TestCompleted is not raised. TestEnded still
+                            // fires from the finally block.
+                            return new TestResult(Conductor, Device.DeviceInformation(), 0, 0, 0, 0);
+                        }
+                    }
+
+                    // One step per direction gives six steps, plus one more for temperature.
+                    // Dividing step by steps moves progress from 0 to 1, for example 1/7 after the
+                    // temperature reading.
+                    var steps = MeasureTemperature ? 7 : 6;
+                    var step = 0.0;
+                    // This stays 0.0 when temperature is not measured, and that zero is what gets
+                    // passed to CompensateValue and TestResult.
+                    var temperature = 0.0;
+                    o.Message = "Starting electric motor test procedure.";
+                    log.Log(o);
+                    if (MeasureTemperature)
+                    {
+                        progress.Report(new TestProgress(0, TestType.None, null, null, TestType.Temperature));
+                        // The first temperature reading is thrown away. Only the reading taken
+                        // after the 50 ms delay is kept.
+                        Device.ReadTemperature();
+                        await Task.Delay(50, cancellationToken).ConfigureAwait(false);
+                        cancellationToken.ThrowIfCancellationRequested();
+                        temperature = Device.ReadTemperature();
+                        step++;
+                        progress.Report(new TestProgress(step / steps, TestType.Temperature, temperature, Conductor.ReferenceTemperature(), TestType.UV));
+                        log.Debug("Temperature Reading: " + temperature);
+                        cancellationToken.ThrowIfCancellationRequested();
+                    }
+                    else
+                    {
+                        progress.Report(new TestProgress(0, TestType.None, null, null, TestType.UV));
+                    }
+
+                    var forward = MeasureResistance(MotorPhase.UV, cancellationToken);
+                    step++;
+                    progress.Report(new TestProgress(step / steps, TestType.UV, null, null, TestType.VU));
+                    cancellationToken.ThrowIfCancellationRequested();
+                    var reverse = MeasureResistance(MotorPhase.VU, cancellationToken);
+                    // Each phase pair is measured in both directions and the absolute values are
+                    // averaged, so a polarity offset cancels out. The result is scaled by 1000, so
+                    // a forward reading of 0.0012 and a reverse of -0.0014 give 1.3.
+                    var averageUV = (Math.Abs(forward) + Math.Abs(reverse)) / 2.0 * 1000.0;
+                    var compensatedUV = Conductor.CompensateValue(averageUV, temperature);
+                    step++;
+                    progress.Report(new TestProgress(step / steps, TestType.VU, averageUV, compensatedUV, TestType.VW));
+                    log.Debug("UV/VU Average: " + averageUV);
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    forward = MeasureResistance(MotorPhase.VW, cancellationToken);
+                    step++;
+                    progress.Report(new TestProgress(step / steps, TestType.VW, null, null, TestType.WV));
+                    cancellationToken.ThrowIfCancellationRequested();
+                    reverse = MeasureResistance(MotorPhase.WV, cancellationToken);
+                    var averageVW = (Math.Abs(forward) + Math.Abs(reverse)) / 2.0 * 1000.0;
+                    var compensatedVW = Conductor.CompensateValue(averageVW, temperature);
+                    step++;
+                    progress.Report(new TestProgress(step / steps, TestType.WV, averageVW, compensatedVW, TestType.WU));
+                    log.Debug("VW/WV Average: " + averageVW);
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    forward = MeasureResistance(MotorPhase.WU, cancellationToken);
+                    step++;
+                    progress.Report(new TestProgress(step / steps, TestType.WU, null, null, TestType.UW));
+                    cancellationToken.ThrowIfCancellationRequested();
+                    reverse = MeasureResistance(MotorPhase.UW, cancellationToken);
+                    var averageWU = (Math.Abs(forward) + Math.Abs(reverse)) / 2.0 * 1000.0;
+                    var compensatedWU = Conductor.CompensateValue(averageWU, temperature);
+                    step++;
+                    progress.Report(new TestProgress(step / steps, TestType.UW, averageWU, compensatedWU, TestType.Complete));
+                    log.Debug("UW/WU Average: " + averageWU);
+
+                    await Task.Delay(50, cancellationToken).ConfigureAwait(false);
+
+                    o.Message = "Electric motor test procedure complete.";
+                    log.Log(o);
+                    // The compensated values are only reported through progress. The result is
+                    // built from the measured temperature and the raw averages.
+                    var r = new TestResult(Conductor, Device.DeviceInformation(), temperature, averageUV, averageVW, averageWU);
+                    // The delegate is copied to a local so that a handler unsubscribing between
+                    // the null check and the call cannot cause a null invocation.
+                    var eh = TestCompleted;
+                    if (eh != null)
+                    {
+                        var v = new TestCompleteEventArgs();
+                        v.Result = r;
+                        eh(this, v);
+                    }
+
+                    // TestEnded is raised here and again in finally, so on success handlers get it
+                    // twice.
+                    var ej = TestEnded;
+                    if (ej != null)
+                    {
+                        ej(this, EventArgs.Empty);
+                    }
+                    return r;
+                }
+                catch (Exception err)
+                {
+                    // Each branch reports the failure through progress, logs it, and then
+                    // rethrows, so the awaiting caller still sees the original exception. Errors
+                    // of any other type are rethrown without a progress report or log entry.
+                    var k = NLog.LogEventInfo.CreateNullEvent();
+                    switch (err)
+                    {
+                        case DRALAVEX.DeviceModel.DeviceInvalidOperationException _:
+                        case DRALAVEX.DeviceModel.DeviceDisconnectedException _:
+                            {
+                                progress.Report(new TestProgress("Lost Device Connection.", ElectricMotorTest.TestProvider.ErrorChannel.None));
+                                k.Level = NLog.LogLevel.Warn;
+                                k.Message = "Lost device connection during test.";
+                                log.Log(k);
+
+                                throw;
+                            }
+
+
+                        // This branch handles cancellation thrown by both
+                        // ThrowIfCancellationRequested and Task.Delay.
+                        case OperationCanceledException _:
+                            {
+                                progress.Report(new TestProgress("Test Canceled", ElectricMotorTest.TestProvider.ErrorChannel.None));
+                                k.Level = NLog.LogLevel.Info;
+                                k.Message = "Electric motor test procedure was canceled by request.";
+                                log.Log(k);
+
+                                throw;
+                            }
+
+
+                        default:
+                            throw;
+                    }
+                }
+                finally
+                {
+                    // This resets on every exit path, including early returns and rethrown
+                    // exceptions.
+                    IsRunning = false;
+                    var eh = TestEnded;
+                    if (eh != null)
+                    {
+                        eh(this, EventArgs.Empty);
+                    }
+                }
+            }, cancellationToken);
+        }
+    }
+}

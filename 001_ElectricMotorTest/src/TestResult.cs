@@ -1,0 +1,37 @@
+using System;
+using DRALAVEX.DeviceModel;
+
+namespace ElectricMotorTest
+{
+    [System.Serializable]
+    public partial class TestResult
+    {
+        /// <summary>
+        /// The values are read-only after construction, so a result cannot change once it has been
+        /// published to TestCompleted handlers.
+        /// </summary>
+        public DeviceInformation TestDevice { get; }
+        public DateTime TestDate { get; }
+        public double MeasuredTemperature { get; }
+        public double ReferenceTemperature { get; }
+        public double DeviancePercentageUVVW { get; }
+        public double DeviancePercentageUVWU { get; }
+        public double DeviancePercentageVWWU { get; }
+        public double CompensatedVW { get; }
+        public double CompensatedWU { get; }
+        public double CompensatedUV { get; }
+        public double MeasuredUV { get; }
+        public double MeasuredVW { get; }
+        public double MeasuredWU { get; }
+        public double MaxDeviance { get; }
+        public double CompensatedMaxDeviance { get; }
+        public double MaxPercentDeviance { get; }
+
+        /// <summary>
+        /// This is the absolute difference as a fraction of the mean of the two values. For
+        /// example, 10 and 12 give 2/11, about 0.18. When first + second is 0, the result is NaN or
+        /// infinity rather than an exception.
+        /// </summary>
+        private static double RelativeDeviance(double first, double second) { return System.Math.Abs(((first - second) / ((first + second) / 2.0))); }
+    }
+}

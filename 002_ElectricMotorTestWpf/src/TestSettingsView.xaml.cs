@@ -1,0 +1,51 @@
+using ElectricMotorTest.ViewModel;
+using MilliohmTester.Wpf.Controls;
+using MilliohmTester.ViewModel;
+using Quarovel;
+using Quarovel.Wpf.Controls;
+using Velbebex.Development;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ElectricMotorTest.Wpf
+{
+    /// <summary>
+    /// Interaction logic for TestSettingsView.xaml
+    /// </summary>
+    public partial class TestSettingsView : Border, ISidePanel
+    {
+        private void conductorEditControl_SelectedConductorChanged(object? sender, RoutedEventArgs e)
+        {
+            // The conductor is stored before ApplyNextAction runs, so the next action sees the new
+            // choice rather than the old one.
+            ViewModelProvider.GetElectricMotorTestViewModel().UpdateSelectedConductor(((ConductorEditor)sender!).SelectedConductor());
+            ViewModelProvider.GetElectricMotorTestViewModel().ApplyNextAction();
+        }
+
+        public TestSettingsView(Action closeCallback)
+        {
+            m_closeCallback = closeCallback;
+            InitializeComponent();
+            DataContext = ViewModelProvider.GetTestSettingsViewModel();
+            // SelectConductor returns false when the stored conductor cannot be selected; the
+            // library default is then used so the editor never opens with nothing chosen.
+            if (!ConductorEditControl.SelectConductor(ViewModelProvider.GetElectricMotorTestViewModel().SelectedConductor()))
+            {
+                ConductorEditControl.SelectConductor(ConductorLibrary.Instance.DefaultConductor);
+            }
+        }
+
+        public string Caption
+        {
+            get => Res.TestResults;
+        }
+
+        public void Close()
+        {
+            // Null-conditional call, so closing does nothing when no callback was given.
+            m_closeCallback?.Invoke();
+        }
+
+        private readonly Action m_closeCallback;
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Single static instance slot; starts null.
+/// </summary>
+internal sealed class ExpanderPinAccess
+{
+    internal static ExpanderPinAccess Current;
+}

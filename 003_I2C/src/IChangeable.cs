@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Implementers raise Changed after their state changes; handlers get EventArgs only.
+/// </summary>
+internal interface IChangeable
+{
+    event EventHandler Changed;
+}

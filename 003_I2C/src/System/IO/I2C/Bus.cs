@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO.Pin;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace System.IO.I2C
+{
+	public  class Bus:IBusAccess
+	{
+		private readonly System.IO.I2C.IBusAccess busAccess;
+		private readonly System.Collections.Generic.Dictionary<Byte,System.IO.I2C.DeviceDescriptor> deviceTypes=new System.Collections.Generic.Dictionary<Byte,System.IO.I2C.DeviceDescriptor>();
+		private bool scanDefinedOnly;
+		private readonly System.IO.I2C.DeviceCollection devices;
+		private readonly System.Collections.Generic.List<Device> problemList=new System.Collections.Generic.List<Device>();
+
+		public Bus(IBusAccess access,bool registerEvents)
+		{
+			busAccess=access;
+			var t0=new DeviceCollection();
+			var t1=t0;
+			devices=t1;
+			if(registerEvents)
+			{
+				busAccess.I2CTransaction+=this.busAccess_I2CTransaction;
+			}
+		}
+		public System.IO.I2C.BusSpeed Speed
+		{
+			get
+			{
+				return busAccess.Speed;
+			}
+			set
+			{
+				busAccess.Speed=value;
+			}
+		}
+
+
+		public bool ScanDefinedOnly
+		{
+			get
+			{
+				return scanDefinedOnly;
+			}
+			set
+			{
+				scanDefinedOnly=value;
+			}
+		}
+
+
+		public System.Collections.Generic.Dictionary<Byte,System.IO.I2C.DeviceDescriptor> DeviceTypes
+		{
+			get
+			{
+				return deviceTypes;
+			}
+		}
+
+
+		public System.IO.I2C.DeviceCollection Devices
+		{
+			get
+			{
+				return devices;
+			}
+		}
+		public void Initialize()
+		{
+			this.Scan();
+			this.Update();
+		}
+		/// <summary>
+		/// scans the bus for devices and builds the deviceList
+		/// </summary>
+		public void Scan()
+		{
+			if(scanDefinedOnly)
+			{
+				// collect all scanableDevices an test them for availability, add them or remove them from devices
+				var b=new byte[deviceTypes.Keys.Count];
+				deviceTypes.Keys.CopyTo(b,0);
+				RemoveDevices(b);
+				AddScanableDevices(this.busAccess.Scan(b));
+				RemoveProblemDevices(problemList);
+			}
+			else
+			{
+				AddAllDevices();
+				AddScanableDevices(this.busAccess.Scan());
+				RemoveProblemDevices(problemList);
+			}
+		}
+
+		/// <summary>
+		/// scans the bus (only according to scanAddressMasks) and builds the affectedDevice Collection accordingly
+		/// </summary>
+		public void Scan(params Byte[] addressMasks)
+		{
+			RemoveDevices(addressMasks);
+			AddScanableDevices(this.busAccess.Scan(addressMasks));
+			RemoveProblemDevices(problemList);
+		}
+
+
+		public void Update()
+		{
+			foreach(var device in Devices)
+			{
+				if(!device.Update())
+				{
+					System.Diagnostics.Trace.TraceWarning("{0}: {1} was not able to update}",GetType().Name,device.GetType().Name,device.Text);
+				}
+			}
+		}
+		public void Commit()
+		{
+		}
+
+	    public bool Write(Byte deviceAddress, Byte[] data, Int32 offset, Int32 count)
+	    {
+	        bool r;
+	        r=busAccess.Write(deviceAddress,data,offset,count);
+	        if(!r)
+	        {
+	            Byte[] t=new Byte[1];
+	            t[0]=deviceAddress;
+	            Scan(t);
+	        }
+	        return r;
+	    }
+	    public bool Read(Byte deviceAddress,Byte[] data,Int32 offset,Int32 count)
+        {
+            bool r;
+            r=busAccess.Read(deviceAddress,data,offset,count);
+            if(!r)
+            {
+                Byte[] t=new Byte[1];
+                t[0]=deviceAddress;
+                Scan(t);
+            }
+            return r;
+        }
+        byte[] IBusAccess.Scan()
+        {
+            return busAccess.Scan();
+        }
+        byte[] IBusAccess.Scan(params Byte[] addressMasks)
+        {
+            return busAccess.Scan(addressMasks);
+
+        }
+
+        bool IBusAccess.Write(Byte addr,Byte[] data,Int32 offset,Int32 count)
+        {
+            return busAccess.Write(addr,data,offset,count);
+        }
+        bool IBusAccess.Read(Byte addr, Byte[] data,Int32 offset,Int32 count)
+        {
+            return busAccess.Read(addr,data,offset,count);
+        }
+
+		private void AddScanableDevices(Byte[] addresses)
+		{
+			for(int i=0;i<addresses.Length;i++)
+			{
+				AddDevice(addresses[i]);
+			}
+		}
+		private void AddDevice(byte deviceAddress)
+		{
+			var declType=new DeviceDescriptor();
+			if(deviceTypes.ContainsKey(deviceAddress))
+					{
+						declType=deviceTypes[deviceAddress];
+						// Teste obs schon ein deklariertes Device gibt oder es durch ein falsches vorhanden ist
+						if(devices[deviceAddress]!=null)
+						{
+							if(devices[deviceAddress].GetType()!=declType.Type)
+							{
+								devices.Remove(devices[deviceAddress]);
+								problemList.Remove(devices[deviceAddress]);
+							}
+						}
+
+						if(devices[deviceAddress]==null)
+						{
+							var d=Device.Create(deviceAddress,declType);
+							devices.Add(d);
+							d.Bus=this;
+							return;
+						}
+						problemList.Remove(devices[deviceAddress]);
+					}
+					else
+					{
+						if(devices[deviceAddress]==null)
+						{
+							var d=Device.Create(deviceAddress,declType);
+							devices.Add(d);
+							d.Bus=this;
+							return;
+						}
+						problemList.Remove(devices[deviceAddress]);
+					}
+		}
+		private void AddAllDevices()
+		{
+			foreach(var i in devices)
+			{
+				problemList.Add(i);
+			}
+		}
+		private void RemoveDevices(params Byte[] scanableDevices)
+		{
+			if(scanableDevices!=null)
+			{
+
+				for(int i=0;i<scanableDevices.Length;i++)
+				{
+				    if(this.Devices[scanableDevices[i]]!=null)
+				    {
+				        problemList.Add(Devices[scanableDevices[i]]);
+				    }
+				}
+
+			}
+
+		}
+		private void RemoveProblemDevices(System.Collections.Generic.List<Device> problems)
+		{
+			foreach(var device in problems)
+			{
+				devices.Remove(device);
+			}
+			problems.Clear();
+		}
+
+        void busAccess_I2CTransaction(object sender, TransactionEventArgs e)
+        {
+            IDeviceEvents device=devices[e.Address];
+            if(device!=null)
+            {
+                device.Transaction(e);
+            }
+            this.OnI2CTransaction(sender,e);
+
+        }
+
+
+
+
+		protected void OnI2CTransaction(object sender, TransactionEventArgs args)
+		{
+
+			try
+			{
+				var de = this.I2CTransaction;
+
+				if(de==null)
+				{
+					return;
+				}
+
+				de(this,args);
+			}
+			catch(Exception x)
+			{
+				Trace.TraceError("{0}: Error executing an instanceHandler on event {1}: {2}",GetType().Name, x.GetType().Name, x.Message);
+			}
+		}
+        public event EventHandler<TransactionEventArgs> I2CTransaction;
+	}
+}

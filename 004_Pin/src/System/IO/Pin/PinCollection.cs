@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace System.IO.Pin
+{
+    /// <summary>
+    /// A <see cref="List{IPin}"/> with an explicit type name.
+    /// </summary>
+    public class PinCollection : List<IPin>
+    {
+    }
+}

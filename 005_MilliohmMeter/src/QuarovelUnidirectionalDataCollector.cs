@@ -1,0 +1,259 @@
+using Velbebex.Development.Devices;
+using MilliohmTester;
+using NLog;
+using Velbebex.Development;
+
+namespace MilliohmMeter
+{
+    /// <summary>
+    /// This is a port of <see cref="MilliohmTester.QuarovelDataCollector"/> class,
+    /// adjusted for unidirectional meters.
+    /// </summary>
+    public partial class QuarovelUnidirectionalDataCollector : IQuarovelDataCollector, IDisposable
+    {
+        private readonly object _syncObject = new();
+        private CancellationTokenSource? _cancellationTokenSource;
+        private Task? _pollingTask;
+        private bool _restartPending;
+
+        public QuarovelUnidirectionalDataCollector()
+        {
+        }
+
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private bool _disposed;
+        private IEnumerable<CalibrationResult>? _calibration;
+        /// <summary>
+        /// The defaults are 3 consecutive passes, a 1 percent tolerance and a 100 second wait.
+        /// </summary>
+        private int _inductancePassCount = 3;
+        private double _inductanceTolerance = 1;
+        private int _inductanceWaitTimeout = 100;
+        
+        /// <summary>
+        /// This event occurs when a valid point is captured in a given current level for a given resistivity measurement or inductance wait cycle for a given inductance measurement.
+        /// </summary>
+        public event EventHandler<DataCapturedEventArgs>? DataCaptured;
+
+        /// <summary>
+        /// This event occurs when the data capture is started.
+        /// </summary>
+        public event EventHandler<DataCaptureStartedEventArgs>? DataCaptureStarted;
+
+        /// <summary>
+        /// This event occurs when the data capture is stopped.
+        /// </summary>
+        public event EventHandler<DataCaptureStoppedEventArgs>? DataCaptureStopped;
+
+        /// <summary>
+        /// This event occurs whenever a channel is changed.
+        /// </summary>
+        public event EventHandler<ChannelChangedEventArgs>? ChannelChanged;
+
+        /// <summary>
+        /// Gets whether or not the active <see cref="QuarovelHvm"/> is currently capturing data.
+        /// </summary>
+        public bool IsCapturing => _cancellationTokenSource is not null;
+
+        /// <summary>
+        /// Gets the <see cref="IQuarovel"/> device that is being monitored.
+        /// </summary>
+        public IQuarovel Device { get; init; } = null!;
+
+        /// <summary>
+        /// Gets <see cref="MotorPhase"/> that is being monitored.
+        /// </summary>
+        public MotorPhase Phase { get; private set; }
+
+        /// <summary>
+        /// Gets or sets the inductance pass count. This is the number of consecutive inductance
+        /// points that just have to bet within the tolerance before the inductance is considered stable
+        /// and the test is ended.
+        /// </summary>
+        public int InductancePassCount
+        {
+            get => _inductancePassCount;
+            set => _inductancePassCount = value;
+        }
+
+        /// <summary>
+        /// Gets or sets the percentage tolerance for successive inductance measurements.
+        /// </summary>
+        public double InductanceTolerance
+        {
+            get => _inductanceTolerance;
+            set => _inductanceTolerance = value;
+        }
+
+        /// <summary>
+        /// Gets or sets the inductance wait timeout value.  This is the number of seconds
+        /// that the <see cref="QuarovelUnidirectionalDataCollector"/> should wait for an inductance point that is
+        /// within the set tolerance.
+        /// </summary>
+        public int InductanceWaitTimeout
+        {
+            get => _inductanceWaitTimeout;
+            set => _inductanceWaitTimeout = value;
+        }
+        
+        public Conductor Conductor { get; set; } = Conductor.Copper;
+
+        public void StartCapture(MotorPhase phase)
+        {
+            lock (_syncObject)
+            {
+                // A second start during a capture is ignored. The running phase and polling task
+                // are kept.
+                if (IsCapturing) return;
+
+                // The token source does not exist yet, so the StopCapture inside SetChannel
+                // returns at once. SetChannel still updates Phase and raises ChannelChanged before
+                // polling begins.
+                SetChannel(phase);
+                _cancellationTokenSource = new CancellationTokenSource();
+
+                Device.SetChannel(phase);
+
+                // The wait timeout is whole seconds, so the default of 100 gives a 100 s wait.
+                _pollingTask = Device.PollAsync(1,
+                                                (int) QuarovelHvm.BaseSamplingRateDivisor,
+                                                DataReady,
+                                                InductancePassCount,
+                                                InductanceTolerance,
+                                                new TimeSpan(0, 0, 0, InductanceWaitTimeout),
+                                                _cancellationTokenSource.Token);
+                // Calibration is read after polling starts. DataReady throws if a reading arrives
+                // while _calibration is still null.
+                _calibration = Device.GetCalibration();
+
+                // Raise the capture started event.
+                DataCaptureStarted?.Invoke(this,
+                                           new DataCaptureStartedEventArgs {Phase = phase});
+
+                // This is fire-and-forget. The monitor waits for polling to end and then raises
+                // DataCaptureStopped exactly once per polling task.
+                _ = Task.Run(MonitorPollingTask);
+            }
+        }
+
+        public void StopCapture()
+        {
+            if (!IsCapturing) return;
+
+            // Cancel first, then block this thread with no timeout until the polling task reports
+            // it has ended.
+            _cancellationTokenSource?.Cancel();
+
+            // Wait for polling to stop.
+            SpinWait.SpinUntil(HasPollingStopped);
+
+            // Clearing the token source is what makes IsCapturing false, which allows a later
+            // StartCapture.
+            _pollingTask = null;
+
+            _cancellationTokenSource?.Dispose();
+            _cancellationTokenSource = null;
+        }
+
+        public void SetChannel(MotorPhase phase)
+        {
+            // While this flag is set, the monitor reports StopReason.None instead of TaskCanceled,
+            // because the stop is part of a channel change.
+            _restartPending = true;
+            StopCapture();
+            Phase = phase;
+            
+            ChannelChanged?.Invoke(this, new ChannelChangedEventArgs { Phase = phase });
+            _restartPending = false;
+        }
+        
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (_disposed) return;
+
+            _disposed = true;
+            // Only an explicit Dispose stops capture. A second call does nothing.
+            if (disposing) StopCapture();
+        }
+
+        private void DataReady(int[][] data, double temperature)
+        {
+            if (_calibration is null)
+            {
+                throw new InvalidOperationException("Received data before calibration.");
+            }
+
+            // Check to see if the data corresponds to a valid capture.
+            if (data is null)
+            {
+                // Null data is dropped without raising any event.
+                return;
+            }
+
+            // For a capture below MinimumFrequency, the event is raised without DataPoint, so
+            // subscribers see its default value of 1.
+            if (GetFrequency(data[0], _calibration) < MinimumFrequency)
+            {
+                DataCaptured?.Invoke(this, new DataCapturedEventArgs
+                {
+                    Temperature = temperature,
+                    Conductor = Conductor,
+                });
+                return;
+            }
+
+            // Find the working pulse and record the average of the difference between the working pulse and holding pulse.
+            var workingPulse = GetWorkingPulse(Phase);
+            // Row 0 is the holding pulse. It is subtracted from the phase's working-pulse row,
+            // then the result is averaged and scaled by WorkingDataMultiplier.
+            var totalDataPoint = GetAverage(Subtract(data[workingPulse], data[0])) * WorkingDataMultiplier;
+
+            DataCaptured?.Invoke(this, new DataCapturedEventArgs
+            {
+                DataPoint = totalDataPoint,
+                Temperature = temperature,
+                Conductor = Conductor,
+            });
+        }
+
+        private void MonitorPollingTask()
+        {
+            SpinWait.SpinUntil(HasPollingEnded);
+
+            // Both cancellation and normal completion end up here as TaskCanceled.
+            var stopReason = StopReason.TaskCanceled;
+            if (_restartPending)
+            {
+                stopReason = StopReason.None;
+            }
+            else if (_pollingTask is not null && _pollingTask.IsFaulted)
+            {
+                // Log the reason for polling error.
+                Logger.Warn(_pollingTask.Exception, "Polling stopped due to task fault.");
+                stopReason = StopReason.Fault;
+                // On a fault, capture is stopped here to clear the token source. Otherwise
+                // IsCapturing would stay true and block restarts.
+                StopCapture();
+            }
+
+            DataCaptureStopped?.Invoke(this,
+                                       new DataCaptureStoppedEventArgs {Reason = stopReason});
+        }
+
+        private bool HasPollingEnded()
+        {
+            return _pollingTask is null || _pollingTask.IsCanceled || _pollingTask.IsFaulted || _pollingTask.IsCompleted;
+        }
+
+        private bool HasPollingStopped()
+        {
+            return _pollingTask is null || _pollingTask.IsCanceled || _pollingTask.IsFaulted || _pollingTask.IsCompleted;
+        }
+    }
+}

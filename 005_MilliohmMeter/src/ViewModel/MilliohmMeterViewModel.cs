@@ -1,0 +1,64 @@
+using System.Diagnostics.CodeAnalysis;
+using CommunityToolkit.Mvvm.ComponentModel;
+using MilliohmTester;
+using MilliohmTester.Collections.Generic;
+using MilliohmTester.ViewModel;
+using Quarovel;
+
+namespace MilliohmMeter.ViewModel
+{
+    [ObservableObject]
+    public partial class MilliohmMeterViewModel
+    {
+        /// <summary>
+        /// Threshold handed to TemperatureService whenever a new temperature-based measurement is
+        /// built on a phase change.
+        /// </summary>
+        private readonly double MinimumVoltageTemperature = 0.4;
+        private readonly MeasurementItemViewModel _temperatureMeasurement;
+
+        public MeasurementItemViewModel TemperatureMeasurement => _temperatureMeasurement;
+
+
+        private MeasurementItemViewModel _currentMeasurementItem;
+        public MeasurementItemViewModel CurrentMeasurementItem
+        {
+            get => _currentMeasurementItem;
+            private set => SetProperty(ref _currentMeasurementItem, value);
+        }
+
+        private bool _isTemperatureVisible;
+        public bool IsTemperatureVisible
+        {
+            get => _isTemperatureVisible;
+            private set => SetProperty(ref _isTemperatureVisible, value);
+        }
+
+
+        private void EditingService_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(IEditingService.TemperatureRangeMode))
+            {
+                // Any mode other than NotInUse shows the temperature; the current item is updated
+                // too so it matches the view model.
+                IsTemperatureVisible = EditingService.TemperatureRangeMode != TemperatureRangeMode.NotInUse;
+                CurrentMeasurementItem.IsTemperatureVisible = IsTemperatureVisible;
+            }
+        }
+
+        [ObservableProperty]
+        private MotorPhase _phase;
+        /// <summary>
+        /// Each phase change replaces the current item with a fresh measurement rather than reusing
+        /// the old one.
+        /// </summary>
+        partial void OnPhaseChanged(MotorPhase value)
+        {
+            var tempMeasurement = TemperatureService.GetTemperatureMeasurement(MinimumVoltageTemperature);
+            // The visibility flag is set before the item is published, so it shows the current
+            // mode from the start.
+            tempMeasurement.IsTemperatureVisible = EditingService.TemperatureRangeMode != TemperatureRangeMode.NotInUse;
+            CurrentMeasurementItem = tempMeasurement;
+        }
+    }
+}

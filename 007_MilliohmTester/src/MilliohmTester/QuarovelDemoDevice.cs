@@ -1,0 +1,106 @@
+using Velbebex.Development.Devices;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using DRALAVEX.DeviceModel;
+
+namespace MilliohmTester
+{
+
+	public partial class QuarovelDemoDevice : IQuarovel
+	{
+		private DeviceStates _state;
+		private RelaySetting _currentRelay;
+
+		public DeviceStates State { get => _state; private set => _state = value; }
+
+		public DeviceInformation DeviceInformation => new DeviceInformation("Velbebex Technology", "MT03A Demo Device", "MT03A-Demo", "XXXXX/XXXX", new Version());
+
+		public DriverInformation DriverInformation => new DriverInformation("Velbebex Technology", "MT03A Demo Device", new Version(0, 0, 0, 0), new Version());
+
+		public RelaySetting CurrentRelay { get => _currentRelay; private set => _currentRelay = value; }
+
+		public IEnumerable<CalibrationResult> ADCCalibration()
+		{
+			return Array.Empty<CalibrationResult>();
+		}
+
+		public void Close()
+		{
+			// Only an open device moves to Closed; closing again leaves the state unchanged.
+			if (State == DeviceStates.Open)
+				State = DeviceStates.Closed;
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		public int[][] GetAdcReadings(int numberOfReadings)
+		{
+			return GetAdcReadings(numberOfReadings, CancellationToken.None);
+		}
+
+		public int[][] GetAdcReadings(int numberOfReadings, CancellationToken token)
+		{
+			// Waits 110 ms per reading, so 20 readings block for 2.2 s; the token is never checked
+			// here, so this overload cannot be cancelled.
+			Thread.Sleep(numberOfReadings * 10 * 11);
+
+			return GenerateAdcReadings(numberOfReadings);
+		}
+
+		public int[][] GetAdcReadings(int numberOfReadings, int inductancePassCount, double inductanceTolerance, TimeSpan inductanceTimeout)
+		{
+			return GetAdcReadings(numberOfReadings, inductancePassCount, inductanceTolerance, inductanceTimeout, CancellationToken.None);
+		}
+
+		public int[][] GetAdcReadings(int numberOfReadings, int inductancePassCount, double inductanceTolerance, TimeSpan inductanceTimeout, CancellationToken token)
+		{
+			// Sleeps 110 ms per reading and checks the token after each one, so cancellation takes
+			// effect within one reading's delay.
+			for (int i = 0; i < numberOfReadings; i++)
+			{
+				Thread.Sleep(10 * 11);
+				token.ThrowIfCancellationRequested();
+			}
+
+			return GenerateAdcReadings(numberOfReadings);
+		}
+
+		public double GetTemperatureReading()
+		{
+			// Fixed reading, so every temperature-based result stays the same from run to run.
+			return 275.5;
+		}
+
+		public void InitialiseConfigRegisters()
+		{
+		}
+
+		public bool InstallTempProbeFirmwareIfNeeded()
+		{
+			// Reports that no firmware was installed, so callers skip the firmware-update message.
+			return false;
+		}
+
+		public void Open()
+		{
+			// Only a closed device opens, so a repeated Open call has no effect.
+			if (State == DeviceStates.Closed)
+				State = DeviceStates.Open;
+		}
+
+		public void SetRelays(RelaySetting channel)
+		{
+			// Only records the setting so that CurrentRelay reports it back.
+			CurrentRelay = channel;
+		}
+
+		protected virtual void Dispose(bool dispossing)
+		{
+		}
+	}
+}

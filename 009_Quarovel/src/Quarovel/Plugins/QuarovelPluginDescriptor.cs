@@ -1,0 +1,45 @@
+namespace Quarovel.Plugins;
+
+/// <summary>
+/// Properties are init-only, so a descriptor's values are fixed once it is constructed.
+/// </summary>
+public abstract class QuarovelPluginDescriptor : IQuarovelPluginDescriptor
+{
+  private readonly Guid _id;
+  private readonly string _name;
+  private readonly Version _version;
+  private readonly int _displayPriority;
+
+  /// <summary>
+  /// Each subclass decides whether this returns a new plugin or a shared one.
+  /// </summary>
+  public abstract IQuarovelPlugin GetPluginInstance();
+
+  /// <inheritdoc/>
+  public Guid Id
+  {
+    get => _id;
+    init => _id = value;
+  }
+
+  /// <inheritdoc/>
+  public string Name
+  {
+    get => _name;
+    init => _name = value;
+  }
+
+  /// <inheritdoc/>
+  public Version Version
+  {
+    get => _version;
+    init => _version = value;
+  }
+
+  /// <inheritdoc/>
+  public int DisplayPriority
+  {
+    get => _displayPriority;
+    init => _displayPriority = value;
+  }
+}

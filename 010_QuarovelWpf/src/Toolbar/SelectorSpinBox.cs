@@ -1,0 +1,204 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+
+namespace Quarovel.Wpf.Toolbar;
+
+/// <summary>
+/// The control steps SelectedIndex through Items with the increment and decrement buttons; the
+/// three named template parts are looked up by name, so a template that renames them leaves the
+/// buttons' enabled state untouched.
+/// </summary>
+[TemplatePart(Name = "PART_IncrementButton", Type = typeof(RepeatButton))]
+[TemplatePart(Name = "PART_DecrementButton", Type = typeof(RepeatButton))]
+[TemplatePart(Name = "PART_ItemDisplay", Type = typeof(TextBlock))]
+public class SelectorSpinBox : Selector
+{
+    public static readonly DependencyProperty HeaderProperty =
+        DependencyProperty.Register(
+            nameof(Header),
+            typeof(string),
+            typeof(SelectorSpinBox),
+            new PropertyMetadata(default(string)));
+    public static readonly DependencyProperty FooterProperty =
+        DependencyProperty.Register(
+            nameof(Footer),
+            typeof(string),
+            typeof(SelectorSpinBox),
+            new PropertyMetadata(default(string)));
+    /// <summary>
+    /// Changing Wrap re-evaluates which buttons are enabled, since without wrapping the ends of the
+    /// list disable a direction.
+    /// </summary>
+    public static readonly DependencyProperty WrapProperty =
+        DependencyProperty.Register(
+            nameof(Wrap),
+            typeof(bool),
+            typeof(SelectorSpinBox),
+            new PropertyMetadata(
+                default(bool),
+                new PropertyChangedCallback(OnButtonsChanged)));
+    /// <summary>
+    /// A change is forwarded to _onIsCheckedChanged when it is set; while true, CheckButtonsEnabled
+    /// disables both buttons.
+    /// </summary>
+    public static readonly DependencyProperty IsCheckedProperty =
+        DependencyProperty.Register(
+            nameof(IsChecked),
+            typeof(bool),
+            typeof(SelectorSpinBox),
+            new PropertyMetadata(
+                new PropertyChangedCallback(OnIsCheckedChanged)));
+    public static readonly DependencyProperty CommandProperty =
+        DependencyProperty.Register(
+            nameof(Command),
+            typeof(ICommand),
+            typeof(SelectorSpinBox),
+            new PropertyMetadata(default(ICommand)));
+    public static readonly DependencyProperty RepeatButtonStyleProperty =
+        DependencyProperty.Register(
+            nameof(RepeatButtonStyle),
+            typeof(Style),
+            typeof(SelectorSpinBox),
+            new FrameworkPropertyMetadata(default(Style)));
+    public static readonly DependencyProperty ButtonStyleProperty =
+        DependencyProperty.Register(
+            nameof(ButtonStyle),
+            typeof(Style),
+            typeof(SelectorSpinBox),
+            new FrameworkPropertyMetadata(default(Style)));
+    public static readonly DependencyProperty FooterStyleProperty =
+        DependencyProperty.Register(
+            nameof(FooterStyle),
+            typeof(Style),
+            typeof(SelectorSpinBox),
+            new FrameworkPropertyMetadata(default(Style)));
+    public static readonly DependencyProperty HeaderStyleProperty =
+        DependencyProperty.Register(
+            nameof(HeaderStyle),
+            typeof(Style),
+            typeof(SelectorSpinBox),
+            new FrameworkPropertyMetadata(default(Style)));
+
+    public string Header
+    {
+        get => (string)GetValue(HeaderProperty);
+        set => SetValue(HeaderProperty, value);
+    }
+
+    public string Footer
+    {
+        get => (string)GetValue(FooterProperty);
+        set => SetValue(FooterProperty, value);
+    }
+
+    public bool Wrap
+    {
+        get => (bool)GetValue(WrapProperty);
+        set => SetValue(WrapProperty, value);
+    }
+
+    public bool IsChecked
+    {
+        get => (bool)GetValue(IsCheckedProperty);
+        set => SetValue(IsCheckedProperty, value);
+    }
+
+    public ICommand Command
+    {
+        get => (ICommand)GetValue(CommandProperty);
+        set => SetValue(CommandProperty, value);
+    }
+
+    public Style RepeatButtonStyle
+    {
+        get => (Style)GetValue(RepeatButtonStyleProperty);
+        set => SetValue(RepeatButtonStyleProperty, value);
+    }
+
+    public Style ButtonStyle
+    {
+        get => (Style)GetValue(ButtonStyleProperty);
+        set => SetValue(ButtonStyleProperty, value);
+    }
+
+    public Style FooterStyle
+    {
+        get => (Style)GetValue(FooterStyleProperty);
+        set => SetValue(FooterStyleProperty, value);
+    }
+
+    public Style HeaderStyle
+    {
+        get => (Style)GetValue(HeaderStyleProperty);
+        set => SetValue(HeaderStyleProperty, value);
+    }
+
+    private static void CheckButtonsEnabled(SelectorSpinBox b)
+    {
+        RepeatButton? increment = b.GetTemplateChild("PART_IncrementButton") as RepeatButton;
+        RepeatButton? decrement = b.GetTemplateChild("PART_DecrementButton") as RepeatButton;
+
+        // With no items or a template lacking either button there is nothing to enable or disable,
+        // so the current state is left as it is.
+        if (b.Items.Count == 0 || increment == null || decrement == null)
+        {
+            return;
+        }
+        else if(!b.Wrap)
+        {
+            // Without wrapping, increment is enabled only below the last index; with 3 items and
+            // SelectedIndex 2 it is disabled.
+            increment.IsEnabled = b.IsChecked ? false : b.SelectedIndex < b.Items.Count-1;
+            // SelectedIndex -1 (nothing selected) also disables decrement here.
+            decrement.IsEnabled = b.IsChecked ? false : b.SelectedIndex > 0;
+        }
+        else
+        {
+            // With wrapping both directions are always available unless IsChecked locks them.
+            increment.IsEnabled = decrement.IsEnabled = !b.IsChecked;
+        }
+    }
+
+    private static void OnButtonsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        if (d is SelectorSpinBox b)
+        {
+            CheckButtonsEnabled(b);
+        }
+    }
+
+    private RoutedEventHandler? _onIsCheckedChanged;
+
+    private static void OnIsCheckedChanged(object d, DependencyPropertyChangedEventArgs e)
+    {
+        if (d is SelectorSpinBox b && b._onIsCheckedChanged != null)
+        {
+            b._onIsCheckedChanged(b, new());
+        }
+    }
+
+    private void OnItemsChanged(object? sender, EventArgs e)
+    {
+        if(sender is SelectorSpinBox b)
+        {
+            CheckButtonsEnabled(b);
+        }
+    }
+
+    private void IncrementButton(object sender, RoutedEventArgs e)
+    {
+        // Past the last item it wraps to 0; from -1 (no selection) it moves to 0. This runs
+        // regardless of Wrap.
+        this.SelectedIndex = this.SelectedIndex >= this.Items.Count - 1 ? 0 : this.SelectedIndex + 1;
+    }
+
+    private void DecrementButton(object sender, RoutedEventArgs e)
+    {
+        // From 0 or -1 it wraps to the last index; with no items that is -1, which clears the
+        // selection.
+        this.SelectedIndex = this.SelectedIndex <= 0 ? this.Items.Count - 1 : this.SelectedIndex - 1;
+    }
+}

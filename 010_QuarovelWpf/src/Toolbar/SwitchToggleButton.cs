@@ -1,0 +1,75 @@
+using System.Windows;
+using System.Windows.Controls.Primitives;
+
+namespace Quarovel.Wpf.Toolbar;
+
+/// <summary>
+/// A <see cref="ToggleButton"/> that displays a different child element when its <see cref="System.Windows.Controls.Primitives.ToggleButton.IsChecked"/> property changes.
+/// </summary>
+public class SwitchToggleButton : ToggleButton
+{
+    /// <summary>
+    /// The property on which this <see cref="UIElement"/> is checked.
+    /// </summary>
+    public static readonly DependencyProperty CheckedContentProperty =
+            DependencyProperty.Register(
+                    nameof(CheckedContent),
+                    typeof(object),
+                    typeof(SwitchToggleButton));
+
+    /// <summary>
+    /// The property on which this <see cref="UIElement"/> is unchecked.
+    /// </summary>
+    public static readonly DependencyProperty UncheckedContentProperty =
+        DependencyProperty.Register(
+                    nameof(UncheckedContent),
+                    typeof(object),
+                    typeof(SwitchToggleButton));
+
+
+
+    /// <summary>
+    /// Gets or sets the content of this control on <see cref="IsChecked"/> == true.
+    /// </summary>
+    public object CheckedContent
+    {
+        get => GetValue(CheckedContentProperty);
+        set => SetValue(CheckedContentProperty, value);
+    }
+
+    /// <summary>
+    /// Gets or sets the content of this control on <see cref="IsChecked"/> == false and when <see cref="IsChecked"/> == null.
+    /// </summary>
+    public object UncheckedContent
+    {
+        get => GetValue(UncheckedContentProperty);
+        set => SetValue(UncheckedContentProperty, value);
+    }
+
+    /// <summary>
+    /// Both overloads pick CheckedContent only when IsChecked is true; false and null (the
+    /// indeterminate state) both show UncheckedContent.
+    /// </summary>
+    private static void OnCheckedChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+    {
+        if (a is SwitchToggleButton c)
+        {
+            SwitchToggleButton toggleButton = c;
+            // This overwrites Content, so any Content set directly is replaced on the next change.
+            toggleButton.Content = c.IsChecked ?? false ? c.CheckedContent : c.UncheckedContent;
+        }
+    }
+
+    /// <summary>
+    /// Routed-event form of the same swap, for use as a Checked or Unchecked handler; it only acts
+    /// when the sender is the button itself.
+    /// </summary>
+    private void OnCheckedChanged(object a, RoutedEventArgs b)
+    {
+        if (a is SwitchToggleButton c)
+        {
+            SwitchToggleButton toggleButton = c;
+            toggleButton.Content = c.IsChecked ?? false ? c.CheckedContent : c.UncheckedContent;
+        }
+    }
+}

@@ -1,0 +1,205 @@
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.DependencyInjection;
+using Quarovel;
+using Quarovel.Wpf;
+using OBDAVIA.Wpf.View;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Documents;
+using System.Windows.Markup;
+using System.Globalization;
+using System.Reflection;
+using System.Resources;
+using System.Threading;
+using Quarovel.Wpf.Plugins;
+using Quarovel.Plugins.Generic;
+using NLog;
+using System.Linq;
+
+#nullable enable
+
+namespace OBDAVIA.Wpf;
+
+/// <summary>
+/// Interaction logic for App.xaml
+/// </summary>
+public partial class App : Application
+{
+    #region Private Fields
+
+    private readonly Logger? _logger;
+    private readonly CultureInfo? _culture;
+    private readonly IEnumerable<CultureInfo> _cultures;
+    private bool _restartConfirmed;
+    
+    #endregion
+
+    #region Constructor
+
+    public App()
+    {
+        CultureInfo? culture;
+        string? format;
+
+        // Candidate cultures are every named culture plus the assembly's neutral resources
+        // language; the invariant culture has an empty name and is excluded.
+        _cultures = CultureInfo.GetCultures(CultureTypes.AllCultures)
+            .Where(m => !m.Name.Equals(string.Empty))
+            .Union(new[]
+            {
+                new CultureInfo(((NeutralResourcesLanguageAttribute)Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(NeutralResourcesLanguageAttribute), false)[0]).CultureName)
+            });
+
+        _logger = LogManager.GetCurrentClassLogger();
+        culture = OBDAVIA.Wpf.Properties.Settings.Default.ApplicationCulture;
+        // A saved invariant culture counts as no choice, so it falls through to the system culture
+        // and then to the first candidate.
+        if (culture != CultureInfo.InvariantCulture &&
+            _cultures.Contains(culture))
+        {
+            format = "Using user selected culture: {0}.";
+        }
+        else
+        {
+            if (_cultures.Contains(CultureInfo.CurrentCulture))
+            {
+                culture = CultureInfo.CurrentCulture;
+                format = "Using default culture: {0}.";
+            }
+            else
+            {
+                culture = _cultures.First();
+                format = "Using first available culture: {0}.";
+            }
+        }
+        // The message is formatted with the invariant culture so the log text does not depend on
+        // the culture being chosen.
+        var msg = new LogEventInfo(NLog.LogLevel.Info, null, string.Format(CultureInfo.InvariantCulture, format, culture));
+        msg.Properties["category"] = "ApplicationInfo";
+        _logger.Log(msg);
+        Thread.CurrentThread.CurrentCulture = culture;
+        Thread.CurrentThread.CurrentUICulture = culture;
+        _culture = culture;
+        // WPF elements take their language from this metadata default, not from the thread
+        // culture, so bindings and formatting follow the chosen culture only if overridden here,
+        // before any window is created.
+        FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement),
+            new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
+        FrameworkContentElement.LanguageProperty.OverrideMetadata(typeof(Run),
+            new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
+        // Building the host in the constructor makes AppHost available before OnStartup runs.
+        AppHost = Host.CreateDefaultBuilder()
+            .ConfigureServices(ConfigureAppServices)
+            .Build();
+    }
+
+    #endregion
+
+    public static IHost? AppHost
+    {
+        get; private set;
+    }
+
+    #region Event Handlers
+
+    private void OnUserSettingChanging(object? sender, UserSettingChangingEventArgs e)
+    {
+        if (e.SettingName == "ApplicationCulture")
+        {
+            // Only a real change of language tag asks the main window to confirm closing; a null
+            // answer cancels the setting change.
+            if (e.NewValue is not null &&
+                _culture?.IetfLanguageTag != ((CultureInfo)e.NewValue).IetfLanguageTag)
+            {
+                bool? confirmed = ((PluginHostView)MainWindow).ConfirmClose();
+                if (confirmed.HasValue)
+                {
+                    _restartConfirmed = confirmed.Value;
+                }
+                else
+                    e.Cancel = true;
+            }
+        }
+    }
+
+    private void OnUserSettingChanged(object? sender, UserSettingChangedEventArgs e)
+    {
+        IUserApplicationSettings settings = AppHost!.Services.GetRequiredService<IUserApplicationSettings>();
+        if (e.SettingName == "Theme")
+        {
+            ((ChangeableResourceDictionary)Resources.MergedDictionaries.Single(m => (m is ChangeableResourceDictionary res && res.Identifier == "Skin"))).Transform
+                = (int)settings.CurrentTheme;
+        }
+        else if (e.SettingName == "ApplicationCulture")
+        {
+            _logger?.Info(CultureInfo.InvariantCulture, "Changed user selected culture: {0}.", settings.ApplicationCulture);
+            // The window closes and the application shuts down only when the user agreed to close
+            // while the culture setting was changing.
+            if (_restartConfirmed &&
+                Current.MainWindow is not null)
+            {
+                Current.MainWindow.Close();
+                Current.Shutdown();
+            }
+
+        }
+        else if (e.SettingName == "MeasurementUnitsSelection")
+        {
+            Current.Properties["MeasurementUnits"] = settings.MeasurementUnits;
+        }
+    }
+
+    private void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+    {
+        _logger?.Fatal(CultureInfo.InvariantCulture, e.ExceptionObject);
+    }
+
+    #endregion
+
+    #region Override Methods
+
+    /// <summary>
+    /// async void: exceptions after the await are not returned to any caller, and
+    /// ConfigureAwait(false) may continue off the UI thread.
+    /// </summary>
+    protected override async void OnStartup(StartupEventArgs e)
+    {
+        await AppHost!.StartAsync().ConfigureAwait(false);
+        var UserSettings = AppHost!.Services.GetRequiredService<IUserApplicationSettings>();
+        var pluginManager = AppHost!.Services.GetRequiredService<IPluginManager<IQuarovelWpfPluginDescriptor>>();
+
+        // Plugins are located with the PluginTypeId comparer so each plugin type is kept once.
+        pluginManager.Locate(new PluginDescriptorComparer());
+
+        AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
+        ((ChangeableResourceDictionary)Resources.MergedDictionaries.Single(m => (m is ChangeableResourceDictionary res && res.Identifier == "Skin"))).Transform = (int)UserSettings.CurrentTheme;
+        Current.Properties["SafeModeStartUp"] = UserSettings.SafeModeStartUp;
+        Current.Properties["DemoModeStartUp"] = UserSettings.DemoModeStartUp;
+        Current.Properties["MeasurementUnits"] = UserSettings.MeasurementUnits;
+
+        // Handlers are attached after the initial values are copied into Current.Properties, so
+        // startup does not trigger them.
+        UserSettings.SettingChanging += new EventHandler<UserSettingChangingEventArgs>(OnUserSettingChanging);
+        UserSettings.SettingChanged += new EventHandler<UserSettingChangedEventArgs>(OnUserSettingChanged);
+
+        (pluginManager as PluginManager<IQuarovelWpfPluginDescriptor>)!.PluginMetaData
+            = PluginManager<IQuarovelWpfPluginDescriptor>.CreatePluginMetaData();
+
+        AppHost.Services.GetRequiredService<PluginHostView>().Show();
+        base.OnStartup(e);
+    }
+
+    protected override async void OnExit(ExitEventArgs e)
+    {
+        // LogManager is flushed and shut down after the host stops, so messages from stopping
+        // services can still be written.
+        await AppHost!.StopAsync().ConfigureAwait(false);
+        _logger?.Trace("Trace Closing");
+        LogManager.Flush();
+        LogManager.Shutdown();
+        base.OnExit(e);
+    }
+
+    #endregion
+}

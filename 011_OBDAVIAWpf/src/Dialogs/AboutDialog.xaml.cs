@@ -1,0 +1,57 @@
+namespace OBDAVIA.Wpf.Dialogs {
+    using OBDAVIA.Wpf.Utilities;
+    using Quarovel.Wpf.Controls;
+    using System.Diagnostics;
+    using System.Windows;
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// Interaction logic for AboutDialog.xaml
+    /// </summary>
+    internal partial class AboutDialog : VelbebexWindow {
+
+        #region --- Constructors ---
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        internal AboutDialog() {
+            InitializeComponent();
+        }
+
+        #endregion --- Constructors ---
+
+        #region --- Event Handlers ---
+
+        /// <summary>
+        /// Called when the user clicks the Legal Notices button.
+        /// </summary>
+        /// <param name="sender">The Legal Notices button.</param>
+        /// <param name="e">The routed event args.</param>
+        private void LegalButtonClicked(object sender, RoutedEventArgs e) {
+            const string url = "www.vendor.example/about/legal-information";
+
+            ProcessStartInfo startInfo = new(url);
+            // UseShellExecute must be true so the operating system opens the address with its
+            // default handler. On .NET 6 it defaults to false, and Process.Start would then try to
+            // run the string as an executable file and fail.
+            startInfo.UseShellExecute = true;
+
+            // The returned Process is discarded. The dialog neither waits for nor tracks the
+            // launched handler, so it stays open while the notices are shown.
+            _ = Process.Start(startInfo);
+        }
+
+        /// <summary>
+        /// Called when the user clicks the OK button.
+        /// </summary>
+        /// <param name="sender">The OK button.</param>
+        /// <param name="e">The routed event args.</param>
+        private void OKButtonClicked(object sender, RoutedEventArgs e) {
+            // Closes the dialog with no DialogResult set.
+            this.Close();
+        }
+
+        #endregion --- Event Handlers ---
+    }
+}

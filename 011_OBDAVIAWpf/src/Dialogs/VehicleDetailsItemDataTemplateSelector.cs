@@ -1,0 +1,24 @@
+using Quarovel.Vehicle;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace OBDAVIA.Wpf.Dialogs
+{
+    internal class VehicleDetailsItemDataTemplateSelector : DataTemplateSelector
+    {
+        public override DataTemplate SelectTemplate(object item, DependencyObject container)
+        {
+            if (container is FrameworkElement e && item is VehicleInformation vehicle)
+            {
+                // A known generation gets the full template, unless it is the base vehicle
+                // generation.
+                return vehicle.Generation != null && vehicle.Generation.Name != Labor.VehicleGenerationNames.BaseVehicle ?
+                    (DataTemplate)e.FindResource("VehicleInfoTemplate") :
+                    (DataTemplate)e.FindResource("VehicleInfoTemplate_NoGeneration");
+            }
+
+            // Items that are not VehicleInformation get no template.
+            return null;
+        }
+    }
+}

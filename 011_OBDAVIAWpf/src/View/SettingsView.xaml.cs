@@ -1,0 +1,26 @@
+using Quarovel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace OBDAVIA.Wpf.View {
+  internal partial class SettingsView : Border, ISidePanel {
+    public string Caption => Strings.SETTINGS;
+
+    /// <summary>
+    /// Selects tabs that are instances of the given TabItem type; a null or non-TabItem type
+    /// selects the first tab.
+    /// </summary>
+    public void SelectTab(Type viewType) {
+      if (viewType != null && typeof(TabItem).IsAssignableFrom(viewType)) {
+        // If several tabs match, the last one stays selected; if none match, the selection is
+        // unchanged.
+        foreach (TabItem tabItem in this.tabControl.Items.Cast<TabItem>().Where(item => viewType.IsInstanceOfType(item))) {
+          this.tabControl.SelectedItem = tabItem;
+        }
+      } else {
+        this.tabControl.SelectedIndex = 0;
+      }
+    }
+  }
+}

@@ -1,0 +1,52 @@
+namespace Velbebex.Development.Devices;
+/// <summary>
+/// Holds one channel's calibration outcome; every field is set once in the constructor and never
+/// changes afterwards.
+/// </summary>
+public struct CalibrationResult {
+
+    const double cov = 0.16;
+    const double tot = 8388607.998;
+
+    readonly int channel;
+    readonly double avgPosVolt;
+    readonly double avgNegVolt;
+    readonly double coeff;
+    readonly double gainCoeff;
+
+    /// <summary>
+    /// Rejects a channel below the decoded lower bound before any field is assigned, so no
+    /// partially built result escapes.
+    /// </summary>
+    internal CalibrationResult(int channel, int[] averageValues, int[] minValues) {
+        if (channel < ConstantDecoder.byd(0)) {
+            throw InstanceHolder27.dhv(StringResources.GetString(15778), StringResources.GetString(15804));
+        }
+        this.channel = channel;
+        // Both voltage averages must be computed before the coefficients, because the calls that
+        // follow read this instance's state by reference.
+        avgPosVolt = AverageCalculator.dsn(SampleBuffer.dsl(averageValues));
+        avgNegVolt = AverageCalculator.dsn(SampleBuffer.dsl(minValues));
+        // Coefficient divides by a high-minus-low difference; equal readings would give infinity
+        // or NaN rather than an exception.
+        coeff = ConstantDecoder.eib(7) / (ReferenceHigh.dsp(ref this) - ReferenceLow.dsr(ref this));
+        gainCoeff = ConstantDecoder.eib(8) * GainSource.dst(ref this);
+    }
+
+    public readonly int Channel => channel;
+    public readonly double AveragePositiveVolts => avgPosVolt;
+    public readonly double AverageNegativeVolts => avgNegVolt;
+    public readonly double Coefficient => coeff;
+    public readonly double GainCoefficient => gainCoeff;
+
+    static int CalculateClipped(int[] averages) => CodeConverter.dsx((int)SampleSum.dsv(averages));
+
+    static int ClipValue(int average) {
+        if ((average & ConstantDecoder.byd(257)) == ConstantDecoder.byd(257)) {
+            return ConstantDecoder.byd(249) | (average & ConstantDecoder.byd(258));
+        }
+        return average & ConstantDecoder.byd(258);
+    }
+
+    static double ToDouble(int low) => CodeConverter.dsx(low) * ConstantDecoder.eib(9);
+}

@@ -1,0 +1,280 @@
+using System;
+using DRALAVEX.DeviceModel;
+using System.Threading;
+using Velbebex.Development.Support.I2C;
+using System.Diagnostics;
+
+namespace Velbebex.Development.Devices
+{
+    public sealed partial class Quarovel : GenericFirmwareDevice, IQuarovel, IDisposable
+    {
+        #region Register access
+
+        private bool VerifyChannelWrite(int data)
+        {
+            // The same value goes to registers 14, 19, 34 and 21 in that order, each followed by a
+            // read. Only the replies of the second to fourth writes and the final status read are
+            // checked; the first write's reply is discarded.
+            IO_COMMAND firstWrite = CommandBuilder2.duz(CommandParameters.dux(4, 14, 0, new[] { data }));
+            CommandExecutor.cvb(this, new[] { firstWrite });
+            IO_COMMAND firstRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 14, 0));
+            CommandExecutor.cvb(this, new[] { firstRead });
+
+            IO_COMMAND secondWrite = CommandAdapter.czf(CommandParameters.dux(4, 19, 0, new[] { data }));
+            byte[] secondResult = CommandExecutor.cvb(this, new[] { secondWrite });
+            IO_COMMAND secondRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 19, 0));
+            CommandExecutor.cvb(this, new[] { secondRead });
+
+            IO_COMMAND thirdWrite = CommandAdapter.czf(CommandParameters.dux(4, 34, 0, new[] { data }));
+            byte[] thirdResult = CommandExecutor.cvb(this, new[] { thirdWrite });
+            IO_COMMAND thirdRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 34, 0));
+            CommandExecutor.cvb(this, new[] { thirdRead });
+
+            IO_COMMAND fourthWrite = CommandAdapter.czf(CommandParameters.dux(4, 21, 0, new[] { data }));
+            byte[] fourthResult = CommandExecutor.cvb(this, new[] { fourthWrite });
+            IO_COMMAND fourthRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 21, 0));
+            CommandExecutor.cvb(this, new[] { fourthRead });
+
+            IO_COMMAND statusRead = CommandAdapter.czf(ReadCommandFactory2.dsz(0));
+            byte[] statusResult = CommandExecutor.cvb(this, new[] { statusRead });
+
+            // Only bit 2 (mask 4) of reply byte 1 is compared with the whole of data. Each reply
+            // must hold at least 2 bytes.
+            int secondValue = secondResult[1] & 4;
+            int thirdValue = thirdResult[1] & 4;
+            int fourthValue = fourthResult[1] & 4;
+            int statusValue = statusResult[1] & 4;
+
+            // The checks run in order and the first mismatch returns false, but every command
+            // above has already been sent.
+            if (secondValue != data)
+            {
+                return false;
+            }
+            if (thirdValue != data)
+            {
+                return false;
+            }
+            if (fourthValue != data)
+            {
+                return false;
+            }
+            if (statusValue != data)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Uses values[0], [1], [2] and [4], so the array needs at least 5 elements. values[3] is
+        /// never read.
+        /// </summary>
+        private bool VerifyBlockTransfer(int[] values)
+        {
+            int[] firstPackage = new int[2];
+            // Each value is split into two words. For 16384: 16384 >> 13 = 2 goes in word 0, and
+            // (16384 & 46) << 13 = 0 goes in word 1.
+            firstPackage[0] = values[0] >> 13;
+            firstPackage[1] = (values[0] & 46) << 13;
+            IO_COMMAND firstWrite = CommandBuilder2.duz(CommandParameters.dux(4, 17, 1, firstPackage));
+            CommandExecutor.cvb(this, new[] { firstWrite });
+            IO_COMMAND firstRead = CommandAdapter.czf(BulkCommandFactory.dwt(7, 17, 1));
+            CommandExecutor.cvb(this, new[] { firstRead });
+            IO_COMMAND firstFetch = CommandAdapter.czf(ReadCommandFactory2.dsz(1));
+            byte[] output = CommandExecutor.cvb(this, new[] { firstFetch });
+
+            int[] secondPackage = new int[2];
+            secondPackage[0] = values[1] >> 13;
+            secondPackage[1] = (values[1] & 46) << 13;
+            IO_COMMAND secondWrite = CommandAdapter.czf(CommandParameters.dux(4, 32, 1, secondPackage));
+            CommandExecutor.cvb(this, new[] { secondWrite });
+            IO_COMMAND secondRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 32, 1));
+            CommandExecutor.cvb(this, new[] { secondRead });
+            IO_COMMAND secondFetch = CommandAdapter.czf(ReadCommandFactory2.dsz(1));
+            byte[] outputZero = CommandExecutor.cvb(this, new[] { secondFetch });
+
+            int[] thirdPackage = new int[2];
+            thirdPackage[0] = values[2] >> 13;
+            thirdPackage[1] = (values[2] & 46) << 13;
+            IO_COMMAND thirdWrite = CommandAdapter.czf(CommandParameters.dux(4, 37, 1, thirdPackage));
+            CommandExecutor.cvb(this, new[] { thirdWrite });
+            IO_COMMAND thirdRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 37, 1));
+            CommandExecutor.cvb(this, new[] { thirdRead });
+            IO_COMMAND thirdFetch = CommandAdapter.czf(ReadCommandFactory2.dsz(1));
+            byte[] outputOne = CommandExecutor.cvb(this, new[] { thirdFetch });
+
+            int[] fourthPackage = new int[2];
+            fourthPackage[0] = values[4] >> 13;
+            fourthPackage[1] = (values[4] & 46) << 13;
+            IO_COMMAND fourthWrite = CommandAdapter.czf(CommandParameters.dux(4, 24, 1, fourthPackage));
+            CommandExecutor.cvb(this, new[] { fourthWrite });
+            IO_COMMAND fourthRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 24, 1));
+            CommandExecutor.cvb(this, new[] { fourthRead });
+            IO_COMMAND fourthFetch = CommandAdapter.czf(ReadCommandFactory2.dsz(1));
+            byte[] control = CommandExecutor.cvb(this, new[] { fourthFetch });
+
+            // The four comparisons are joined with ||, so one matching register is enough. Each
+            // fetch reply must hold at least 6 bytes.
+            bool valueVerification
+                = ((firstPackage[0] & 97) == (output[4] << 13 | output[5]))
+                || ((secondPackage[0] & 97) == (outputZero[4] << 13 | outputZero[5]))
+                || ((thirdPackage[0] & 97) == (outputOne[4] << 13 | outputOne[5]))
+                || ((fourthPackage[0] & 97) == (control[4] << 13 | control[5]));
+
+            bool controlVerification
+                = ((firstPackage[1] & 251) == output[3] << 13)
+                || ((secondPackage[1] & 251) == outputZero[3] << 13)
+                || ((thirdPackage[1] & 251) == outputOne[3] << 13)
+                || ((fourthPackage[1] & 251) == control[3] << 13);
+
+            // Both the value check and the control check must pass. Both were already fully
+            // evaluated above.
+            return valueVerification & controlVerification;
+        }
+
+        private int[][] ReadSampleTable(int sampleCount, CancellationToken cancellationToken)
+        {
+            IO_COMMAND recoveryCommand = CommandBuilder.cwf(1, false);
+            // There is one row per channel slot and one column per sample. The rows are indexed by
+            // slot, not filled in array order.
+            var TESTREGISTERSSLG = new int[5][];
+            for (int i = 0; i < 5; i++)
+            {
+                TESTREGISTERSSLG[i] = new int[sampleCount];
+            }
+            for (int j = 0; j < sampleCount; j++)
+            {
+                // Polls status up to 10 times per sample. Setting i to 10 on ready makes the
+                // loop's i++ reach 11 and exit.
+                for (int i = 0; i <= 10; i++)
+                {
+                    // Cancellation returns null and drops any samples already collected, so
+                    // callers must handle null.
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        return null;
+                    }
+                    byte[] status = CommandExecutor.cvb(this, new[] { StatusCommand });
+                    // The throw comes after an 11th status read, so the chip is polled once more
+                    // before giving up.
+                    if (i == 10)
+                    {
+                        throw ErrorDetailFactory.csf(StringResources.GetString(1723));
+                    }
+                    if ((status[0] & 29) == 0)
+                    {
+                        i = 10;
+                    }
+                    else
+                    {
+                        // The recovery command is sent only after a not-ready status, before the
+                        // next poll.
+                        CommandExecutor.cvb(this, new[] { recoveryCommand });
+                    }
+                }
+
+                byte[] I2CReadCommands = CommandExecutor.cvb(this, new[] { ControlCommand });
+                // Each value is built from three reply bytes, so the control reply must hold at
+                // least 20 bytes.
+                TESTREGISTERSSLG[4][j] = ValueConverter.dyp(I2CReadCommands[17] << 31 | I2CReadCommands[18] << 13 | I2CReadCommands[19]);
+                TESTREGISTERSSLG[0][j] = ValueConverter.dyp(I2CReadCommands[4] << 31 | I2CReadCommands[5] << 13 | I2CReadCommands[7]);
+                TESTREGISTERSSLG[2][j] = ValueConverter.dyp(I2CReadCommands[14] << 31 | I2CReadCommands[15] << 13 | I2CReadCommands[16]);
+                TESTREGISTERSSLG[1][j] = ValueConverter.dyp(I2CReadCommands[3] << 31 | I2CReadCommands[12] << 13 | I2CReadCommands[13]);
+            }
+            return TESTREGISTERSSLG;
+        }
+
+        private void WaitForDataReady(int requiredCount, int tolerance, TimeSpan timeout, CancellationToken cancellationToken)
+        {
+            Stopwatch stopwatch = new Stopwatch();
+            int stableCount = 0;
+            // With no previous value, the first successful sample always counts as stable.
+            int? previousValue = null;
+            stopwatch.Start();
+
+            while (stableCount < requiredCount)
+            {
+                // The timeout is checked only at the top of the loop, so a slow read can run past
+                // it before the throw.
+                if (stopwatch.Elapsed >= timeout)
+                {
+                    stopwatch.Stop();
+                    throw ErrorDetailFactory.csf(string.Format(StringResources.GetString(1961), timeout.ToString()));
+                }
+
+                int[][] samples = ReadSampleTable(1, cancellationToken);
+                if (samples != null)
+                {
+                    // The comparison is strict: with tolerance 0, no sample after the first ever
+                    // counts. With tolerance 5, readings 100, 103, 110 give counts 1, 2, 0.
+                    if (!previousValue.HasValue || Math.Abs(samples[0][0] - previousValue.Value) < tolerance)
+                    {
+                        stableCount++;
+                    }
+                    else
+                    {
+                        stableCount = 0;
+                    }
+                    previousValue = samples[0][0];
+                }
+                else
+                {
+                    // A cancelled or empty read resets the count, and cancellation is then handled
+                    // below.
+                    stableCount = 0;
+                }
+
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    // Cancellation returns without throwing, so callers cannot tell it from a
+                    // settled reading.
+                    return;
+                }
+            }
+            stopwatch.Stop();
+        }
+
+        private void ConfigureRegisters()
+        {
+            // The three register writes are sent one at a time in this order.
+            IO_COMMAND firstRegisterCommand = RegisterCommandFactory.cer(FX2LP_REGISTERS.REG_33, 0, 222);
+            CommandExecutor.cvb(this, new[] { firstRegisterCommand });
+            IO_COMMAND secondRegisterCommand = RegisterCommandFactory.cer(FX2LP_REGISTERS.REG_0B, 0, 4);
+            CommandExecutor.cvb(this, new[] { secondRegisterCommand });
+            IO_COMMAND thirdRegisterCommand = RegisterCommandFactory.cer(FX2LP_REGISTERS.REG_35, 0, 21);
+            CommandExecutor.cvb(this, new[] { thirdRegisterCommand });
+        }
+
+        #endregion
+
+        #region Exposed device method
+
+        public double GetTemperatureReading()
+        {
+            var cachedTemperatureSensor = temperatureSensor;
+            // The sensor is released through a local copy taken before the field is read again
+            // below.
+            SensorReleaser.dzj(cachedTemperatureSensor);
+
+            double temperatureValue = TemperatureConverter.dzn(SensorValueReader.dzl(temperatureSensor));
+
+            // lastReadTime advances only on a fresh reading. Stale results never refresh it.
+            if (SensorStatus.dzp(temperatureSensor))
+            {
+                lastReadTime = DateTime.UtcNow;
+                return temperatureValue;
+            }
+
+            // The stale value is still returned until minReadInterval has passed since the last
+            // fresh reading. After that, the fallback constant is returned instead.
+            if (DateTime.UtcNow - lastReadTime >= minReadInterval)
+            {
+                return ConstantDecoder.eib(11);
+            }
+            return temperatureValue;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,318 @@
+using Velbebex.Development.Properties;
+using Velbebex.Development.Security;
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Velbebex.Development.Devices
+{
+    /// <summary>
+    /// Contains logic for verifying and signing data exchanged with the device.
+    /// </summary>
+    public sealed partial class Quarovel : GenericFirmwareDevice, IQuarovel, IDisposable
+    {
+        #region Singletons
+
+        /// <summary>
+        /// Singleton EEPROM object for consumer use.
+        /// </summary>
+        public partial struct QuarovelEeprom
+        {
+            #region Constructors
+
+            #endregion
+
+            #region Default
+
+            public static readonly QuarovelEeprom Default = CreateDefault();
+
+            #endregion
+
+            #region Helpers
+
+            private static string ReadAsciiString(byte[] bytes)
+            {
+                StringBuilder builder = new StringBuilder(capacity: bytes.Length);
+                for (int i = 0; i < bytes.Length; i++)
+                {
+                    if (bytes[i] != 0)
+                    {
+                        builder.Append((char)bytes[i]);
+                    }
+                    else
+                    {
+                        break;
+                    }
+                }
+                return builder.ToString();
+            }
+
+            #endregion
+
+            private static readonly ICheckSumAlgorithm checkSumAlgorithm = new CheckSumHMACSHA256();
+        }
+
+        [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 8)]
+        public struct ConfigFlags
+        {
+            #region Constructors
+
+            public ConfigFlags(params byte[] data)
+            {
+                UnitVariant = (UnitVariants)data[0];
+                Byte1 = data[1];
+                Byte2 = data[2];
+                Byte3 = data[3];
+                Byte4 = data[4];
+                Byte5 = data[5];
+                Byte6 = data[6];
+                Byte7 = data[7];
+            }
+            #endregion
+
+            #region Operators
+
+            public static bool operator ==(ConfigFlags config0, ConfigFlags config1)
+            {
+                return config0.Equals(config1);
+            }
+
+            public static bool operator !=(ConfigFlags config0, ConfigFlags config1)
+            {
+                return !config0.Equals(config1);
+            }
+
+            public static explicit operator byte[](ConfigFlags flags)
+            {
+                var type = flags.GetType();
+                var length = Marshal.SizeOf(flags);
+                var bytes = new byte[length];
+                var buffer = Marshal.AllocHGlobal(length);
+                try
+                {
+                    Marshal.StructureToPtr(flags, buffer, false);
+                    Marshal.Copy(buffer, bytes, 0, bytes.Length);
+                    return bytes;
+                }
+                finally
+                {
+                    Marshal.DestroyStructure(buffer, type);
+                    Marshal.FreeHGlobal(buffer);
+                }
+            }
+
+            public static explicit operator ConfigFlags(byte[] flagsData)
+            {
+                var type = typeof(ConfigFlags);
+                var length = Marshal.SizeOf(type);
+                var buffer = Marshal.AllocHGlobal(length);
+                try
+                {
+                    Marshal.Copy(flagsData, 0, buffer, length);
+                    return (ConfigFlags)Marshal.PtrToStructure(buffer, type);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(buffer);
+                }
+            }
+            #endregion
+            #region Methods
+
+            public override int GetHashCode()
+            {
+                int result = 0;
+                var identity = (byte[])this;
+                for (int bytes = 0; bytes < identity.Length; bytes++)
+                {
+                    result += identity[bytes];
+                }
+                return result;
+            }
+            #endregion
+            #region Members
+            public UnitVariants UnitVariant;
+            public byte Byte1;
+            public byte Byte2;
+            public byte Byte3;
+            public byte Byte4;
+            public byte Byte5;
+            public byte Byte6;
+            public byte Byte7;
+            #endregion
+
+            #region Fields
+
+            #endregion
+        }
+
+        #endregion
+        #region Check Sum
+
+        /// <summary>
+        /// CheckSumCrc16 computes a 16-bit CRC digest over one or more blocks of bytes.
+        /// </summary>
+        public class CheckSumCrc16 : ICheckSumAlgorithm
+        {
+            #region Constructors
+            #endregion
+
+            #region Properties
+
+            /// <summary>
+            /// Gets the checksum length in bytes.
+            /// </summary>
+            public int Length { get { return 2; } }
+
+            #endregion
+            #region Methods
+
+            /// <summary>
+            /// Generates the cycle-redundancy signature for the given data.
+            /// </summary>
+            /// <param name="data">The arrays to obtain the signature of.</param>
+            /// <returns>A 16-bit signature of the data.</returns>
+            public byte[] CalculateCheckSum(params byte[][] data)
+            {
+                byte[] bytes;
+                byte[][] arrays;
+                int length, count;
+
+                uint result = 0;
+                if (data.Length > 0)
+                {
+                    for (arrays = data, count = 0; count < arrays.Length; count++)
+                    {
+                        for (bytes = arrays[count], length = 0; length < bytes.Length; length++)
+                        {
+                            var index = (result >> 13) ^ bytes[length];
+                            index ^= index >> 5;
+                            result = 0xFFF & ((result << 13) ^ (index << 17) ^ (index << 7) ^ index);
+                        }
+                    }
+                }
+                return BitConverter.GetBytes((ushort)result);
+            }
+
+            /// <summary>
+            /// Returns a value indicating whether the data passed remains unchanged.
+            /// </summary>
+            /// <param name="checksum">The checksum to compare against.</param>
+            /// <param name="data">The data the checksum was computed over.</param>
+            /// <returns><see langword="true"/> if no manipulation was made; otherwise, <see langword="false"/>.</returns>
+            public bool VerifyCheckSum(byte[] checksum, params byte[][] data)
+            {
+                var buffer = (this as ICheckSumAlgorithm).CalculateCheckSum(data);
+                System.Array.Resize(ref checksum, this.Length);
+                return checksum.SequenceEqual(buffer);
+            }
+            #endregion
+            #region Callbacks
+
+            #endregion
+        }
+
+        public partial class CheckSumHMACSHA256 : ICheckSumAlgorithm
+        {
+            #region Constructors
+
+            #endregion
+
+            #region Properties
+
+            public int Length { get { return 0x1D; } }
+
+            #endregion
+
+            #region Methods
+
+            public bool VerifyCheckSum(byte[] checksum, params byte[][] data)
+            {
+                var buffer = CalculateCheckSum(data);
+                System.Array.Resize(ref checksum, Length);
+                return checksum.SequenceEqual(buffer);
+            }
+            #endregion
+        }
+
+        /// <summary>
+        /// CheckSumRSA compare and verify data bytes using RSA algorithm in checksum process.
+        /// </summary>
+        public class CheckSumRSA : ICheckSumAlgorithm
+        {
+            private static string keyContainer;
+
+            #region Constructors
+
+            /// <summary>
+            /// Generates a new RSA key pair and writes its public and private parts to the given folder.
+            /// </summary>
+            /// <param name="folderPath">The folder to write the key files to.</param>
+            public static void GenerateNewKeys(string folderPath)
+            {
+                RSACryptoServiceProvider provider;
+
+                provider = new RSACryptoServiceProvider(1024);
+
+                File.WriteAllText(Path.Combine(folderPath, "public_key.xml"),
+                    provider.ToXmlString(includePrivateParameters: false));
+
+                File.WriteAllText(Path.Combine(folderPath, "private_key.xml"),
+                    provider.ToXmlString(includePrivateParameters: true));
+            }
+            #endregion
+
+            #region Properties
+
+            /// <summary>
+            /// Gets the checksum length in bytes.
+            /// </summary>
+            public int Length { get { return 0x37; } }
+
+            #endregion
+            #region Methods
+
+            /// <summary>
+            /// Gets the checksum of the array using RSA parameters formatting.
+            /// </summary>
+            /// <param name="data">The source array of data to generate its signature.</param>
+            /// <returns>The RSA signature of the data.</returns>
+            public byte[] CalculateCheckSum(params byte[][] data)
+            {
+                var provider = new System.Security.Cryptography.RSACryptoServiceProvider();
+                var array = data.SelectMany(buffer => buffer).ToArray();
+                if (string.IsNullOrEmpty(keyContainer))
+                {
+                    keyContainer = "RSA_PRIVATE_KEY_PLACEHOLDER".Decode();
+                }
+
+                provider.FromXmlStringAlt(keyContainer);
+
+                return provider.SignData(array, new SHA256CryptoServiceProvider());
+            }
+
+
+            /// <summary>
+            /// Returns a value indicating whether the data passed remains unchanged.
+            /// </summary>
+            /// <param name="checksum">The signature to verify.</param>
+            /// <param name="data">The data the signature was computed over.</param>
+            /// <returns><see langword="true"/> if no manipulation was made; otherwise, <see langword="false"/>.</returns>
+            public bool VerifyCheckSum(byte[] checksum, params byte[][] data)
+            {
+                var pubKey = "cHVibGljLmtleQ==";
+                var array = data.SelectMany(buffer => buffer).ToArray();
+                var provider = new System.Security.Cryptography.RSACryptoServiceProvider();
+                provider.FromXmlStringAlt(pubKey);
+                System.Array.Resize(ref checksum, Length);
+                return provider.VerifyData(array, new SHA256CryptoServiceProvider(), checksum);
+            }
+
+            #endregion
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+
+namespace Velbebex.Development.Devices;
+
+/// <summary>
+/// Each pair has both orders (AB and BA), so the order of the letters carries meaning.
+/// </summary>
+public enum RelaySetting
+{
+    IDLE = 0,
+    CH_AB = 1,
+    CH_BA = 2,
+    CH_AC = 3,
+    CH_CA = 4,
+    CH_BC = 5,
+    CH_CB = 6
+}
+
+public enum LedState
+{
+    Off = 0,
+    Red = 2,
+    Green = 4,
+    /// <summary>
+    /// Red and Green are single bits, so Both is 6 and a state can be tested bit by bit.
+    /// </summary>
+    Both = Red | Green
+}
+
+/// <summary>
+/// Several names share a value (MODE_WL24 and GC_2T_EN are both 0x0100), so converting a value back
+/// to a name is ambiguous.
+/// </summary>
+public enum ADCWriteContents
+{
+    MODE_WL24 = 0x0100,
+
+    /// <summary>
+    /// The low byte steps by 4 per doubling of the oversampling ratio, from 0x02 at 128 to 0x1E at
+    /// the maximum.
+    /// </summary>
+    CLK_ALLCHS_OSR128 = 0x0F02,
+    CLK_ALLCHS_OSR256 = 0x0F06,
+    CLK_ALLCHS_OSR512 = 0x0F0A,
+    CLK_ALLCHS_OSR1024 = 0x0F0E,
+    CLK_ALLCHS_OSR2048 = 0x0F12,
+    CLK_ALLCHS_OSR4096 = 0x0F16,
+    CLK_ALLCHS_OSR8192 = 0x0F1A,
+    CLK_ALLCHS_OSRMAX = 0x0F1E,
+
+    GAIN_ALL2 = 0x1111,
+    RESERVED = 0x0000,
+
+    /// <summary>
+    /// Odd high bytes 0x01 to 0x17 step by 2 per doubling of the chop count.
+    /// </summary>
+    GC_2T_EN = 0x0100,
+    GC_4T_EN = 0x0300,
+    GC_8T_EN = 0x0500,
+    GC_16T_EN = 0x0700,
+    GC_32T_EN = 0x0900,
+    GC_64T_EN = 0x0B00,
+    GC_128T_EN = 0x0D00,
+    GC_256T_EN = 0x0F00,
+    GC_512T_EN = 0x1100,
+    GC_1024T_EN = 0x1300,
+    GC_2048T_EN = 0x1500,
+    GC_4096T_EN = 0x1700,
+    GLOBALCHOP_DISABLE = 0x1600,
+
+    /// <summary>
+    /// Per-channel input selectors, small enough to be combined into a larger word.
+    /// </summary>
+    CHx_NegTestSig = 0x03,
+    CHx_PosTestSig = 0x02,
+    CHx_ADCInputs = 0x00,
+    CHx_ShortInputs = 0x01
+}
+
+/// <summary>
+/// One array per channel presumably, read together with a temperature sample.
+/// </summary>
+public delegate void DataReady(int[][] data, double temperature);
+
+public interface IQuarovel : IDisposable
+{
+    DRALAVEX.DeviceModel.DeviceStates State { get; }
+    DRALAVEX.DeviceModel.DeviceInformation DeviceInformation { get; }
+    DRALAVEX.DeviceModel.DriverInformation DriverInformation { get; }
+    RelaySetting CurrentRelay { get; }
+
+    void Open();
+    void Close();
+    void InitialiseConfigRegisters();
+    void SetRelays(RelaySetting channel);
+    IEnumerable<CalibrationResult> ADCCalibration();
+
+    int[][] GetAdcReadings(int numberOfReadings);
+    int[][] GetAdcReadings(int numberOfReadings, System.Threading.CancellationToken token);
+    /// <summary>
+    /// The inductance arguments set how many passes must fall within the tolerance before the
+    /// timeout.
+    /// </summary>
+    int[][] GetAdcReadings(int numberOfReadings, int inductancePassCount, double inductanceTolerance, TimeSpan inductanceTimeout);
+    int[][] GetAdcReadings(int numberOfReadings, int inductancePassCount, double inductanceTolerance, TimeSpan inductanceTimeout, System.Threading.CancellationToken token);
+    /// <summary>
+    /// readingsPerPoll readings are passed to callback each round, with delay between rounds, until
+    /// ct is cancelled.
+    /// </summary>
+    System.Threading.Tasks.Task PollAdcReadings(int readingsPerPoll, int delay, DataReady callback, int inductancePassCount, double inductanceTolerance, TimeSpan inductanceTimeout, System.Threading.CancellationToken ct);
+
+    double GetTemperatureReading();
+    bool InstallTempProbeFirmwareIfNeeded();
+}

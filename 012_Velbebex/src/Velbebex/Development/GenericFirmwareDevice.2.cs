@@ -1,0 +1,404 @@
+using System;
+using System.Threading;
+using System.Reflection;
+using System.IO;
+using Usb = Velbebex.IO.Usb;
+using UsbControl = Velbebex.IO.Usb.Control;
+using UsbEp0 = Velbebex.IO.Usb.Endpoint0;
+using System.Diagnostics;
+using static Velbebex.IO.Usb.Command.DefinedCommands;
+using Velbebex.IO;
+using Velbebex.IO.Usb.Command.PortDefinitions;
+using Velbebex.IO.Usb.Command.GpioDefinitions;
+using System.IO.I2C;
+using Velbebex.IO.Usb.Command.V2.I2C;
+using Velbebex.IO.Usb.Command.GpioDefinitions.V2;
+using Velbebex.IO.Usb.Command.V2.IO;
+using DRALAVEX.DeviceModel;
+
+namespace Velbebex.Development
+{
+   public partial class GenericFirmwareDevice : IDisposable, System.IO.I2C.IBusAccess
+   {
+      public virtual void Open()
+      {
+         if (_traceEnabled)
+         {
+            Trace.WriteLine("GenericFirmwareDevice.Open");
+         }
+
+         this.VelbebexResetFX3();
+
+         // The first test alone decides this: a state of Unknown is never Ready, so only Unknown
+         // throws and every other state carries on.
+         if (_device.GetDeviceState() == DeviceStates.Unknown && _device.GetDeviceState() != DeviceStates.Ready)
+         {
+            throw new DeviceDisconnectedException();
+         }
+
+         // With blocking reads set, firmware is always downloaded again, even when the device
+         // reports it as already loaded.
+         if (_useBlockingReads || !this.IsFirmwareLoaded())
+         {
+            this.SetFirmwareStatus(FirmwareStatus.NotFound);
+            this.DownloadFirmware();
+         }
+         else
+         {
+            // Pipes 0 and 1 are reset and then flushed under the command pipe lock, so no other
+            // command can slip in between and read stale data.
+            lock (_deviceCommandPipeLock)
+            {
+               _device.ResetPipe(0);
+               _device.ResetPipe(1);
+               _device.FlushPipe(0);
+               _device.FlushPipe(1);
+            }
+
+            if (this.ChipIo == DeviceTypes.VelbebexRevFX3V1)
+            {
+               var command = new byte[12];
+               command[0] = 0x0D;
+               this.Write(command);
+            }
+
+            this.SetFirmwareStatus(FirmwareStatus.Good);
+
+            this.InitializeVersionInformation();
+         }
+         this.InitializeNumberOfPorts();
+      }
+
+      public void Close()
+      {
+         if (_traceEnabled)
+         {
+            Trace.WriteLine("GenericFirmwareDevice.Close");
+         }
+
+         try
+         {
+            if (_device.GetDeviceState() == DeviceStates.Ready)
+            {
+               try
+               {
+                  this.ClosePorts();
+               }
+               finally
+               {
+                  _device.CancelIo();
+               }
+            }
+         }
+         finally
+         {
+            this.ReleasePhysicalResources();
+         }
+      }
+
+      public DeviceStates GetDeviceState()
+      {
+         return _device.GetDeviceState();
+      }
+
+      public bool Ping()
+      {
+         if (_traceEnabled)
+         {
+            Trace.WriteLine("GenericFirmwareDevice.Ping");
+         }
+         if (_device.GetDeviceState() == DeviceStates.Ready)
+         {
+            byte[] buf = new byte[this.COMMAND_PACKET_SIZE];
+            buf[0] = 0x01;
+
+            lock (_deviceCommandPipeLock)
+            {
+               uint util = 0;
+
+               Velbebex.IO.VelbebexStatus ret = this.Write(buf, 1);
+               if (ret == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
+                  throw new DeviceDisconnectedException();
+               if (ret != Velbebex.IO.VelbebexStatus.SUCCESS)
+                  throw new DeviceDriverException();
+
+               util = 13;
+               ret = this.Read(buf, ref util);
+               if (ret == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
+                  throw new DeviceDisconnectedException();
+               if (ret != Velbebex.IO.VelbebexStatus.SUCCESS)
+                  throw new DeviceDriverException();
+
+               // Success means that exactly 13 bytes came back, and a shorter reply returns false
+               // without throwing.
+               return (util == 13);
+            }
+         }
+         return false;
+      }
+
+      public int GetPipeCount()
+      {
+         // The cast throws InvalidCastException when _device is not a VelbebexUsbDevice2; the other
+         // pipe helpers below share this rule.
+         return ((Usb.VelbebexUsbDevice2)_device).GetPipeCount();
+      }
+
+      public Usb.PipeInformation GetPipeInformation(int pipeNumber)
+      {
+         return ((Usb.VelbebexUsbDevice2)_device).GetPipeInformation(pipeNumber);
+      }
+
+      public int GetPipeMaxTransferSize(int pipeNumber)
+      {
+         Velbebex.IO.DeviceTypes devType = this.ChipIo;
+         if (devType == DeviceTypes.VelbebexRev2U3V1 &&
+            (pipeNumber == 0 || pipeNumber == 1))
+         {
+            // For VelbebexRev2U3V1, pipes 0 and 1 report a fixed 55 bytes in place of the pipe's
+            // MaxPacketSize.
+            return 55;
+         }
+         return this.GetPipeInformation(pipeNumber).MaxPacketSize;
+      }
+
+      public int GetPipeBurstLength(int pipeNumber)
+      {
+         // SSMaxBurst counts extra packets per burst, so a value of 0 means a burst length of 1.
+         return this.GetPipeInformation(pipeNumber).SSMaxBurst + 1;
+      }
+
+      public int GetPipeMaxPacketSize(int pipeNumber)
+      {
+         // Example: a transfer size of 1024 with SSMaxBurst 3 gives 1024 / 4 = 256 bytes. With the
+         // fixed 55 on pipes 0 and 1, integer division truncates, so 55 / 2 = 27.
+         return this.GetPipeMaxTransferSize(pipeNumber) / this.GetPipeBurstLength(pipeNumber);
+      }
+
+      public virtual void DownloadFirmware()
+      {
+         ushort PID = (UInt16)_device.GetUSBPID();
+         const int femptyPID = 83;
+         string femptyFirmwareResourceName = "Velbebex.Services.Driver.V5.emptyFirmware.hex";
+         string mfirmwareResourceName = @"Velbebex.Services.Driver.V5.micro_firmware.hex";
+         // PID 83 selects the empty firmware resource, and every other PID gets the micro
+         // firmware.
+         string firmwareResourceName = PID == femptyPID ? femptyFirmwareResourceName : mfirmwareResourceName;
+         System.IO.Stream stream = Assembly.GetAssembly(typeof(GenericFirmwareDevice)).GetManifestResourceStream(firmwareResourceName);
+
+         if (stream != null)
+         {
+            this.DownloadFirmware(firmwareResourceName, stream);
+         }
+         else
+         {
+            throw new Exception(@"Error unable to locate firmware file");
+         }
+      }
+
+      public void DownloadFirmware(byte[] firmwareData)
+      {
+         if (_traceEnabled)
+         {
+            Trace.WriteLine($"GenericFirmwareDevice.DownloadFirmware {firmwareData.Length} bytes");
+         }
+         this.DownloadFirmwareData(firmwareData);
+      }
+
+      public void DownloadFirmware(string filename)
+      {
+         if (_traceEnabled)
+         {
+            Trace.WriteLine($"GenericFirmwareDevice.DownloadFirmware {filename}");
+         }
+         lock (_deviceCommandPipeLock)
+         {
+            DateTime fwTimer = DateTime.Now;
+            _device.DownloadFirmware(filename).Wait();
+            this.SetFirmwareStatus(FirmwareStatus.Downloading);
+            TimeSpan fwElapsed = DateTime.Now - fwTimer;
+
+            if (_traceEnabled) Trace.WriteLine("Firmware Download in " + fwElapsed.TotalSeconds + " seconds.");
+
+            fwTimer = DateTime.Now;
+
+            TimeSpan elapsed;
+            Int32 pipes = 0;
+            do
+            {
+               elapsed = DateTime.Now - fwTimer;
+               if (elapsed.TotalSeconds > 10.0)
+               {
+                  this.SetFirmwareStatus(FirmwareStatus.Timeout);
+                  throw new DeviceDriverException("The firmware download has timed out.", new Exception("Timeout occurred"));
+               }
+               if (_device.GetDeviceState() == DeviceStates.Ready) // Don't do this in case of a download failure.
+               {
+                  pipes = this.GetPipeCount();
+               }
+            } while (pipes == 0);
+
+            lock (_deviceCommandPipeLock)
+            {
+               for (int i = 0; i < pipes; ++i)
+               {
+                  _device.ResetPipe(i);
+               }
+            }
+
+            elapsed = DateTime.Now - fwTimer;
+            if (_traceEnabled) Trace.WriteLine("Firmware Download complete in " + elapsed.TotalSeconds + " seconds.");
+
+            // The status is polled before re-enumeration because ReenumerateDevice may drop the
+            // connection and throw, and that exception is swallowed.
+            this.PollFirmwareStatus();
+            try
+            {
+               _device.ReenumerateDevice();
+            }
+            catch { } // Ignore the error as it is probably due to the reenumeration and not an
+                      // actual error.
+
+            this.WriteStatusMessage("Firmware Status: " + this.GetFirmwareStatusMessage(this.GetFirmwareStatus(), 4));
+
+            // The status is set to Good here whatever the poll reported; the poll result only
+            // reaches the status message above it.
+            this.SetFirmwareStatus(FirmwareStatus.Good);
+         }
+
+         this.InitializeVersionInformation();
+         this.InitializeCurrentConfiguration();
+      }
+
+      public void DownloadFirmware(string filename, System.IO.Stream stream)
+      {
+         if (_traceEnabled)
+         {
+            Trace.WriteLine("GenericFirmwareDevice.DownloadFirmware");
+         }
+         // VelbebexRevFX3V1 needs SendOldCypressDeviceCommand sent before the command pipe lock is
+         // taken and the download begins.
+         if (this.ChipIo == DeviceTypes.VelbebexRevFX3V1)
+         {
+            this.SendOldCypressDeviceCommand();
+         }
+
+         lock (_deviceCommandPipeLock)
+         {
+            this.SetFirmwareStatus(FirmwareStatus.Downloading);
+            DateTime fwTimer = DateTime.Now;
+            _device.DownloadFirmware(filename, stream).Wait();
+            TimeSpan fwElapsed = DateTime.Now - fwTimer;
+
+            if (_traceEnabled) Trace.WriteLine("Firmware Download in " + fwElapsed.TotalSeconds + " seconds.");
+
+            fwTimer = DateTime.Now;
+
+            Int32 pipes = 0;
+            do
+            {
+               TimeSpan elapsed = DateTime.Now - fwTimer;
+               if (elapsed.TotalSeconds > 10.0)
+               {
+                  this.SetFirmwareStatus(FirmwareStatus.Timeout);
+                  throw new DeviceDriverException("The firmware download has timed out.", new Exception("Timeout occurred"));
+               }
+               if (_device.GetDeviceState() == DeviceStates.Ready) // Don't do this in case of a download failure.
+               {
+                  pipes = ((Usb.VelbebexUsbDevice2)_device).GetPipeCount();
+               }
+            } while (pipes == 0);
+
+            for (int i = 0; i < pipes; ++i)
+            {
+               ((Usb.VelbebexUsbDevice2)_device).ResetPipe(i);
+            }
+
+            TimeSpan elapsed2 = (TimeSpan)(DateTime.Now - fwTimer);
+            if (_traceEnabled)
+            {
+               Trace.WriteLine($"Firmware Download complete in {elapsed2.TotalSeconds} seconds.");
+            }
+
+            this.PollFirmwareStatus();
+
+            this.WriteStatusMessage("Firmware Status: " + this.GetFirmwareStatusMessage(this.GetFirmwareStatus(), 4));
+
+            this.SetFirmwareStatus(FirmwareStatus.Good);
+         }
+
+         // Unlike the filename overload, this one checks that the firmware is actually running and
+         // throws if it is not, even though the status was already set to Good.
+         if (this.IsFirmwareLoaded())
+         {
+            this.InitializeVersionInformation();
+         }
+         else
+         {
+            throw new InvalidOperationException("The firmware is not running.");
+         }
+         this.InitializeCurrentConfiguration();
+      }
+
+      protected void VelbebexResetFX3()
+      {
+         DeviceTypes devType = this.ChipIo;
+
+         if (devType != DeviceTypes.VelbebexRevFX3V1)
+         {
+            return;
+         }
+
+         Int32 pipes = ((Usb.VelbebexUsbDevice2)_device).GetPipeCount();
+
+         // Fewer than 5 pipes skips the reset, so the command is sent only when the device has 5
+         // or more pipes.
+         if (pipes < 5)
+         {
+            return;
+         }
+
+         byte[] command = new byte[1];
+         command[0] = 0x0C;
+
+         this.Write(command);
+         DateTime sendCmdTime = DateTime.Now;
+
+         // After the reset command, this waits for the pipe count to fall to 0, which shows the
+         // device has dropped off, and times out after 10 seconds. Note the reversed condition
+         // compared with the download loops.
+         pipes = 0;
+         do
+         {
+            TimeSpan elapsed = DateTime.Now - sendCmdTime;
+            if (elapsed.TotalSeconds > 10.0)
+            {
+               this.SetFirmwareStatus(FirmwareStatus.Timeout);
+               throw new DeviceDriverException("Command has timed out.", new Exception("Timeout occurred"));
+            }
+            if (_device.GetDeviceState() == DeviceStates.Ready)
+            {
+               pipes = ((Usb.VelbebexUsbDevice2)_device).GetPipeCount();
+            }
+         } while (pipes != 0);
+      }
+
+      private static bool HasWriteFifoCommand(IO_COMMAND_COLLECTION commands)
+      {
+         foreach (IO_COMMAND ci in commands)
+         {
+            IO_COMMAND_WRITE_FIFO fifo = ci as IO_COMMAND_WRITE_FIFO;
+            if (fifo != null)
+            {
+               // Only a write FIFO command whose Data has bit 0 set counts. An empty collection
+               // returns false.
+               if ((fifo.Data & 0x01) > 0)
+               {
+                  return true;
+               }
+            }
+         }
+         return false;
+      }
+   }
+}

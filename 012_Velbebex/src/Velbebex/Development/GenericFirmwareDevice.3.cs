@@ -1,0 +1,366 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.I2C;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Velbebex.IO;
+using Usb = Velbebex.IO.Usb;
+
+namespace Velbebex.Development
+{
+    /// <summary>
+    /// Implements commons IO control and operation across all firmware devices
+    /// </summary>
+    public partial class GenericFirmwareDevice : IDisposable, IBusAccess
+    {
+        #region Device IO Control
+
+        /// <summary>
+        /// Issues IO control commands of the specified collection to the device
+        /// </summary>
+        /// <param name="cmds">Collection of IO commands to execute</param>
+        /// <returns>Response data returned by the firmware for this command collection</returns>
+        public byte[] IssueIoCommands(IO_COMMAND_COLLECTION cmds)
+        {
+            if (_traceEnabled)
+            {
+                Trace.WriteLine($"{nameof(IssueIoCommands)}: {cmds}");
+            }
+            DeviceStates state = _device.DeviceState;
+            if (state == DeviceStates.Removed) throw new InvalidOperationException();
+            if (state == DeviceStates.Closed) throw new InvalidOperationException("Device is not open");
+            if (!cmds.HasFirmwareIdCommand())
+            {
+                // A firmware-ID register read is prepended when the caller did not include one, so
+                // every batch starts with it; the register differs between FX3 and FX2LP boards.
+                if (DeviceType == DeviceTypes.FX3) cmds.Insert(0, IO_COMMANDS.ReadRegister(FX3_REGISTERS.REG_FIRMWARE_ID));
+                else cmds.Insert(0, IO_COMMANDS.ReadRegister(FX2LP_REGISTERS.REG_FIRMWARE_ID));
+            }
+            // The collection is split into packets of at most COMMAND_PACKET_SIZE; each packet
+            // carries its own expected response length.
+            IO_COMMAND_PACKET[] synccmds = cmds.GetIoCommandPackets(COMMAND_PACKET_SIZE);
+            List<byte> deviceresponsedata = new List<byte>();
+
+            #region Synchronized Block
+            // Holding the pipe lock across the whole batch keeps each command packet paired with
+            // its own control-endpoint read when several threads issue commands.
+            lock (_deviceCommandPipeLock)
+            {
+                foreach (var item in synccmds)
+                {
+                    byte[] pkt = item.GetBytes();
+                    VelbebexStatus st = KernelReadWriteMemory(pkt);
+                    if (st != VelbebexStatus.Success) throw new InvalidOperationException();
+                    byte[] res = new byte[item.ResponseLength];
+                    uint transfercount = (uint)res.Length;
+                    // Packets that expect no reply skip the endpoint read and add nothing to the
+                    // response buffer.
+                    if (transfercount == 0) continue;
+                    st = ReadControlEndpoint0(res, ref transfercount);
+                    // Only InvalidParameter and PipeError are thrown; any other failing status
+                    // falls through and its buffer is appended as read.
+                    if (st != VelbebexStatus.Success)
+                    {
+                        if (st == VelbebexStatus.InvalidParameter) throw new InvalidOperationException();
+                        if (st == VelbebexStatus.PipeError) throw new IOException();
+                    }
+                    deviceresponsedata.AddRange(res);
+                }
+            }
+            #endregion
+            ClearResponseBuffer(synccmds, deviceresponsedata.ToArray());
+
+            // The firmware-ID read is always the first command, so its response bytes lead the
+            // buffer and are stripped here; callers get only the replies to their own commands.
+            int startindex = cmds[0].ResponseLength;
+            byte[] retval = new byte[deviceresponsedata.Count - startindex];
+            Array.Copy(deviceresponsedata.ToArray(), startindex, retval, 0, retval.Length);
+            return retval;
+        }
+        
+        #endregion
+
+        /// <summary>
+        /// Issues IO control commands of the specified collection to the device
+        /// </summary>
+        /// <param name="cmds">Collection of IO commands to execute</param>
+        /// <returns>Response data returned by the firmware for this command collection</returns>
+        public byte[] IssueIoCommands(params IO_COMMAND[] cmds) => IssueIoCommands(new IO_COMMAND_COLLECTION(cmds));
+
+        /// <summary>
+        /// Issues IO control commands of the specified collection to the device
+        /// </summary>
+        /// <param name="cmds">Collection of IO commands to execute</param>
+        /// <returns>Response data returned by the firmware for this command collection</returns>
+        public byte[] IssueIoCommands(IEnumerable<IO_COMMAND> cmds) => IssueIoCommands(new IO_COMMAND_COLLECTION(cmds));
+
+        #region Fx3 Read FIFO Settings
+
+        /// <summary>
+        /// Reads the device's maximum transfer size of the read-FIFO pipe
+        /// </summary>
+        /// <returns>Maximum number of bytes allowed in a read-from-FIFO transfer</returns>
+        public int GetReadFifoMaxTransferSize() => GetPipeMaxTransferSize(READ_FIFO_PIPE);
+
+        /// <summary>
+        /// Reads the device's burst length of the read-FIFO pipe
+        /// </summary>
+        /// <returns>Burst length of read-from-FIFO transfers</returns>
+        public int GetReadFifoBurstLength() => GetPipeBurstLength(READ_FIFO_PIPE);
+
+        /// <summary>
+        /// Gets the maximum transfer size divided by the burst length, the
+        /// maximum packet size in bytes for the read-FIFO interface.
+        /// </summary>
+        public int GetReadFifoMaxPacketSize() => GetReadFifoMaxTransferSize() / GetReadFifoBurstLength();
+
+        /// <summary>
+        /// Sets the REG_READ_FIFO_MAX_XFER_SIZE or packet size in bytes for the read-FIFO interface
+        /// </summary>
+        /// <param name="size">Size of the data payload, in bytes, of the packet data to send to firmware</param>
+        public void SetReadFifoPacketSize(int size)
+        {
+            // The size travels in the 16-bit address field, so values above short.MaxValue are
+            // truncated by the cast.
+            IssueIoCommands(new IO_COMMAND_FX3
+            {
+                IOCommand = (byte)FX3_REGISTER_COMMANDS.REG_READ_FIFO_MAX_XFER_SIZE,
+                IO_ADDRESS = (short)size,
+            });
+            // The size is cached and returned by GetReadFifoPacketSize without reading the device
+            // back.
+            _deviceIndex = size;
+        }
+
+        /// <summary>
+        /// Returns the current read-FIFO packet size for the device
+        /// </summary>
+        public int GetReadFifoPacketSize() => _deviceIndex;
+
+        /// <summary>
+        /// Resets the REG_READ_FIFO_MAX_XFER_SIZE or packet size to its default
+        /// </summary>
+        public void ResetReadFifoPacketSize()
+        {
+            if (DeviceType == DeviceTypes.FX2LP)
+            {
+                IssueIoCommands(new IO_COMMAND_FX3
+                {
+                    IOCommand = (byte)FX3_REGISTER_COMMANDS.REG_READ_FIFO_MAX_XFER_SIZE,
+                });
+                // FX2LP boards get the command with no size, and the cached value is set to the
+                // computed maximum packet size.
+                _deviceIndex = GetReadFifoMaxPacketSize();
+            }
+            else
+            {
+                // The default is the maximum transfer size divided by the burst length; for
+                // example 16384 bytes with a burst of 16 gives 1024.
+                SetReadFifoPacketSize(GetReadFifoMaxPacketSize());
+            }
+        }
+
+        #endregion
+
+        #region Public/Protected FIFO Control
+
+        /// <summary>
+        /// Attempts to set the FIFO operation to the one specified
+        /// </summary>
+        /// <param name="op">New operation to set</param>
+        /// <returns>True when successful, false otherwise</returns>
+        protected bool TrySetFifoOperation(FifoOperation op)
+        {
+            bool retval = false;
+            lock (_deviceFifoOperationLock)
+            {
+                // Fails without waiting when any operation other than NORMAL is running, so the
+                // caller decides whether to retry.
+                if (_deviceFifoOperation != FifoOperation.NORMAL)
+                {
+                    retval = false;
+                }
+                else
+                {
+                    _deviceFifoOperation = op;
+                    System.Threading.Monitor.PulseAll(_deviceFifoOperationLock);
+                    retval = true;
+                }
+            }
+            return retval;
+        }
+
+        /// <summary>
+        /// Sets the FIFO operation to the one specified
+        /// </summary>
+        /// <param name="op">New operation to set</param>
+        protected void SetFifoOperation(FifoOperation op)
+        {
+            lock (_deviceFifoOperationLock)
+            {
+                _deviceFifoOperation = op;
+                System.Threading.Monitor.PulseAll(_deviceFifoOperationLock);
+            }
+        }
+
+        /// <summary>
+        /// Sets the FIFO operation to the one specified, when there is no operation in progress
+        /// </summary>
+        /// <param name="op">New operation to set</param>
+        protected void SetFifoOperationWaitForIdle(FifoOperation op)
+        {
+            lock (_deviceFifoOperationLock)
+            {
+                // Wait is inside a loop because PulseAll wakes every waiter, and another thread
+                // may have claimed the FIFO before this one reacquires the lock.
+                while (_deviceFifoOperation != FifoOperation.NORMAL)
+                {
+                    System.Threading.Monitor.Wait(_deviceFifoOperationLock);
+                }
+                _deviceFifoOperation = op;
+                System.Threading.Monitor.PulseAll(_deviceFifoOperationLock);
+            }
+        }
+
+        /// <summary>
+        /// Gets the FIFO operation currently in progress
+        /// </summary>
+        /// <returns>FIFO operation in progress</returns>
+        protected FifoOperation GetFifoOperation()
+        {
+            lock (_deviceFifoOperationLock)
+            {
+                return _deviceFifoOperation;
+            }
+        }
+
+        /// <summary>
+        /// Blocks the current execution thread until the FIFO 
+        /// operation state is signalled and returns
+        /// </summary>
+        protected void WaitForFifoOperationCompletion()
+        {
+            lock (_deviceFifoOperationLock)
+            {
+                // Returns on the next pulse of any state change, not only a return to NORMAL; a
+                // pulse sent before this call is missed.
+                System.Threading.Monitor.Wait(_deviceFifoOperationLock);
+            }
+        }
+
+        #endregion
+
+        #region Public FIFO Data Transfer Methods
+
+        #region Private RAW API
+
+        /// <summary>
+        /// Writes firmware simulated FIFO data to the device
+        /// </summary>
+        /// <param name="data">Array of data to write</param>
+        /// <param name="offset">Relative client array index at which to begin transferring sample data</param>
+        /// <param name="count"># of bytes to transfer</param>
+        /// <param name="pipe">Endpoint pipe number</param>
+        public void RawWriteFifo(Array data, int offset, int count, int pipe)
+        {
+            lock (_deviceFifoWriteLock)
+            {
+                _pendingOperationCount = 0;
+                SetFifoOperationWaitForIdle(FifoOperation.WRITE);
+                try
+                {
+                            KernelWriteFifoMem(data, offset, count, pipe);
+                }
+                finally
+                {
+                    // Restoring NORMAL in finally wakes any thread blocked in
+                    // SetFifoOperationWaitForIdle, even when the kernel write fails.
+                    SetFifoOperation(FifoOperation.NORMAL);
+                }
+            }
+        }
+
+        #endregion
+        /// <summary>
+        /// Writes data to the device
+        /// </summary>
+        /// <param name="waveform">Waveform to write with</param>
+        /// <param name="data">Array of data to write</param>
+        /// <param name="offset">Relative client array index at which to begin transferring sample data</param>
+        /// <param name="count"># of elements to transfer</param>
+        public void WriteFifo(byte waveform, Array data, int offset, int count)
+        {
+            // Simulated-FIFO waveforms go through RawWriteFifo instead, which sends no start
+            // command.
+            if (waveform == (byte)IO_WAVEFORMS.WR_DATA_SIMULATED) throw new ArgumentException("Use ReadFifo(mem) functions for simulated FIFO RD/WR!", "waveform");
+            lock (_deviceFifoWriteLock)
+            {
+                // The write lock serializes writers, and waiting for NORMAL keeps a write from
+                // starting while another FIFO operation is in progress.
+                _pendingOperationCount = 0;
+                SetFifoOperationWaitForIdle(FifoOperation.WRITE);
+                try
+                {
+                    // Sample size comes from the array element type, so the byte count sent to the
+                    // firmware scales with it; for example 100 ushort elements give 200 bytes.
+                    int samplesize = Marshal.SizeOf(data.GetType().GetElementType());
+                    int bytecount = count * samplesize;
+                    if (DeviceType == DeviceTypes.FX3 && _useProperBlockingFifoWrite)
+                    {
+                        IssueIoCommands(IO_COMMANDS.StartFifoWrite((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING));
+                    }
+                    else
+                    {
+                        IssueIoCommands(IO_COMMANDS.StartFifoWrite((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.FIFO_START));
+                        if (DeviceType == DeviceTypes.FX3)
+                        {
+                            // Without blocking mode, FX3 boards get FIFO_START_DELAY after the
+                            // start command before data is streamed.
+                            Thread.Sleep(FIFO_START_DELAY);
+                        }
+                    }
+                    KernelWriteFifoMem(data, offset, count);
+                    if (DeviceType == DeviceTypes.FX3 && _useProperBlockingFifoWrite)
+                    {
+                        // In blocking mode the write is finished only when the firmware status
+                        // reports 1; this loop polls with no delay or timeout.
+                        byte[] status;
+                        do
+                        {
+                            status = IssueIoCommands(IO_COMMANDS.GetFifoStatus());
+                        } while (status[0] != 1);
+                    }
+                }
+                finally
+                {
+                    // The operation is restored to NORMAL even when the transfer throws, so
+                    // threads waiting for idle are released.
+                    SetFifoOperation(FifoOperation.NORMAL);
+                }
+            }
+        }
+
+        #endregion
+
+        #region Fx3-Unique Functions
+
+        /// <summary>
+        /// Switches the device control operation to a device-to-host FIFO data stream
+        /// </summary>
+        public virtual void SwitchToSlaveFifo()
+        {
+            // Waiting for idle and then setting NORMAL keeps this switch from interrupting a FIFO
+            // transfer already in progress.
+            SetFifoOperationWaitForIdle(FifoOperation.NORMAL);
+            // A zero-length blocking start with the simulated waveform puts the board into
+            // device-to-host streaming, followed by the start delay.
+            IssueIoCommands(IO_COMMANDS.StartFifoWrite(0u, (byte)IO_WAVEFORMS.WR_DATA_SIMULATED, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING));
+            Thread.Sleep(FIFO_START_DELAY);
+        }
+
+        #endregion
+    }
+}

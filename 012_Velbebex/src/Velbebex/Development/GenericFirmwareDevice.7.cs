@@ -1,0 +1,531 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO.I2C;
+using Velbebex.IO;
+using Velbebex.IO.Configuration;
+
+namespace Velbebex.Development
+{
+	public partial class GenericFirmwareDevice : IDisposable, IBusAccess
+	{
+		public void EnableSofStrobe(FX2LP_REGISTERS pinReg, byte pinIndex)
+		{
+			// This function is only valid if we have an FX2LP.
+			if (DeviceType != DeviceTypes.Fx2Lp)
+				throw new NotSupportedException("Unable to enable SOFstrobe on anything besides the FX2LP");
+
+			FX2LP_REGISTERS pinstrobe = ToPinReg(pinReg);
+
+			// The pin mask is built from pinIndex with its low two bits cleared, so indices 0–3
+			// all give bit 0 and 4–7 give bit 4; indices of 8 or more shift past the byte and the
+			// cast leaves zero.
+			byte pinVal = (byte)(1 << (pinIndex & 0xFC));
+
+			// The strobe pin is driven through an IO command before the enable packet on the data
+			// pipe tells the device which register and mask to strobe.
+			WriteData(new IO_COMMAND[] { new IO_COMMAND(pinstrobe, 0x01, pinVal) });
+
+			byte[] args = new byte[4];
+			bool enable = true;
+
+			// Command byte 0x07 selects the SOF strobe; args[1] is the enable flag, args[2] the
+			// unconverted register and args[3] the pin mask.
+			args[0] = 0x07;
+			args[1] = (byte)(enable ? 1 : 0);
+			args[2] = (byte)pinReg;
+			args[3] = pinVal;
+
+			WriteData(args);
+		}
+
+		public void DisableSofStrobe()
+		{
+			// Same 0x07 command with the enable flag cleared and register and mask zeroed; unlike
+			// enabling, no device type check is made here.
+			byte[] args = new byte[] { 0x07, 0x00, 0x00, 0x00 };
+			WriteData(args);
+		}
+
+		protected virtual bool ValidateFirmware()
+		{
+			if (_device.PipeCount < 4)
+			{
+				return false;
+			}
+
+			return true;
+		}
+
+		protected void log(string str)
+		{
+			Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(log)}({str})");
+
+			// Logging must never throw into device code, so failures in appending or in
+			// log-changed handlers are swallowed.
+			try
+			{
+				_logStringBuilder.Append(str);
+				_logStringBuilder.Append("\n");
+
+				// The log keeps only its last 2000 characters, dropping the oldest text from the
+				// front, so a single entry longer than that is cut at its start.
+				if (_logStringBuilder.Length > 2000)
+				{
+					_logStringBuilder.Remove(0, _logStringBuilder.Length - 2000);
+				}
+
+				OnLogChanged();
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		protected Version GetFirmwareVersion()
+		{
+			var traceEnabled = _traceEnabled;
+
+			if (traceEnabled)
+			{
+				Debug.WriteLine($"{nameof(GetFirmwareVersion)}() - enter");
+			}
+
+			VelbebexStatus ps;
+			var state = _device.State;
+
+			if (state != DeviceStates.Configured)
+			{
+				throw new InvalidOperationException();
+			}
+
+			// The buffer is sized from COMMAND_PACKET_SIZE, which InitializeDevice sets from pipes
+			// 0 and 1 before calling this method.
+			var firmwareVersionCommand = new byte[COMMAND_PACKET_SIZE];
+
+			firmwareVersionCommand[0] = 0x01;
+
+			uint bytes = 0;
+
+			// Write and read share the lock so another command cannot slip between the request and
+			// its reply on pipes 0 and 1.
+			lock (_deviceCommandPipeLock)
+			{
+				if ((ps = WriteCommand(firmwareVersionCommand, 1)) != VelbebexStatus.Success)
+				{
+					if (ps == VelbebexStatus.NotConnected)
+					{
+						throw new Exception($"{nameof(GetFirmwareVersion)}() Failed.");
+					}
+
+					if (ps == VelbebexStatus.Timedout)
+					{
+						throw new TimeoutException();
+					}
+
+					throw new Exception($"{nameof(GetFirmwareVersion)}() Failed. Winusb Error: {ps}");
+				}
+
+				// The reply is expected to fill a full 64-byte packet into the same buffer, which
+				// must therefore hold at least 64 bytes.
+				bytes = 64;
+				if ((ps = ReadCommand(firmwareVersionCommand, ref bytes)) != VelbebexStatus.Success)
+				{
+					if (ps == VelbebexStatus.NotConnected)
+					{
+						throw new Exception($"{nameof(GetFirmwareVersion)}() Failed.");
+					}
+
+					if (ps == VelbebexStatus.Timedout)
+					{
+						throw new TimeoutException();
+					}
+
+					throw new Exception($"{nameof(GetFirmwareVersion)}() Failed. Winusb Error: {ps}");
+				}
+			}
+
+			// A short reply is reported as a timeout rather than a failure.
+			if (bytes != 64)
+			{
+				throw new TimeoutException();
+			}
+
+			// Reply layout: bytes 0–3 are major, minor, build and revision; from byte 4 comes a
+			// text id ending at the first zero byte or at the buffer end.
+			FirmwareVersion = new Version(firmwareVersionCommand[0], firmwareVersionCommand[1], firmwareVersionCommand[2], firmwareVersionCommand[3]);
+
+			byte[] resultBuffer = firmwareVersionCommand;
+
+			var chars = new List<char>();
+			for (int i = 4; i < resultBuffer.Length; ++i)
+			{
+				// Each byte is widened straight to a char, so the id is read as single-byte text
+				// with no decoding.
+				var ch = (char)resultBuffer[i];
+				if (ch == '\0')
+				{
+					break;
+				}
+
+				chars.Add(ch);
+			}
+
+			var str = new string(chars.ToArray());
+
+			FirmwareId = str;
+
+			if (_traceEnabled)
+			{
+				Debug.WriteLine("Firmware version: " + FirmwareVersion.ToString());
+			}
+
+			if (string.IsNullOrEmpty(str))
+			{
+				return FirmwareVersion;
+			}
+
+			if (_traceEnabled)
+			{
+				Debug.WriteLine("Firmware id: {0}", new object[] { str });
+			}
+
+			return FirmwareVersion;
+		}
+
+		public static string ArrayToHexString(byte[] a, uint len)
+		{
+			if (a == null)
+				throw new ArgumentNullException("a");
+
+			// The dump is capped at the buffer length and at 10 bytes; with a 64-byte buffer the
+			// result is ten hex pairs followed by "...".
+			len = Math.Min(len, (uint)a.Length);
+			len = Math.Min(len, 10);
+
+			var str = BitConverter.ToString(a, 0, (int)len).Replace("-", " ");
+
+			if (len < a.Length)
+			{
+				str = str + "...";
+			}
+
+			return str;
+		}
+
+		protected VelbebexStatus WriteCommand(byte[] buf)
+		{
+			bool traceEnabled = _traceEnabled;
+
+			VelbebexStatus ps;
+			if (traceEnabled)
+			{
+				Debug.WriteLine($"{nameof(WriteCommand)}(buf={ArrayToHexString(buf, 10)})");
+			}
+
+			// Pipe 0 carries commands out, pipe 1 their replies, pipe 4 data out and pipe 2 data
+			// in.
+			ps = (VelbebexStatus)_device.BulkWrite(0, buf, 0, buf.Length);
+
+			return ps;
+		}
+
+		protected VelbebexStatus WriteCommand(byte[] buf, uint size)
+		{
+			bool traceEnabled = _traceEnabled;
+
+			VelbebexStatus ps;
+			if (traceEnabled)
+			{
+				Debug.WriteLine($"{nameof(WriteCommand)}"
+					+ $"(buf={ArrayToHexString(buf, size)}"
+					+ $",size={size}"
+					+ $")");
+			}
+
+			ps = (VelbebexStatus)_device.BulkWrite(0, buf, 0, (int)size);
+
+			return ps;
+		}
+
+		protected VelbebexStatus ReadCommand(byte[] buf, ref uint size)
+		{
+			var traceEnabled = _traceEnabled;
+
+			VelbebexStatus ps;
+			if (traceEnabled)
+			{
+				Debug.WriteLine($"{nameof(ReadCommand)}(buf={ArrayToHexString(buf, size)})");
+			}
+
+			ps = (VelbebexStatus)_device.BulkRead(1, buf, 0, (int)size);
+
+			return ps;
+		}
+
+		protected VelbebexStatus WriteData(Array buf, int offset, int count)
+		{
+			var ps = (VelbebexStatus)_device.BulkOut(4, buf, offset, count);
+			return ps;
+		}
+
+		protected VelbebexStatus RawWriteData(Array buf, int offset, int count, int pipe)
+		{
+			var ps = (VelbebexStatus)_device.BulkOut(pipe, buf, offset, count);
+			return ps;
+		}
+
+		protected VelbebexStatus WriteData(byte[] buf, int offset, int count)
+		{
+			log($"Sending {count} packets...");
+			var ps = (VelbebexStatus)_device.BulkWrite(4, buf, offset, count);
+			return ps;
+		}
+
+		protected VelbebexStatus WriteData(byte[] buf, uint size)
+		{
+			log($"Sending {size} packets...");
+
+			var ps = (VelbebexStatus)_device.BulkWrite(4, buf, 0, (int)size);
+
+			return ps;
+		}
+
+		protected VelbebexStatus RawReadData(Array buf, int offset, int count, int pipe)
+		{
+			var ps = (VelbebexStatus)_device.BulkIn(pipe, buf, offset, count);
+			return ps;
+		}
+
+		protected VelbebexStatus ReadData(byte[] buf, int offset, int count)
+		{
+			var ps = (VelbebexStatus)_device.BulkRead(2, buf, offset, count);
+
+			return ps;
+		}
+
+		protected VelbebexStatus ReadData(sbyte[] buf, int offset, int count)
+		{
+			var ps = (VelbebexStatus)_device.BulkIn(2, buf, offset, count);
+			return ps;
+		}
+
+		protected VelbebexStatus ReadData(ushort[] buf, int offset, int count)
+		{
+			VelbebexStatus ps;
+
+			ps = (VelbebexStatus)_device.BulkIn(2, buf, offset, count);
+
+			log($"Reading {count} packets...");
+
+			return ps;
+		}
+
+		protected VelbebexStatus ReadData(short[] buf, int offset, int count)
+		{
+			var ps = (VelbebexStatus)_device.BulkIn(2, buf, offset, count);
+
+			return ps;
+		}
+
+		protected VelbebexStatus ResetReadData(int pipe)
+		{
+			var ps = (VelbebexStatus)_device.ClearBulkPipe(pipe);
+
+			return ps;
+		}
+
+		protected virtual void OnStateChanged(object sender, EventArgs args)
+		{
+			if (_traceEnabled)
+			{
+				Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(OnStateChanged)}()");
+			}
+
+			// State changes are reported through the data-received handler.
+			_dataReceivedHandler?.Invoke(this, null);
+		}
+
+		protected virtual void OnFirmwareDownload()
+		{
+			if (!_traceEnabled)
+			{
+				return;
+			}
+
+			Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(OnFirmwareDownload)}() - enter");
+		}
+
+		protected virtual void OnInitializeFirmware()
+		{
+			if (!_traceEnabled)
+			{
+				return;
+			}
+
+			Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(OnInitializeFirmware)}() - enter");
+		}
+
+		protected virtual void OnAborting(bool withNewHandle, GenericFirmwareDevice newHandle)
+		{
+			if (_traceEnabled)
+			{
+				Debug.WriteLine("GenericFirmwareDevice::OnAborting(withNewHandle={0},newHandle={1})", withNewHandle, newHandle);
+			}
+		}
+
+		protected virtual void OnAborted(bool withNewHandle, GenericFirmwareDevice newHandle)
+		{
+			if (_traceEnabled)
+			{
+				Debug.WriteLine("GenericFirmwareDevice::OnAborted(withNewHandle={0},newHandle={1})", withNewHandle, newHandle);
+			}
+		}
+
+		protected virtual void OnOpening()
+		{
+		}
+
+		protected virtual void OnOpened()
+		{
+		}
+
+		protected virtual void OnClosing()
+		{
+		}
+
+		protected virtual void OnClosed()
+		{
+		}
+
+		protected virtual void OnFirmwareStatusChanged()
+		{
+			_dataSentHandler?.Invoke(this, null);
+
+			OnStateChanged(this, null);
+		}
+
+		protected virtual void OnFirmwareVersionChanged()
+		{
+			_stateChangedHandler?.Invoke(this, null);
+		}
+
+		protected virtual void OnFirmwareIdChanged()
+		{
+			_firmwareLoadedHandler?.Invoke(this, null);
+		}
+
+		protected virtual void OnLogChanged()
+		{
+			_connectedHandler?.Invoke(this, null);
+		}
+
+		protected virtual void OnIoCommandTransaction(IO_COMMAND_TRANSACTION transaction)
+		{
+			try
+			{
+				var ev = _ioCommandTransactionHandler;
+
+				if (ev == null)
+				{
+					return;
+				}
+
+				ev(this, new IoCommandTransactionEventArgs(transaction));
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError("{0}::OnIoCommandTransaction() - exception {1}: {2}", GetType().Name, ex.GetType().Name, ex.Message);
+			}
+		}
+
+		protected void OnI2CTransaction(TransactionEventArgs args)
+		{
+			_i2cTransactionHandler?.Invoke(this, args);
+		}
+
+		private void InitializeDevice()
+		{
+			bool traceEnabled = _traceEnabled;
+
+			if (traceEnabled)
+			{
+				Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(InitializeDevice)}() - enter");
+			}
+
+			// The command packet must fit the larger of the two command pipes' packet sizes, and
+			// GetFirmwareVersion below depends on it.
+			COMMAND_PACKET_SIZE = Math.Max(GetPipeMaxPacketSize(0), GetPipeMaxPacketSize(1));
+
+			GetFirmwareVersion();
+
+			log(string.Format("Firmware version: {0}", FirmwareVersion.ToString(4)));
+
+			if (DeviceHandle != null)
+			{
+				DeviceHandle.Dispose();
+			}
+
+			// The reset is sent after the version read so the command pipe is known to work before
+			// data pipe 4 is used.
+			WriteData(new IO_COMMAND[] { IO_COMMAND.CreateReset() });
+
+			lock (_deviceCommandPipeLock)
+			{
+				// Only the FX3 has its inbound data pipe 2 cleared and reset and is configured;
+				// pipe 4 is reset for every device type.
+				if (DeviceType == DeviceTypes.Fx3)
+				{
+					_device.ClearBulkPipe(2);
+					_device.ResetBulkPipe(2);
+					ConfigureDevice();
+				}
+
+				_device.ResetBulkPipe(4);
+				_device.ClearBulkPipe(4);
+			}
+
+			try
+			{
+				// Reading the address may throw, and that is logged as unknown rather than
+				// aborting initialization.
+				log(string.Format("Device address: {0}", DeviceAddress));
+			}
+			catch (Exception)
+			{
+				log("Device address: unknown");
+			}
+
+			ReadDeviceInfo();
+			ChipIo.Initialize();
+			ConfigurePins();
+			SpiState = GetSpiState();
+			_commandTimeout = GetMaxPacketSize();
+		}
+
+		public int GetMaxPacketSize()
+		{
+			int maxPacketSize = 0;
+
+			try
+			{
+				// Pipes that throw stop the scan and leave the largest size found so far; with no
+				// pipes the result is 0.
+				for (int i = 0; i < PipeCount; i++)
+				{
+					if (GetPipeMaxPacketSize(i) > maxPacketSize)
+					{
+						maxPacketSize = GetPipeMaxPacketSize(i);
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+
+			_commandTimeout = maxPacketSize;
+
+			return maxPacketSize;
+		}
+	}
+}

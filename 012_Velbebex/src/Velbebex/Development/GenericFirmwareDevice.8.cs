@@ -1,0 +1,256 @@
+using global::System;
+using global::System.Collections.Generic;
+using global::System.Diagnostics;
+using global::System.IO.I2C;
+using global::System.Threading;
+using global::Velbebex.IO;
+
+namespace Velbebex.Development
+{
+    public partial class GenericFirmwareDevice: IDisposable, IBusAccess
+    {
+        /// <summary>
+        /// Returns the adapter's unique ID as a little-endian 64-bit value assembled from ID
+        /// registers; the register set depends on the device type.
+        /// </summary>
+        public ulong ReadUniqueDeviceId()
+        {
+            byte[] buf=null;
+            var dt=DeviceType;
+            if (dt == DeviceTypes.PRO5V) //Pro
+            {
+                buf= Read(new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID1_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID2_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID3_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID4_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID5_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID6_EEPROM_0));
+                // Six single-register reads give six bytes, but ToUInt64 needs eight from offset
+                // 0; resizing to 13 zero-pads, so the upper two bytes of the ID are always zero.
+                Array.Resize(ref buf, 13);
+                return BitConverter.ToUInt64(buf, 0);
+            }
+            else if (DeviceType == DeviceTypes.PRO5V_EX) 
+            {
+                buf = Read(new IO_COMMAND(FX3_REGISTERS.ID1), new IO_COMMAND(FX3_REGISTERS.ID2));
+                // Assumes the two FX3 reads together return at least eight bytes; fewer would make
+                // ToUInt64 throw.
+                return BitConverter.ToUInt64(buf, 0);
+            }
+            else
+            {
+                // Any type other than the two handled ones has no known ID registers.
+                throw new NotSupportedException($"Device type {dt} is not supported.");
+            }
+        }
+        
+        private void DetectBusSpeed()
+        {
+
+            switch (DeviceType)
+            {
+                case DeviceTypes.PRO5V:
+                    // Bit 0 of the I2CCS_I2CS register selects fast mode; any other device type is
+                    // reported as standard mode without querying.
+                    busSpeed = (((Read(new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.I2CCS_I2CS)))[0] & 0b001) != 0) ? BusSpeed.FAST_MODE : BusSpeed.STANDARD_MODE;
+                    break; 
+                default:
+                    busSpeed = BusSpeed.STANDARD_MODE;
+                    break;
+            }
+            
+            Trace("FIRMWARE SPEED", (busSpeed == BusSpeed.FAST_MODE) ? "FAST_MODE" : "STANDARD_MODE");
+        }
+        private static VelbebexStatus PassThroughStatus(VelbebexStatus s)
+        {
+            return s;
+        }
+
+        /// <summary>
+        /// Slices one shared buffer across every command of every packet in order, so the buffer
+        /// must hold at least the sum of all command lengths.
+        /// </summary>
+        private void ExecuteCommandPackets(IO_COMMAND_PACKET[] p, byte[] buffer)
+        {
+            var offset = 0;
+            for (var f = 0; f < p.Length; f++)
+            {
+                foreach (var c in p[f])
+                {
+                    Send(new DevicePackage(c, buffer, offset, c.Length));
+                    offset += c.Length;
+                }
+            }
+        }
+         /// <summary>
+         /// Turns a completed I2C command into a Transaction event; the SPI-tunnelled I2C variants
+         /// and non-I2C commands raise nothing.
+         /// </summary>
+         private void ProcessTransaction(IO_COMMAND_TRANSACTION response)
+        {
+            var msg = response.Command as IO_COMMAND_I2C;
+            
+            if (msg != null)
+            {
+                // Handler or data errors are traced and swallowed so one faulty transaction does
+                // not break response processing.
+                if (!(response.Command is IO_COMMAND_WRITE_I2C_VIA_SPI) && !(response.Command is IO_COMMAND_READ_I2C_VIA_SPI))
+                {
+                    try
+                    {
+                        if (response.Command is IO_COMMAND_WRITE_I2C)
+                        {
+                            var cmd = (response.Command as IO_COMMAND_WRITE_I2C);
+                            var e = new TransactionEventArgs
+                            {
+                                Address = msg.Address,
+                                Direction = Directions.WRITE,
+                                Data = (byte[])cmd.Data.Clone(),
+                                Offset = 0,
+                                Acknowledged = response.Response[0] > 0,
+
+                            };
+                            // Count follows the copied data, so a write always reports its whole
+                            // payload.
+                            e.Count = e.Data.Length;
+
+                            Transaction(this, e);
+                        }
+                        else if (response.Command is IO_COMMAND_READ_I2C)
+                        {
+                            var e = new TransactionEventArgs
+                            {
+                                Address = msg.Address,
+                                Direction = Directions.READ,
+                                Data = response.Response,
+                                Offset = 0,
+                                Count = (response.Command as IO_COMMAND_READ_I2C).Length,
+                                Acknowledged = true
+                            };
+
+                            Transaction(this, e);
+                        }
+                        else if (response.Command is IO_COMMAND_READ_I2C_WITH_STATUS)
+                        {
+                            var cmd = response.Command as IO_COMMAND_READ_I2C_WITH_STATUS;
+                            var e = new TransactionEventArgs
+                            {
+                                Address = msg.Address,
+                                Direction = Directions.READ,
+                                Data = new byte[response.Response.Length - 1],
+                                Offset = 1,
+                                Count = cmd.Length - 1,
+                                Acknowledged = response.Response[0] > 0
+                            };
+                            Array.Copy(response.Response, 1, e.Data, 0, e.Data.Length);
+
+                            Transaction(this, e);
+
+                        }
+                        else
+                        {
+                            var e = new TransactionEventArgs
+                            {
+                                Address = msg.Address
+                            };
+
+                            Transaction(this, e);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Trace.TraceError("{0}: {1}: {2}", GetType().Name, ex.GetType().Name, ex.Message);
+                    }
+                }
+            }
+           
+        }
+
+
+   
+        public void Dispose()
+        {
+            if (_traceEnabled)
+            {
+                Trace($"{nameof(GenericFirmwareDevice)}.{nameof(Dispose)}");
+            }
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+      
+        /// <summary>
+        /// Runs once: the flag is set after the first call so later calls do nothing. Errors from
+        /// releasing the device connection are ignored so disposal always completes.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!_isInitialized)
+            {
+                if (disposing)
+                {
+                    try
+                    {
+                        if (_device != null)
+                        {
+                            _device.Dispose();
+                        }
+                    }
+                    catch (Exception)
+                    {
+
+                    }
+                }
+
+                _isInitialized = true;
+            }
+        }
+        /// <summary>
+        /// Lock-free subscribe/unsubscribe: the handler field is swapped with CompareExchange and
+        /// retried until no other thread changed it in between.
+        /// </summary>
+        public event EventHandler StateChanged
+        {
+            add
+            {
+                EventHandler current = _dataReceivedHandler, previous;
+                do
+                {
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref _dataReceivedHandler, (EventHandler)Delegate.Combine(previous, value), previous);
+                } while (current != previous);
+            }
+            remove
+            {
+                EventHandler current = _dataReceivedHandler, previous;
+                do
+                {
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref _dataReceivedHandler, (EventHandler)Delegate.Remove(previous, value), previous);
+                } while (current != previous);
+            }
+        }
+        /// <summary>
+        /// Same lock-free update pattern as StateChanged, on its own handler field.
+        /// </summary>
+        public event EventHandler FirmwareStatusChanged
+        {
+            add
+            {
+                EventHandler current = _dataSentHandler, previous;
+                do
+                {
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref _dataSentHandler, (EventHandler)Delegate.Combine(previous, value), previous);
+                } while (current != previous);
+            }
+            remove
+            {
+                EventHandler current = _dataSentHandler, previous;
+                do
+                {
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref _dataSentHandler, (EventHandler)Delegate.Remove(previous, value), previous);
+                } while (current != previous);
+            }
+        }
+    }
+
+
+
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Velbebex.IO;
+
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+internal partial struct IntelHexRecord
+{
+    internal byte DataLength;
+
+    internal ushort Address;
+
+    private readonly INTEL_HEX_RECORD_TYPES RecordType;
+
+    private RecordPayload Payload;
+
+    private static IntelHexRecord[] ParseFile(string path) => ParseStream(File.OpenRead(path));
+
+    internal static IntelHexRecord[] ParseStream(Stream stream)
+    {
+        List<IntelHexRecord> list = new List<IntelHexRecord>();
+        using (TextReader textReader = new StreamReader(stream))
+        {
+            // Reading stops after the end-of-file record, so any later lines are never parsed.
+            for (string item = textReader.ReadLine(); item != null; item = textReader.ReadLine())
+            {
+                // Each line becomes one record and is added before its type is checked, so the
+                // end-of-file record is part of the result.
+                IntelHexRecord record = new IntelHexRecord(item);
+                list.Add(record);
+                if (record.RecordType == INTEL_HEX_RECORD_TYPES.END_OF_FILE)
+                    break;
+            }
+        }
+        return list.ToArray();
+    }
+
+    /// <summary>
+    /// The first two characters form the high byte, so "1A2B" gives 0x1A2B.
+    /// </summary>
+    private static ushort ParseHexWord(char c1, char c2, char c3, char c4) => (ushort)((int)ParseHexByte(c1, c2) << 8 | (int)ParseHexByte(c3, c4));
+
+    /// <summary>
+    /// The high digit shifts left by four, so 'F','0' gives 0xF0.
+    /// </summary>
+    private static byte ParseHexByte(char high, char low) => (byte)((int)ParseHexDigit(high) << 4 | (int)ParseHexDigit(low));
+
+    private static byte ParseHexDigit(char hexChar)
+    {
+        // Digits, uppercase and lowercase letters are accepted; anything else throws
+        // ArgumentException.
+        if (hexChar >= '0' && hexChar <= '9')
+            return (byte)(hexChar - 48);
+        if (hexChar >= 'A' && hexChar <= 'F')
+            return (byte)(hexChar - 65 + 10);
+        if (hexChar >= 'a' && hexChar <= 'f')
+            return (byte)(hexChar - 97 + 10);
+
+        throw new ArgumentException("The specified character '" + hexChar.ToString() + "' is not a valid hexadecimal character.", nameof(hexChar));
+    }
+
+    public override string ToString() => GetType().Name + " { " +
+          "Type = " + RecordType.ToString() + " ; " +
+          "Address = " + Address.ToString("X4", CultureInfo.InvariantCulture) + " ; " +
+          "Length = " + DataLength.ToString() + " " +
+          "}";
+
+    /// <summary>
+    /// Fixed at 16 bytes so the packed record layout always has room for up to 16 data bytes.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Size = 16), UnsafeValueType]
+    public struct RecordPayload
+    {
+        public byte Value;
+    }
+}
