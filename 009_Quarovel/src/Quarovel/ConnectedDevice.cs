@@ -1,14 +1,20 @@
 namespace Quarovel
 {
   /// <summary>
-  /// Exposes model, serial and driver read-only; the backing fields are set only where they are
-  /// declared, so no member shown here assigns them.
+  /// Exposes model, serial and driver read-only; the backing fields are set only by the constructor.
   /// </summary>
   public class ConnectedDevice
   {
     private readonly string _model;
     private readonly string _serial;
     private readonly string _driver;
+
+    public ConnectedDevice(string model, string serial, string driver)
+    {
+      _model = model;
+      _serial = serial;
+      _driver = driver;
+    }
 
     /// <summary>
     /// Returns the friendlyName of the connected device.

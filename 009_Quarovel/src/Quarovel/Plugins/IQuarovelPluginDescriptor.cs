@@ -25,6 +25,11 @@ public interface IQuarovelPluginDescriptor {
     int DisplayPriority { get; init; }
 
     /// <summary>
+    /// Identifies the kind of plugin, the same for every descriptor of one plugin class.
+    /// </summary>
+    Guid PluginTypeId { get; }
+
+    /// <summary>
     /// Instantiates an instance of the plugin.
     /// </summary>
     /// <returns>An instance of the plugin.</returns>

@@ -9,6 +9,7 @@ public abstract class QuarovelPluginDescriptor : IQuarovelPluginDescriptor
   private readonly string _name;
   private readonly Version _version;
   private readonly int _displayPriority;
+  private readonly string _displayVersionNumber;
 
   /// <summary>
   /// Each subclass decides whether this returns a new plugin or a shared one.
@@ -41,5 +42,17 @@ public abstract class QuarovelPluginDescriptor : IQuarovelPluginDescriptor
   {
     get => _displayPriority;
     init => _displayPriority = value;
+  }
+
+  /// <inheritdoc/>
+  public Guid PluginTypeId => GetType().GUID;
+
+  /// <summary>
+  /// The plugin version as shown to the user.
+  /// </summary>
+  public string DisplayVersionNumber
+  {
+    get => _displayVersionNumber;
+    init => _displayVersionNumber = value;
   }
 }

@@ -73,6 +73,12 @@ public class Resources
 
   public static string VehicleFuelDiesel => ResourceManager.GetString("VehicleFuelDiesel", resourceCulture)!;
 
+  public static string VehicleFuelFlexFuel => ResourceManager.GetString("VehicleFuelFlexFuel", resourceCulture)!;
+
+  public static string VehicleFuelHybrid => ResourceManager.GetString("VehicleFuelHybrid", resourceCulture)!;
+
+  public static string VehicleFuelNaturalGas => ResourceManager.GetString("VehicleFuelNaturalGas", resourceCulture)!;
+
   public static string VehicleFuelElectric => ResourceManager.GetString("VehicleFuelElectric", resourceCulture)!;
 
   public static string VehicleFuelGasoline => ResourceManager.GetString("VehicleFuelGasoline", resourceCulture)!;
@@ -86,6 +92,8 @@ public class Resources
   public static string VehicleTransmissionAutomatic => ResourceManager.GetString("VehicleTransmissionAutomatic", resourceCulture)!;
 
   public static string VehicleTransmissionCVT => ResourceManager.GetString("VehicleTransmissionCVT", resourceCulture)!;
+
+  public static string VehicleTransmissionDCT => ResourceManager.GetString("VehicleTransmissionDCT", resourceCulture)!;
 
   public static string VehicleTransmissionManual => ResourceManager.GetString("VehicleTransmissionManual", resourceCulture)!;
 

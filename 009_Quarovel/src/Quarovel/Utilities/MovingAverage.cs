@@ -147,7 +147,7 @@ public sealed class MovingAverage
     // A size of zero would make the values array empty and the index wrap use -1.
     if (size < 1)
     {
-      throw new System.ArgumentException("size", "Size must be greater than zero.");
+      throw new System.ArgumentException("Size must be greater than zero.", "size");
     }
 
     nSize = size;
@@ -169,7 +169,7 @@ public sealed class MovingAverage
     {
       // NaN is rejected because it would make the sum, and so the average, NaN for good;
       // infinities are not rejected.
-      throw new System.ArgumentException("value", "Value is not a number.");
+      throw new System.ArgumentException("Value is not a number.", "value");
     }
 
     // remove old magnitudes in the queue
@@ -295,6 +295,21 @@ public sealed class MovingAverage
         Push(value);
       }
     }
+  }
+
+  /// <summary>
+  /// Empties the window, as if no value had been pushed.
+  /// </summary>
+  public void Clear()
+  {
+    index = 0;
+    count = 0;
+    sum = 0;
+    average = 0;
+    time = 0;
+    minMagnitudes.Clear();
+    maxMagnitudes.Clear();
+    System.Array.Clear(values);
   }
 
   /// <summary>

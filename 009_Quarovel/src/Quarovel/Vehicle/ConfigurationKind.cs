@@ -3,34 +3,39 @@ using Quarovel.Properties;
 namespace Quarovel.Vehicle;
 
 /// <summary>
-/// Vehicle's engine configuration.
+/// An enumeration of all the valid engine configuration kinds.
 /// </summary>
-public enum ConfigurationKind
-{
-  /// <summary>
-  /// Flat.
-  /// </summary>
-  Flat,
-  /// <summary>
-  /// Inline.
-  /// </summary>
-  Inline,
-  /// <summary>
-  /// V-shaped.
-  /// </summary>
-  V,
-  /// <summary>
-  /// Rotary.
-  /// </summary>
-  Rotary,
-  /// <summary>
-  /// W-shaped.
-  /// </summary>
-  W,
-  /// <summary>
-  /// Unknown or other configuration.
-  /// </summary>
-  Other
+[Serializable]
+public enum ConfigurationKind {
+    /// <summary>
+    /// Inline configuration.
+    /// </summary>
+    Inline = 0,
+
+    /// <summary>
+    /// Flat configuration (also called Boxer).
+    /// </summary>
+    Flat = 1,
+
+    /// <summary>
+    /// V configuration.
+    /// </summary>
+    V = 2,
+
+    /// <summary>
+    /// Rotary configuration.
+    /// </summary>
+    Rotary = 3,
+
+    /// <summary>
+    /// W configuration.
+    /// </summary>
+    W = 4,
+
+    /// <summary>
+    /// An unspecified configuration kind.
+    /// </summary>
+    Other = 5,
 }
 
 public static class ConfigurationKindExtensions

@@ -3,20 +3,54 @@ using Quarovel.Properties;
 namespace Quarovel.Vehicle;
 
 /// <summary>
-/// Vehicle's fuel type.
+/// An enumeration of all the valid engine fuel kinds.
 /// </summary>
-public enum FuelKind
-{
-  /// <summary>
-  /// The order sets the underlying integer values, so inserting or reordering members changes
-  /// stored or serialized numbers.
-  /// </summary>
-  Gasoline,
-  Diesel,
-  Electric,
-  Hydrogen,
-  Propane,
-  Other
+[Serializable]
+public enum FuelKind {
+    /// <summary>
+    /// Gasoline.
+    /// </summary>
+    Gasoline = 0,
+
+    /// <summary>
+    /// Diesel.
+    /// </summary>
+    Diesel = 1,
+
+    /// <summary>
+    /// Propane.
+    /// </summary>
+    Propane = 2,
+
+    /// <summary>
+    /// Electric.
+    /// </summary>
+    Electric = 3,
+
+    /// <summary>
+    /// Hydrogen.
+    /// </summary>
+    Hydrogen = 4,
+
+    /// <summary>
+    /// An unknown fuel kind.
+    /// </summary>
+    Other = 5,
+
+    /// <summary>
+    /// Hybrid (fuel and electric).
+    /// </summary>
+    Hybrid = 6,
+
+    /// <summary>
+    /// Flex fuel (gasoline and ethanol blends).
+    /// </summary>
+    FlexFuel = 7,
+
+    /// <summary>
+    /// Natural gas.
+    /// </summary>
+    NaturalGas = 8,
 }
 
 public static class FuelKindExtensions
@@ -31,6 +65,9 @@ public static class FuelKindExtensions
     FuelKind.Electric => Resources.VehicleFuelElectric,
     FuelKind.Hydrogen => Resources.VehicleFuelHydrogen,
     FuelKind.Propane => Resources.VehicleFuelPropane,
+    FuelKind.Hybrid => Resources.VehicleFuelHybrid,
+    FuelKind.FlexFuel => Resources.VehicleFuelFlexFuel,
+    FuelKind.NaturalGas => Resources.VehicleFuelNaturalGas,
     _ => Resources.VehicleFuelOther
   };
 }

@@ -3,26 +3,34 @@ using Quarovel.Properties;
 namespace Quarovel.Vehicle;
 
 /// <summary>
-/// Transmission kind.
+/// An enumeration of all the valid transmission kinds.
 /// </summary>
-public enum TransmissionKind
-{
-  /// <summary>
-  /// Manual transmission.
-  /// </summary>
-  Manual,
-  /// <summary>
-  /// Automatic transmission.
-  /// </summary>
-  Automatic,
-  /// <summary>
-  /// Continuously variable transmission.
-  /// </summary>
-  Cvt,
-  /// <summary>
-  /// Other type of transmission.
-  /// </summary>
-  Other
+[Serializable]
+public enum TransmissionKind {
+    /// <summary>
+    /// Manual transmission.
+    /// </summary>
+    Manual = 0,
+
+    /// <summary>
+    /// Automatic transmission.
+    /// </summary>
+    Automatic = 1,
+
+    /// <summary>
+    /// Continuously variable transmission.
+    /// </summary>
+    Cvt = 2,
+
+    /// <summary>
+    /// An unspecified transmission kind.
+    /// </summary>
+    Other = 3,
+
+    /// <summary>
+    /// Dual-clutch transmission.
+    /// </summary>
+    Dct = 4,
 }
 
 public static class TransmissionKindExtensions
@@ -36,6 +44,7 @@ public static class TransmissionKindExtensions
     TransmissionKind.Manual => Resources.VehicleTransmissionManual,
     TransmissionKind.Automatic => Resources.VehicleTransmissionAutomatic,
     TransmissionKind.Cvt => Resources.VehicleTransmissionCVT,
+    TransmissionKind.Dct => Resources.VehicleTransmissionDCT,
     _ => Resources.VehicleTransmissionOther
   };
 }

@@ -6,7 +6,7 @@ namespace Quarovel.Vehicle;
 /// Contains information about a vehicle.
 /// </summary>
 [Serializable]
-public class VehicleInformation
+public class VehicleInformation : IEquatable<VehicleInformation>
 {
   /// <summary>
   /// Make, Model and Generation are declared non-nullable strings but are never initialized here,
@@ -66,4 +66,38 @@ public class VehicleInformation
   /// ECU's model (e.g. i00042, M007610-2486).
   /// </summary>
   public string? EcuModel { get; set; }
+
+  /// <summary>
+  /// Copies every value of <paramref name="other"/> into this instance.
+  /// </summary>
+  public void CopyFrom(VehicleInformation other)
+  {
+    Vin = other.Vin;
+    Make = other.Make;
+    Model = other.Model;
+    Generation = other.Generation;
+    Year = other.Year;
+    Transmission = other.Transmission;
+    EngineCode = other.EngineCode;
+    PrimaryFuel = other.PrimaryFuel;
+    SecondaryFuel = other.SecondaryFuel;
+    Cylinders = other.Cylinders;
+    Configuration = other.Configuration;
+    CapacityLiters = other.CapacityLiters;
+    EcuMake = other.EcuMake;
+    EcuModel = other.EcuModel;
+  }
+
+  /// <summary>
+  /// Two vehicles are equal when all their values are equal.
+  /// </summary>
+  public bool Equals(VehicleInformation? other) => other is not null && Vin == other.Vin && Make == other.Make
+    && Model == other.Model && Generation == other.Generation && Year == other.Year && Transmission == other.Transmission
+    && EngineCode == other.EngineCode && PrimaryFuel == other.PrimaryFuel && SecondaryFuel == other.SecondaryFuel
+    && Cylinders == other.Cylinders && Configuration == other.Configuration && CapacityLiters == other.CapacityLiters
+    && EcuMake == other.EcuMake && EcuModel == other.EcuModel;
+
+  public override bool Equals(object? obj) => Equals(obj as VehicleInformation);
+
+  public override int GetHashCode() => HashCode.Combine(Vin, Make, Model, Generation, Year);
 }

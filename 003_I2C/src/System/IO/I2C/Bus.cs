@@ -112,7 +112,7 @@ namespace System.IO.I2C
 			{
 				if(!device.Update())
 				{
-					System.Diagnostics.Trace.TraceWarning("{0}: {1} was not able to update}",GetType().Name,device.GetType().Name,device.Text);
+					System.Diagnostics.Trace.TraceWarning("{0}: {1} was not able to update",GetType().Name,device.GetType().Name,device.Text);
 				}
 			}
 		}
@@ -181,8 +181,8 @@ namespace System.IO.I2C
 						{
 							if(devices[deviceAddress].GetType()!=declType.Type)
 							{
-								devices.Remove(devices[deviceAddress]);
 								problemList.Remove(devices[deviceAddress]);
+								devices.Remove(devices[deviceAddress]);
 							}
 						}
 

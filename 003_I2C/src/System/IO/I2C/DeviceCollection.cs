@@ -95,7 +95,7 @@ namespace System.IO.I2C
 			items.Values.CopyTo(array, arrayIndex);
 		}
 		public int Count => items.Count;
-		public bool IsReadOnly => throw new Exception();
+		public bool IsReadOnly => false;
 		public bool Remove(Device item)
 		{
 			bool result;

@@ -1,7 +1,7 @@
 namespace System.IO.I2C
 {
 	/// <summary>
-	/// This size field is separate from Memory.Size, which stays 0 here.
+	/// The size given to the constructor is reported by Memory.Size.
 	/// </summary>
 	public class Eeprom : Memory
 	{
@@ -12,7 +12,7 @@ namespace System.IO.I2C
 		{
 		}
 		public Eeprom(byte address, int size)
-			: base(address)
+			: base(address, size)
 		{
 			this.size = size;
 		}

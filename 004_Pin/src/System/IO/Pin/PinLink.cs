@@ -225,7 +225,7 @@ namespace System.IO.Pin
                 // escape into the pin's own event raiser.
                 try
                 {
-                    CachedDirection = target.Direction;
+                    CachedDirection = target.CachedDirection;
                 }
                 catch (Exception ex)
                 {
@@ -244,7 +244,7 @@ namespace System.IO.Pin
             {
                 try
                 {
-                    CachedState = target.State;
+                    CachedState = target.CachedState;
                 }
                 catch (Exception ex)
                 {

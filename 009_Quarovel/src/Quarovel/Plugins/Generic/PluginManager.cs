@@ -56,6 +56,15 @@ namespace Quarovel.Plugins.Generic
 
         private Logger mLogger;
         private EventHandler mPluginPathsChanged;
+        private IEqualityComparer<IQuarovelPluginDescriptor> mComparer;
+        #endregion
+
+        #region Events
+        public event EventHandler PluginsChanged
+        {
+            add { mPluginPathsChanged += value; }
+            remove { mPluginPathsChanged -= value; }
+        }
         #endregion
 
         #region Properties
@@ -75,6 +84,8 @@ namespace Quarovel.Plugins.Generic
         public ReadOnlyObservableCollection<DirectoryInfo> PluginSearchPaths { get { return mReadonlyPluginPaths; } }
 
         public int Count => Plugins.Count;
+
+        public IReadOnlyDictionary<string, string> PluginMetaData { get; set; }
         #endregion
 
         #region Methods
@@ -98,7 +109,7 @@ namespace Quarovel.Plugins.Generic
                 try
                 {
                     Assembly assembly = Assembly.LoadFrom(fileName);
-                    IEnumerable<Type> types = assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t));
+                    IEnumerable<Type> types = assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t));
             
                     foreach (Type type in types)
                     {
@@ -115,7 +126,7 @@ namespace Quarovel.Plugins.Generic
                         object instance = Activator.CreateInstance(type);
                         if (instance is T plugin)
                         {
-                            if (!mPlugins.Contains(plugin))
+                            if (!mPlugins.Any(p => mComparer is null ? p.Id == plugin.Id : mComparer.Equals(p, plugin)))
                             {
                                 mPlugins.Add(plugin);
                                 LogEventInfo info = LogEventInfo.Create(LogLevel.Info, null, $"Plug-in discovered: {assembly.GetName()}");
@@ -138,6 +149,10 @@ namespace Quarovel.Plugins.Generic
                 {
                     // Version of .NET Runtime too old. Don't load.
                 }
+                catch (Exception ex) when (ex is ReflectionTypeLoadException or FileNotFoundException)
+                {
+                    Logger?.Trace("Skipping file " + fileName + ".  " + ex.Message);
+                }
             }
 
             if (!mPluginPaths.Contains(path))
@@ -157,6 +172,21 @@ namespace Quarovel.Plugins.Generic
                     LoadPlugins(location);
                 }
             }
+        }
+
+        public void Locate(IEqualityComparer<IQuarovelPluginDescriptor> comparer)
+        {
+            mComparer = comparer;
+            LoadPlugins(new DirectoryInfo(AppContext.BaseDirectory));
+        }
+
+        public static IReadOnlyDictionary<string, string> CreatePluginMetaData()
+        {
+            return new Dictionary<string, string>
+            {
+                ["PluginType"] = typeof(T).FullName,
+                ["FrameworkVersion"] = typeof(PluginManager<T>).Assembly.GetName().Version?.ToString()
+            };
         }
 
         public void ReloadPlugins()
