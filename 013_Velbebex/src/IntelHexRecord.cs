@@ -17,12 +17,34 @@ internal partial struct IntelHexRecord
 
     private RecordPayload Payload;
 
-    private static IntelHexRecord[] ParseFile(string path) => ParseStream(File.OpenRead(path));
+    /// <summary>
+    /// Reads one record line ":LLAAAATT" followed by LL data bytes; the checksum is not read.
+    /// </summary>
+    internal IntelHexRecord(string record)
+    {
+        DataLength = ParseHexByte(record[1], record[2]);
+        Address = ParseHexWord(record[3], record[4], record[5], record[6]);
+        RecordType = (INTEL_HEX_RECORD_TYPES)ParseHexByte(record[7], record[8]);
+        Payload = default(RecordPayload);
+        Span<byte> payload = MemoryMarshal.CreateSpan(ref Payload.Value, 16);
+        for (int i = 0; i < DataLength; i++)
+            payload[i] = ParseHexByte(record[9 + 2 * i], record[10 + 2 * i]);
+    }
+
+    /// <summary>The record's data bytes, DataLength of them.</summary>
+    internal byte[] Data => MemoryMarshal.CreateSpan(ref Payload.Value, DataLength).ToArray();
+
+    private static IntelHexRecord[] ParseFile(string path)
+    {
+        using (Stream stream = File.OpenRead(path))
+            return ParseStream(stream);
+    }
 
     internal static IntelHexRecord[] ParseStream(Stream stream)
     {
         List<IntelHexRecord> list = new List<IntelHexRecord>();
-        using (TextReader textReader = new StreamReader(stream))
+        // The stream is left open: whoever opened it closes it.
+        using (TextReader textReader = new StreamReader(stream, leaveOpen: true))
         {
             // Reading stops after the end-of-file record, so any later lines are never parsed.
             for (string item = textReader.ReadLine(); item != null; item = textReader.ReadLine())
@@ -31,7 +53,7 @@ internal partial struct IntelHexRecord
                 // end-of-file record is part of the result.
                 IntelHexRecord record = new IntelHexRecord(item);
                 list.Add(record);
-                if (record.RecordType == INTEL_HEX_RECORD_TYPES.END_OF_FILE)
+                if (record.RecordType == INTEL_HEX_RECORD_TYPES.EndOfFile)
                     break;
             }
         }

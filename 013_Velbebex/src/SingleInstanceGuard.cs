@@ -88,9 +88,11 @@ internal class SingleInstanceGuard : IDisposable
             if (createdNew)
             {
                 mutex.ReleaseMutex();
-                mutex.Close();
                 createdNew = false;
             }
+            // A refused guard closes its handle too, or the name would stay taken after the owner
+            // releases it.
+            mutex.Close();
         }
     }
 

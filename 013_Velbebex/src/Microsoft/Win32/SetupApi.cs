@@ -484,6 +484,16 @@ namespace Microsoft.Win32
       private readonly uint _CbSize;
       private SetupApi.SP_DEVICE_INTERFACE_DETAIL_DATA.PathCharBuffer _Marshal_;
 
+      /// <summary>
+      /// cbSize is the size of the fixed part: 8 in a 64-bit process, and 6 (Unicode) or 5 (ANSI)
+      /// in a 32-bit one.
+      /// </summary>
+      public SP_DEVICE_INTERFACE_DETAIL_DATA(bool unicode)
+      {
+        this._CbSize = IntPtr.Size == 8 ? 8u : (unicode ? 6u : 5u);
+        this._Marshal_ = default (SetupApi.SP_DEVICE_INTERFACE_DETAIL_DATA.PathCharBuffer);
+      }
+
       public uint CbSize => this._CbSize;
 
       public unsafe string DevicePath

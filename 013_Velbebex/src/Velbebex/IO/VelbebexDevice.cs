@@ -27,10 +27,10 @@ namespace Velbebex.IO
 		//read/write operation keepers
 		PipeOperations[] _pipeOperations;
 
-		//minimum internal buffer size for InternalReadPipeEx()
+		//minimum internal buffer size for BulkIn()
 		const int _defaultInternalBufferSize = 16 * 1024; //16KB
 
-		//maximum internal buffer size for InternalReadPipeEx()
+		//maximum internal buffer size for BulkIn()
 		const int _defaultReadWriteAheadBytes = 1 * 1024 * 1024; //1MB
 
 		//async I/O temporary storages
@@ -78,6 +78,8 @@ namespace Velbebex.IO
 		public abstract VelbebexStatus AbortPipe(int pipeNumber);
 		/// <summary>Resets the specified pipe.</summary>
 		public abstract VelbebexStatus ResetPipe(int pipeNumber);
+		/// <summary>Discards the data cached in the specified pipe.</summary>
+		public abstract VelbebexStatus FlushPipe(int pipeNumber);
 
 		static Dictionary<string, FirmwareLoader> SupportedFiles
 		{
@@ -86,17 +88,17 @@ namespace Velbebex.IO
 
 		private static int GetInternalBufferSize()
 		{
-			return DeviceCounter.GetCount();
+			return Usb.VelbebexUsbDevice2_WinUsb.Enumerate().Length;
 		}
 		private static int GetInternalBufferSizeEx(params ushort[] alignments)
 		{
-			return FilteredDeviceCounter.GetCount(alignments);
+			return Usb.VelbebexUsbDevice2_WinUsb.FindDevices(alignments).Length;
 		}
 		public static VelbebexDevice[] Enumerate()
 		{
 			List<VelbebexDevice> list = new List<VelbebexDevice>();
 
-			list.AddRange(DeviceEnumerator.GetDevices());
+			list.AddRange(Usb.VelbebexUsbDevice2_WinUsb.Enumerate());
 
 			return list.ToArray();
 		}
@@ -104,7 +106,7 @@ namespace Velbebex.IO
 		{
 			List<VelbebexDevice> list = new List<VelbebexDevice>();
 
-			list.AddRange(FilteredDeviceEnumerator.GetDevices(alignments));
+			list.AddRange(Usb.VelbebexUsbDevice2_WinUsb.FindDevices(alignments));
 
 			return list.ToArray();
 		}
@@ -320,6 +322,13 @@ namespace Velbebex.IO
 			}
 		}
 
+		/// <summary>Ends the pending operations of every pipe.</summary>
+		public void CancelIo()
+		{
+			for (int i = 0; i < PipeCount; i++)
+				AbortOperation(i);
+		}
+
 		public virtual unsafe VelbebexStatus ReadPipe(int pipeNumber, byte[] buf, int offset, int count)
 		{
 			const string OFFSET = "offset";
@@ -346,7 +355,7 @@ namespace Velbebex.IO
 		}
 
 		/// <summary>Read, without raising exceptions.</summary>
-		VelbebexStatus InternalReadPipeEx(int pipeNumber, Array buf, int offset, int count)
+		public VelbebexStatus BulkIn(int pipeNumber, Array buf, int offset, int count)
 		{
 			//locking
 			object sync_obj = _writeSyncObjects[pipeNumber];
@@ -427,6 +436,15 @@ namespace Velbebex.IO
 			{
 				return WritePipe(pipeNumber, buf_ptr, count * Marshal.SizeOf(buf.GetType().GetElementType()));
 			}
+		}
+
+		/// <summary>Writes count elements of an array of any primitive type, starting at offset.</summary>
+		public VelbebexStatus BulkOut(int pipeNumber, Array buf, int offset, int count)
+		{
+			int elem_size = Marshal.SizeOf(buf.GetType().GetElementType());
+			byte[] bytes = new byte[count * elem_size];
+			Buffer.BlockCopy(buf, offset * elem_size, bytes, 0, bytes.Length);
+			return WritePipe(pipeNumber, bytes, 0, bytes.Length);
 		}
 
 		internal void ValidateState()

@@ -77,6 +77,24 @@ namespace Velbebex.IO
         /// </summary>
         NotUsed = 0x3F,
         InvalidSampleratio = 0x40,
-        InvalidState = 0x41
+        InvalidState = 0x41,
+        FILE_NOT_LOADED = 0x42,
+        IOError = 0x43,
+        PipeBusy = 0x44,
+        OperationAborted = 0x45,
+        DeviceNotConnected = 0x46,
+        OperationTimedOut = 0x47,
+        PipeError = 0x48,
+        VELBEBEX_BUFFER_TOO_SMALL = 0x49,
+        VELBEBEX_BUS_READ_ERROR = 0x4A,
+
+        // Other names of the same codes.
+        SUCCESS = Ok,
+        VELBEBEX_OK = Ok,
+        NotConnected = DeviceNotConnected,
+        DEVICE_NOT_CONNECTED = DeviceNotConnected,
+        VELBEBEX_DEVICE_DISCONNECTED = DeviceNotConnected,
+        Timedout = OperationTimedOut,
+        VELBEBEX_TOO_MANY_SAMPLES = TooManySamples
     }
 }

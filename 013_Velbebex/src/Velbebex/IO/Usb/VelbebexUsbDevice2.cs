@@ -28,35 +28,35 @@ namespace Velbebex.IO.Usb
 
         internal static int CountDevices()
         {
-            return DeviceCountProvider.GetCount();
+            return VelbebexUsbDevice2_WinUsb.Enumerate().Length;
         }
 
         internal static int CountDevicesMatching(params ushort[] vidPids)
         {
-            return DeviceCountByIds.GetCount(vidPids);
+            return VelbebexUsbDevice2_WinUsb.FindDevices(vidPids).Length;
         }
 
         internal static VelbebexUsbDevice2[] GetAllDevices()
         {
             var rval = new List<VelbebexUsbDevice2>();
-            rval.AddRange(DeviceEnumerator2.GetDevices());
+            rval.AddRange(VelbebexUsbDevice2_WinUsb.Enumerate());
             return rval.ToArray();
         }
 
         internal static VelbebexUsbDevice2[] GetDevicesMatching(params ushort[] vidPids)
         {
             var rval = new List<VelbebexUsbDevice2>();
-            rval.AddRange(DeviceFilter.GetDevices(vidPids));
+            rval.AddRange(VelbebexUsbDevice2_WinUsb.FindDevices(vidPids));
             return rval.ToArray();
         }
 
         /// <summary>
-        /// Returns true only when the vendor ID is 0x0CE9 and the product ID is in pids; an empty
-        /// pids list always gives false.
+        /// Returns true only when the vendor ID is 0x0CD9 (Velbebex Technology) and the product ID is
+        /// in pids; an empty pids list always gives false.
         /// </summary>
         internal static bool HasMatchingProductId(VelbebexUsbDevice2 device, params ushort[] pids)
         {
-            if (device.GetVID() == 0x0CE9)
+            if (device.GetVID() == VelbebexUsbId.VENDOR_ID_VELBEBEX_TECHNOLOGY)
             {
                 for (int i = 0; i < pids.Length; i += 0x1)
                 {
@@ -69,6 +69,12 @@ namespace Velbebex.IO.Usb
             return false;
         }
 
+        /// <summary>The state the device is in; firmware is only loaded into a device in ER_NONE.</summary>
+        internal DeviceStates QueryDeviceState()
+        {
+            return DeviceState;
+        }
+
         #endregion "Internal/Private"
 
         #region "Public"
@@ -76,10 +82,9 @@ namespace Velbebex.IO.Usb
         public override Version GetUsbVersion()
         {
             ushort value = GetDeviceDescriptorInternal().bcdUSB;
-            // bcdUSB is BCD: the high byte is the major version and bits 4 and up the minor. For
-            // example, 0x0200 gives 2.0. The mask keeps 8 bits, so for a value like 0x0210 the
-            // minor becomes 0x21.
-            return new Version((value >> 8) & 0xff, (value >> 4) & 0xff);
+            // bcdUSB is BCD: the high byte is the major version and bits 4-7 the minor. For
+            // example, 0x0200 gives 2.0 and 0x0210 gives 2.1.
+            return new Version((value >> 8) & 0xff, (value >> 4) & 0x0f);
         }
 
         internal virtual DeviceDescriptorInfo GetDeviceInfo()
@@ -87,7 +92,7 @@ namespace Velbebex.IO.Usb
             DeviceDescriptorInfo rval = default(DeviceDescriptorInfo);
             USB_DEVICE_DESCRIPTOR tempDesc = GetDeviceDescriptorInternal();
             rval.Length = tempDesc.bLength;
-            rval.DescriptorType = (DescriptorKind)tempDesc.bDescriptorType;
+            rval.DescriptorType = tempDesc.bDescriptorType;
             rval.UsbVersion = tempDesc.bcdUSB;
             rval.DeviceClass = tempDesc.bDeviceClass;
             rval.DeviceSubClass = tempDesc.bDeviceSubClass;
@@ -101,6 +106,23 @@ namespace Velbebex.IO.Usb
             rval.SerialNumberIndex = tempDesc.iSerialNumber;
             rval.NumConfigurations = tempDesc.bNumConfigurations;
             return rval;
+        }
+
+        /// <summary>
+        /// Asks an opened device for its device descriptor once: Unconfigured when it answers,
+        /// otherwise the state it is in.
+        /// </summary>
+        public DeviceStates TryProbe()
+        {
+            try
+            {
+                GetDeviceDescriptorInternal();
+                return DeviceStates.Unconfigured;
+            }
+            catch (Exception)
+            {
+                return DeviceState;
+            }
         }
 
         #endregion "Public"

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -9,7 +10,7 @@ using System.Threading;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
 using System.IO.Usb;
-using System.IO.Usb.WinUsb;
+using static System.IO.Usb.WinUsb;
 using static Microsoft.Win32.SetupApi;
 
 namespace Velbebex.IO.Usb
@@ -145,7 +146,7 @@ namespace Velbebex.IO.Usb
 
                 // First call gets size value needed for allocating device detail structure
                 if (SetupApi.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref devInfoData, IntPtr.Zero,
-                    (uint)0, ref reqSize, IntPtr.Zero) != true)
+                    (uint)0, out reqSize, IntPtr.Zero) != true)
                 {
                     if (Marshal.GetLastWin32Error() != VelbebexWin32ErrorCodes.ERROR_INSUFFICIENT_BUFFER)
                     {
@@ -201,7 +202,7 @@ namespace Velbebex.IO.Usb
         /// The matching USB devices using WinUSB, in the form of an array of
         /// <see cref="VelbebexUsbDevice"/>-derived objects.
         /// </returns>
-        internal static VelbebexUsbDevice2_WinUsb[] FindDevices(params ushort[] productIds)
+        public static VelbebexUsbDevice2_WinUsb[] FindDevices(params ushort[] productIds)
         {
             VelbebexUsbDevice2_WinUsb[] devs;
             List<VelbebexUsbDevice2_WinUsb> desired = new List<VelbebexUsbDevice2_WinUsb>();
@@ -220,7 +221,8 @@ namespace Velbebex.IO.Usb
                     devState = devs[iCandidate].Open();
                 }
 
-                if (devState != DeviceStates.DeviceClosed)
+                // Only a device that this call could open is kept; GetVID throws for the others.
+                if (devState == DeviceStates.DeviceOpen)
                 {
                     // See if we want this one
                     if (HasMatchingProductId(devs[iCandidate], productIds))
@@ -250,7 +252,7 @@ namespace Velbebex.IO.Usb
             // This gets the required allocation size value
             // by purposely failing to get the string
             if (SetupApi.SetupDiGetDeviceRegistryProperty(hDevInfo, ref devInfoData, propertyKey,
-                ref regType, null, 0, ref reqSize) == true)
+                out regType, null, 0, out reqSize) == true)
             {
                 throw new Exception(Strings.GetText(16287) + propertyKey.ToString() + Strings.GetText(15949));
             }
@@ -265,7 +267,7 @@ namespace Velbebex.IO.Usb
                 }
 
                 throw new Exception(Strings.GetText(16330) + errCode.ToString() + Strings.GetText(16354)
-                    + propertyKey.ToString() + Strings.GetText(16358) + ErrorMessageFormatter.Format(errCode));
+                    + propertyKey.ToString() + Strings.GetText(16358) + new Win32Exception(errCode).Message);
             }
 
             // Prepares the buffer with the required number of bytes
@@ -284,7 +286,7 @@ namespace Velbebex.IO.Usb
                 }
 
                 throw new Exception(Strings.GetText(16330) + errCode.ToString() + Strings.GetText(16325)
-                    + propertyKey.ToString() + Strings.GetText(16358) + ErrorMessageFormatter.Format(errCode));
+                    + propertyKey.ToString() + Strings.GetText(16358) + new Win32Exception(errCode).Message);
             }
 
             // The buffer is read as a null-terminated UTF-16 string; a reqSize of 0 would leave
@@ -366,7 +368,7 @@ namespace Velbebex.IO.Usb
 
                 // WinUsb_Initialize needs the overlapped file handle from CreateFile; a failure
                 // here throws into the outer catch, which calls Dispose.
-                if (!WinUsbApi.WinUsb_Initialize(deviceHandle, ref winusb_deviceHandle))
+                if (!WinUsb.Initialize(deviceHandle, out winusb_deviceHandle))
                 {
                     throw new IOException(Strings.GetText(15917));
                 }
@@ -440,9 +442,9 @@ namespace Velbebex.IO.Usb
                 {
                     Trace.TraceInformation(Strings.GetText(15587));
 
-                    if (WinUsbApi.WinUsb_GetAssociatedInterface(winusb_deviceHandle, 0, ref associatedHandle))
+                    if (WinUsb.GetAssociatedInterface(winusb_deviceHandle, 0, out associatedHandle))
                     {
-                        InterfaceHandleCloser.Close(winusb_deviceHandle);
+                        WinUsb.Free(winusb_deviceHandle);
                         winusb_deviceHandle = associatedHandle;
                     }
                     else
@@ -638,6 +640,12 @@ namespace Velbebex.IO.Usb
         }
 
 
+        public override string GetSerialString()
+        {
+            return inputDataReceivedBuffer;
+        }
+
+
         public override int GetPipeCount()
         {
             if (DeviceState != DeviceStates.DeviceOpen)
@@ -685,7 +693,7 @@ namespace Velbebex.IO.Usb
 
             info.MaxPacketSize = pipeInfos[pipeNumber].MaximumPacketSize;
             info.Interval = pipeInfos[pipeNumber].Interval;
-            info.Status = PipeStatus.Idle;
+            info.Status = PipeStatus.StatusOK;
 
             return info;
         }
@@ -742,12 +750,12 @@ namespace Velbebex.IO.Usb
                 Buffer.BlockCopy(buffer, offset, data, 0, count);
             }
 
-            bool success = WinUsbApi.WinUsb_ControlTransfer(winusb_deviceHandle, packet, data, packet.Length, ref transferred, IntPtr.Zero);
+            bool success = WinUsb.ControlTransfer(winusb_deviceHandle, packet, data, packet.Length, out transferred, IntPtr.Zero);
 
             if (!success)
             {
                 Trace.TraceError(Strings.GetText(14708));
-                Trace.TraceError(ErrorMessageFormatter.Format(Marshal.GetLastWin32Error()));
+                Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
 
             if (!success || transferred != packet.Length)
@@ -798,7 +806,7 @@ namespace Velbebex.IO.Usb
                     Array.Copy(buf, offset, data, 0, count);
                 }
 
-                if (WinUsbApi.WinUsb_WritePipe(winusb_deviceHandle, pipeId, data, (uint)count, ref written, IntPtr.Zero))
+                if (WinUsb.WritePipe(winusb_deviceHandle, pipeId, data, (uint)count, out written, IntPtr.Zero))
                 {
                     // A partial write is an IOError, not a retry; the caller must resend the rest.
                     if (written != count)
@@ -816,14 +824,14 @@ namespace Velbebex.IO.Usb
             }
             finally
             {
-                SetPipeOperation(pipeNumber, VelbebexDevice.PipeOperations.None);
+                SetPipeOperation(pipeNumber, VelbebexDevice.PipeOperations.Idle);
             }
 
             return result;
         }
 
 
-        public VelbebexStatus FlushPipe(int pipeNumber)
+        public override VelbebexStatus FlushPipe(int pipeNumber)
         {
             if (DeviceState != DeviceStates.DeviceOpen)
             {
@@ -832,7 +840,7 @@ namespace Velbebex.IO.Usb
 
             byte pipeId = GetPipeId(pipeNumber);
 
-            if (WinUsbApi.WinUsb_FlushPipe(winusb_deviceHandle, pipeId))
+            if (WinUsb.FlushPipe(winusb_deviceHandle, pipeId))
             {
                 return VelbebexStatus.Success;
             }
@@ -851,7 +859,7 @@ namespace Velbebex.IO.Usb
 
             byte pipeId = GetPipeId(pipeNumber);
 
-            if (WinUsbApi.WinUsb_AbortPipe(winusb_deviceHandle, pipeId))
+            if (WinUsb.AbortPipe(winusb_deviceHandle, pipeId))
             {
                 return VelbebexStatus.Success;
             }
@@ -870,7 +878,7 @@ namespace Velbebex.IO.Usb
 
             byte pipeId = GetPipeId(pipeNumber);
 
-            if (WinUsbApi.WinUsb_ResetPipe(winusb_deviceHandle, pipeId))
+            if (WinUsb.ResetPipe(winusb_deviceHandle, pipeId))
             {
                 return VelbebexStatus.Success;
             }
@@ -878,7 +886,7 @@ namespace Velbebex.IO.Usb
             // A failed pipe reset is only logged and still returns Success, so the retry loop in
             // ReadPipe keeps going after a failed reset.
             int error = Marshal.GetLastWin32Error();
-            Trace.TraceError(Strings.GetText(14532), ErrorMessageFormatter.Format(error));
+            Trace.TraceError(Strings.GetText(14532), new Win32Exception(error).Message);
             return VelbebexStatus.Success;
         }
 
@@ -891,7 +899,7 @@ namespace Velbebex.IO.Usb
             // the device vanished while it was open, so its handles are still held.
             if (DeviceState == DeviceStates.DeviceOpen || DeviceState == DeviceStates.DeviceClosed)
             {
-                InterfaceHandleCloser.Close(winusb_deviceHandle);
+                WinUsb.Free(winusb_deviceHandle);
                 winusb_deviceHandle = default(WinUsbInterfaceHandle);
                 deviceHandle.Close();
                 ReleaseInstanceGuard();
@@ -959,7 +967,7 @@ namespace Velbebex.IO.Usb
                         chunk = (uint)inputBufferSize;
                     }
 
-                    failed = !WinUsbApi.WinUsb_ReadPipe(winusb_deviceHandle, pipeId, buffer + total, chunk, ref bytesRead, IntPtr.Zero);
+                    failed = !WinUsb.ReadPipe(winusb_deviceHandle, pipeId, buffer + total, chunk, out bytesRead, IntPtr.Zero);
 
                     // Bytes from a short or failed transfer still count toward total, so the next
                     // pass continues right after the data already received.
@@ -973,7 +981,7 @@ namespace Velbebex.IO.Usb
                     if (failed)
                     {
                         error = Marshal.GetLastWin32Error();
-                        Trace.TraceError(Strings.GetText(10015), error, ErrorMessageFormatter.Format(error));
+                        Trace.TraceError(Strings.GetText(10015), error, new Win32Exception(error).Message);
 
                         retry = false;
 
@@ -1048,7 +1056,7 @@ namespace Velbebex.IO.Usb
             {
                 // The pipe operation is cleared in finally so an exception never leaves the pipe
                 // marked busy for later calls.
-                SetPipeOperation(pipeNumber, VelbebexDevice.PipeOperations.None);
+                SetPipeOperation(pipeNumber, VelbebexDevice.PipeOperations.Idle);
             }
 
             return result;
@@ -1078,7 +1086,7 @@ namespace Velbebex.IO.Usb
                 status = VelbebexStatus.Success;
                 pipeId = GetPipeId(pipeNumber);
 
-                if (WinUsbApi.WinUsb_WritePipe(winusb_deviceHandle, pipeId, buffer, (uint)count, ref written, IntPtr.Zero))
+                if (WinUsb.WritePipe(winusb_deviceHandle, pipeId, buffer, (uint)count, out written, IntPtr.Zero))
                 {
                     if (written != count)
                     {
@@ -1095,7 +1103,7 @@ namespace Velbebex.IO.Usb
             }
             finally
             {
-                SetPipeOperation(pipeNumber, VelbebexDevice.PipeOperations.None);
+                SetPipeOperation(pipeNumber, VelbebexDevice.PipeOperations.Idle);
             }
 
             return result;
@@ -1113,11 +1121,11 @@ namespace Velbebex.IO.Usb
             // separator character, so two paths that differ only before that point share one guard
             // and exclude each other.
             name = path.Substring(path.LastIndexOf((char)Blobs.GetInt(79)) + 1);
-            Trace.TraceInformation(Strings.GetText(9735), GetType().Name, PathNameReader.Read(name));
+            Trace.TraceInformation(Strings.GetText(9735), GetType().Name, SingleInstanceGuard.GetGlobalName(name));
             // Only the first holder of a given name gets created == true; a second Open on the
             // same device path, from this or another instance, sees false and Open reports
             // DeviceInUse without touching the device.
-            instanceGuard = new SingleInstanceGuard(PathNameReader.Read(name), out created);
+            instanceGuard = new SingleInstanceGuard(SingleInstanceGuard.GetGlobalName(name), out created);
 
             if (!created)
             {
@@ -1135,7 +1143,7 @@ namespace Velbebex.IO.Usb
         {
             if (instanceGuard != null)
             {
-                ConfigHandleReleaser.Release(instanceGuard);
+                instanceGuard.Release();
                 instanceGuard = null;
             }
         }
@@ -1149,7 +1157,7 @@ namespace Velbebex.IO.Usb
 
         VelbebexStatus TranslateErrorStatus(int errorCode)
         {
-            Trace.TraceError(ErrorMessageFormatter.Format(errorCode));
+            Trace.TraceError(new Win32Exception(errorCode).Message);
 
             // Code 2 and the blob code mean the device is gone; the state becomes DeviceClosed so
             // Dispose still releases the handles.
@@ -1247,7 +1255,7 @@ namespace Velbebex.IO.Usb
 
         bool SetAlternateSetting(byte altSetting)
         {
-            return WinUsbApi.WinUsb_SetCurrentAlternateSetting(winusb_deviceHandle, altSetting);
+            return WinUsb.SetCurrentAlternateSetting(winusb_deviceHandle, altSetting);
         }
 
 
@@ -1256,10 +1264,10 @@ namespace Velbebex.IO.Usb
             USB_DEVICE_DESCRIPTOR deviceDesc = default(USB_DEVICE_DESCRIPTOR);
             uint transferred = 0;
 
-            if (!WinUsbApi.WinUsb_GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_DEVICE_DESCRIPTOR_TYPE, 0, 0,
-                (IntPtr)(&deviceDesc), (uint)Marshal.SizeOf(deviceDesc), ref transferred))
+            if (!WinUsb.GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_DEVICE_DESCRIPTOR_TYPE, 0, 0,
+                (IntPtr)(&deviceDesc), (uint)Marshal.SizeOf(deviceDesc), out transferred))
             {
-                throw new Exception(ErrorMessageFormatter.Format(Marshal.GetLastWin32Error()));
+                throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
 
             if (deviceDesc.bDescriptorType != USB_DESCRIPTOR_TYPES.USB_DEVICE_DESCRIPTOR_TYPE)
@@ -1276,10 +1284,10 @@ namespace Velbebex.IO.Usb
             USB_CONFIGURATION_DESCRIPTOR configDesc = default(USB_CONFIGURATION_DESCRIPTOR);
             uint transferred = 0;
 
-            if (!WinUsbApi.WinUsb_GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_CONFIGURATION_DESCRIPTOR_TYPE, (byte)configIndex, 0,
-                (IntPtr)(&configDesc), (uint)Marshal.SizeOf(configDesc), ref transferred))
+            if (!WinUsb.GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_CONFIGURATION_DESCRIPTOR_TYPE, (byte)configIndex, 0,
+                (IntPtr)(&configDesc), (uint)Marshal.SizeOf(configDesc), out transferred))
             {
-                throw new Exception(ErrorMessageFormatter.Format(Marshal.GetLastWin32Error()));
+                throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
 
             if (configDesc.bDescriptorType != USB_DESCRIPTOR_TYPES.USB_CONFIGURATION_DESCRIPTOR_TYPE)
@@ -1297,10 +1305,10 @@ namespace Velbebex.IO.Usb
             IntPtr ptr = Marshal.AllocHGlobal(size);
             uint transferred = 0;
 
-            if (!WinUsbApi.WinUsb_GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_STRING_DESCRIPTOR_TYPE, (byte)stringIndex, 0,
-                ptr, (uint)size, ref transferred))
+            if (!WinUsb.GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_STRING_DESCRIPTOR_TYPE, (byte)stringIndex, 0,
+                ptr, (uint)size, out transferred))
             {
-                throw new Exception(ErrorMessageFormatter.Format(Marshal.GetLastWin32Error()));
+                throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
 
             USB_STRING_DESCRIPTOR stringDesc = (USB_STRING_DESCRIPTOR)Marshal.PtrToStructure(ptr, typeof(USB_STRING_DESCRIPTOR));
@@ -1330,9 +1338,9 @@ namespace Velbebex.IO.Usb
             USB_INTERFACE_DESCRIPTOR interfaceDesc = default(USB_INTERFACE_DESCRIPTOR);
             interfaceDesc.bLength = (byte)Marshal.SizeOf(interfaceDesc);
 
-            if (!WinUsbApi.WinUsb_QueryInterfaceSettings(winusb_deviceHandle, altSetting, ref interfaceDesc))
+            if (!WinUsb.QueryInterfaceSettings(winusb_deviceHandle, altSetting, ref interfaceDesc))
             {
-                throw new Exception(ErrorMessageFormatter.Format(Marshal.GetLastWin32Error()));
+                throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
 
             if (interfaceDesc.bDescriptorType != USB_DESCRIPTOR_TYPES.USB_INTERFACE_DESCRIPTOR_TYPE)
@@ -1348,9 +1356,9 @@ namespace Velbebex.IO.Usb
         {
             WinUsbPipeInformation pipeInfo = default(WinUsbPipeInformation);
 
-            if (!WinUsbApi.WinUsb_QueryPipe(winusb_deviceHandle, 0, (byte)pipeIndex, ref pipeInfo))
+            if (!WinUsb.QueryPipe(winusb_deviceHandle, 0, (byte)pipeIndex, ref pipeInfo))
             {
-                throw new Exception(ErrorMessageFormatter.Format(Marshal.GetLastWin32Error()));
+                throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
 
             return pipeInfo;
