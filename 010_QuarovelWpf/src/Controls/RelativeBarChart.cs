@@ -80,6 +80,17 @@ public partial class RelativeBarChart : Control
 
     #endregion
 
+    static RelativeBarChart()
+    {
+        DefaultStyleKeyProperty.OverrideMetadata(typeof(RelativeBarChart), new FrameworkPropertyMetadata(typeof(RelativeBarChart)));
+    }
+
+    public RelativeBarChart()
+    {
+        Bars = new ObservableCollection<Bar>();
+        AxisLines = new ObservableCollection<RelativeAxisLine>();
+    }
+
     /// <inheritdoc />
     public override void OnApplyTemplate()
     {
@@ -90,7 +101,7 @@ public partial class RelativeBarChart : Control
         foreach (var bar in Bars)
         {
             AddLogicalChild(bar);
-            bar.RenderTransformed += Bar_RenderTransformed;
+            bar.ValueChanged += Bar_RenderTransformed;
         }
 
         foreach (var axisLine in AxisLines)
@@ -110,6 +121,25 @@ public partial class RelativeBarChart : Control
 
     protected virtual void OnBarsChanged(NotifyCollectionChangedEventArgs e)
     {
+    }
+
+    /// <summary>
+    /// Heights and positions depend on the canvas size, so they are recomputed when it changes.
+    /// </summary>
+    protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
+    {
+        base.OnRenderSizeChanged(sizeInfo);
+        OnLayoutChanged(this, default);
+    }
+
+    private static void OnLayoutChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        if (d is RelativeBarChart chart)
+        {
+            chart.Render();
+            chart.LayoutColumns();
+            chart.RenderAxisLines();
+        }
     }
 
     /// <summary>
@@ -194,7 +224,7 @@ public partial class RelativeBarChart : Control
                 foreach (Bar bar in e.NewItems)
                 {
                     AddLogicalChild(bar);
-                    bar.RenderTransformed += Bar_RenderTransformed;
+                    bar.ValueChanged += Bar_RenderTransformed;
                 }
             }
 
@@ -207,7 +237,7 @@ public partial class RelativeBarChart : Control
                     _borders.Remove(bar.Id);
                     _labels.Remove(bar.Id);
                     RemoveLogicalChild(bar);
-                    bar.RenderTransformed -= Bar_RenderTransformed;
+                    bar.ValueChanged -= Bar_RenderTransformed;
                 }
             }
         }
@@ -336,7 +366,7 @@ public partial class RelativeBarChart : Control
         {
             // Each column's height is its share of the total weight times the height above the
             // baseline. For example, weights 1 and 3 with 200 px available give 50 px and 150 px.
-            var sunOfRelativeWeights = Bars.Sum(item => item.RelativeWeight);
+            var sunOfRelativeWeights = Bars.Sum(item => item.Value);
 
             var availableHeight = layoutRoot.ActualHeight - BaselineOffset;
 
@@ -348,8 +378,8 @@ public partial class RelativeBarChart : Control
                 // not the raw weight. Its result is multiplied by the available height, so 1 means
                 // full height.
                 var height = Scale is not null
-                    ? availableHeight * Scale(bar.RelativeWeight / sunOfRelativeWeights)
-                    : availableHeight * bar.RelativeWeight / sunOfRelativeWeights;
+                    ? availableHeight * Scale(bar.Value / sunOfRelativeWeights)
+                    : availableHeight * bar.Value / sunOfRelativeWeights;
 
                 // Negative heights become 0, and so does NaN, because NaN > 0 is false. Positive
                 // heights are capped at the available height, so a Scale returning more than 1
@@ -358,9 +388,9 @@ public partial class RelativeBarChart : Control
 
                 border.Height = actualHeight;
 
-                // The label's top is the chart baseline plus the bar's own BaselineOffset, so
+                // The label's top is the chart baseline plus the bar's own LabelOffset, so
                 // labels sit below the baseline by a per-bar amount.
-                Canvas.SetTop(_labels[bar.Id], layoutRoot.ActualHeight - BaselineOffset + bar.BaselineOffset);
+                Canvas.SetTop(_labels[bar.Id], layoutRoot.ActualHeight - BaselineOffset + bar.LabelOffset);
             }
         }
     }
@@ -442,6 +472,19 @@ public partial class RelativeBarChart : Control
         }
     }
 
+    private void OnBarAdded(Bar bar)
+    {
+        if (GetTemplateChild("LayoutRoot") is Canvas layoutRoot)
+        {
+            // As for axis lines, the visuals exist only when the template is present.
+            _borders[bar.Id] = new Border();
+            _labels[bar.Id] = new TextBlock { TextAlignment = TextAlignment.Center };
+            layoutRoot.Children.Add(_borders[bar.Id]);
+            layoutRoot.Children.Add(_labels[bar.Id]);
+            BuildBarVisual(bar);
+        }
+    }
+
     private void OnAxisLineAdded(RelativeAxisLine axisLine)
     {
         var layoutRoot = GetTemplateChild("LayoutRoot") as Canvas;
@@ -485,4 +528,38 @@ public partial class RelativeBarChart : Control
         axis.SetBinding(Shape.StrokeThicknessProperty, new Binding("StrokeThickness") { Source = axisItem });
         axis.SetBinding(Shape.StrokeDashArrayProperty, new Binding("StrokeDashArray") { Source = axisItem });
     }
+
+    #region Property Holders
+
+    private static class BaselineOffsetPropertyGenerator
+    {
+        public static readonly DependencyProperty BaselineOffsetProperty = DependencyProperty.Register(
+            nameof(BaselineOffset), typeof(double), typeof(RelativeBarChart), new FrameworkPropertyMetadata(0.0, OnLayoutChanged));
+    }
+
+    private static class BarsPropertyGenerator
+    {
+        public static readonly DependencyProperty BarsProperty = DependencyProperty.Register(
+            nameof(Bars), typeof(ObservableCollection<Bar>), typeof(RelativeBarChart));
+    }
+
+    private static class AxisLinesPropertyGenerator
+    {
+        public static readonly DependencyProperty AxisLinesProperty = DependencyProperty.Register(
+            nameof(AxisLines), typeof(ObservableCollection<RelativeAxisLine>), typeof(RelativeBarChart));
+    }
+
+    private static class BarMarginPropertyGenerator
+    {
+        public static readonly DependencyProperty BarMarginProperty = DependencyProperty.Register(
+            nameof(BarMargin), typeof(double), typeof(RelativeBarChart), new FrameworkPropertyMetadata(0.0, OnLayoutChanged));
+    }
+
+    private static class ScalePropertyGenerator
+    {
+        public static readonly DependencyProperty ScaleProperty = DependencyProperty.Register(
+            nameof(Scale), typeof(Func<double, double>), typeof(RelativeBarChart), new FrameworkPropertyMetadata(null, OnLayoutChanged));
+    }
+
+    #endregion
 }

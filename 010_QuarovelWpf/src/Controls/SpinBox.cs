@@ -26,6 +26,26 @@ namespace Quarovel.Wpf.Controls
         public static readonly DependencyProperty RepeatButtonStyleProperty;
         public static readonly DependencyProperty ButtonStyleProperty;
         public static readonly DependencyProperty StringFormatProviderProperty;
+        public static readonly DependencyProperty FormatProperty;
+        public static readonly DependencyProperty RightProperty;
+        public static readonly DependencyProperty LeftProperty;
+
+        /// <summary>
+        /// Registers the dependency properties and the default style of the spin box.
+        /// </summary>
+        static SpinBox()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(SpinBox), new FrameworkPropertyMetadata(typeof(SpinBox)));
+            CommandProperty = DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(SpinBox), new PropertyMetadata(null, OnCommandChanged));
+            UseLargeChangeProperty = DependencyProperty.Register(nameof(UseLargeChange), typeof(bool), typeof(SpinBox), new PropertyMetadata(false));
+            DisplayUnitsProperty = DependencyProperty.Register(nameof(DisplayUnits), typeof(string), typeof(SpinBox), new PropertyMetadata(null));
+            RepeatButtonStyleProperty = DependencyProperty.Register(nameof(RepeatButtonStyle), typeof(Style), typeof(SpinBox), new PropertyMetadata(null));
+            ButtonStyleProperty = DependencyProperty.Register(nameof(ButtonStyle), typeof(Style), typeof(SpinBox), new PropertyMetadata(null));
+            StringFormatProviderProperty = DependencyProperty.Register(nameof(StringFormatProvider), typeof(Func<double, string>), typeof(SpinBox), new PropertyMetadata(new Func<double, string>(GetValueString), (d, e) => OnValueChanged((SpinBox)d)));
+            FormatProperty = DependencyProperty.Register(nameof(Format), typeof(string), typeof(SpinBox), new PropertyMetadata("G4", OnFormatChanged));
+            RightProperty = DependencyProperty.Register(nameof(Right), typeof(int), typeof(SpinBox), new PropertyMetadata(3));
+            LeftProperty = DependencyProperty.Register(nameof(Left), typeof(int), typeof(SpinBox), new PropertyMetadata(6));
+        }
 
         /// <summary>
         /// Gets or sets the instance of a System.Windows.Input.ICommand to invoke when this button is pressed.
@@ -79,6 +99,33 @@ namespace Quarovel.Wpf.Controls
         {
             get => (Func<double, string>)GetValue(StringFormatProviderProperty);
             set => SetValue(StringFormatProviderProperty, value);
+        }
+
+        /// <summary>
+        /// Gets or sets the numeric format of the displayed value; setting it makes the spin box display with it.
+        /// </summary>
+        public string Format
+        {
+            get => (string)GetValue(FormatProperty);
+            set => SetValue(FormatProperty, value);
+        }
+
+        /// <summary>
+        /// Gets or sets the number of digits that may be entered right of the decimal point.
+        /// </summary>
+        public int Right
+        {
+            get => (int)GetValue(RightProperty);
+            set => SetValue(RightProperty, value);
+        }
+
+        /// <summary>
+        /// Gets or sets the number of digits that may be entered left of the decimal point.
+        /// </summary>
+        public int Left
+        {
+            get => (int)GetValue(LeftProperty);
+            set => SetValue(LeftProperty, value);
         }
 
         /// <summary>
@@ -187,6 +234,17 @@ namespace Quarovel.Wpf.Controls
         }
 
         /// <summary>
+        /// Occurs when the format changed: the value is displayed with the new format.
+        /// </summary>
+        /// <param name="d">The spin box.</param>
+        /// <param name="e">The <see cref="DependencyPropertyChangedEventArgs"/> instance containing the event data.</param>
+        private static void OnFormatChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var format = (string)e.NewValue;
+            d.SetCurrentValue(StringFormatProviderProperty, new Func<double, string>(value => value.ToString(format, CultureInfo.CurrentCulture)));
+        }
+
+        /// <summary>
         /// Updates the value of TextBox according to the new value.
         /// </summary>
         /// <param name="spinBox">The spin box.</param>
@@ -196,9 +254,8 @@ namespace Quarovel.Wpf.Controls
             // formatter is not called.
             if (spinBox.GetTemplateChild("PART_ValueDisplay") is TextBlock valueDisplayInstance)
             {
-                // StringFormatProvider is invoked without a null check, so a template that has
-                // PART_ValueDisplay needs a formatter set before the template is applied or the
-                // value changes.
+                // StringFormatProvider defaults to GetValueString. It is invoked without a null
+                // check, so it must not be set to null.
                 valueDisplayInstance.Text = spinBox.StringFormatProvider(spinBox.Value);
             }
         }
@@ -258,6 +315,27 @@ namespace Quarovel.Wpf.Controls
             // "G4" keeps at most four significant digits in the current culture. For example,
             // 1234.5 shows as "1235" and 0.000012345 in exponent form.
             return value.ToString("G4", CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// Raises the value by one step.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The instance containing the event data.</param>
+        private void SpinUpHandler(object sender, RoutedEventArgs e)
+        {
+            // SetCurrentValue keeps a binding on Value; OnValueChanged clamps the result.
+            this.SetCurrentValue(ValueProperty, this.Value + (this.UseLargeChange ? this.LargeChange : this.SmallChange));
+        }
+
+        /// <summary>
+        /// Lowers the value by one step.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The instance containing the event data.</param>
+        private void SpinDownHandler(object sender, RoutedEventArgs e)
+        {
+            this.SetCurrentValue(ValueProperty, this.Value - (this.UseLargeChange ? this.LargeChange : this.SmallChange));
         }
 
         /// <summary>

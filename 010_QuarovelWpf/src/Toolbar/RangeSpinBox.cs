@@ -1,7 +1,10 @@
+using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
+using Quarovel.Wpf.Controls;
 
 namespace Quarovel.Wpf.Toolbar;
 
@@ -293,6 +296,134 @@ public partial class RangeSpinBox : Control
         set => SetValue(CommandProperty, value);
     }
 
+    /// <summary>The ranges the RangeSpinBox offers</summary>
+    public static readonly DependencyProperty RangeSourceProperty = DependencyProperty.Register(
+        nameof(RangeSource),
+        typeof(IEnumerable),
+        typeof(RangeSpinBox),
+        new FrameworkPropertyMetadata(null));
+
+    /// <summary>The ranges the RangeSpinBox offers</summary>
+    public IEnumerable RangeSource
+    {
+        get => (IEnumerable)GetValue(RangeSourceProperty);
+        set => SetValue(RangeSourceProperty, value);
+    }
+
+    /// <summary>The selected range, shown by the RangeSpinBox</summary>
+    public static readonly DependencyProperty RangeProperty = DependencyProperty.Register(
+        nameof(Range),
+        typeof(object),
+        typeof(RangeSpinBox),
+        new FrameworkPropertyMetadata(null));
+
+    /// <summary>The selected range, shown by the RangeSpinBox</summary>
+    public object Range
+    {
+        get => GetValue(RangeProperty);
+        set => SetValue(RangeProperty, value);
+    }
+
+    /// <summary>Whether the values follow the data: the range buttons are then disabled</summary>
+    public static readonly DependencyProperty IsAutoRangeProperty = DependencyProperty.Register(
+        nameof(IsAutoRange),
+        typeof(bool),
+        typeof(RangeSpinBox),
+        new FrameworkPropertyMetadata(false, (d, e) => UpdateButtons((RangeSpinBox)d)));
+
+    /// <summary>Whether the values follow the data: the range buttons are then disabled</summary>
+    public bool IsAutoRange
+    {
+        get => (bool)GetValue(IsAutoRangeProperty);
+        set => SetValue(IsAutoRangeProperty, value);
+    }
+
+    /// <summary>The format of the displayed values (a format string such as "F1" or "{0:F1}")</summary>
+    public static readonly DependencyProperty UnitsFormatProperty = DependencyProperty.Register(
+        nameof(UnitsFormat),
+        typeof(string),
+        typeof(RangeSpinBox),
+        new FrameworkPropertyMetadata(null));
+
+    /// <summary>The format of the displayed values (a format string such as "F1" or "{0:F1}")</summary>
+    public string UnitsFormat
+    {
+        get => (string)GetValue(UnitsFormatProperty);
+        set => SetValue(UnitsFormatProperty, value);
+    }
+
+    /// <summary>The text shown after the values</summary>
+    public static readonly DependencyProperty UnitsSuffixProperty = DependencyProperty.Register(
+        nameof(UnitsSuffix),
+        typeof(string),
+        typeof(RangeSpinBox),
+        new FrameworkPropertyMetadata(null));
+
+    /// <summary>The text shown after the values</summary>
+    public string UnitsSuffix
+    {
+        get => (string)GetValue(UnitsSuffixProperty);
+        set => SetValue(UnitsSuffixProperty, value);
+    }
+
+    /// <summary>The icon of the RangeSpinBox</summary>
+    public static readonly DependencyProperty IconProperty = DependencyProperty.Register(
+        nameof(Icon),
+        typeof(ImageSource),
+        typeof(RangeSpinBox),
+        new FrameworkPropertyMetadata(null));
+
+    /// <summary>The icon of the RangeSpinBox</summary>
+    public ImageSource Icon
+    {
+        get => (ImageSource)GetValue(IconProperty);
+        set => SetValue(IconProperty, value);
+    }
+
+    /// <summary>Whether the selected range is highlighted</summary>
+    public static readonly DependencyProperty HighlightsSelectedRangeProperty = DependencyProperty.Register(
+        nameof(HighlightsSelectedRange),
+        typeof(bool),
+        typeof(RangeSpinBox),
+        new FrameworkPropertyMetadata(true));
+
+    /// <summary>Whether the selected range is highlighted</summary>
+    public bool HighlightsSelectedRange
+    {
+        get => (bool)GetValue(HighlightsSelectedRangeProperty);
+        set => SetValue(HighlightsSelectedRangeProperty, value);
+    }
+
+    /// <summary>Whether the RangeSpinBox is shown active (an inactive one is dimmed)</summary>
+    public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(
+        nameof(IsActive),
+        typeof(bool),
+        typeof(RangeSpinBox),
+        new FrameworkPropertyMetadata(true));
+
+    /// <summary>Whether the RangeSpinBox is shown active (an inactive one is dimmed)</summary>
+    public bool IsActive
+    {
+        get => (bool)GetValue(IsActiveProperty);
+        set => SetValue(IsActiveProperty, value);
+    }
+
+    /// <summary>Whether animations are enabled (the same property as SlidingContentControl's; the plain template has none)</summary>
+    public static readonly DependencyProperty AnimationsEnabledProperty =
+        SlidingContentControl.AnimationsEnabledProperty.AddOwner(typeof(RangeSpinBox));
+
+    /// <summary>Whether animations are enabled (the same property as SlidingContentControl's; the plain template has none)</summary>
+    public bool AnimationsEnabled
+    {
+        get => (bool)GetValue(AnimationsEnabledProperty);
+        set => SetValue(AnimationsEnabledProperty, value);
+    }
+
+    static RangeSpinBox()
+    {
+        DefaultStyleKeyProperty.OverrideMetadata(typeof(RangeSpinBox), new FrameworkPropertyMetadata(typeof(RangeSpinBox)));
+    }
+
     /// <summary>Hooks events to repeat buttons</summary>
     public override void OnApplyTemplate()
     {
@@ -333,12 +464,13 @@ public partial class RangeSpinBox : Control
             return;
         }
 
+        // SetCurrentValue keeps a OneWay binding on the values, which SetValue would replace.
         // Assigning UpperValue or LowerValue here calls the value callbacks again. The nesting
         // stops because WPF raises no change when the clamped value equals the current one. Only
         // Maximum limits the upper value and only Minimum limits the lower value. Neither value is
         // checked against the other here.
-        spinBox.UpperValue = spinBox.UpperValue <= spinBox.Maximum ? spinBox.UpperValue : spinBox.Maximum;
-        spinBox.LowerValue = spinBox.LowerValue >= spinBox.Minimum ? spinBox.LowerValue : spinBox.Minimum;
+        spinBox.SetCurrentValue(UpperValueProperty, spinBox.UpperValue <= spinBox.Maximum ? spinBox.UpperValue : spinBox.Maximum);
+        spinBox.SetCurrentValue(LowerValueProperty, spinBox.LowerValue >= spinBox.Minimum ? spinBox.LowerValue : spinBox.Minimum);
         // Keeps one small step between the two values. For example, LowerValue 2 and SmallChange
         // 0.01 give 2.01. These effective bounds always use SmallChange, even when UseLargeChange
         // is set.
@@ -356,8 +488,8 @@ public partial class RangeSpinBox : Control
 
         // Same clamping and derived bounds as OnUpperValuePropertyChanged, so changing either
         // value keeps both within the limits.
-        spinBox.UpperValue = spinBox.UpperValue <= spinBox.Maximum ? spinBox.UpperValue : spinBox.Maximum;
-        spinBox.LowerValue = spinBox.LowerValue >= spinBox.Minimum ? spinBox.LowerValue : spinBox.Minimum;
+        spinBox.SetCurrentValue(UpperValueProperty, spinBox.UpperValue <= spinBox.Maximum ? spinBox.UpperValue : spinBox.Maximum);
+        spinBox.SetCurrentValue(LowerValueProperty, spinBox.LowerValue >= spinBox.Minimum ? spinBox.LowerValue : spinBox.Minimum);
         spinBox.EffectiveUpperMinimum = spinBox.LowerValue + spinBox.SmallChange;
         spinBox.EffectiveLowerMaximum = spinBox.UpperValue - spinBox.SmallChange;
         UpdateButtons(spinBox);
@@ -410,9 +542,9 @@ public partial class RangeSpinBox : Control
             return;
         }
 
-        // When the range is off, all four buttons are disabled whatever the values and the checked
-        // state.
-        if (!rs.IsRangeEnabled)
+        // When the range is off or follows the data, all four buttons are disabled whatever the
+        // values and the checked state.
+        if (!rs.IsRangeEnabled || rs.IsAutoRange)
         {
             incButtonUpper.IsEnabled = decButtonUpper.IsEnabled = incButtonLower.IsEnabled = decButtonLower.IsEnabled =
                                    false;
@@ -452,6 +584,53 @@ public partial class RangeSpinBox : Control
 
         // Clamps at Minimum instead of stepping past it. Once LowerValue equals Minimum,
         // UpdateButtons disables this button.
-        LowerValue = LowerValue - change >= Minimum ? LowerValue - change : Minimum;
+        SetCurrentValue(LowerValueProperty, LowerValue - change >= Minimum ? LowerValue - change : Minimum);
+    }
+
+    /// <summary>The event handler for clicking the lower increment button</summary>
+    /// <param name="sender">The sender of the event</param>
+    /// <param name="e">The event arguments</param>
+    private void LoweredIncrementButton_Click(object sender, RoutedEventArgs e)
+    {
+        // Mirror of the lower decrement: an off-grid value first moves up to the next multiple of
+        // the step, and the lower value never passes EffectiveLowerMaximum.
+        var change = UseLargeChange ? LargeChange : SmallChange;
+        var modulo = LowerValue % change;
+        if (modulo != 0)
+        {
+            change -= modulo;
+        }
+
+        SetCurrentValue(LowerValueProperty, LowerValue + change <= EffectiveLowerMaximum ? LowerValue + change : EffectiveLowerMaximum);
+    }
+
+    /// <summary>The event handler for clicking the upper increment button</summary>
+    /// <param name="sender">The sender of the event</param>
+    /// <param name="e">The event arguments</param>
+    private void IncrementButton_Click(object sender, RoutedEventArgs e)
+    {
+        var change = UseLargeChange ? LargeChange : SmallChange;
+        var modulo = UpperValue % change;
+        if (modulo != 0)
+        {
+            change -= modulo;
+        }
+
+        SetCurrentValue(UpperValueProperty, UpperValue + change <= Maximum ? UpperValue + change : Maximum);
+    }
+
+    /// <summary>The event handler for clicking the upper decrement button</summary>
+    /// <param name="sender">The sender of the event</param>
+    /// <param name="e">The event arguments</param>
+    private void DecrementButton_Click(object sender, RoutedEventArgs e)
+    {
+        var change = UseLargeChange ? LargeChange : SmallChange;
+        var modulo = UpperValue % change;
+        if (modulo != 0)
+        {
+            change = modulo;
+        }
+
+        SetCurrentValue(UpperValueProperty, UpperValue - change >= EffectiveUpperMinimum ? UpperValue - change : EffectiveUpperMinimum);
     }
 }

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
+using System.Windows.Media;
+using Quarovel.Wpf.Controls;
 
 namespace Quarovel.Wpf.Toolbar;
 
@@ -81,6 +85,92 @@ public class SelectorSpinBox : Selector
             typeof(Style),
             typeof(SelectorSpinBox),
             new FrameworkPropertyMetadata(default(Style)));
+    public static readonly DependencyProperty IconProperty =
+        RangeSpinBox.IconProperty.AddOwner(typeof(SelectorSpinBox));
+    public static readonly DependencyProperty IsActiveProperty =
+        RangeSpinBox.IsActiveProperty.AddOwner(typeof(SelectorSpinBox));
+    public static readonly DependencyProperty AnimationsEnabledProperty =
+        SlidingContentControl.AnimationsEnabledProperty.AddOwner(typeof(SelectorSpinBox));
+
+    static SelectorSpinBox()
+    {
+        DefaultStyleKeyProperty.OverrideMetadata(typeof(SelectorSpinBox), new FrameworkPropertyMetadata(typeof(SelectorSpinBox)));
+    }
+
+    /// <summary>
+    /// Occurs when <see cref="IsChecked"/> changes.
+    /// </summary>
+    public event RoutedEventHandler? IsCheckedChanged
+    {
+        add => _onIsCheckedChanged += value;
+        remove => _onIsCheckedChanged -= value;
+    }
+
+    public ImageSource Icon
+    {
+        get => (ImageSource)GetValue(IconProperty);
+        set => SetValue(IconProperty, value);
+    }
+
+    /// <summary>
+    /// An inactive selector is dimmed.
+    /// </summary>
+    public bool IsActive
+    {
+        get => (bool)GetValue(IsActiveProperty);
+        set => SetValue(IsActiveProperty, value);
+    }
+
+    /// <summary>
+    /// The same property as SlidingContentControl's; the plain template has no animation.
+    /// </summary>
+    public bool AnimationsEnabled
+    {
+        get => (bool)GetValue(AnimationsEnabledProperty);
+        set => SetValue(AnimationsEnabledProperty, value);
+    }
+
+    public override void OnApplyTemplate()
+    {
+        base.OnApplyTemplate();
+
+        if (GetTemplateChild("PART_IncrementButton") is RepeatButton increment)
+        {
+            increment.Click += IncrementButton;
+        }
+
+        if (GetTemplateChild("PART_DecrementButton") is RepeatButton decrement)
+        {
+            decrement.Click += DecrementButton;
+        }
+
+        UpdateItemDisplay();
+        CheckButtonsEnabled(this);
+    }
+
+    protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+    {
+        base.OnItemsChanged(e);
+        OnItemsChanged(this, e);
+    }
+
+    protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+    {
+        base.OnSelectionChanged(e);
+        UpdateItemDisplay();
+        CheckButtonsEnabled(this);
+    }
+
+    /// <summary>
+    /// Shows the selected item, through DisplayMemberPath when it is set.
+    /// </summary>
+    private void UpdateItemDisplay()
+    {
+        if (GetTemplateChild("PART_ItemDisplay") is TextBlock display)
+        {
+            display.SetBinding(TextBlock.TextProperty, new Binding(string.IsNullOrEmpty(DisplayMemberPath) ? "." : DisplayMemberPath) { Source = SelectedItem });
+        }
+    }
 
     public string Header
     {
@@ -174,9 +264,11 @@ public class SelectorSpinBox : Selector
 
     private static void OnIsCheckedChanged(object d, DependencyPropertyChangedEventArgs e)
     {
-        if (d is SelectorSpinBox b && b._onIsCheckedChanged != null)
+        if (d is SelectorSpinBox b)
         {
-            b._onIsCheckedChanged(b, new());
+            // IsChecked locks both buttons, so their state is re-evaluated first.
+            CheckButtonsEnabled(b);
+            b._onIsCheckedChanged?.Invoke(b, new());
         }
     }
 

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls.Primitives;
+using Quarovel.Wpf.Controls;
 
 namespace Quarovel.Wpf.Toolbar;
 
@@ -15,7 +16,8 @@ public class SwitchToggleButton : ToggleButton
             DependencyProperty.Register(
                     nameof(CheckedContent),
                     typeof(object),
-                    typeof(SwitchToggleButton));
+                    typeof(SwitchToggleButton),
+                    new PropertyMetadata(OnCheckedChanged));
 
     /// <summary>
     /// The property on which this <see cref="UIElement"/> is unchecked.
@@ -24,8 +26,33 @@ public class SwitchToggleButton : ToggleButton
         DependencyProperty.Register(
                     nameof(UncheckedContent),
                     typeof(object),
-                    typeof(SwitchToggleButton));
+                    typeof(SwitchToggleButton),
+                    new PropertyMetadata(OnCheckedChanged));
 
+    /// <summary>
+    /// The same property as SlidingContentControl's; the button has no animation of its own.
+    /// </summary>
+    public static readonly DependencyProperty AnimationsEnabledProperty =
+        SlidingContentControl.AnimationsEnabledProperty.AddOwner(typeof(SwitchToggleButton));
+
+    /// <summary>
+    /// The content follows <see cref="ToggleButton.IsChecked"/>; a change of either content takes effect at once.
+    /// </summary>
+    public SwitchToggleButton()
+    {
+        Checked += OnCheckedChanged;
+        Unchecked += OnCheckedChanged;
+        Indeterminate += OnCheckedChanged;
+    }
+
+    /// <summary>
+    /// Gets or sets whether animations are enabled.
+    /// </summary>
+    public bool AnimationsEnabled
+    {
+        get => (bool)GetValue(AnimationsEnabledProperty);
+        set => SetValue(AnimationsEnabledProperty, value);
+    }
 
 
     /// <summary>
