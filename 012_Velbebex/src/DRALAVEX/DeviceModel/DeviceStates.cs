@@ -6,6 +6,8 @@ namespace DRALAVEX.DeviceModel;
 /// </summary>
 public enum DeviceStates
 {
+    Undefined = -1,
+
     Closed = 0,
 
     Open = 1,

@@ -117,4 +117,50 @@ namespace DRALAVEX.DeviceModel
 
         #endregion
     }
+
+    /// <summary>
+    /// No resource id of its own is in the code, so the parameterless form keeps DeviceException's
+    /// text.
+    /// </summary>
+    public class DeviceInvalidOperationException : DeviceException
+    {
+        #region Constructors
+
+        public DeviceInvalidOperationException()
+        {
+        }
+
+        public DeviceInvalidOperationException(string str) : base(str)
+        {
+        }
+
+        public DeviceInvalidOperationException(string str, Exception innerException) : base(str, innerException)
+        {
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// No resource id of its own is in the code, so the parameterless form keeps DeviceException's
+    /// text.
+    /// </summary>
+    public class DeviceDisconnectedException : DeviceException
+    {
+        #region Constructors
+
+        public DeviceDisconnectedException()
+        {
+        }
+
+        public DeviceDisconnectedException(string str) : base(str)
+        {
+        }
+
+        public DeviceDisconnectedException(string str, Exception innerException) : base(str, innerException)
+        {
+        }
+
+        #endregion
+    }
 }

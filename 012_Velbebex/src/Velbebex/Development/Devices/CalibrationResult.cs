@@ -20,17 +20,17 @@ public struct CalibrationResult {
     /// </summary>
     internal CalibrationResult(int channel, int[] averageValues, int[] minValues) {
         if (channel < ConstantDecoder.byd(0)) {
-            throw InstanceHolder27.dhv(StringResources.GetString(15778), StringResources.GetString(15804));
+            throw new ArgumentOutOfRangeException(StringResources.GetString(15778), StringResources.GetString(15804));
         }
         this.channel = channel;
         // Both voltage averages must be computed before the coefficients, because the calls that
         // follow read this instance's state by reference.
-        avgPosVolt = AverageCalculator.dsn(SampleBuffer.dsl(averageValues));
-        avgNegVolt = AverageCalculator.dsn(SampleBuffer.dsl(minValues));
+        avgPosVolt = ToDouble(CalculateClipped(averageValues));
+        avgNegVolt = ToDouble(CalculateClipped(minValues));
         // Coefficient divides by a high-minus-low difference; equal readings would give infinity
         // or NaN rather than an exception.
-        coeff = ConstantDecoder.eib(7) / (ReferenceHigh.dsp(ref this) - ReferenceLow.dsr(ref this));
-        gainCoeff = ConstantDecoder.eib(8) * GainSource.dst(ref this);
+        coeff = ConstantDecoder.eib(7) / (AveragePositiveVolts - AverageNegativeVolts);
+        gainCoeff = ConstantDecoder.eib(8) * Coefficient;
     }
 
     public readonly int Channel => channel;
@@ -39,7 +39,12 @@ public struct CalibrationResult {
     public readonly double Coefficient => coeff;
     public readonly double GainCoefficient => gainCoeff;
 
-    static int CalculateClipped(int[] averages) => CodeConverter.dsx((int)SampleSum.dsv(averages));
+    /// <summary>
+    /// The gain as a 24-bit register code: the coefficient times the full-scale count, truncated.
+    /// </summary>
+    public static explicit operator int(CalibrationResult result) => (int)(result.gainCoeff * tot);
+
+    static int CalculateClipped(int[] averages) => ClipValue((int)averages.Average());
 
     static int ClipValue(int average) {
         if ((average & ConstantDecoder.byd(257)) == ConstantDecoder.byd(257)) {
@@ -48,5 +53,5 @@ public struct CalibrationResult {
         return average & ConstantDecoder.byd(258);
     }
 
-    static double ToDouble(int low) => CodeConverter.dsx(low) * ConstantDecoder.eib(9);
+    static double ToDouble(int low) => ClipValue(low) * ConstantDecoder.eib(9);
 }

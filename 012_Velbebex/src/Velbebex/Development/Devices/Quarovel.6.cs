@@ -14,7 +14,11 @@ public enum RelaySetting
     CH_AC = 3,
     CH_CA = 4,
     CH_BC = 5,
-    CH_CB = 6
+    CH_CB = 6,
+    ReferenceResistor = 7,
+    DisconnectPhaseU = 8,
+    DisconnectPhaseV = 9,
+    DisconnectPhaseW = 10
 }
 
 public enum LedState
@@ -96,13 +100,90 @@ public interface IQuarovel : IDisposable
     void SetRelays(RelaySetting channel);
     IEnumerable<CalibrationResult> ADCCalibration();
 
+    /// <summary>
+    /// Pulls back <paramref name="numberOfReadings"/> reading from the ADC channel on the Quarovel<br/>
+    /// Assigns driver frequency for OSR and and ADC misc. configuration
+    /// </summary>
+    /// <remarks>
+    /// The readings are returned to the client as raw 4-byte readings converted to <see cref="int"/>s<br/> 
+    /// The readings as well as the ADC itself should be calibrated prior to usage
+    /// </remarks>
+    /// <returns>
+    /// An array of <c>Ints</c>, where 
+    /// <c>retVal[thisPass][thisReading]</c> = result of the ADC
+    /// </returns>
     int[][] GetAdcReadings(int numberOfReadings);
+    /// <summary>
+    /// Pulls back <paramref name="numberOfReadings"/> reading from the ADC channel on the Quarovel
+    /// Assigns driver frequency for OSR and and ADC misc. configuration
+    /// </summary>
+    /// <remarks>
+    /// The readings are returned to the client as raw 4-byte readings converted to <see cref="int"/>s<br/>
+    /// The readings as well as the ADC itself should be calibrated prior to usage
+    /// </remarks>
+    /// <param name="token">Token by which to cancel operation; throws</param>
+    /// <returns>
+    /// An array of <c>Ints</c>, where 
+    /// <c>retVal[thisPass][thisReading]</c> = result of the ADC
+    /// </returns>
     int[][] GetAdcReadings(int numberOfReadings, System.Threading.CancellationToken token);
     /// <summary>
+    /// Pulls back <paramref name="numberOfReadings"/> reading from the ADC channel on the Quarovel
     /// The inductance arguments set how many passes must fall within the tolerance before the
     /// timeout.
     /// </summary>
+    /// <remarks>
+    /// The readings are returned to the client as raw 4-byte readings converted to <see cref="int"/>s<br/>
+    /// The readings as well as the ADC itself should be calibrated prior to usage<br/>
+    /// The frequency timer is <b>calibrated to near zero</b> in <paramref name="inductancePassCount"/> 
+    /// number of readings within <paramref name="inductanceTolerance"/> window <br/>
+    /// The process of reading and signaling that data is ready <b>cannot be interrupted</b>.<br/>
+    /// The data collection process <b>can be interrupted</b>, throwing a <see cref="TaskCanceledException"/>
+    /// </remarks>
+    /// <param name="inductancePassCount">
+    /// Number of readings to stabilize the frequency generator's inductor with
+    /// </param>
+    /// <param name="inductanceTolerance">
+    /// Percentage of mean reading that must occur in order for the <br/>
+    /// <paramref name="inductancePassCount"/> of readings to pass
+    /// </param>
+    /// <param name="inductanceTimeout">
+    /// Amount of time in which to repetitively read ADC until <br/>
+    /// <paramref name="inductancePassCount"/> of readings within <paramref name="inductanceTolerance"/>
+    /// have not elapsed
+    /// </param>
+    /// <returns>
+    /// An array of <c>Ints</c>, where 
+    /// <c>retVal[thisPass][thisReading]</c> = result of the ADC
+    /// </returns>
     int[][] GetAdcReadings(int numberOfReadings, int inductancePassCount, double inductanceTolerance, TimeSpan inductanceTimeout);
+    /// <summary>
+    /// Pulls back <paramref name="numberOfReadings"/> reading from the ADC channel on the Quarovel
+    /// </summary>
+    /// <remarks>
+    /// The readings are returned to the client as raw 4-byte readings converted to <see cref="int"/>s<br/>
+    /// The readings as well as the ADC itself should be calibrated prior to usage<br/>
+    /// The frequency timer is <b>calibrated to near zero</b> in <paramref name="inductancePassCount"/> 
+    /// number of readings within <paramref name="inductanceTolerance"/> window <br/>
+    /// The process of reading and signaling that data is ready <b>cannot be interrupted</b>.<br/>
+    /// The data collection process <b>can be interrupted</b>, throwing a <see cref="TaskCanceledException"/>
+    /// </remarks>
+    /// <param name="inductancePassCount">
+    /// Number of readings to stabilize the frequency generator's inductor with
+    /// </param>
+    /// <param name="inductanceTolerance">
+    /// Percentage of mean reading that must occur in order for the <br/>
+    /// <paramref name="inductancePassCount"/> of readings to pass
+    /// </param>
+    /// <param name="inductanceTimeout">
+    /// Amount of time in which to repetitively read ADC until <br/>
+    /// <paramref name="inductancePassCount"/> of readings within <paramref name="inductanceTolerance"/>
+    /// have not elapsed
+    /// </param>
+    /// <returns>
+    /// An array of <c>Ints</c>, where 
+    /// <c>retVal[thisPass][thisReading]</c> = result of the ADC
+    /// </returns>
     int[][] GetAdcReadings(int numberOfReadings, int inductancePassCount, double inductanceTolerance, TimeSpan inductanceTimeout, System.Threading.CancellationToken token);
     /// <summary>
     /// readingsPerPoll readings are passed to callback each round, with delay between rounds, until
@@ -112,4 +193,5 @@ public interface IQuarovel : IDisposable
 
     double GetTemperatureReading();
     bool InstallTempProbeFirmwareIfNeeded();
+    void UserConfigRegisters(ADCWriteContents osrSet, ADCWriteContents gcDelay);
 }

@@ -1,0 +1,25 @@
+namespace DRALAVEX.DeviceModel;
+
+/// <summary>
+/// What a device tells about itself; a test result keeps it, so it is serializable. Manufacturer
+/// and model are taken but read by no caller. The calibration date is not in the constructor: the
+/// device sets it once it has read it.
+/// </summary>
+[Serializable]
+public class DeviceInformation
+{
+    public DeviceInformation(string manufacturer, string name, string model, string serialNumber, Version version)
+    {
+        Name = name;
+        SerialNumber = serialNumber;
+        Version = version;
+    }
+
+    public string Name { get; }
+
+    public string SerialNumber { get; }
+
+    public Version Version { get; }
+
+    public DateTime CalibrationDate { get; set; }
+}
