@@ -3,8 +3,12 @@ using Microsoft.Extensions.DependencyInjection;
 using Quarovel;
 using Quarovel.Wpf;
 using OBDAVIA.Wpf.View;
+using OBDAVIA.Wpf.Preferences;
+using OBDAVIA.Wpf.Settings;
+using OBDAVIA.Wpf.ViewModel;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Markup;
@@ -52,7 +56,7 @@ public partial class App : Application
             });
 
         _logger = LogManager.GetCurrentClassLogger();
-        culture = OBDAVIA.Wpf.Properties.Settings.Default.ApplicationCulture;
+        culture = OBDAVIA.Wpf.Properties.Settings.Instance.ApplicationCulture;
         // A saved invariant culture counts as no choice, so it falls through to the system culture
         // and then to the first candidate.
         if (culture != CultureInfo.InvariantCulture &&
@@ -101,6 +105,33 @@ public partial class App : Application
         get; private set;
     }
 
+    private void ConfigureAppServices(IServiceCollection services)
+    {
+        services.AddSingleton<IUserApplicationSettings, UserApplicationSettings>();
+        services.AddSingleton<IPluginManager<IQuarovelWpfPluginDescriptor>>(new PluginManager<IQuarovelWpfPluginDescriptor> { Logger = _logger });
+        services.AddSingleton<IPluginSelector, HomeView>();
+        services.AddSingleton<PluginHostView>();
+        services.AddSingleton<MainViewModel>();
+        services.AddSingleton<SettingsView>();
+        services.AddSingleton<LanguageSettingsView>();
+        services.AddSingleton<LanguageSettingsViewModel>();
+        services.AddSingleton<PreferencesView>();
+        services.AddSingleton<PreferencesViewModel>();
+        services.AddSingleton<StartupSettingsView>();
+        services.AddSingleton<PluginSelectionViewModel>();
+        services.AddSingleton(_cultures);
+    }
+
+    /// <summary>
+    /// The units handed to the plug-ins: the user's choice, or for System the units of the current region.
+    /// </summary>
+    private static MeasurementUnits ResolveMeasurementUnits(MeasurementUnitsOption option) => option switch
+    {
+        MeasurementUnitsOption.Metric => MeasurementUnits.Metric,
+        MeasurementUnitsOption.Imperial => MeasurementUnits.Imperial,
+        _ => RegionInfo.CurrentRegion.IsMetric ? MeasurementUnits.Metric : MeasurementUnits.Imperial,
+    };
+
     #region Event Handlers
 
     private void OnUserSettingChanging(object? sender, UserSettingChangingEventArgs e)
@@ -129,24 +160,25 @@ public partial class App : Application
         if (e.SettingName == "Theme")
         {
             ((ChangeableResourceDictionary)Resources.MergedDictionaries.Single(m => (m is ChangeableResourceDictionary res && res.Identifier == "Skin"))).Transform
-                = (int)settings.CurrentTheme;
+                = (int)settings.Theme;
         }
         else if (e.SettingName == "ApplicationCulture")
         {
             _logger?.Info(CultureInfo.InvariantCulture, "Changed user selected culture: {0}.", settings.ApplicationCulture);
-            // The window closes and the application shuts down only when the user agreed to close
-            // while the culture setting was changing.
+            // The window closes and the application restarts in the new culture only when the user
+            // agreed to close while the culture setting was changing.
             if (_restartConfirmed &&
                 Current.MainWindow is not null)
             {
                 Current.MainWindow.Close();
+                Process.Start(Environment.ProcessPath!);
                 Current.Shutdown();
             }
 
         }
         else if (e.SettingName == "MeasurementUnitsSelection")
         {
-            Current.Properties["MeasurementUnits"] = settings.MeasurementUnits;
+            Current.Properties["MeasurementUnits"] = ResolveMeasurementUnits(settings.MeasurementUnitsSelection);
         }
     }
 
@@ -173,15 +205,15 @@ public partial class App : Application
         pluginManager.Locate(new PluginDescriptorComparer());
 
         AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
-        ((ChangeableResourceDictionary)Resources.MergedDictionaries.Single(m => (m is ChangeableResourceDictionary res && res.Identifier == "Skin"))).Transform = (int)UserSettings.CurrentTheme;
-        Current.Properties["SafeModeStartUp"] = UserSettings.SafeModeStartUp;
-        Current.Properties["DemoModeStartUp"] = UserSettings.DemoModeStartUp;
-        Current.Properties["MeasurementUnits"] = UserSettings.MeasurementUnits;
+        ((ChangeableResourceDictionary)Resources.MergedDictionaries.Single(m => (m is ChangeableResourceDictionary res && res.Identifier == "Skin"))).Transform = (int)UserSettings.Theme;
+        Current.Properties["SafeModeStartUp"] = UserSettings.SafeMode;
+        Current.Properties["DemoModeStartUp"] = UserSettings.DemoMode;
+        Current.Properties["MeasurementUnits"] = ResolveMeasurementUnits(UserSettings.MeasurementUnitsSelection);
 
         // Handlers are attached after the initial values are copied into Current.Properties, so
         // startup does not trigger them.
-        UserSettings.SettingChanging += new EventHandler<UserSettingChangingEventArgs>(OnUserSettingChanging);
-        UserSettings.SettingChanged += new EventHandler<UserSettingChangedEventArgs>(OnUserSettingChanged);
+        UserSettings.UserSettingChanging += new EventHandler<UserSettingChangingEventArgs>(OnUserSettingChanging);
+        UserSettings.UserSettingChanged += new EventHandler<UserSettingChangedEventArgs>(OnUserSettingChanged);
 
         (pluginManager as PluginManager<IQuarovelWpfPluginDescriptor>)!.PluginMetaData
             = PluginManager<IQuarovelWpfPluginDescriptor>.CreatePluginMetaData();

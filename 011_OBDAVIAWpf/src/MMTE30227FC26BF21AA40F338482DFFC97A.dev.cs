@@ -7,7 +7,7 @@ namespace OBDAVIA.Wpf
 
     public interface IPluginSelector
     {
-        event EventHandler<LoadPluginRequestedEventArgs> ChangePluginRequested;
+        event EventHandler<LoadPluginRequestedEventArgs> LoadPluginRequested;
     }
 }
 

@@ -8,6 +8,7 @@ using Quarovel.Vehicle;
 using Quarovel.Wpf.Plugins;
 using OBDAVIA.Wpf;
 using OBDAVIA.Wpf.Dialogs;
+using OBDAVIA.Wpf.Settings;
 using OBDAVIA.Wpf.View;
 using NLog;
 using System;
@@ -71,6 +72,7 @@ internal sealed partial class MainViewModel : IDisposable
 			new KeyBinding(
 				this.SettingsCommand,
 				new KeyGesture(Key.F7)));
+		this.InputBindings = this.keyBindings;
 
 		// Determine whether we should start with the settings or the tests.
 		if (this.pluginManager.Count == 1)
@@ -79,9 +81,9 @@ internal sealed partial class MainViewModel : IDisposable
 			this.SlideDirection = null;
 			// A single installed plugin overrides first run, safe mode and a missing saved plugin.
 			// First() cannot fail here because Count is exactly one.
-			this.OnLoadPluginRequested(this, new LoadPluginRequestedEventArgs(this.pluginManager.InstanceIds.First()));
+			this.OnLoadPluginRequested(this, new LoadPluginRequestedEventArgs(this.pluginManager.Plugins.First().Id));
 		}
-		else if (appSettings.InstanceId == Guid.Empty || appSettings.SafeMode || !this.pluginManager.Contains(appSettings.InstanceId))
+		else if (appSettings.StartupPlugin == Guid.Empty || appSettings.SafeMode || !this.pluginManager.Has(appSettings.StartupPlugin))
 		{
 			// Either this is the first time the application has been run, we are in safe mode,
 			// or the last used plugin is no longer available.
@@ -93,7 +95,7 @@ internal sealed partial class MainViewModel : IDisposable
 		{
 			// Regular startup; go straight to the last used plugin.
 			this.SlideDirection = null;
-			this.OnLoadPluginRequested(this, new LoadPluginRequestedEventArgs(appSettings.InstanceId));
+			this.OnLoadPluginRequested(this, new LoadPluginRequestedEventArgs(appSettings.StartupPlugin));
 		}
 
 		// Register for notifications
@@ -112,10 +114,32 @@ internal sealed partial class MainViewModel : IDisposable
 	private void AppSettings_UserSettingChanged(object sender, UserSettingChangedEventArgs e)
 	{
 		// Only the side panel position is mirrored here, and other setting changes are ignored.
-		if (e.PropertyName == nameof(IUserApplicationSettings.SidePanelPosition))
+		if (e.SettingName == nameof(IUserApplicationSettings.SidePanelPosition))
 		{
 			this.SidePanelPosition = (SidePanelPosition)this._appSettings.SidePanelPosition;
 		}
+	}
+
+	/// <summary>
+	/// Opens the requested plug-in: joins its callbacks to this host, shows its content and key bindings and remembers it.
+	/// </summary>
+	private void OnLoadPluginRequested(object sender, LoadPluginRequestedEventArgs e)
+	{
+		var plugin = this.pluginManager.Get(e.PluginId).GetPluginInstance();
+
+		plugin.RegisterVehicleInformationCallback(() => this.CurrentVehicle);
+		plugin.RegisterSidePanelRequestCallback(this.SetActiveSidePanel);
+		if (plugin is IQuarovelPluginPrintable printable)
+			printable.RegisterNotifyCanExecutePrintChanged(this.InvalidatePrintCommand);
+
+		this.ActivePlugin = plugin;
+		this.PrintCommand.NotifyCanExecuteChanged();
+		this.DisplayedContent = plugin.Content;
+		if (plugin is IQuarovelWpfPlugin wpfPlugin)
+			this.InputBindings = wpfPlugin.InputBindings;
+
+		AppSettings.SaveMostRecentlyUsedPlugin(this._appSettings, e.PluginId);
+		logger.Info("Plug-in opened: " + plugin.Descriptor.Name);
 	}
 
 	private void SetActiveSidePanel(ISidePanel sidePanel) => this.ActiveSidePanel = sidePanel;
@@ -158,14 +182,15 @@ internal sealed partial class MainViewModel : IDisposable
 		if (this.InputBindings is not null)
 			this.InputBindings.LinkParentBindings(this.keyBindings);
 
+		this.InputBindings = this.keyBindings;
 		this.SlideDirection = Direction.Right;
 
 		if (this.ActiveSidePanel is not null)
 		{
 			// The side panel steps back one page before it is dropped, so it does not keep a
 			// sub-page for its next display.
-			if (this.ActiveSidePanel.CanNavigateBack)
-				this.ActiveSidePanel.NavigateBack();
+			if (this.ActiveSidePanel.PopupVisible)
+				this.ActiveSidePanel.ClosePopup();
 
 			this.ActiveSidePanel = null;
 		}
@@ -201,9 +226,9 @@ internal sealed partial class MainViewModel : IDisposable
 	{
 		if (this.ActiveSidePanel is not null)
 		{
-			if (this.ActiveSidePanel.CanNavigateBack)
+			if (this.ActiveSidePanel.PopupVisible)
 			{
-				this.ActiveSidePanel.NavigateBack();
+				this.ActiveSidePanel.ClosePopup();
 			}
 		}
 	}
@@ -234,10 +259,17 @@ internal sealed partial class MainViewModel : IDisposable
 	{
 		if (this.ActivePlugin is Quarovel.Plugins.IQuarovelPluginPrintable pluginWithReport)
 		{
-			var document = (FlowDocument)pluginWithReport.GetPrintableContent();
+			var document = (FlowDocument)pluginWithReport.GetPrintDocument();
 			var printDialog = new PrintDialog(document) { OwnerWindow = System.Windows.Application.Current.MainWindow };
 			printDialog.Print();
 		}
+	}
+
+	[RelayCommand]
+	private void About()
+	{
+		var aboutDialog = new AboutDialog(this.ActivePlugin?.GetDeviceInformation()) { OwnerWindow = System.Windows.Application.Current.MainWindow };
+		aboutDialog.ShowDialog();
 	}
 
 	#endregion
@@ -256,6 +288,11 @@ internal sealed partial class MainViewModel : IDisposable
 	public bool DemoMode => this._appSettings.DemoMode;
 
 	public string VersionText => this.versionText;
+
+	/// <summary>
+	/// The resources of the window that shows this view model.
+	/// </summary>
+	public System.Windows.ResourceDictionary Resources { get; set; }
 
 	public Quarovel.Vehicle.VehicleInformation CurrentVehicle { get; private set; } = new InternalVehicle();
 
@@ -282,7 +319,7 @@ internal sealed partial class MainViewModel : IDisposable
 			var pluginWithReport = this.ActivePlugin as Quarovel.Plugins.IQuarovelPluginPrintable;
 			// The plugin must implement the printable interface and also report itself printable.
 			// IsPrintable above only checks the interface.
-			return pluginWithReport != null && pluginWithReport.IsPrintable;
+			return pluginWithReport != null && pluginWithReport.CanExecutePrint();
 		}
 	}
 
@@ -343,6 +380,8 @@ internal sealed partial class MainViewModel : IDisposable
 
 			if (this.inputBindings is not null)
 				this.inputBindings.LinkParentBindings(this.keyBindings);
+
+			this.OnPropertyChanged();
 		}
 	}
 
@@ -366,13 +405,13 @@ internal sealed partial class MainViewModel : IDisposable
 
 		// Each call steps back one page, and the panel is hidden only when there is no page left
 		// to go back to. Repeated Escape presses therefore unwind the pages before closing.
-		if (this.ActiveSidePanel.CanNavigateBack)
+		if (this.ActiveSidePanel.PopupVisible)
 		{
-			this.ActiveSidePanel.NavigateBack();
+			this.ActiveSidePanel.ClosePopup();
 			return;
 		}
 
-		this.ActiveSidePanel.HideSidePanel();
+		this.ActiveSidePanel.Close();
 		this.ActiveSidePanel = null;
 	}
 }

@@ -25,25 +25,40 @@ internal partial class PluginSelectionViewModel
         _settings = settings;
         mruId = AppSettings.GetMostRecentlyUsedPlugin(settings);
 
-        var plugins = pluginManager.GetInstalledPlugins();
+        var plugins = pluginManager.Plugins;
         foreach (var plugin in plugins)
         {
             var newPluginItem = new PluginItem
             {
-                Name = plugin.Name(),
-                Id = plugin.GetGuid(),
+                Name = plugin.Name,
+                Id = plugin.Id,
             };
 
             PluginList.Add(newPluginItem);
 
             // Each match makes the setter save the same id back to settings, because construction
             // goes through the change hook.
-            if(plugin.GetGuid() == mruId)
+            if(plugin.Id == mruId)
                 SelectedPlugin = newPluginItem;
         }
     }
 
     public ObservableCollection<PluginItem> PluginList { get; }
+
+    /// <summary>
+    /// Start-up switches: the interface reads them, the settings class stores them.
+    /// </summary>
+    public bool SafeMode
+    {
+        get => _settings.SafeMode;
+        set => ((UserApplicationSettings)_settings).SafeMode = value;
+    }
+
+    public bool DemoMode
+    {
+        get => _settings.DemoMode;
+        set => ((UserApplicationSettings)_settings).DemoMode = value;
+    }
 
 
     [ObservableProperty]

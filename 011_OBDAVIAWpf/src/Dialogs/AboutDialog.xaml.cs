@@ -1,7 +1,9 @@
 namespace OBDAVIA.Wpf.Dialogs {
-    using OBDAVIA.Wpf.Utilities;
+    using OBDAVIA.Wpf.Properties;
+    using Quarovel;
     using Quarovel.Wpf.Controls;
     using System.Diagnostics;
+    using System.Reflection;
     using System.Windows;
     using System.Windows.Controls;
 
@@ -15,8 +17,20 @@ namespace OBDAVIA.Wpf.Dialogs {
         /// <summary>
         /// Constructor.
         /// </summary>
-        internal AboutDialog() {
+        /// <param name="device">The device the active plug-in is connected to, or null.</param>
+        internal AboutDialog(ConnectedDevice device) {
             InitializeComponent();
+            FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+            this.ProductName.Text = OemResources.ApplicationName;
+            this.Version.Text = versionInfo.FileVersion;
+            this.Copyright.Text = versionInfo.LegalCopyright;
+            if (device is null) {
+                this.Model.Text = Properties.Resources.AboutNoDevice;
+            } else {
+                this.Model.Text = device.Model;
+                this.Serial.Text = device.Serial;
+                this.Driver.Text = device.Driver;
+            }
         }
 
         #endregion --- Constructors ---

@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Interop;
 
 namespace OBDAVIA.Wpf.Dialogs
 {
@@ -41,10 +42,41 @@ namespace OBDAVIA.Wpf.Dialogs
 			}
 		}
 
+		/// <summary>
+		/// Shows the dialog; it prints when the user confirms.
+		/// </summary>
+		public void Print() => ShowDialog();
+
+		/// <summary>
+		/// Shows the printer driver's preferences for the printer and keeps what the user chose in the settings.
+		/// </summary>
+		private void ShowPrinterPreferences(PrinterSettings printerSettings)
+		{
+			IntPtr hwnd = new WindowInteropHelper(this).Handle;
+			IntPtr hDevMode = printerSettings.GetHdevmode(printerSettings.DefaultPageSettings);
+			IntPtr pDevMode = GlobalLock(hDevMode);
+			int sizeNeeded = DocumentProperties(hwnd, IntPtr.Zero, printerSettings.PrinterName, IntPtr.Zero, ref pDevMode, 0);
+			IntPtr devModeData = Marshal.AllocHGlobal(sizeNeeded);
+
+			// DM_IN_BUFFER | DM_IN_PROMPT | DM_OUT_BUFFER: start from the current settings, prompt, return the result.
+			if (DocumentProperties(hwnd, IntPtr.Zero, printerSettings.PrinterName, devModeData, ref pDevMode, 14) == 1)
+			{
+				printerSettings.SetHdevmode(devModeData);
+				printerSettings.DefaultPageSettings.SetHdevmode(devModeData);
+			}
+
+			GlobalUnlock(hDevMode);
+			GlobalFree(hDevMode);
+			Marshal.FreeHGlobal(devModeData);
+		}
+
 		#region EventHandlers
 		private void PrintButton_Click(object sender, RoutedEventArgs e)
 		{
 			string? printerName = ((string)PrinterSelector.SelectedItem);
+			// Nothing to print to until a printer is chosen.
+			if (printerName is null)
+				return;
 			// A null server name makes PrintServer use the local print server.
 			string? printServerName = null;
 
@@ -103,7 +135,7 @@ namespace OBDAVIA.Wpf.Dialogs
 			if (PrinterSelector.MouseCaptureIndex < 0)
 				return;
 
-			string? printerName = PrinterSelector.SelectedItem.ToString();
+			string? printerName = PrinterSelector.SelectedItem?.ToString();
 
 			if (printerName != null)
 			{

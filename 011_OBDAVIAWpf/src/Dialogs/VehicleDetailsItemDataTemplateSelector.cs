@@ -12,7 +12,7 @@ namespace OBDAVIA.Wpf.Dialogs
             {
                 // A known generation gets the full template, unless it is the base vehicle
                 // generation.
-                return vehicle.Generation != null && vehicle.Generation.Name != Labor.VehicleGenerationNames.BaseVehicle ?
+                return vehicle.Generation != null && vehicle.Generation != Labor.VehicleGenerationNames.BaseVehicle ?
                     (DataTemplate)e.FindResource("VehicleInfoTemplate") :
                     (DataTemplate)e.FindResource("VehicleInfoTemplate_NoGeneration");
             }

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 
 using Quarovel;
-using Quarovel.IO;
 using Quarovel.Vehicle;
 using Quarovel.Wpf;
 using Quarovel.Wpf.Controls;
@@ -14,6 +13,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -26,7 +26,7 @@ internal partial class VehicleDialog : VelbebexWindow {
         public ConfigurationItem(ConfigurationKind in_Kind) {
             Kind = in_Kind;
         }
-        public string DisplayName { get { return Kind.ToStringEx(); } }
+        public string DisplayName { get { return Kind.GetLocalizedString(); } }
         public ConfigurationKind Kind { get; }
     }
     /// <summary>
@@ -81,7 +81,7 @@ internal partial class VehicleDialog : VelbebexWindow {
     }
     public static IList<VehicleInformation> Recent { get; private set; } = new List<VehicleInformation>();
     public ObservableCollection<ConfigurationItem> Configurations { get { return configurations; } }
-    public ConfigurationItem? SelectedConfiguration { get { return VehicleInfo.Kind is { } kind ? Configurations.FirstOrDefault(h => h.Kind == kind) : null; } }
+    public ConfigurationItem? SelectedConfiguration { get { return VehicleInfo.Configuration is { } kind ? Configurations.FirstOrDefault(h => h.Kind == kind) : null; } }
     public string SelectedCylinder {
         get { return VehicleInfo.Cylinders?.ToString() ?? string.Empty; }
         // Only the strings in CylinderCounts reach this setter, so Parse always gets a short
@@ -165,7 +165,7 @@ internal partial class VehicleDialog : VelbebexWindow {
                 TransmissionKind kind = (TransmissionKind)button.Tag;
                 button.IsChecked = kind == VehicleInfo.Transmission;
             }
-            var config = VehicleInfo.Kind;
+            var config = VehicleInfo.Configuration;
             if (configurations.SingleOrDefault(h => h.Kind == config) is { } item) {
                 VehicleConfig.SelectedItem = item;
             } else {
@@ -181,6 +181,37 @@ internal partial class VehicleDialog : VelbebexWindow {
             return;
         }
         Close();
+    }
+    [WPFCommunityToolkit.RelayCommand]
+    private void Confirm() {
+        // The configuration list is bound one way, so its choice is read here.
+        VehicleInfo.Configuration = (VehicleConfig.SelectedItem as ConfigurationItem)?.Kind;
+        UpdateInfo();
+        // The caller's vehicle takes the edited values only now.
+        info.CopyFrom(VehicleInfo);
+        Close();
+    }
+    /// <summary>
+    /// Removes the selected recent vehicle from the list and the file.
+    /// </summary>
+    private void Button_Click(object sender, RoutedEventArgs e) {
+        if (RecentVehicleList.SelectedItem is VehicleInformation vehicle) {
+            Recent.Remove(vehicle);
+            RecentVehicleList.Items.Refresh();
+            SaveRecent();
+        }
+    }
+    /// <summary>
+    /// Opens the keypad beside the spin box, editing its value.
+    /// </summary>
+    private void SpinBox_GotFocus(object sender, RoutedEventArgs e) {
+        if (sender is SpinBox spinBox && !TenKeyPopup.IsOpen) {
+            TenKey tenKey = new() { Format = spinBox.Format, Right = spinBox.Right, Left = spinBox.Left };
+            tenKey.SetBinding(TenKey.ValueProperty, new Binding(nameof(SpinBox.Value)) { Source = spinBox, Mode = BindingMode.TwoWay });
+            TenKeyPopup.PlacementTarget = spinBox;
+            TenKeyPopup.Child = tenKey;
+            TenKeyPopup.IsOpen = true;
+        }
     }
     private void TenKeyPopup_Closed(object sender, EventArgs e) {
         // Clearing the target lets the popup be placed next to whichever box opens it next.
@@ -211,6 +242,9 @@ internal partial class VehicleDialog : VelbebexWindow {
             }
             Recent = Recent.Prepend(VehicleInfo).ToList();
         }
+        SaveRecent();
+    }
+    private static void SaveRecent() {
         XmlSerializer serializer = new(typeof(VehicleInformation[]));
         using TextWriter file = File.CreateText(config);
         // The file is rewritten in full from the current list each time, as an array of the same

@@ -8,12 +8,40 @@ namespace OBDAVIA.Wpf.Dialogs {
     /// </summary>
     public sealed partial class VelbebexMessageBox : VelbebexWindow {
         private readonly MessageBoxButton availableButtons;
+        private readonly MessageBoxResult defaultResult;
         /// <summary>
         /// Starts as the default MessageBoxResult value, None. The click handlers below are the
         /// only writers shown here, so closing the window without clicking a button leaves Result
         /// as None.
         /// </summary>
         private MessageBoxResult result;
+
+        #region --- Constructors ---
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        private VelbebexMessageBox(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) {
+            this.InitializeComponent();
+            this.OwnerWindow = owner;
+            this.Title = caption;
+            this.DisplayText.Text = messageBoxText;
+            this.availableButtons = button;
+            this.defaultResult = defaultResult;
+            System.Drawing.Icon image = icon switch {
+                MessageBoxImage.Error => System.Drawing.SystemIcons.Error,
+                MessageBoxImage.Question => System.Drawing.SystemIcons.Question,
+                MessageBoxImage.Warning => System.Drawing.SystemIcons.Warning,
+                MessageBoxImage.Information => System.Drawing.SystemIcons.Information,
+                _ => null,
+            };
+            if (image is not null) {
+                this.ImageContainer.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
+                    image.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            }
+        }
+
+        #endregion --- Constructors ---
 
         #region --- Properties ---
 
@@ -68,9 +96,9 @@ namespace OBDAVIA.Wpf.Dialogs {
         /// <param name="sender">The OKYes button.</param>
         /// <param name="e">The routed event args.</param>
         private void OKYesButton_Click(object sender, RoutedEventArgs e) {
-            // The same handler serves the OKYes button for every button set, and it always records
-            // Yes.
-            this.Result = MessageBoxResult.Yes;
+            // The same handler serves the OKYes button for every button set: it records OK for the
+            // OK sets and Yes for the Yes sets.
+            this.Result = this.availableButtons is MessageBoxButton.OK or MessageBoxButton.OKCancel ? MessageBoxResult.OK : MessageBoxResult.Yes;
             this.DialogResult = false;
         }
 
@@ -89,6 +117,21 @@ namespace OBDAVIA.Wpf.Dialogs {
         #endregion --- Event Handlers ---
 
         #region --- Methods ---
+
+        /// <summary>
+        /// Shows the buttons of the button set and makes the button of the default result the default button.
+        /// </summary>
+        private void SetButtons() {
+            bool yesNo = this.availableButtons is MessageBoxButton.YesNo or MessageBoxButton.YesNoCancel;
+            this.OKYesText.Text = yesNo ? Properties.Resources.Yes : Properties.Resources.OK;
+            this.No.Visibility = yesNo ? Visibility.Visible : Visibility.Collapsed;
+            this.Cancel.Visibility = this.availableButtons is MessageBoxButton.OKCancel or MessageBoxButton.YesNoCancel ? Visibility.Visible : Visibility.Collapsed;
+            (this.defaultResult switch {
+                MessageBoxResult.No => this.No,
+                MessageBoxResult.Cancel => this.Cancel,
+                _ => this.OKYes,
+            }).IsDefault = true;
+        }
 
         #region Show Overloads
 

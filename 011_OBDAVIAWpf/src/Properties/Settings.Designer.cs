@@ -112,5 +112,17 @@ namespace OBDAVIA.Wpf.Properties {
                 this["SidePanelPosition"] = value;
             }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool SafeMode {
+            get {
+                return ((bool)(this["SafeMode"]));
+            }
+            set {
+                this["SafeMode"] = value;
+            }
+        }
     }
 }

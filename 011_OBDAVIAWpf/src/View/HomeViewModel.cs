@@ -32,6 +32,13 @@ namespace OBDAVIA.Wpf.View {
     public ObservableCollection<PluginButtonItem> PluginButtonItems {
       get => pluginButtonItems;
     }
+    public HomeView(IPluginManager<IQuarovelWpfPluginDescriptor> plugins) {
+      this.plugins = plugins;
+      this.resources = Application.Current.Resources;
+      this.InitializeComponent();
+      ((System.Collections.Specialized.INotifyCollectionChanged)plugins.Plugins).CollectionChanged += PluginButtonItems_CollectionChanged;
+      this.CreatePluginButtons();
+    }
     /// <summary>
     /// Appends one button per plug-in, cycling through numbered colour resources: with
     /// ButtonColor0..ButtonColor2 defined, the fourth plug-in gets index 0 again.
@@ -41,10 +48,10 @@ namespace OBDAVIA.Wpf.View {
       int colorIndex = 0;
       // Each lambda captures its own loop variable, so every button loads the plug-in it was built
       // for.
-      foreach (IQuarovelWpfPluginDescriptor plugin in this.plugins) {
+      foreach (IQuarovelWpfPluginDescriptor plugin in this.plugins.Plugins.OrderBy(plugin => plugin.DisplayPriority)) {
         pluginButtonItems.Add(new PluginButtonItem {
           Id = plugin.Id,
-          Caption = plugin.Caption,
+          Caption = plugin.Name,
           DisplayPriority = plugin.DisplayPriority,
           Command = new RelayCommand(() => this.LoadPluginRequested?.Invoke(this, new LoadPluginRequestedEventArgs(plugin.Id))),
           BaseColor = (Color)resources[$"ButtonColor{colorIndex}"],

@@ -9,15 +9,18 @@ using System.Windows.Input;
 namespace OBDAVIA.Wpf.View {
   internal partial class PluginHostView : Window {
     #region Constructor
-    public PluginHostView(PluginHostViewModel viewModel) {
+    public PluginHostView(MainViewModel viewModel) {
       this.InitializeComponent();
 
       // Initial settings
       viewModel.Resources = this.Resources;
       this.DataContext = viewModel;
+      // The window applies the view model's key bindings: the plug-in's with the host's, or the host's alone.
+      this.InputBindings.AddRange(viewModel.InputBindings);
+      viewModel.PropertyChanged += this.ViewModel_PropertyChanged;
       // Safe-mode start-up keeps the window's default size and position instead of filling the
       // work area.
-      if (!(bool)Application.Current.Resources["SafeModeStartUp"]) {
+      if (!(bool)Application.Current.Properties["SafeModeStartUp"]) {
         // Work area excludes the taskbar, so the window covers the screen without hiding it.
         Rect workAreaRectangle = SystemParameters.WorkArea;
         this.Top = workAreaRectangle.Y;
@@ -46,7 +49,7 @@ namespace OBDAVIA.Wpf.View {
         return true;
       }
       // The default button is No, so pressing Enter keeps the window open.
-      MessageBoxResult result = MessageBox.Show(this,
+      MessageBoxResult result = VelbebexMessageBox.Show(this,
         StringResources.GetString(OBDAVIA.Strings.EXIT_WARNING), StringResources.GetString(OBDAVIA.Strings.EXIT_WARNING_TITLE),
         MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No);
       if (result == MessageBoxResult.No) {
@@ -62,33 +65,42 @@ namespace OBDAVIA.Wpf.View {
     #region Menu
     private void SidePanelControl_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) {
       // Acts only when the side panel reports it is not open.
-      if (this.SidePanelControl.Content is ISidePanel sidePanel && !sidePanel.IsOpen) {
+      if (this.SidePanelControl.Content is ISidePanel sidePanel && !sidePanel.PopupVisible) {
         Point point = e.GetPosition(this);
         Point clickLocation = point;
 
         // A negative Y means the click landed above the window content.
         if (clickLocation.Y < 0) {
-          UndoAction((PluginHostViewModel)this.DataContext);
+          UndoAction((MainViewModel)this.DataContext);
         } else if (this.SidePanelControl.HorizontalAlignment == HorizontalAlignment.Left) {
           // Width plus both margins gives the panel's horizontal extent from the left edge; clicks
           // beyond it count as outside.
           if (clickLocation.X > this.SidePanelControl.Width + this.SidePanelControl.Margin.Left + this.SidePanelControl.Margin.Right) {
-            UndoAction((PluginHostViewModel)this.DataContext);
+            UndoAction((MainViewModel)this.DataContext);
           }
         } else if (this.SidePanelControl.HorizontalAlignment == HorizontalAlignment.Right) {
           // Mirror of the left case, measured from the right edge of the window.
           if (clickLocation.X < this.Width - (this.SidePanelControl.Width + this.SidePanelControl.Margin.Left + this.SidePanelControl.Margin.Right)) {
-            UndoAction((PluginHostViewModel)this.DataContext);
+            UndoAction((MainViewModel)this.DataContext);
           }
         }
       }
     }
     private void VehicleContentControl_PreviewMouseDown(object sender, System.Windows.RoutedEventArgs e) {
-      VehicleDialog dialog = new(((PluginHostViewModel)this.DataContext).Vehicle);
+      VehicleDialog dialog = new(((MainViewModel)this.DataContext).CurrentVehicle);
       dialog.Owner = this;
       dialog.ShowDialog();
+      // The vehicle is edited in place, so its display is rebuilt to show the new values.
+      this.VehicleContentControl.Content = null;
+      this.VehicleContentControl.SetBinding(ContentControl.ContentProperty, nameof(MainViewModel.CurrentVehicle));
       // Returns focus to the window so the clicked element does not keep it.
       FocusManager.SetFocusedElement(FocusManager.GetFocusScope((DependencyObject)sender), this);
+    }
+    private void ViewModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e) {
+      if (e.PropertyName == nameof(MainViewModel.InputBindings)) {
+        this.InputBindings.Clear();
+        this.InputBindings.AddRange(((MainViewModel)sender!).InputBindings);
+      }
     }
     private void MenuLink_Click(object sender, System.Windows.RoutedEventArgs e) {
       FocusManager.SetFocusedElement(FocusManager.GetFocusScope((DependencyObject)sender), this);
@@ -97,9 +109,9 @@ namespace OBDAVIA.Wpf.View {
     #endregion
     #region NavigationRequestedHandler
     private void NavigationRequestedHandler(object? sender, NavigationRequestedEventArgs e) {
-      // Only requests raised by this window switch the main content.
+      // Only requests raised by this window switch the page of the side panel.
       if ((sender as PluginHostView) != null) { // If this is the sender
-        this.MainContentControl.Show(e.DestinationType);
+        this.SidePanelControl.Show(e.DestinationType);
       }
     }
     #endregion
@@ -120,8 +132,8 @@ namespace OBDAVIA.Wpf.View {
     /// <summary>
     /// Checks CanExecute first so a disabled menu command is never run.
     /// </summary>
-    private static void UndoAction(PluginHostViewModel viewModel) {
-      if (viewModel.MenuCommand.CanExecute(null)) { viewModel.MenuCommand.Execute(null); }
+    private static void UndoAction(MainViewModel viewModel) {
+      if (viewModel.EscapeCommand.CanExecute(null)) { viewModel.EscapeCommand.Execute(null); }
     }
     #endregion
   }

@@ -5,7 +5,16 @@ using System.Windows.Controls;
 
 namespace OBDAVIA.Wpf.View {
   internal partial class SettingsView : Border, ISidePanel {
-    public string Caption => Strings.SETTINGS;
+    public string Caption => StringResources.GetString(Strings.SETTINGS);
+
+    public SettingsView(LanguageSettingsView languageSettings, PreferencesView preferences, StartupSettingsView startupSettings) {
+      this.InitializeComponent();
+      this.tabControl.Items.Add(languageSettings);
+      this.tabControl.Items.Add(preferences);
+      this.tabControl.Items.Add(startupSettings);
+    }
+
+    public void DisplaySettingsPage(Type pageType) => this.SelectTab(pageType);
 
     /// <summary>
     /// Selects tabs that are instances of the given TabItem type; a null or non-TabItem type

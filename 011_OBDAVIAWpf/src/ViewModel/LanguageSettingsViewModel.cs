@@ -24,7 +24,7 @@ public partial class LanguageSettingsViewModel
 		_appSettings = appSettings;
 		// Assigning the backing field skips OnSelectedCultureChanged, so opening the tab shows the
 		// saved culture without writing it back.
-		_selectedCulture = _appSettings.Culture;
+		_selectedCulture = _appSettings.ApplicationCulture;
     }
 
 	/// <summary>
@@ -45,6 +45,6 @@ public partial class LanguageSettingsViewModel
 	{
 		// Runs only when the value actually differs, so reselecting the current culture does not
 		// save again.
-		_appSettings.Culture = value;
+		_appSettings.ApplicationCulture = value;
 	}
 }

@@ -41,11 +41,11 @@ namespace OBDAVIA.Wpf.ViewModel
             this.settings = settings;
             // Fields are set directly rather than through the generated properties, so loading the
             // stored values raises no change notifications and writes nothing back to settings.
-            isMetric = settings.MeasurementUnits == MeasurementUnitsOption.Metric;
-            isSystem = settings.MeasurementUnits == MeasurementUnitsOption.System;
-            isImperial = settings.MeasurementUnits == MeasurementUnitsOption.Imperial;
-            isLight = settings.AppTheme == ApplicationTheme.Light;
-            isDark = settings.AppTheme == ApplicationTheme.Dark;
+            isMetric = settings.MeasurementUnitsSelection == MeasurementUnitsOption.Metric;
+            isSystem = settings.MeasurementUnitsSelection == MeasurementUnitsOption.System;
+            isImperial = settings.MeasurementUnitsSelection == MeasurementUnitsOption.Imperial;
+            isLight = settings.Theme == ApplicationTheme.Light;
+            isDark = settings.Theme == ApplicationTheme.Dark;
             isSidePanelLeft = settings.SidePanelPosition == SidePanelPosition.Left;
             isSidePanelRight = settings.SidePanelPosition == SidePanelPosition.Right;
         }
@@ -58,7 +58,7 @@ namespace OBDAVIA.Wpf.ViewModel
         {
             if (value)
             {
-                settings.MeasurementUnits = MeasurementUnitsOption.Metric;
+                settings.MeasurementUnitsSelection = MeasurementUnitsOption.Metric;
             }
         }
 
@@ -66,7 +66,7 @@ namespace OBDAVIA.Wpf.ViewModel
         {
             if (value)
             {
-                settings.MeasurementUnits = MeasurementUnitsOption.System;
+                settings.MeasurementUnitsSelection = MeasurementUnitsOption.System;
             }
         }
 
@@ -74,7 +74,7 @@ namespace OBDAVIA.Wpf.ViewModel
         {
             if (value)
             {
-                settings.MeasurementUnits = MeasurementUnitsOption.Imperial;
+                settings.MeasurementUnitsSelection = MeasurementUnitsOption.Imperial;
             }
         }
 
@@ -82,7 +82,7 @@ namespace OBDAVIA.Wpf.ViewModel
         {
             if (value)
             {
-                settings.AppTheme = ApplicationTheme.Light;
+                settings.Theme = ApplicationTheme.Light;
             }
         }
 
@@ -90,7 +90,7 @@ namespace OBDAVIA.Wpf.ViewModel
         {
             if (value)
             {
-                settings.AppTheme = ApplicationTheme.Dark;
+                settings.Theme = ApplicationTheme.Dark;
             }
         }
 
