@@ -197,15 +197,15 @@ namespace Velbebex.Development
 
             public void FetchOeState()
             {
-                // Reads only this pin's bit from the cache. A set bit means Output and a clear bit
-                // means Input.
-                Direction = ((Io.RegisterCache[OeRegister] & (1 << BitPosition)) != 0) ? PinDirection.Output : PinDirection.Input;
+                // Reads only this pin's bit from the cache into the cached direction, without writing
+                // it back. A set bit means Output and a clear bit means Input.
+                CachedDirection = ((Io.RegisterCache[OeRegister] & (1 << BitPosition)) != 0) ? PinDirection.Output : PinDirection.Input;
             }
 
             public void FetchIoState()
             {
                 // A set IO bit means High and a clear bit means Low.
-                State = ((Io.RegisterCache[IoRegister] & (1 << BitPosition)) != 0) ? PinState.High : PinState.Low;
+                CachedState = ((Io.RegisterCache[IoRegister] & (1 << BitPosition)) != 0) ? PinState.High : PinState.Low;
             }
 
             #endregion
@@ -322,23 +322,23 @@ namespace Velbebex.Development
 
         public override void Initialize()
         {
-            var device = GetDevice();
+            var device = Firmware;
 
             // Every OE and IO register is cleared with a full 0xFF mask, making all pins inputs
             // with an output latch of 0. As executed commands, these writes can also update the
             // cache through OnIoCommandTransaction.
-            device.Execute
+            device.IssueIoCommands
             (
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.OEA, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.OEB, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.OEC, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.OED, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.OEE, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.IOA, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.IOB, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.IOC, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.IOD, 0x00, 0xFF),
-                IoCommandFactory.CreateRegisterWriteCommand(FX2LP_REGISTERS.IOE, 0x00, 0xFF)
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.OEA, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.OEB, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.OEC, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.OED, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.OEE, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.IOA, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.IOB, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.IOC, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.IOD, 0x00, 0xFF),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.IOE, 0x00, 0xFF)
             );
         }
 
@@ -377,6 +377,14 @@ namespace Velbebex.Development
         public IPin PE0 { get { return PortPins[PinNames.PE0]; } }
         public IPin PE1 { get { return PortPins[PinNames.PE1]; } }
 
+        /// <summary>
+        /// The SPI chip-select lines, on PD0..PD3.
+        /// </summary>
+        public IPin CL_0 { get { return PortPins[PinNames.PD0]; } }
+        public IPin CL_1 { get { return PortPins[PinNames.PD1]; } }
+        public IPin CL_2 { get { return PortPins[PinNames.PD2]; } }
+        public IPin CL_3 { get { return PortPins[PinNames.PD3]; } }
+
         #endregion
 
         private void CreatePort(PinNames pin)
@@ -384,7 +392,7 @@ namespace Velbebex.Development
             PortPins.Add(pin, new PortPin(this, pin));
             // Adding twice with the same name throws ArgumentException from Dictionary.Add, so
             // each pin must be created only once.
-            NotifyPinUpdated(PortPins[pin]);
+            OnPinAdded(PortPins[pin]);
         }
 
 
@@ -393,21 +401,21 @@ namespace Velbebex.Development
         /// </summary>
         private void CommitRegister(FX2LP_REGISTERS register, byte value, byte mask)
         {
-            var device = GetDevice();
+            var device = Firmware;
 
-            device.Execute
+            device.IssueIoCommands
             (
-                IoCommandFactory.CreateRegisterWriteCommand(register, value, mask)
+                new IO_COMMAND_WRITE_REGISTER(register, value, mask)
             );
         }
 
         private byte FetchRegister(FX2LP_REGISTERS register)
         {
-            var device = GetDevice();
+            var device = Firmware;
 
-            var commands = device.Execute
+            var commands = device.IssueIoCommands
             (
-                IoCommandFactory.CreateRegisterReadCommand(register)
+                new IO_COMMAND_READ_REGISTER(register)
             );
 
             // The first byte of the result is taken as the register value.
@@ -589,7 +597,7 @@ namespace Velbebex.Development
                 switch (transaction.Command)
                 {
                     case IO_COMMAND_WRITE_REGISTER write:
-                        UpdateCachedRegister((FX2LP_REGISTERS)write.Register, write.Value, write.Mask);
+                        UpdateCachedRegister((FX2LP_REGISTERS)write.Register, write.RegisterData, write.RegisterDataMask);
                         // Keeps only the Mask bits of the write, e.g. cache 0x0F, Value 0xFF, Mask
                         // 0x10 gives 0x1F. The pins under the changed bits then fetch their new
                         // direction or state from the cache.

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO.Pin;
-using XO.Requirements;
-using XO.Debugging;
 
 namespace Velbebex.Development
 {
@@ -686,9 +685,9 @@ namespace Velbebex.Development
                     case IO_COMMAND_FX3_CONFIG_GPIO gpio_parameters:
 
                         OnGpioConfigured(
-                            (PinNames)gpio_parameters.ID,
-                            gpio_parameters.Drive,
-                            gpio_parameters.Impedance,
+                            (PinNames)gpio_parameters.GPIO_No,
+                            gpio_parameters.ImpHiState,
+                            gpio_parameters.ImpLoState,
                             gpio_parameters.Direction
                         );
 
@@ -696,14 +695,14 @@ namespace Velbebex.Development
 
                     case IO_COMMAND_FX3_WRITE_GPIO write_command:
                         OnGpioStateWritten(
-                            (PinNames)write_command.ID,
+                            (PinNames)write_command.GPIO_No,
                             write_command.State
                         );
                         break;
 
                     case IO_COMMAND_FX3_READ_GPIO read_command:
                         OnGpioStateRead(
-                            (PinNames)read_command.ID,
+                            (PinNames)read_command.GPIO_No,
                             (PinState)transaction.Response[0]
                         );
                         break;
@@ -711,7 +710,7 @@ namespace Velbebex.Development
             }
             catch (Exception ex)
             {
-                Trace.Error("OnIoCommandTransaction error. ({0}, {1}, {2}", Tag, ex.TargetSite, ex.Message);
+                Trace.TraceError("OnIoCommandTransaction error. ({0}, {1}, {2}", GetType().Name, ex.TargetSite, ex.Message);
             }
         }
 
@@ -732,14 +731,14 @@ namespace Velbebex.Development
         {
             if (state == false)
             {
-                IO_COMMAND_FX3_TOGGLE_GPIO toggle_gpio = new IO_COMMAND_FX3_TOGGLE_GPIO((byte)pinName);
+                IO_COMMAND_FX3_UNUSE_GPIO toggle_gpio = new IO_COMMAND_FX3_UNUSE_GPIO((byte)pinName);
 
-                Device.ExecuteCommands(toggle_gpio);
+                Firmware.IssueIoCommands(toggle_gpio);
             }
             else
             {
-                IO_COMMAND_FX3_TOGGLE_GPIO_HIGH high = new IO_COMMAND_FX3_TOGGLE_GPIO_HIGH((byte)pinName);
-                Device.ExecuteCommands(high);
+                IO_COMMAND_FX3_USE_GPIO high = new IO_COMMAND_FX3_USE_GPIO((byte)pinName);
+                Firmware.IssueIoCommands(high);
             }
         }
 
@@ -758,14 +757,14 @@ namespace Velbebex.Development
 
             IO_COMMAND_FX3_CONFIG_GPIO config_gpio = new IO_COMMAND_FX3_CONFIG_GPIO((byte)pinName, direction, state, pinDrive, pinImpedance, pinPull);
 
-            Device.ExecuteCommands(config_gpio);
+            Firmware.IssueIoCommands(config_gpio);
         }
 
         void OnGpioWriteTransaction(PinNames pinName, PinState state)
         {
             IO_COMMAND_FX3_WRITE_GPIO command_fx3_write_gpio = new IO_COMMAND_FX3_WRITE_GPIO((byte)pinName, state);
 
-            Device.ExecuteCommands(command_fx3_write_gpio);
+            Firmware.IssueIoCommands(command_fx3_write_gpio);
         }
 
         PinState OnGpioReadTransaction(PinNames ioPin)
@@ -773,7 +772,7 @@ namespace Velbebex.Development
             IO_COMMAND_FX3_READ_GPIO command_fx3_Read_gpio = new IO_COMMAND_FX3_READ_GPIO((byte)ioPin);
 
             // The pin level is the first byte of the command's response.
-            return (PinState)Device.ExecuteCommands(command_fx3_Read_gpio)[0];
+            return (PinState)Firmware.IssueIoCommands(command_fx3_Read_gpio)[0];
         }
 
         /// <summary>
@@ -960,7 +959,7 @@ namespace Velbebex.Development
             /// </summary>
             public void RequestDirection(PinDirection direction)
             {
-                base.Direction = direction;
+                CachedDirection = direction;
             }
 
             /// <summary>
@@ -968,12 +967,12 @@ namespace Velbebex.Development
             /// </summary>
             public void RequestState(PinState state)
             {
-                base.State = state;
+                CachedState = state;
             }
 
             protected override void OnDirectionChanged()
             {
-                Trace.SetContext("{0} PinDirection changed to {1}", Tag, Direction);
+                Trace.TraceInformation("{0} PinDirection changed to {1}", this, Direction);
 
                 base.OnDirectionChanged();
             }

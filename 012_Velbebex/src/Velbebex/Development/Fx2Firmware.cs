@@ -272,7 +272,18 @@ public enum FX2LP_EXTENDED_REGISTERS : ushort
     /// <summary>
     /// Lies below the 0xE600 block.
     /// </summary>
-    GPCR2 = 0xE50D
+    GPCR2 = 0xE50D,
+    /// <summary>
+    /// The firmware's copy of the I2C control register, and the six bytes of the board ID the
+    /// firmware keeps below GPCR2.
+    /// </summary>
+    I2CCS_I2CS = I2CS,
+    ID1_EEPROM_0 = 0xE507,
+    ID2_EEPROM_0 = 0xE508,
+    ID3_EEPROM_0 = 0xE509,
+    ID4_EEPROM_0 = 0xE50A,
+    ID5_EEPROM_0 = 0xE50B,
+    ID6_EEPROM_0 = 0xE50C
 }
 
 /// <summary>
@@ -293,7 +304,17 @@ public enum FX2LP_REGISTERS : byte
     /// <summary>
     /// Same name as the extended IFCONFIG at 0xE601; the enum type tells which is meant.
     /// </summary>
-    IFCONFIG = 0xF0
+    IFCONFIG = 0xF0,
+    /// <summary>
+    /// Registers of the board firmware rather than of the chip: the firmware ID, the LED port
+    /// (bit 1 red, bit 2 green) and the relay/ADC control registers.
+    /// </summary>
+    REG_FIRMWARE_ID = 0x00,
+    GPIOA = 0x0A,
+    REG_0B = 0x0B,
+    GPCR = 0x0C,
+    REG_33 = 0x33,
+    REG_35 = 0x35
 }
 
 /// <summary>
@@ -304,5 +325,11 @@ public enum IO_COMMAND_FIFO_FLAGS : byte
 {
     NonBlocking = 0x00,
     Blocking = 0x01,
-    ReturnStatus = 0x02
+    ReturnStatus = 0x02,
+    // Other names: a start without waiting, a start that waits (and reports) the end.
+    FIFO_START = NonBlocking,
+    IO_COMMAND_FIFO_FLAG_ST = NonBlocking,
+    IO_COMMAND_FIFO_FLAGS_ACTIVATE_FIFO_AFTER_FILL = NonBlocking,
+    FIFO_BLOCKING = Blocking,
+    IO_COMMAND_FIFO_FLAG_EV = Blocking
 }

@@ -13,7 +13,13 @@ namespace Velbebex.Development
         {
             Idle,
             Write,
-            Read
+            Read,
+            // Other names of the same operations.
+            NORMAL = Idle,
+            None = Idle,
+            WRITE = Write,
+            WriteInProgress = Write,
+            ReadInProgress = Read
         }
 
         public enum SpiSlaves
@@ -69,11 +75,11 @@ namespace Velbebex.Development
             {
                 if (!initialized)
                     ConfigurePins();
-                _ = firmwareDevice.Transaction(
+                Array.Copy(firmwareDevice.IssueIoCommands(
                     new[]
                     {
                         new IO_COMMAND_READ_WRITE_SPI(data)
-                    },
+                    }),
                     data,
                     data.Length
                 );
@@ -84,7 +90,7 @@ namespace Velbebex.Development
             {
                 // Each call starts from a fresh collection, so commands from earlier batches are
                 // never resent.
-                IO_COMMAND_COLLECTION transaction, emptyTransaction = GenericFirmwareDevice.Commands();
+                IO_COMMAND_COLLECTION transaction, emptyTransaction = new IO_COMMAND_COLLECTION();
 
                 if (!initialized)
                     ConfigurePins();
@@ -94,7 +100,7 @@ namespace Velbebex.Development
                 for (int i = 0; i < data.Length; i++)
                     transaction.Add(new IO_COMMAND_READ_WRITE_SPI(data[i]));
 
-                byte[] resultBytes = firmwareDevice.Transaction(transaction);
+                byte[] resultBytes = firmwareDevice.IssueIoCommands(transaction);
                 int byteCount = 0;
 
                 // Results come back packed in command order; the offset advances by each command's

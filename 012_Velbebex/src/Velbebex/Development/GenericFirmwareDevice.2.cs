@@ -3,18 +3,11 @@ using System.Threading;
 using System.Reflection;
 using System.IO;
 using Usb = Velbebex.IO.Usb;
-using UsbControl = Velbebex.IO.Usb.Control;
-using UsbEp0 = Velbebex.IO.Usb.Endpoint0;
 using System.Diagnostics;
-using static Velbebex.IO.Usb.Command.DefinedCommands;
 using Velbebex.IO;
-using Velbebex.IO.Usb.Command.PortDefinitions;
-using Velbebex.IO.Usb.Command.GpioDefinitions;
 using System.IO.I2C;
-using Velbebex.IO.Usb.Command.V2.I2C;
-using Velbebex.IO.Usb.Command.GpioDefinitions.V2;
-using Velbebex.IO.Usb.Command.V2.IO;
 using DRALAVEX.DeviceModel;
+using DeviceStates = Velbebex.IO.DeviceStates;
 
 namespace Velbebex.Development
 {
@@ -31,16 +24,16 @@ namespace Velbebex.Development
 
          // The first test alone decides this: a state of Unknown is never Ready, so only Unknown
          // throws and every other state carries on.
-         if (_device.GetDeviceState() == DeviceStates.Unknown && _device.GetDeviceState() != DeviceStates.Ready)
+         if (_device.DeviceState == DeviceStates.Unknown && _device.DeviceState != DeviceStates.Ready)
          {
             throw new DeviceDisconnectedException();
          }
 
          // With blocking reads set, firmware is always downloaded again, even when the device
          // reports it as already loaded.
-         if (_useBlockingReads || !this.IsFirmwareLoaded())
+         if (_useBlockingReads || !this.ValidateFirmware())
          {
-            this.SetFirmwareStatus(FirmwareStatus.NotFound);
+            this.FirmwareStatus = FirmwareStatus.NotFound;
             this.DownloadFirmware();
          }
          else
@@ -55,18 +48,20 @@ namespace Velbebex.Development
                _device.FlushPipe(1);
             }
 
-            if (this.ChipIo == DeviceTypes.VelbebexRevFX3V1)
+            if (this.DeviceType == DeviceTypes.VelbebexRevFX3V1)
             {
                var command = new byte[12];
                command[0] = 0x0D;
-               this.Write(command);
+               this.WriteCommand(command);
             }
 
-            this.SetFirmwareStatus(FirmwareStatus.Good);
+            this.FirmwareStatus = FirmwareStatus.Good;
 
-            this.InitializeVersionInformation();
+            this.GetFirmwareVersion();
+            // As after a download, the running firmware is set up and the device information read.
+            this.InitializeDevice();
          }
-         this.InitializeNumberOfPorts();
+         this.OnOpened();
       }
 
       public void Close()
@@ -78,11 +73,11 @@ namespace Velbebex.Development
 
          try
          {
-            if (_device.GetDeviceState() == DeviceStates.Ready)
+            if (_device.DeviceState == DeviceStates.Ready)
             {
                try
                {
-                  this.ClosePorts();
+                  this.OnClosing();
                }
                finally
                {
@@ -92,13 +87,13 @@ namespace Velbebex.Development
          }
          finally
          {
-            this.ReleasePhysicalResources();
+            _device.Close();
          }
       }
 
       public DeviceStates GetDeviceState()
       {
-         return _device.GetDeviceState();
+         return _device.DeviceState;
       }
 
       public bool Ping()
@@ -107,7 +102,7 @@ namespace Velbebex.Development
          {
             Trace.WriteLine("GenericFirmwareDevice.Ping");
          }
-         if (_device.GetDeviceState() == DeviceStates.Ready)
+         if (_device.DeviceState == DeviceStates.Ready)
          {
             byte[] buf = new byte[this.COMMAND_PACKET_SIZE];
             buf[0] = 0x01;
@@ -116,14 +111,14 @@ namespace Velbebex.Development
             {
                uint util = 0;
 
-               Velbebex.IO.VelbebexStatus ret = this.Write(buf, 1);
+               Velbebex.IO.VelbebexStatus ret = this.WriteCommand(buf, 1);
                if (ret == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
                   throw new DeviceDisconnectedException();
                if (ret != Velbebex.IO.VelbebexStatus.SUCCESS)
                   throw new DeviceDriverException();
 
                util = 13;
-               ret = this.Read(buf, ref util);
+               ret = this.ReadCommand(buf, ref util);
                if (ret == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
                   throw new DeviceDisconnectedException();
                if (ret != Velbebex.IO.VelbebexStatus.SUCCESS)
@@ -151,7 +146,7 @@ namespace Velbebex.Development
 
       public int GetPipeMaxTransferSize(int pipeNumber)
       {
-         Velbebex.IO.DeviceTypes devType = this.ChipIo;
+         DeviceTypes devType = this.DeviceType;
          if (devType == DeviceTypes.VelbebexRev2U3V1 &&
             (pipeNumber == 0 || pipeNumber == 1))
          {
@@ -177,7 +172,7 @@ namespace Velbebex.Development
 
       public virtual void DownloadFirmware()
       {
-         ushort PID = (UInt16)_device.GetUSBPID();
+         ushort PID = (UInt16)_device.GetPID();
          const int femptyPID = 83;
          string femptyFirmwareResourceName = "Velbebex.Services.Driver.V5.emptyFirmware.hex";
          string mfirmwareResourceName = @"Velbebex.Services.Driver.V5.micro_firmware.hex";
@@ -202,7 +197,7 @@ namespace Velbebex.Development
          {
             Trace.WriteLine($"GenericFirmwareDevice.DownloadFirmware {firmwareData.Length} bytes");
          }
-         this.DownloadFirmwareData(firmwareData);
+         this.DownloadFirmware(DeviceType == DeviceTypes.FX3 ? Fx3ImageResourceName : GenericHexResourceName, new MemoryStream(firmwareData));
       }
 
       public void DownloadFirmware(string filename)
@@ -214,8 +209,11 @@ namespace Velbebex.Development
          lock (_deviceCommandPipeLock)
          {
             DateTime fwTimer = DateTime.Now;
-            _device.DownloadFirmware(filename).Wait();
-            this.SetFirmwareStatus(FirmwareStatus.Downloading);
+            _device.DownloadFirmware(filename);
+            // The device drops off the bus to run the new firmware; it is opened again before
+            // its pipes are waited for.
+            _device.ReOpen();
+            this.FirmwareStatus = FirmwareStatus.Downloading;
             TimeSpan fwElapsed = DateTime.Now - fwTimer;
 
             if (_traceEnabled) Trace.WriteLine("Firmware Download in " + fwElapsed.TotalSeconds + " seconds.");
@@ -229,10 +227,10 @@ namespace Velbebex.Development
                elapsed = DateTime.Now - fwTimer;
                if (elapsed.TotalSeconds > 10.0)
                {
-                  this.SetFirmwareStatus(FirmwareStatus.Timeout);
+                  this.FirmwareStatus = FirmwareStatus.Timeout;
                   throw new DeviceDriverException("The firmware download has timed out.", new Exception("Timeout occurred"));
                }
-               if (_device.GetDeviceState() == DeviceStates.Ready) // Don't do this in case of a download failure.
+               if (_device.DeviceState == DeviceStates.Ready) // Don't do this in case of a download failure.
                {
                   pipes = this.GetPipeCount();
                }
@@ -254,20 +252,20 @@ namespace Velbebex.Development
             this.PollFirmwareStatus();
             try
             {
-               _device.ReenumerateDevice();
+               _device.ReOpen();
             }
             catch { } // Ignore the error as it is probably due to the reenumeration and not an
                       // actual error.
 
-            this.WriteStatusMessage("Firmware Status: " + this.GetFirmwareStatusMessage(this.GetFirmwareStatus(), 4));
+            this.log("Firmware Status: " + this.FirmwareStatus);
 
             // The status is set to Good here whatever the poll reported; the poll result only
             // reaches the status message above it.
-            this.SetFirmwareStatus(FirmwareStatus.Good);
+            this.FirmwareStatus = FirmwareStatus.Good;
          }
 
-         this.InitializeVersionInformation();
-         this.InitializeCurrentConfiguration();
+         this.GetFirmwareVersion();
+         this.InitializeDevice();
       }
 
       public void DownloadFirmware(string filename, System.IO.Stream stream)
@@ -278,16 +276,19 @@ namespace Velbebex.Development
          }
          // VelbebexRevFX3V1 needs SendOldCypressDeviceCommand sent before the command pipe lock is
          // taken and the download begins.
-         if (this.ChipIo == DeviceTypes.VelbebexRevFX3V1)
+         if (this.DeviceType == DeviceTypes.VelbebexRevFX3V1)
          {
-            this.SendOldCypressDeviceCommand();
+            this.VelbebexResetFX3();
          }
 
          lock (_deviceCommandPipeLock)
          {
-            this.SetFirmwareStatus(FirmwareStatus.Downloading);
+            this.FirmwareStatus = FirmwareStatus.Downloading;
             DateTime fwTimer = DateTime.Now;
-            _device.DownloadFirmware(filename, stream).Wait();
+            _device.DownloadFirmware(filename, stream);
+            // The device drops off the bus to run the new firmware; it is opened again before
+            // its pipes are waited for.
+            _device.ReOpen();
             TimeSpan fwElapsed = DateTime.Now - fwTimer;
 
             if (_traceEnabled) Trace.WriteLine("Firmware Download in " + fwElapsed.TotalSeconds + " seconds.");
@@ -300,10 +301,10 @@ namespace Velbebex.Development
                TimeSpan elapsed = DateTime.Now - fwTimer;
                if (elapsed.TotalSeconds > 10.0)
                {
-                  this.SetFirmwareStatus(FirmwareStatus.Timeout);
+                  this.FirmwareStatus = FirmwareStatus.Timeout;
                   throw new DeviceDriverException("The firmware download has timed out.", new Exception("Timeout occurred"));
                }
-               if (_device.GetDeviceState() == DeviceStates.Ready) // Don't do this in case of a download failure.
+               if (_device.DeviceState == DeviceStates.Ready) // Don't do this in case of a download failure.
                {
                   pipes = ((Usb.VelbebexUsbDevice2)_device).GetPipeCount();
                }
@@ -322,27 +323,27 @@ namespace Velbebex.Development
 
             this.PollFirmwareStatus();
 
-            this.WriteStatusMessage("Firmware Status: " + this.GetFirmwareStatusMessage(this.GetFirmwareStatus(), 4));
+            this.log("Firmware Status: " + this.FirmwareStatus);
 
-            this.SetFirmwareStatus(FirmwareStatus.Good);
+            this.FirmwareStatus = FirmwareStatus.Good;
          }
 
          // Unlike the filename overload, this one checks that the firmware is actually running and
          // throws if it is not, even though the status was already set to Good.
-         if (this.IsFirmwareLoaded())
+         if (this.ValidateFirmware())
          {
-            this.InitializeVersionInformation();
+            this.GetFirmwareVersion();
          }
          else
          {
             throw new InvalidOperationException("The firmware is not running.");
          }
-         this.InitializeCurrentConfiguration();
+         this.InitializeDevice();
       }
 
       protected void VelbebexResetFX3()
       {
-         DeviceTypes devType = this.ChipIo;
+         DeviceTypes devType = this.DeviceType;
 
          if (devType != DeviceTypes.VelbebexRevFX3V1)
          {
@@ -361,7 +362,7 @@ namespace Velbebex.Development
          byte[] command = new byte[1];
          command[0] = 0x0C;
 
-         this.Write(command);
+         this.WriteCommand(command);
          DateTime sendCmdTime = DateTime.Now;
 
          // After the reset command, this waits for the pipe count to fall to 0, which shows the
@@ -373,10 +374,10 @@ namespace Velbebex.Development
             TimeSpan elapsed = DateTime.Now - sendCmdTime;
             if (elapsed.TotalSeconds > 10.0)
             {
-               this.SetFirmwareStatus(FirmwareStatus.Timeout);
+               this.FirmwareStatus = FirmwareStatus.Timeout;
                throw new DeviceDriverException("Command has timed out.", new Exception("Timeout occurred"));
             }
-            if (_device.GetDeviceState() == DeviceStates.Ready)
+            if (_device.DeviceState == DeviceStates.Ready)
             {
                pipes = ((Usb.VelbebexUsbDevice2)_device).GetPipeCount();
             }
@@ -390,9 +391,9 @@ namespace Velbebex.Development
             IO_COMMAND_WRITE_FIFO fifo = ci as IO_COMMAND_WRITE_FIFO;
             if (fifo != null)
             {
-               // Only a write FIFO command whose Data has bit 0 set counts. An empty collection
+               // Only a write FIFO command whose Flags have bit 0 set counts. An empty collection
                // returns false.
-               if ((fifo.Data & 0x01) > 0)
+               if (((byte)fifo.Flags & 0x01) > 0)
                {
                   return true;
                }

@@ -32,12 +32,14 @@ namespace Velbebex.Development
             DeviceStates state = _device.DeviceState;
             if (state == DeviceStates.Removed) throw new InvalidOperationException();
             if (state == DeviceStates.Closed) throw new InvalidOperationException("Device is not open");
+            // A copy, so the caller's collection keeps only its own commands.
+            cmds = new IO_COMMAND_COLLECTION(cmds);
             if (!cmds.HasFirmwareIdCommand())
             {
                 // A firmware-ID register read is prepended when the caller did not include one, so
                 // every batch starts with it; the register differs between FX3 and FX2LP boards.
-                if (DeviceType == DeviceTypes.FX3) cmds.Insert(0, IO_COMMANDS.ReadRegister(FX3_REGISTERS.REG_FIRMWARE_ID));
-                else cmds.Insert(0, IO_COMMANDS.ReadRegister(FX2LP_REGISTERS.REG_FIRMWARE_ID));
+                if (DeviceType == DeviceTypes.FX3) cmds.Insert(0, new IO_COMMAND_FX3_READ_REGISTER(FX3_REGISTERS.REG_FIRMWARE_ID));
+                else cmds.Insert(0, new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.REG_FIRMWARE_ID));
             }
             // The collection is split into packets of at most COMMAND_PACKET_SIZE; each packet
             // carries its own expected response length.
@@ -51,15 +53,15 @@ namespace Velbebex.Development
             {
                 foreach (var item in synccmds)
                 {
-                    byte[] pkt = item.GetBytes();
-                    VelbebexStatus st = KernelReadWriteMemory(pkt);
+                    byte[] pkt = item.ToArray();
+                    VelbebexStatus st = WriteCommand(pkt);
                     if (st != VelbebexStatus.Success) throw new InvalidOperationException();
                     byte[] res = new byte[item.ResponseLength];
                     uint transfercount = (uint)res.Length;
                     // Packets that expect no reply skip the endpoint read and add nothing to the
                     // response buffer.
                     if (transfercount == 0) continue;
-                    st = ReadControlEndpoint0(res, ref transfercount);
+                    st = ReadCommand(res, ref transfercount);
                     // Only InvalidParameter and PipeError are thrown; any other failing status
                     // falls through and its buffer is appended as read.
                     if (st != VelbebexStatus.Success)
@@ -71,7 +73,7 @@ namespace Velbebex.Development
                 }
             }
             #endregion
-            ClearResponseBuffer(synccmds, deviceresponsedata.ToArray());
+            ExecuteCommandPackets(synccmds, deviceresponsedata.ToArray());
 
             // The firmware-ID read is always the first command, so its response bytes lead the
             // buffer and are stripped here; callers get only the replies to their own commands.
@@ -103,13 +105,13 @@ namespace Velbebex.Development
         /// Reads the device's maximum transfer size of the read-FIFO pipe
         /// </summary>
         /// <returns>Maximum number of bytes allowed in a read-from-FIFO transfer</returns>
-        public int GetReadFifoMaxTransferSize() => GetPipeMaxTransferSize(READ_FIFO_PIPE);
+        public int GetReadFifoMaxTransferSize() => GetPipeMaxTransferSize(DATA_PIPE_IN);
 
         /// <summary>
         /// Reads the device's burst length of the read-FIFO pipe
         /// </summary>
         /// <returns>Burst length of read-from-FIFO transfers</returns>
-        public int GetReadFifoBurstLength() => GetPipeBurstLength(READ_FIFO_PIPE);
+        public int GetReadFifoBurstLength() => GetPipeBurstLength(DATA_PIPE_IN);
 
         /// <summary>
         /// Gets the maximum transfer size divided by the burst length, the
@@ -125,11 +127,7 @@ namespace Velbebex.Development
         {
             // The size travels in the 16-bit address field, so values above short.MaxValue are
             // truncated by the cast.
-            IssueIoCommands(new IO_COMMAND_FX3
-            {
-                IOCommand = (byte)FX3_REGISTER_COMMANDS.REG_READ_FIFO_MAX_XFER_SIZE,
-                IO_ADDRESS = (short)size,
-            });
+            IssueIoCommands(new IO_COMMAND_SET_FIFO_PKT_SIZE(DATA_PIPE_IN, (short)size));
             // The size is cached and returned by GetReadFifoPacketSize without reading the device
             // back.
             _deviceIndex = size;
@@ -147,10 +145,7 @@ namespace Velbebex.Development
         {
             if (DeviceType == DeviceTypes.FX2LP)
             {
-                IssueIoCommands(new IO_COMMAND_FX3
-                {
-                    IOCommand = (byte)FX3_REGISTER_COMMANDS.REG_READ_FIFO_MAX_XFER_SIZE,
-                });
+                IssueIoCommands(new IO_COMMAND_SET_FIFO_PKT_SIZE(DATA_PIPE_IN));
                 // FX2LP boards get the command with no size, and the cached value is set to the
                 // computed maximum packet size.
                 _deviceIndex = GetReadFifoMaxPacketSize();
@@ -272,7 +267,7 @@ namespace Velbebex.Development
                 SetFifoOperationWaitForIdle(FifoOperation.WRITE);
                 try
                 {
-                            KernelWriteFifoMem(data, offset, count, pipe);
+                            RawWriteData(data, offset, count, pipe);
                 }
                 finally
                 {
@@ -295,7 +290,7 @@ namespace Velbebex.Development
         {
             // Simulated-FIFO waveforms go through RawWriteFifo instead, which sends no start
             // command.
-            if (waveform == (byte)IO_WAVEFORMS.WR_DATA_SIMULATED) throw new ArgumentException("Use ReadFifo(mem) functions for simulated FIFO RD/WR!", "waveform");
+            if (waveform == GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO) throw new ArgumentException("Use ReadFifo(mem) functions for simulated FIFO RD/WR!", "waveform");
             lock (_deviceFifoWriteLock)
             {
                 // The write lock serializes writers, and waiting for NORMAL keeps a write from
@@ -310,11 +305,11 @@ namespace Velbebex.Development
                     int bytecount = count * samplesize;
                     if (DeviceType == DeviceTypes.FX3 && _useProperBlockingFifoWrite)
                     {
-                        IssueIoCommands(IO_COMMANDS.StartFifoWrite((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING));
+                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING));
                     }
                     else
                     {
-                        IssueIoCommands(IO_COMMANDS.StartFifoWrite((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.FIFO_START));
+                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.FIFO_START));
                         if (DeviceType == DeviceTypes.FX3)
                         {
                             // Without blocking mode, FX3 boards get FIFO_START_DELAY after the
@@ -322,7 +317,7 @@ namespace Velbebex.Development
                             Thread.Sleep(FIFO_START_DELAY);
                         }
                     }
-                    KernelWriteFifoMem(data, offset, count);
+                    WriteData(data, offset, count);
                     if (DeviceType == DeviceTypes.FX3 && _useProperBlockingFifoWrite)
                     {
                         // In blocking mode the write is finished only when the firmware status
@@ -330,7 +325,7 @@ namespace Velbebex.Development
                         byte[] status;
                         do
                         {
-                            status = IssueIoCommands(IO_COMMANDS.GetFifoStatus());
+                            status = IssueIoCommands(new USB_IO_IS_GPIF_DONE());
                         } while (status[0] != 1);
                     }
                 }
@@ -357,7 +352,7 @@ namespace Velbebex.Development
             SetFifoOperationWaitForIdle(FifoOperation.NORMAL);
             // A zero-length blocking start with the simulated waveform puts the board into
             // device-to-host streaming, followed by the start delay.
-            IssueIoCommands(IO_COMMANDS.StartFifoWrite(0u, (byte)IO_WAVEFORMS.WR_DATA_SIMULATED, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING));
+            IssueIoCommands(new IO_COMMAND_WRITE_FIFO(0u, GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING));
             Thread.Sleep(FIFO_START_DELAY);
         }
 

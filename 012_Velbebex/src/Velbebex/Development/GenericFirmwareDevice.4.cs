@@ -19,8 +19,8 @@ namespace Velbebex.Development
 
             // Only this USB chip type supports setting the interface frequency. Any other type
             // throws before a command is sent.
-            if (this._device.IOType != ID.USBCHIPIO_PID)
-                throw new Exception("Invalid enum for USB used: " + _device.IOType.ToString());
+            if (this.DeviceType != DeviceTypes.USB2)
+                throw new Exception("Invalid enum for USB used: " + DeviceType.ToString());
 
             // An exact floating-point match against the two enum values is required. Any other
             // value, including a close one, throws "Invalid setting".
@@ -38,10 +38,10 @@ namespace Velbebex.Development
             if (this._traceEnabled)
                 Trace.WriteLine("ADI GPIF USBIO Trigger Frequency Hz: " + value / 3);
             // Command 193 carries the frequency code and is followed by a second command in the
-            // same batch. GPIF_Frequency is only updated after Cmds returns, so a throwing send
-            // leaves the stored value unchanged.
-            this.Cmds(new IO_COMMAND[2] { new IO_COMMAND(193, 0, _frequency, 0, null), new IO_COMMAND(1, false) });
-            this.GPIF_Frequency = value;
+            // same batch. The GPIF frequency is only stored after the commands return, so a throwing
+            // send leaves the stored value unchanged.
+            this.IssueIoCommands(new IO_COMMAND[2] { new USB_IO_WRITE_GPIF_FREQ(_frequency), new IO_COMMAND_DELAY_MS(1, false) });
+            this._gpifClockFrequency = value;
         }
 
 
@@ -70,22 +70,22 @@ namespace Velbebex.Development
             lock(_deviceFifoWriteLock)
             {
                 this._pendingOperationCount = 0;
-                this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.WriteInProgress;
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.WriteInProgress);
                 try
                 {
                     
                     // With blocking writes on this device, the start command also asks for an
                     // event. The event loop after the transfer waits for it, so the method only
                     // returns once the device reports completion.
-                    if ((this._device.IOType == ID.USBCHIPIO_PID ) && this._useProperBlockingFifoWrite)
+                    if ((this.DeviceType == DeviceTypes.USB2 ) && this._useProperBlockingFifoWrite)
                     {
                         //send command to start running of waveform (GEN WAVEFORM)
-                        this.Cmds(new IO_COMMAND((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST | IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_EV));
+                        this.IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST | IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_EV));
                     }
                     else
                     {
-                        this.Cmds(new IO_COMMAND((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
-                        if (this._device.IOType == ID.USBCHIPIO_PID)
+                        this.IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
+                        if (this.DeviceType == DeviceTypes.USB2)
                         {
                             // On this device, without event-based blocking, a fixed pause follows
                             // the start command so the device is ready before the data transfer
@@ -95,8 +95,8 @@ namespace Velbebex.Development
                     }
                     
                     //send data for the waveform to be processed (from PC -> uC (SRAM) -> FPGA) (GEN_USER_DATA)
-                    this.RawWriteFifo(data, offset, count);
-                    if ((this._device.IOType == ID.USBCHIPIO_PID) && this._useProperBlockingFifoWrite)
+                    this.WriteData(data, offset, count);
+                    if ((this.DeviceType == DeviceTypes.USB2) && this._useProperBlockingFifoWrite)
                     {
                         byte[] buf = default(byte[]);
                         // Polls one event at a time until the device reports the value 1. There is
@@ -104,7 +104,7 @@ namespace Velbebex.Development
                         // loop spinning while the write lock is held.
                         while (true)
                         {
-                            buf = this.RawGetEvents(1);//Get event (GET_EVENTS)
+                            buf = this.IssueIoCommands(new USB_IO_IS_GPIF_DONE());//Get event (GET_EVENTS)
                             if (buf[0] == 1)
                                 break;
                         }
@@ -113,7 +113,7 @@ namespace Velbebex.Development
                 }
                 finally
                 {
-                    this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.Idle;
+                    this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Idle);
                 }
             }
         }
@@ -129,7 +129,7 @@ namespace Velbebex.Development
             // status check throws, the state stays ReadInProgress until EndFifoRead or another
             // FIFO call changes it.
             this._pendingOperationCount = 0;
-            this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.ReadInProgress;
+            this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
             lock(_deviceCommandPipeLock)
             {
                 VelbebexStatus status = default(VelbebexStatus);
@@ -138,11 +138,11 @@ namespace Velbebex.Development
                 VelbebexUsbDevice2_WinUsb bus = this._device as VelbebexUsbDevice2_WinUsb;
                 if (!(bus != null))
                 {
-                    this.Cmds(new IO_COMMAND(243, null));
-                    status = VelbebexWinUsbTransfer(this._device, 2);
+                    this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
+                    status = this._device.AbortOperation(2);
                 }
                 else
-                    status = VelbebexWinUsbTransfer(bus, 2);
+                    status = bus.AbortOperation(2);
                 // Status codes map to exceptions: a bus read error becomes TimeoutException, a
                 // disconnect becomes ObjectDisposedException, and anything else becomes
                 // IOException.
@@ -159,7 +159,7 @@ namespace Velbebex.Development
                     throw new IOException("Could not send command to device.");
                 }
                 //**********************************This is the command that starts the sweep *******************************************************
-                this.Cmds(new IO_COMMAND((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
+                this.IssueIoCommands(new IO_COMMAND_READ_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
             }
         }
 
@@ -167,7 +167,7 @@ namespace Velbebex.Development
         public void EndFifoRead()
         {
             // EndFifoRead is only valid after BeginFifoRead has set the ReadInProgress state.
-            if (this.CurrentFifoOperation != GenericFirmwareDevice.FifoOperation.ReadInProgress)
+            if (this.GetFifoOperation() != GenericFirmwareDevice.FifoOperation.ReadInProgress)
                 throw new InvalidOperationException("The current operation progress is independent from the number of times");
             lock(_deviceCommandPipeLock)
             {
@@ -175,15 +175,15 @@ namespace Velbebex.Development
                 // The transfer status is ignored here, so a failed stop still returns the state to
                 // Idle.
                 if (bus != null)
-                    VelbebexWinUsbTransfer(bus, 2);
+                    bus.AbortOperation(2);
                 else
                 {
                     //Get Pipe 2 to stop
-                    this.Cmds(new IO_COMMAND[1] { new IO_COMMAND(243, null) });
-                    VelbebexWinUsbTransfer(this._device, 2);
+                    this.IssueIoCommands(new IO_COMMAND[1] { new IO_COMMAND_ABORT_READ_FIFO() });
+                    this._device.AbortOperation(2);
                 }
             }
-            this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.Idle;
+            this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Idle);
         }
 
         /// <summary>
@@ -197,12 +197,12 @@ namespace Velbebex.Development
             {
                 VelbebexStatus status = default(VelbebexStatus);
                 this._pendingOperationCount = 0;
-                this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.ReadInProgress;
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
 
                 try
                 {
                     //send pipe to RawResetReadFifo
-                    status = this.VelbebexWinUsbResetPipe(pipe);
+                    status = this.ResetReadData(pipe);
                     if (status != VelbebexStatus.VELBEBEX_OK)
                     {
                         if (status == VelbebexStatus.VELBEBEX_BUS_READ_ERROR)
@@ -219,7 +219,7 @@ namespace Velbebex.Development
                 }
                 finally
                 {
-                    this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.Idle;
+                    this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Idle);
                 }
 
             }
@@ -237,13 +237,13 @@ namespace Velbebex.Development
             {
                 VelbebexStatus status = default(VelbebexStatus);
                 this._pendingOperationCount = 0;
-                this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.ReadInProgress;
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
 
                 try
                 {
                     // The status is mapped as in the other reads. The finally block returns the
                     // state to Idle, so one failed read does not block later ones.
-                    status = this.VelbebexWinUsbReadPipe(data, offset, count, pipe);
+                    status = this.RawReadData(data, offset, count, pipe);
                     if (status != VelbebexStatus.VELBEBEX_OK)
                     {
                         if (status == VelbebexStatus.VELBEBEX_BUS_READ_ERROR)
@@ -259,7 +259,7 @@ namespace Velbebex.Development
                 }
                 finally
                 {
-                    this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.Idle;
+                    this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Idle);
                 }
             }
         }
@@ -278,7 +278,7 @@ namespace Velbebex.Development
             {
                 this._pendingOperationCount = 0;
                 VelbebexStatus status = default(VelbebexStatus);
-                this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.ReadInProgress;
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
                 try
                 {
                     // The command lock is held only while the transfer and start commands are
@@ -289,11 +289,11 @@ namespace Velbebex.Development
                         VelbebexUsbDevice2_WinUsb bus = this._device as VelbebexUsbDevice2_WinUsb;
                         if (bus == null)
                         {
-                            this.Cmds(new IO_COMMAND(243, null));
-                            status = VelbebexWinUsbTransfer(this._device, 2);
+                            this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
+                            status = this._device.AbortOperation(2);
                         }
                         else
-                            status = VelbebexWinUsbTransfer(bus, 2);
+                            status = bus.AbortOperation(2);
 
                         if (status != VelbebexStatus.VELBEBEX_OK)
                         {
@@ -310,10 +310,10 @@ namespace Velbebex.Development
 
                         // The byte array count is passed through as the byte count the firmware
                         // should produce.
-                        this.Cmds(new IO_COMMAND[1] { new IO_COMMAND((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST) });
+                        this.IssueIoCommands(new IO_COMMAND[1] { new IO_COMMAND_READ_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST) });
                     }
 
-                    status = VelbebexWinUsbReadPipe(data, offset, count);
+                    status = ReadData(data, offset, count);
                     if (status != VelbebexStatus.VELBEBEX_OK)
                     {
                         if (status == VelbebexStatus.VELBEBEX_BUS_READ_ERROR)
@@ -331,7 +331,7 @@ namespace Velbebex.Development
                 }
                 finally
                 {
-                    this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.Idle;
+                    this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Idle);
                 }
             }
         }
@@ -347,7 +347,7 @@ namespace Velbebex.Development
             {
                 this._pendingOperationCount = 0;
                 VelbebexStatus status = default(VelbebexStatus);
-                this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.ReadInProgress;
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
                 try
                 {
                     lock (_deviceCommandPipeLock)
@@ -355,11 +355,11 @@ namespace Velbebex.Development
                         VelbebexUsbDevice2_WinUsb bus = this._device as VelbebexUsbDevice2_WinUsb;
                         if (bus == null)
                         {
-                            this.Cmds(new IO_COMMAND(243, null));
-                            status = VelbebexWinUsbTransfer(this._device, 2);
+                            this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
+                            status = this._device.AbortOperation(2);
                         }
                         else
-                            status = VelbebexWinUsbTransfer(bus, 2);
+                            status = bus.AbortOperation(2);
 
                         if (status != VelbebexStatus.VELBEBEX_OK)
                         {
@@ -376,9 +376,9 @@ namespace Velbebex.Development
                         // The firmware counts in bytes, so the ushort element count is doubled.
                         // For example, 512 samples are requested as 1024 bytes, while the pipe
                         // read below still takes the element count.
-                        this.Cmds(new IO_COMMAND((uint)(count * 2), waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
+                        this.IssueIoCommands(new IO_COMMAND_READ_FIFO((uint)(count * 2), waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
                     }
-                    status= VelbebexWinUsbReadPipe(data, offset, count);
+                    status= ReadData(data, offset, count);
                     if (status != VelbebexStatus.VELBEBEX_OK)
                     {
                         if (status == VelbebexStatus.VELBEBEX_BUS_READ_ERROR)
@@ -395,7 +395,7 @@ namespace Velbebex.Development
                 }
                 finally
                 {
-                    this.CurrentFifoOperation = GenericFirmwareDevice.FifoOperation.Idle;
+                    this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Idle);
                 }
             }
         }

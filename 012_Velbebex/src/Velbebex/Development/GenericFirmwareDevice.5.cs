@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO.I2C;
 using Velbebex.IO;
 using Velbebex.IO.Usb;
+using DRALAVEX.DeviceModel;
 
 namespace Velbebex.Development
 {
@@ -23,7 +24,7 @@ namespace Velbebex.Development
         {
             // Capture is the only waveform rejected here; every other value, including 0, is
             // passed through to the device unchecked.
-            if (waveform == (byte)Waveforms.Capture)
+            if (waveform == GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO)
             {
                 throw new ArgumentException("waveform invalid: only 1, 2 and 5 are valid here");
             }
@@ -35,9 +36,9 @@ namespace Velbebex.Development
                 // the oscillator configure and restore steps again.
                 _pendingOperationCount = 0;
 
-                // EndFifoOperation sits in the finally block, so the FIFO state is cleared even
+                // Setting the operation back sits in the finally block, so the FIFO state is cleared even
                 // when one of the status checks below throws.
-                BeginFifoOperation(FifoOperation.Read);
+                SetFifoOperationWaitForIdle(FifoOperation.Read);
                 try
                 {
                     lock (_deviceCommandPipeLock)
@@ -46,13 +47,13 @@ namespace Velbebex.Development
                         // gets before its active commands.
                         if (_device is VelbebexUsbDevice2_WinUsb usbDevice2_WinUsb)
                         {
-                            status = usbDevice2_WinUsb.SendActiveCommands(2);
+                            status = usbDevice2_WinUsb.AbortOperation(2);
                         }
                         else
                         {
-                            SendCommands(new IO_COMMAND[] { GetUpdateUIPacket() });
+                            IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
 
-                            status = _device.SendActiveCommands(2);
+                            status = _device.AbortOperation(2);
                         }
                         // Status mapping: BUFFER_TOO_SMALL raises IOSystemException,
                         // TOO_MANY_SAMPLES raises OutOfMemoryException, and any other failure
@@ -74,13 +75,13 @@ namespace Velbebex.Development
                         // The stream length is given in bytes and each short sample is two bytes,
                         // so count = 1000 asks for 2000 bytes. (uint)(count * 2) wraps for a
                         // negative count or one above int.MaxValue / 2.
-                        SendCommands(new IO_COMMAND[] { SetFifoStreamLength((uint)(count * 2), waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAGS_ACTIVATE_FIFO_AFTER_FILL) });
+                        IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_READ_FIFO((uint)(count * 2), waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAGS_ACTIVATE_FIFO_AFTER_FILL) });
                     }
 
                     // FIFO has now started filling with waveform data
                     // now read back to PC
 
-                    status = NoCommandFifoGet(data, offset, count);
+                    status = ReadData(data, offset, count);
 
                     if (status != VelbebexStatus.VELBEBEX_OK)
                     {
@@ -97,7 +98,7 @@ namespace Velbebex.Development
                 }
                 finally
                 {
-                    EndFifoOperation(FifoOperation.None);
+                    SetFifoOperation(FifoOperation.None);
                 }
             }
         }
@@ -112,14 +113,14 @@ namespace Velbebex.Development
 
             // The abort goes through a second handle, so it does not wait behind a read on the
             // first handle that may be blocked.
-            VelbebexDevice newHandle = _device.OpenNewHandle();
+            VelbebexDevice newHandle = _device.NewHandle();
             if (newHandle == null)
             {
                 // device must be reconnected
                 throw new DeviceDriverException("the device 'new' and needs to be reconnected");
             }
 
-            GenericFirmwareDevice newDevice = GenericFirmwareDevice.GetGenericFirmwareDevice(newHandle);
+            GenericFirmwareDevice newDevice = new GenericFirmwareDevice(newHandle);
 
             try
             {
@@ -127,15 +128,15 @@ namespace Velbebex.Development
                 // The same check comes before the restore, so the two steps stay paired.
                 if (_pendingOperationCount == 0)
                 {
-                    ConfigureOscillator(true, newDevice);
+                    OnAborting(true, newDevice);
                 }
-                newDevice.SendCommandsWithoutResponse(new IO_COMMAND[] { GetUpdateUIPacket() });
+                newDevice.IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
                 // The pipe reset and active-command flush act on the new handle, not on _device.
                 newHandle.ResetPipe(2);
-                newHandle.SendActiveCommands(2);
+                newHandle.AbortOperation(2);
                 if (_pendingOperationCount == 0)
                 {
-                    RestoreOscillator(true, newDevice);
+                    OnAborted(true, newDevice);
                 }
             }
             finally
@@ -172,28 +173,28 @@ namespace Velbebex.Development
 
             if (_pendingOperationCount == 0)
             {
-                ConfigureOscillator(false, null);
+                OnAborting(false, null);
             }
 
             // Pipe 2 is the read pipe in ReadFifo and the abort methods, and pipe 4 is the one
             // used by AbortFifoWrite.
-            ResetFifoFilePointerEx(_device, 2);
+            ResetReadData(2);
 
             // A Capture stream never sent the update-UI packet, so it is not sent here either.
-            if (waveform != (byte)Waveforms.Capture)
+            if (waveform != GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO)
             {
-                SendCommands(new IO_COMMAND[] { GetUpdateUIPacket() });
+                IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
             }
 
             _device.ResetPipe(2);
-            _device.SendActiveCommands(2);
+            _device.AbortOperation(2);
             // The FIFO state goes back to None here, since this can be called from outside
             // ReadFifo's finally block.
-            EndFifoOperation(FifoOperation.None);
+            SetFifoOperation(FifoOperation.None);
 
             if (_pendingOperationCount == 0)
             {
-                RestoreOscillator(false, null);
+                OnAborted(false, null);
             }
         }
 
@@ -232,10 +233,10 @@ namespace Velbebex.Development
             if (_traceEnabled)
                 Trace.WriteLine("\r\nAbortFifoWrite");
 
-            ResetFifoFilePointerEx(_device, 0x04);
+            ResetReadData(0x04);
 
             _device.ResetPipe(4);
-            _device.SendActiveCommands(4);
+            _device.AbortOperation(4);
             // Counted the same way as AbortFifoRead, so a following same-handle read abort skips
             // the oscillator steps.
             _pendingOperationCount++;
@@ -310,7 +311,7 @@ namespace Velbebex.Development
             byte[] fromArray = new byte[count];
             Array.Copy(data, offset, fromArray, 0, count);
 
-            byte[] inData = SendCommands(new IO_COMMAND[] { WriteI2CCommand(deviceAddress, fromArray) });
+            byte[] inData = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_I2C(deviceAddress, fromArray) });
             // The first reply byte is the acknowledge flag. Any non-zero value counts as ACK'd.
             return inData[0] > 0;
         }
@@ -327,7 +328,7 @@ namespace Velbebex.Development
         {
             // count is cast to byte, so values above 255 wrap (256 becomes 0). The copy still uses
             // the full count and throws if the reply is shorter.
-            byte[] result = SendCommands(new IO_COMMAND[] { ReadI2CCommand(deviceAddress, (byte)count) });
+            byte[] result = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_READ_I2C(deviceAddress, (byte)count) });
             Array.Copy(result, 0, data, offset, count);
             return true;
         }
@@ -336,10 +337,10 @@ namespace Velbebex.Development
         {
             switch (speed)
             {
-                case BusSpeed.Normal: return 0;
-                case BusSpeed.Fast: return 1;
-                // FX2LP only supports flags 0 and 1, so FastFast is rejected here. ToSpeedCode
-                // accepts FastFast for FX3.
+                case BusSpeed.I2C_100k: return 0;
+                case BusSpeed.I2C_400k: return 1;
+                // FX2LP only supports flags 0 and 1, so 1000k is rejected here. ToSpeedCode
+                // accepts 1000k for FX3.
                 default: throw new ArgumentException("cannot manage fast-fast mode yet");
             }
         }
@@ -349,9 +350,9 @@ namespace Velbebex.Development
             byte b;
             switch (speed)
             {
-                case BusSpeed.Normal: b = 0; break;
-                case BusSpeed.Fast: b = 1; break;
-                case BusSpeed.FastFast: b = 2; break;
+                case BusSpeed.I2C_100k: b = 0; break;
+                case BusSpeed.I2C_400k: b = 1; break;
+                case BusSpeed.I2C_1000k: b = 2; break;
                 default: throw new ArgumentException("cannot manage fast-fast mode yet");
             }
             return b;
@@ -367,21 +368,21 @@ namespace Velbebex.Development
             {
                 try
                 {
-                    switch (Type)
+                    switch (DeviceType)
                     {
                         case DeviceTypes.FX2LP:
-                            SendCommands(new IO_COMMAND[] { SetXDataByte00((FX2LP_EXTENDED_REGISTERS)0x56, ToSpeedFlag(value), 1) });
+                            IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_EXTENDED_REGISTER((FX2LP_EXTENDED_REGISTERS)0x56, ToSpeedFlag(value), 1) });
                             break;
                         case DeviceTypes.FX3:
                             byte[] fx3Command = new byte[2];
                             fx3Command[0] = 0x07;
                             fx3Command[1] = ToSpeedCode(value);
 
-                            SendCommand(fx3Command);
+                            WriteCommand(fx3Command);
                             break;
 
                         default:
-                            throw new InvalidOperationException("unknown controller: " + Type);
+                            throw new InvalidOperationException("unknown controller: " + DeviceType);
                     }
 
                     // The cached speed is updated only after the device command goes through. Any
@@ -426,13 +427,13 @@ namespace Velbebex.Development
             byte[] inData;
             // FX3 firmware from 1.4.2 on is probed with a one-byte read that returns the ACK
             // state. Older FX3 and FX2LP are probed with a zero-length write instead.
-            if (Type == DeviceTypes.FX3 && FirmwareVersion >= new Version(1, 4, 2))
+            if (DeviceType == DeviceTypes.FX3 && FirmwareVersion >= new Version(1, 4, 2))
             {
-                inData = SendCommands(new IO_COMMAND[] { ReadI2CAckCommand(address, 1) });
+                inData = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_READ_I2C_WITH_STATUS(address, 1) });
                 return inData[0] > 0;
             }
 
-            inData = SendCommands(new IO_COMMAND[] { WriteI2CCommand(address, new byte[0]) });
+            inData = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_I2C(address, new byte[0]) });
             return inData[0] > 0;
         }
 
@@ -456,15 +457,15 @@ namespace Velbebex.Development
                 return _eepromAddress;
             }
 
-            trace("\r\nTesting default EEPROM address");
+            log("\r\nTesting default EEPROM address");
 
             // default address 0xA0: 7-bit 0x50 format
             if (ScanI2C((byte)(0x50 << 1)))
             {
-                trace("\r\nKnown EEProm type: address offsets are 256");
+                log("\r\nKnown EEProm type: address offsets are 256");
                 _eepromAddress = 0x50 << 1;
                 // Both branches set the same 64 KiB size.
-                if (Type == DeviceTypes.FX2LP)
+                if (DeviceType == DeviceTypes.FX2LP)
                 {
                     _eepromSize = 0x10000;
                 }
@@ -479,13 +480,13 @@ namespace Velbebex.Development
             // answer.
             if (ScanI2C((byte)(0x60 << 1)))
             {
-                trace("\r\nTesting address of USB Port on OEM Digitizer");
+                log("\r\nTesting address of USB Port on OEM Digitizer");
                 _eepromAddress = 0x60 << 1;
                 _eepromSize = 0x10000;
                 return _eepromAddress;
             }
 
-            trace("\r\nErased EEPROM address");
+            log("\r\nErased EEPROM address");
             // A result of 0 with size 0 means no EEPROM was found. Callers should check for 0
             // before using the address.
             _eepromAddress = 0;
@@ -501,7 +502,7 @@ namespace Velbebex.Development
         {
             get
             {
-                switch (Type)
+                switch (DeviceType)
                 {
                     case DeviceTypes.FX3:
                         return FirmwareVersion >= new Version(1, 12, 20, 0);

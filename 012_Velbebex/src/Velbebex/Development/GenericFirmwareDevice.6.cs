@@ -11,8 +11,7 @@ namespace Velbebex.Development
 
             while (count > 0)
             {
-                var data = CommandExecutor.cvb(this,
-                    new IO_COMMAND[] { IoCommandBuilder.dbb(eepromAddress, (short)address, (byte)blockSize) });
+                var data = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_READ_EEPROM(eepromAddress, (short)address, (byte)blockSize) });
                 if (data.Length >= count)
                 {
                     Array.Copy(data, 0, buffer, offset, count);
@@ -34,7 +33,7 @@ namespace Velbebex.Development
         {
             var singleByteAddress = false;
 
-            if (DeviceTypeResolver.cor(this) != DeviceTypes.FX3 || eepromAddress != ConstantDecoder.byd(56))
+            if (DeviceType != DeviceTypes.FX3 || eepromAddress != ConstantDecoder.byd(56))
             {
                 if (eepromAddress == ConstantDecoder.byd(56) || eepromAddress == ConstantDecoder.byd(96))
                 {
@@ -55,9 +54,9 @@ namespace Velbebex.Development
                     throw new ArgumentOutOfRangeException("count");
                 }
 
-                data = CommandExecutor.cvb(this, new IO_COMMAND[]
+                data = IssueIoCommands(new IO_COMMAND[]
                 {
-                    BufferCommandFactory.cyd(eepromAddress, new byte[] { (byte)address })
+                    new IO_COMMAND_WRITE_I2C(eepromAddress, new byte[] { (byte)address })
                 });
             }
             else
@@ -72,9 +71,9 @@ namespace Velbebex.Development
                     throw new ArgumentOutOfRangeException("count");
                 }
 
-                data = CommandExecutor.cvb(this, new IO_COMMAND[]
+                data = IssueIoCommands(new IO_COMMAND[]
                 {
-                    BufferCommandFactory.cyd(eepromAddress,
+                    new IO_COMMAND_WRITE_I2C(eepromAddress,
                         new byte[] { (byte)(address >> ConstantDecoder.byd(13)), (byte)address })
                 });
             }
@@ -86,9 +85,9 @@ namespace Velbebex.Development
 
             while (count > 0)
             {
-                data = CommandExecutor.cvb(this, new IO_COMMAND[]
+                data = IssueIoCommands(new IO_COMMAND[]
                 {
-                    ReadCommandFactory.cyh(eepromAddress, (byte)ConstantDecoder.byd(29))
+                    new IO_COMMAND_READ_I2C(eepromAddress, (byte)ConstantDecoder.byd(29))
                 });
 
                 if (data.Length > count)
@@ -114,12 +113,12 @@ namespace Velbebex.Development
 
         public bool WriteEEPROM(byte eepromAddress, int address, int count, byte[] buffer, int offset)
         {
-            if (DeviceTypeResolver.cor(this) == DeviceTypes.FX3 && eepromAddress == ConstantDecoder.byd(56))
+            if (DeviceType == DeviceTypes.FX3 && eepromAddress == ConstantDecoder.byd(56))
             {
-                return DirectWriter.dbf(this, eepromAddress, address, count, buffer, offset);
+                return WriteEEPROM_I2C_Encrypted(eepromAddress, address, count, buffer, offset);
             }
 
-            return PageWriter.dbh(this, eepromAddress, address, count, buffer, offset);
+            return WritePagedEeprom(eepromAddress, address, count, buffer, offset);
         }
 
         private bool WritePagedEeprom(byte eepromAddress, int address, int count, byte[] buffer, int offset)
@@ -143,7 +142,7 @@ namespace Velbebex.Development
             if (address < limit)
             {
                 var chunk = Math.Min(count, limit - address);
-                if (!PageWriter.dbh(this, eepromAddress, address, chunk, buffer, offset))
+                if (!WriteEEPROM_I2C_Encrypted(eepromAddress, address, chunk, buffer, offset))
                 {
                     return false;
                 }
@@ -155,7 +154,7 @@ namespace Velbebex.Development
 
             if (count > 0)
             {
-                return BlockVerifier.dbj(this, eepromAddress, address, count, buffer, offset);
+                return VerifyBytesAndAck(eepromAddress, address, count, buffer, offset);
             }
 
             return true;
@@ -177,9 +176,9 @@ namespace Velbebex.Development
 
             while (count > 0)
             {
-                var result = CommandExecutor.cvb(this, new IO_COMMAND[]
+                var result = IssueIoCommands(new IO_COMMAND[]
                 {
-                    SetupCommandFactory.dbl(eepromAddress, 1)
+                    new IO_COMMAND_WAIT_FOR_EEPROM_WRITE(eepromAddress, 1)
                 })[0];
 
                 if (result == 0)
@@ -196,9 +195,9 @@ namespace Velbebex.Development
                 data = new byte[pageSize];
                 Array.Copy(buffer, offset, data, 0, pageSize);
 
-                result = CommandExecutor.cvb(this, new IO_COMMAND[]
+                result = IssueIoCommands(new IO_COMMAND[]
                 {
-                    WriteCommandFactory.dbn(eepromAddress, (short)address, data)
+                    new IO_COMMAND_WRITE_EEPROM(eepromAddress, (short)address, data)
                 })[0];
 
                 if (result != 0)
@@ -220,13 +219,13 @@ namespace Velbebex.Development
         {
             for (var i = 0; i < count; i++)
             {
-                if (!ByteVerifier.dbp(this, eepromAddress, address + i, buffer[offset + i]))
+                if (!SendI2cWrite(eepromAddress, address + i, buffer[offset + i]))
                 {
                     return false;
                 }
             }
 
-            return AckChecker.dbr(this, eepromAddress);
+            return CheckWriteStatus(eepromAddress);
         }
 
         private bool SendI2cWrite(byte eepromAddress, int address, byte value)
@@ -234,7 +233,7 @@ namespace Velbebex.Development
             byte[] data;
             var flag = false;
 
-            if (DeviceTypeResolver.cor(this) != DeviceTypes.FX3 || eepromAddress != ConstantDecoder.byd(56))
+            if (DeviceType != DeviceTypes.FX3 || eepromAddress != ConstantDecoder.byd(56))
             {
                 if (eepromAddress == ConstantDecoder.byd(56) || eepromAddress == ConstantDecoder.byd(96))
                 {
@@ -245,20 +244,20 @@ namespace Velbebex.Development
             if (flag)
             {
                 var payload = new byte[] { (byte)address, value };
-                data = CommandExecutor.cvb(this, new IO_COMMAND[]
+                data = IssueIoCommands(new IO_COMMAND[]
                 {
-                    BufferCommandFactory.cyd(eepromAddress, payload)
+                    new IO_COMMAND_WRITE_I2C(eepromAddress, payload)
                 });
                 if (data[0] == 0)
                 {
-                    if (!AckChecker.dbr(this, eepromAddress))
+                    if (!CheckWriteStatus(eepromAddress))
                     {
                         return false;
                     }
 
-                    data = CommandExecutor.cvb(this, new IO_COMMAND[]
+                    data = IssueIoCommands(new IO_COMMAND[]
                     {
-                        BufferCommandFactory.cyd(eepromAddress, payload)
+                        new IO_COMMAND_WRITE_I2C(eepromAddress, payload)
                     });
                 }
             }
@@ -269,20 +268,20 @@ namespace Velbebex.Development
                 payload[1] = (byte)address;
                 payload[2] = value;
 
-                data = CommandExecutor.cvb(this, new IO_COMMAND[]
+                data = IssueIoCommands(new IO_COMMAND[]
                 {
-                    BufferCommandFactory.cyd(eepromAddress, payload)
+                    new IO_COMMAND_WRITE_I2C(eepromAddress, payload)
                 });
                 if (data[0] == 0)
                 {
-                    if (!AckChecker.dbr(this, eepromAddress))
+                    if (!CheckWriteStatus(eepromAddress))
                     {
                         return false;
                     }
 
-                    data = CommandExecutor.cvb(this, new IO_COMMAND[]
+                    data = IssueIoCommands(new IO_COMMAND[]
                     {
-                        BufferCommandFactory.cyd(eepromAddress, payload)
+                        new IO_COMMAND_WRITE_I2C(eepromAddress, payload)
                     });
                 }
             }
@@ -292,13 +291,13 @@ namespace Velbebex.Development
 
         private bool CheckWriteStatus(byte eepromAddress)
         {
-            if (DeviceTypeResolver.cor(this) == DeviceTypes.FX2_LP)
+            if (DeviceType == DeviceTypes.FX2_LP)
             {
-                CommandExecutor.cvb(this, new IO_COMMAND[] { SetupCommandFactory.dbl(eepromAddress, 0) });
+                IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WAIT_FOR_EEPROM_WRITE(eepromAddress, 0) });
                 return true;
             }
 
-            return CommandExecutor.cvb(this, new IO_COMMAND[] { SetupCommandFactory.dbl(eepromAddress, 1) })[0] > 0;
+            return IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WAIT_FOR_EEPROM_WRITE(eepromAddress, 1) })[0] > 0;
         }
 
         private static FX2LP_REGISTERS MapRegisterAddress(FX2LP_REGISTERS register)
@@ -340,18 +339,18 @@ namespace Velbebex.Development
 
         public void EnableSofStrobe(IPin pin)
         {
-            if (DeviceTypeResolver.cor(this) == DeviceTypes.FX2_LP)
+            if (DeviceType == DeviceTypes.FX2_LP)
             {
-                if (!PinMatcher.dbv(DeviceHandleProvider.dbt(this) as FX2_Io, pin))
+                if (!(ChipIo as FX2_Io).Contains(pin))
                 {
                     throw new ArgumentException($"Pin {pin} is not valid for EnableSofStrobe");
                 }
 
-                PinConfigurator.dcb(this, PinNumberResolver.dbx(pin), (byte)PinPortResolver.dbz(pin));
+                EnableSofStrobe(FX2_Io.GetIoRegisterFromPin(pin), (byte)FX2_Io.GetPortPinIndexFromPin(pin));
             }
-            else if (DeviceTypeResolver.cor(this) == DeviceTypes.FX3)
+            else if (DeviceType == DeviceTypes.FX3)
             {
-                if (!PinMatcher.dbv(DeviceHandleProvider.dbt(this) as FX3_Io, pin))
+                if (!(ChipIo as FX3_Io).Contains(pin))
                 {
                     throw new ArgumentException($"Pin {pin} is not valid for EnableSofStrobe");
                 }
@@ -359,7 +358,7 @@ namespace Velbebex.Development
             else
             {
                 throw new NotSupportedException(
-                    $"EnableSofStrobe cannot be called on device type {DeviceTypeResolver.cor(this)}");
+                    $"EnableSofStrobe cannot be called on device type {DeviceType}");
             }
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO.I2C;
 using Velbebex.IO;
-using Velbebex.IO.Configuration;
 
 namespace Velbebex.Development
 {
@@ -15,7 +14,7 @@ namespace Velbebex.Development
 			if (DeviceType != DeviceTypes.Fx2Lp)
 				throw new NotSupportedException("Unable to enable SOFstrobe on anything besides the FX2LP");
 
-			FX2LP_REGISTERS pinstrobe = ToPinReg(pinReg);
+			FX2LP_REGISTERS pinstrobe = MapRegisterAddress(pinReg);
 
 			// The pin mask is built from pinIndex with its low two bits cleared, so indices 0–3
 			// all give bit 0 and 4–7 give bit 4; indices of 8 or more shift past the byte and the
@@ -24,7 +23,7 @@ namespace Velbebex.Development
 
 			// The strobe pin is driven through an IO command before the enable packet on the data
 			// pipe tells the device which register and mask to strobe.
-			WriteData(new IO_COMMAND[] { new IO_COMMAND(pinstrobe, 0x01, pinVal) });
+			IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_REGISTER(pinstrobe, 0x01, pinVal) });
 
 			byte[] args = new byte[4];
 			bool enable = true;
@@ -36,7 +35,7 @@ namespace Velbebex.Development
 			args[2] = (byte)pinReg;
 			args[3] = pinVal;
 
-			WriteData(args);
+			WriteData(args, 0, args.Length);
 		}
 
 		public void DisableSofStrobe()
@@ -44,7 +43,7 @@ namespace Velbebex.Development
 			// Same 0x07 command with the enable flag cleared and register and mask zeroed; unlike
 			// enabling, no device type check is made here.
 			byte[] args = new byte[] { 0x07, 0x00, 0x00, 0x00 };
-			WriteData(args);
+			WriteData(args, 0, args.Length);
 		}
 
 		protected virtual bool ValidateFirmware()
@@ -92,9 +91,9 @@ namespace Velbebex.Development
 			}
 
 			VelbebexStatus ps;
-			var state = _device.State;
+			var state = _device.DeviceState;
 
-			if (state != DeviceStates.Configured)
+			if (state != DeviceStates.Open)
 			{
 				throw new InvalidOperationException();
 			}
@@ -225,7 +224,7 @@ namespace Velbebex.Development
 
 			// Pipe 0 carries commands out, pipe 1 their replies, pipe 4 data out and pipe 2 data
 			// in.
-			ps = (VelbebexStatus)_device.BulkWrite(0, buf, 0, buf.Length);
+			ps = (VelbebexStatus)_device.WritePipe(0, buf, 0, buf.Length);
 
 			return ps;
 		}
@@ -243,7 +242,7 @@ namespace Velbebex.Development
 					+ $")");
 			}
 
-			ps = (VelbebexStatus)_device.BulkWrite(0, buf, 0, (int)size);
+			ps = (VelbebexStatus)_device.WritePipe(0, buf, 0, (int)size);
 
 			return ps;
 		}
@@ -258,7 +257,7 @@ namespace Velbebex.Development
 				Debug.WriteLine($"{nameof(ReadCommand)}(buf={ArrayToHexString(buf, size)})");
 			}
 
-			ps = (VelbebexStatus)_device.BulkRead(1, buf, 0, (int)size);
+			ps = (VelbebexStatus)_device.ReadPipe(1, buf, 0, (int)size);
 
 			return ps;
 		}
@@ -278,7 +277,7 @@ namespace Velbebex.Development
 		protected VelbebexStatus WriteData(byte[] buf, int offset, int count)
 		{
 			log($"Sending {count} packets...");
-			var ps = (VelbebexStatus)_device.BulkWrite(4, buf, offset, count);
+			var ps = (VelbebexStatus)_device.WritePipe(4, buf, offset, count);
 			return ps;
 		}
 
@@ -286,7 +285,7 @@ namespace Velbebex.Development
 		{
 			log($"Sending {size} packets...");
 
-			var ps = (VelbebexStatus)_device.BulkWrite(4, buf, 0, (int)size);
+			var ps = (VelbebexStatus)_device.WritePipe(4, buf, 0, (int)size);
 
 			return ps;
 		}
@@ -299,7 +298,7 @@ namespace Velbebex.Development
 
 		protected VelbebexStatus ReadData(byte[] buf, int offset, int count)
 		{
-			var ps = (VelbebexStatus)_device.BulkRead(2, buf, offset, count);
+			var ps = (VelbebexStatus)_device.ReadPipe(2, buf, offset, count);
 
 			return ps;
 		}
@@ -330,7 +329,7 @@ namespace Velbebex.Development
 
 		protected VelbebexStatus ResetReadData(int pipe)
 		{
-			var ps = (VelbebexStatus)_device.ClearBulkPipe(pipe);
+			var ps = (VelbebexStatus)_device.FlushPipe(pipe);
 
 			return ps;
 		}
@@ -461,14 +460,9 @@ namespace Velbebex.Development
 
 			log(string.Format("Firmware version: {0}", FirmwareVersion.ToString(4)));
 
-			if (DeviceHandle != null)
-			{
-				DeviceHandle.Dispose();
-			}
-
 			// The reset is sent after the version read so the command pipe is known to work before
 			// data pipe 4 is used.
-			WriteData(new IO_COMMAND[] { IO_COMMAND.CreateReset() });
+			IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
 
 			lock (_deviceCommandPipeLock)
 			{
@@ -476,13 +470,13 @@ namespace Velbebex.Development
 				// pipe 4 is reset for every device type.
 				if (DeviceType == DeviceTypes.Fx3)
 				{
-					_device.ClearBulkPipe(2);
-					_device.ResetBulkPipe(2);
-					ConfigureDevice();
+					_device.FlushPipe(2);
+					_device.ResetPipe(2);
+					DetectBusSpeed();
 				}
 
-				_device.ResetBulkPipe(4);
-				_device.ClearBulkPipe(4);
+				_device.ResetPipe(4);
+				_device.FlushPipe(4);
 			}
 
 			try
@@ -498,8 +492,8 @@ namespace Velbebex.Development
 
 			ReadDeviceInfo();
 			ChipIo.Initialize();
-			ConfigurePins();
-			SpiState = GetSpiState();
+			OnInitializeFirmware();
+			SpiState = DedicatedFlashCommandsAvailable;
 			_commandTimeout = GetMaxPacketSize();
 		}
 
@@ -511,7 +505,7 @@ namespace Velbebex.Development
 			{
 				// Pipes that throw stop the scan and leave the largest size found so far; with no
 				// pipes the result is 0.
-				for (int i = 0; i < PipeCount; i++)
+				for (int i = 0; i < GetPipeCount(); i++)
 				{
 					if (GetPipeMaxPacketSize(i) > maxPacketSize)
 					{

@@ -19,7 +19,7 @@ namespace Velbebex.Development
             var dt=DeviceType;
             if (dt == DeviceTypes.PRO5V) //Pro
             {
-                buf= Read(new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID1_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID2_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID3_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID4_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID5_EEPROM_0), new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.ID6_EEPROM_0));
+                buf= IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID1_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID2_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID3_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID4_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID5_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID6_EEPROM_0));
                 // Six single-register reads give six bytes, but ToUInt64 needs eight from offset
                 // 0; resizing to 13 zero-pads, so the upper two bytes of the ID are always zero.
                 Array.Resize(ref buf, 13);
@@ -27,7 +27,7 @@ namespace Velbebex.Development
             }
             else if (DeviceType == DeviceTypes.PRO5V_EX) 
             {
-                buf = Read(new IO_COMMAND(FX3_REGISTERS.ID1), new IO_COMMAND(FX3_REGISTERS.ID2));
+                buf = IssueIoCommands(new IO_COMMAND_FX3_READ_REGISTER(FX3_REGISTERS.ID1), new IO_COMMAND_FX3_READ_REGISTER(FX3_REGISTERS.ID2));
                 // Assumes the two FX3 reads together return at least eight bytes; fewer would make
                 // ToUInt64 throw.
                 return BitConverter.ToUInt64(buf, 0);
@@ -47,14 +47,14 @@ namespace Velbebex.Development
                 case DeviceTypes.PRO5V:
                     // Bit 0 of the I2CCS_I2CS register selects fast mode; any other device type is
                     // reported as standard mode without querying.
-                    busSpeed = (((Read(new IO_COMMAND(FX2LP_EXTENDED_REGISTERS.I2CCS_I2CS)))[0] & 0b001) != 0) ? BusSpeed.FAST_MODE : BusSpeed.STANDARD_MODE;
+                    busSpeed = (((IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.I2CCS_I2CS)))[0] & 0b001) != 0) ? BusSpeed.I2C_400k : BusSpeed.I2C_100k;
                     break; 
                 default:
-                    busSpeed = BusSpeed.STANDARD_MODE;
+                    busSpeed = BusSpeed.I2C_100k;
                     break;
             }
             
-            Trace("FIRMWARE SPEED", (busSpeed == BusSpeed.FAST_MODE) ? "FAST_MODE" : "STANDARD_MODE");
+            log("FIRMWARE SPEED " + ((busSpeed == BusSpeed.I2C_400k) ? "FAST_MODE" : "STANDARD_MODE"));
         }
         private static VelbebexStatus PassThroughStatus(VelbebexStatus s)
         {
@@ -63,7 +63,7 @@ namespace Velbebex.Development
 
         /// <summary>
         /// Slices one shared buffer across every command of every packet in order, so the buffer
-        /// must hold at least the sum of all command lengths.
+        /// must hold at least the sum of all reply lengths; each slice is raised as a transaction.
         /// </summary>
         private void ExecuteCommandPackets(IO_COMMAND_PACKET[] p, byte[] buffer)
         {
@@ -72,8 +72,10 @@ namespace Velbebex.Development
             {
                 foreach (var c in p[f])
                 {
-                    Send(new DevicePackage(c, buffer, offset, c.Length));
-                    offset += c.Length;
+                    var transaction = new IO_COMMAND_TRANSACTION(c, buffer, offset, c.ResponseLength);
+                    OnIoCommandTransaction(transaction);
+                    ProcessTransaction(transaction);
+                    offset += c.ResponseLength;
                 }
             }
         }
@@ -98,8 +100,8 @@ namespace Velbebex.Development
                             var cmd = (response.Command as IO_COMMAND_WRITE_I2C);
                             var e = new TransactionEventArgs
                             {
-                                Address = msg.Address,
-                                Direction = Directions.WRITE,
+                                Address = msg.DeviceAddress,
+                                Direction = Directions.Write,
                                 Data = (byte[])cmd.Data.Clone(),
                                 Offset = 0,
                                 Acknowledged = response.Response[0] > 0,
@@ -109,47 +111,47 @@ namespace Velbebex.Development
                             // payload.
                             e.Count = e.Data.Length;
 
-                            Transaction(this, e);
+                            OnI2CTransaction(e);
                         }
                         else if (response.Command is IO_COMMAND_READ_I2C)
                         {
                             var e = new TransactionEventArgs
                             {
-                                Address = msg.Address,
-                                Direction = Directions.READ,
+                                Address = msg.DeviceAddress,
+                                Direction = Directions.Read,
                                 Data = response.Response,
                                 Offset = 0,
-                                Count = (response.Command as IO_COMMAND_READ_I2C).Length,
+                                Count = (response.Command as IO_COMMAND_READ_I2C).ResponseLength,
                                 Acknowledged = true
                             };
 
-                            Transaction(this, e);
+                            OnI2CTransaction(e);
                         }
                         else if (response.Command is IO_COMMAND_READ_I2C_WITH_STATUS)
                         {
                             var cmd = response.Command as IO_COMMAND_READ_I2C_WITH_STATUS;
                             var e = new TransactionEventArgs
                             {
-                                Address = msg.Address,
-                                Direction = Directions.READ,
+                                Address = msg.DeviceAddress,
+                                Direction = Directions.Read,
                                 Data = new byte[response.Response.Length - 1],
-                                Offset = 1,
-                                Count = cmd.Length - 1,
+                                Offset = 0,
+                                Count = cmd.ResponseLength - 1,
                                 Acknowledged = response.Response[0] > 0
                             };
                             Array.Copy(response.Response, 1, e.Data, 0, e.Data.Length);
 
-                            Transaction(this, e);
+                            OnI2CTransaction(e);
 
                         }
                         else
                         {
                             var e = new TransactionEventArgs
                             {
-                                Address = msg.Address
+                                Address = msg.DeviceAddress
                             };
 
-                            Transaction(this, e);
+                            OnI2CTransaction(e);
                         }
                     }
                     catch (Exception ex)
@@ -167,7 +169,7 @@ namespace Velbebex.Development
         {
             if (_traceEnabled)
             {
-                Trace($"{nameof(GenericFirmwareDevice)}.{nameof(Dispose)}");
+                log($"{nameof(GenericFirmwareDevice)}.{nameof(Dispose)}");
             }
             Dispose(true);
             GC.SuppressFinalize(this);

@@ -109,7 +109,8 @@ namespace Velbebex.Development
             }
         }
         /// <summary>
-        /// Subscribers to this event are stored in the field age.
+        /// Subscribers to this event are stored in _ioCommandTransactionHandler, which
+        /// OnIoCommandTransaction raises.
         /// </summary>
         public event EventHandler<IoCommandTransactionEventArgs> IoCommandTransaction
         {
@@ -117,11 +118,11 @@ namespace Velbebex.Development
             {
                 EventHandler<IoCommandTransactionEventArgs> handler, handlerOld;
 
-                handler = age;
+                handler = _ioCommandTransactionHandler;
                 do
                 {
                     handlerOld = handler;
-                    handler = Interlocked.CompareExchange(ref age, handlerOld + value, handlerOld);
+                    handler = Interlocked.CompareExchange(ref _ioCommandTransactionHandler, handlerOld + value, handlerOld);
                 }
                 while (handler != handlerOld);
             }
@@ -129,11 +130,11 @@ namespace Velbebex.Development
             {
                 EventHandler<IoCommandTransactionEventArgs> handler, handlerOld;
 
-                handler = age;
+                handler = _ioCommandTransactionHandler;
                 do
                 {
                     handlerOld = handler;
-                    handler = Interlocked.CompareExchange(ref age, handlerOld - value, handlerOld);
+                    handler = Interlocked.CompareExchange(ref _ioCommandTransactionHandler, handlerOld - value, handlerOld);
                 }
                 while (handler != handlerOld);
             }

@@ -36,13 +36,13 @@ namespace Velbebex.Development
         /// <summary>
         /// Shared worker for the public Enumerate overloads. No arguments loads the default
         /// firmware, one argument must be a file name or a byte array, and two must be a file name
-        /// followed by a Stream. Only devices that reached Closed after the open attempt are
+        /// followed by a Stream. Only devices whose USB handle is open after the open attempt are
         /// wrapped and returned; each returned device is open only if its firmware loaded.
         /// </summary>
         private static GenericFirmwareDevice[] EnumerateFromArguments(params object[] args)
         {
             List<GenericFirmwareDevice> firmwareDevices = new List<GenericFirmwareDevice>();
-            VelbebexDevice[] velbebexDevices = VelbebexDevice.FindDevices();
+            VelbebexDevice[] velbebexDevices = VelbebexDevice.Enumerate();
             for (int i = 0; i < velbebexDevices.Length; i++)
             {
                 // Any failure, including the argument exceptions thrown below, only skips this
@@ -50,12 +50,12 @@ namespace Velbebex.Development
                 // exception.
                 try
                 {
-                    // An Undefined device has never been opened, so it is opened here; one that is
-                    // already Open or in another state is not wrapped.
-                    if (velbebexDevices[i].State == Velbebex.IO.DeviceStates.Undefined)
+                    // A Closed device has never been opened, so it is opened here; one that did
+                    // not reach Open is not wrapped.
+                    if (velbebexDevices[i].DeviceState == Velbebex.IO.DeviceStates.Closed)
                         velbebexDevices[i].Open();
 
-                    if (velbebexDevices[i].State == Velbebex.IO.DeviceStates.Closed)
+                    if (velbebexDevices[i].DeviceState == Velbebex.IO.DeviceStates.Open)
                     {
                         GenericFirmwareDevice device = new GenericFirmwareDevice(velbebexDevices[i]);
                         if (device.State == DRALAVEX.DeviceModel.DeviceStates.Closed)
@@ -63,7 +63,7 @@ namespace Velbebex.Development
                         if (device.State == DRALAVEX.DeviceModel.DeviceStates.Open)
                         {
                             if (args.Length == 0)
-                                device.Load();
+                                device.DownloadFirmware();
                             else if (args.Length == 1)
                             {
                                 if (args[0] == null)
@@ -71,12 +71,12 @@ namespace Velbebex.Development
 
                                 string firmwareFilename = args[0] as string;
                                 if (firmwareFilename != null)
-                                    device.Load(firmwareFilename);
+                                    device.DownloadFirmware(firmwareFilename);
                                 else
                                 {
                                     byte[] firmwareData = args[0] as byte[];
                                     if (firmwareData != null)
-                                        device.Load(firmwareData);
+                                        device.DownloadFirmware(firmwareData);
                                     else
                                         throw new ArgumentException(string.Format("Unsupported firmware parameter. firmware={0}", args[0]), "args");
                                 }
@@ -95,7 +95,7 @@ namespace Velbebex.Development
                                 if (firmwareData == null)
                                     throw new ArgumentException(string.Format("Unsupported firmware parameters. firmware={0}, data={1}", args[0], args[1]), "args");
 
-                                device.Load(firmwareFilename, firmwareData);
+                                device.DownloadFirmware(firmwareFilename, firmwareData);
                             }
                         }
 
@@ -113,12 +113,12 @@ namespace Velbebex.Development
             }
 
             // Closes every raw device that was not wrapped, whether skipped or failed, unless it
-            // was never opened.
+            // was never opened (or is closed again).
             for (int i = 0; i < velbebexDevices.Length; i++)
             {
                 if (velbebexDevices[i] != null)
                 {
-                    if (velbebexDevices[i].State != Velbebex.IO.DeviceStates.Undefined)
+                    if (velbebexDevices[i].DeviceState != Velbebex.IO.DeviceStates.Closed)
                         velbebexDevices[i].Close();
                     velbebexDevices[i] = null;
                 }
@@ -177,7 +177,7 @@ namespace Velbebex.Development
                     listeners.Add(listener);
                 }
                 Trace.Listeners.Clear();
-                return device.IsFX2 ? DeviceTypes.USB2 : DeviceTypes.USB3;
+                return Velbebex.IO.Usb.Cypress.CheckDeviceTypeFX3FX2(device) ? DeviceTypes.USB2 : DeviceTypes.USB3;
             }
             finally
             {
@@ -216,6 +216,9 @@ namespace Velbebex.Development
         protected const int GPIF_WAVEFORM_LEGACY_GPIF_WRITE = 3;
         protected const int GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO = 4;
         protected const int GPIF_WAVEFORM_FPGA_PROG_CTLPINCLOCK = 5;
+
+        /// <summary>Milliseconds the board needs after a FIFO start command before data flows.</summary>
+        protected const int FIFO_START_DELAY = 69;
 
         /// <summary>
         /// Both EEPROM offsets start at 0x40.
@@ -291,7 +294,7 @@ namespace Velbebex.Development
         {
             get
             {
-                Velbebex.IO.DeviceStates state = _device.State;
+                Velbebex.IO.DeviceStates state = _device.DeviceState;
                 switch (state)
                 {
                     case Velbebex.IO.DeviceStates.Undefined:
@@ -315,9 +318,17 @@ namespace Velbebex.Development
             get { return _deviceType; }
         }
 
+        /// <summary>
+        /// The address the host gave the device on the USB, read from the chip's FNADDR register.
+        /// </summary>
+        public byte DeviceAddress
+        {
+            get { return IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.FNADDR))[0]; }
+        }
+
         public Version UsbVersion
         {
-            get { return _device.UsbVersion; }
+            get { return _device.GetUsbVersion(); }
         }
 
         /// <summary>
@@ -330,7 +341,7 @@ namespace Velbebex.Development
             int maxPacketSize = 0;
             try
             {
-                for (int i = 0; i < PipeCount; i++)
+                for (int i = 0; i < GetPipeCount(); i++)
                 {
                     if (GetPipeMaxPacketSize(i) > maxPacketSize)
                         maxPacketSize = GetPipeMaxPacketSize(i);
@@ -365,6 +376,24 @@ namespace Velbebex.Development
                     OnFirmwareStatusChanged();
                 }
             }
+        }
+
+        /// <summary>
+        /// Reads back whether the device runs usable firmware: Loaded when it offers the command
+        /// and data pipes, Failure otherwise.
+        /// </summary>
+        private void PollFirmwareStatus()
+        {
+            FirmwareStatus = ValidateFirmware() ? FirmwareStatus.Loaded : FirmwareStatus.Failure;
+        }
+
+        /// <summary>
+        /// Fills the device and driver information from the USB device and the running firmware.
+        /// </summary>
+        private void ReadDeviceInfo()
+        {
+            DeviceInformation = new DeviceInformation("Velbebex Technology", GetType().Name, DeviceType.ToString(), _device.GetSerialString(), FirmwareVersion);
+            DriverInformation = new DriverInformation("Velbebex Technology", _device.GetType().Name, _device.GetUsbVersion(), typeof(VelbebexDevice).Assembly.GetName().Version);
         }
 
         public Version FirmwareVersion
@@ -449,6 +478,12 @@ namespace Velbebex.Development
             get { return _logStringBuilder.ToString(); }
         }
 
+        /// <summary>
+        /// Whether the device's EEPROM is known to sit at 0xA0 with 64 KiB, so FindEEPROM need not
+        /// probe the bus; a plain firmware device does not know.
+        /// </summary>
+        protected virtual bool IsKnownEepromType => false;
+
         public bool UseProperBlockingFifoWrite
         {
             get { return _useProperBlockingFifoWrite; }
@@ -482,9 +517,9 @@ namespace Velbebex.Development
             // The chip IO helper must match the generation. It is created before the I2C and SPI
             // buses, which receive this instance.
             if (deviceType == DeviceTypes.USB2)
-                _io = new FX2ChipIo(this, 0);
+                _io = new FX2_Io(this, 56);
             else if (deviceType == DeviceTypes.USB3)
-                _io = new FX3ChipIo(this);
+                _io = new FX3_Io(this);
             else
                 throw new ArgumentException(string.Format("Unexpected device type. Device type must be USB2 or USB3. deviceType={0}", deviceType), "deviceType");
             _i2cBus = new Bus(this, true);

@@ -4,6 +4,13 @@ namespace Velbebex.Development
 {
     public abstract class IO_COMMAND
     {
+        /// <summary>Opcodes that some commands name as constants.</summary>
+        protected const byte COMMAND_READ_FPGA_REGISTER = (byte)COMMAND.READ_FPGA_REGISTER;
+        protected const byte COMMAND_WRITE_FPGA_REGISTER = (byte)COMMAND.WRITE_FPGA_REGISTER;
+        protected const byte COMMAND_READ_WRITE_SPI = (byte)COMMAND.READ_WRITE_SPI;
+        protected const byte COMMAND_WRITE_SPI = (byte)COMMAND.WRITE_SPI;
+        protected const byte COMMAND_WAIT_FOR_EEPROM_WRITE = (byte)COMMAND.WAIT_FOR_EEPROM_WRITE;
+
         /// <summary>
         /// Defaults to building the whole packet just to measure it; override where that is costly.
         /// </summary>

@@ -32,8 +32,20 @@ namespace Velbebex.Development
         }
 
         /// <summary>
-        /// No ToArray override here, so the frequency and duty are not packed in this class.
+        /// Eight bytes: opcode, payload length 6, GPIO number, frequency low byte first, duty in
+        /// percent.
         /// </summary>
+        public override byte[] ToArray()
+        {
+            var data = new byte[8];
+            data[0] = 0x7D;
+            data[1] = 0x06;
+            data[2] = number;
+            BitConverter.GetBytes(frequency).CopyTo(data, 3);
+            data[7] = (byte)Math.Round(duty * 100);
+            return data;
+        }
+
         public override string ToString()
         {
             return String.Format("IO_COMMAND_FX3_GPIO_PWM");

@@ -23,7 +23,7 @@ namespace Velbebex.Development
         {
             byte[] arrRegister = BitConverter.GetBytes((uint)register);
             var retValue = new byte[2 + 4];
-            retValue[0] = (byte)HexadecimalCommands.USB_READ_FX3_REGISTER;
+            retValue[0] = (byte)COMMAND.READ_REGISTER;
             retValue[1] = 4;  // Length = 4 bytes
 
             retValue[2] = arrRegister[0];

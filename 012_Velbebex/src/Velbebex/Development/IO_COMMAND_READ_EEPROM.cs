@@ -25,7 +25,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var retValue = new byte[6];
-            retValue[0] = (byte)HexadecimalCommands.USB_EEPROM_READ_REGISTER;
+            retValue[0] = (byte)COMMAND.READ_EEPROM;
             retValue[1] = 4;  // Length = 4 bytes
 
             retValue[2] = deviceAddress;

@@ -24,7 +24,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var retValue = new byte[4];
-            retValue[0] = (byte)HexadecimalCommands.USB_I2C_READ;
+            retValue[0] = (byte)COMMAND.READ_I2C;
             retValue[1] = 2;  // Length = 2 byte
 
             retValue[2] = deviceAddress;

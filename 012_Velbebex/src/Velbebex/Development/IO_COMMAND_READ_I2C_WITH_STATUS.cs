@@ -21,7 +21,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var retValue = new byte[4];
-            retValue[0] = (byte)HexadecimalCommands.USB_I2C_READ_WITH_STATUS;
+            retValue[0] = (byte)COMMAND.READ_I2C_WITH_STATUS;
             retValue[1] = 2;  // Length = 2 byte
 
             retValue[2] = deviceAddress;

@@ -19,7 +19,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var retValue = new byte[3];
-            retValue[0] = (byte)HexadecimalCommands.USB_READ_REGISTER;
+            retValue[0] = (byte)COMMAND.READ_REGISTER;
             retValue[1] = 1;  // Length = 1 byte
             // Truncates the register value to its low byte.
             retValue[2] = (byte)register;

@@ -20,7 +20,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var retValue = new byte[4];
-            retValue[0] = (byte)HexadecimalCommands.USB_READ_XDATA;
+            retValue[0] = (byte)COMMAND.READ_XDATA;
             retValue[1] = 2;  // Length = 2 byte
             retValue[2] = (byte)(register & 0xFF);
             retValue[3] = (byte)((register >> 8) & 0xFF);

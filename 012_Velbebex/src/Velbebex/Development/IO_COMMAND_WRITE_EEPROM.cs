@@ -27,7 +27,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var byteList = new List<byte>();
-            byteList.Add((byte)HexadecimalCommands.USB_EEPROM_WRITE_REGISTER);
+            byteList.Add((byte)COMMAND.WRITE_EEPROM);
 
             // Length covers the device address, two address bytes and data, e.g. 4 data bytes give
             // 7; it wraps if data exceeds 252 bytes.

@@ -33,7 +33,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var byteList = new List<byte>();
-            byteList.Add((byte)HexadecimalCommands.USB_I2C_WRITE);
+            byteList.Add((byte)COMMAND.WRITE_I2C);
             // Length counts the address byte plus data, e.g. 2 data bytes give 3; it wraps past
             // 254 data bytes.
             byteList.Add((byte)(data.Length + 1));

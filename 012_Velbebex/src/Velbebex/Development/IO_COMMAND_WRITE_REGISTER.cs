@@ -26,7 +26,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var retValue = new byte[5];
-            retValue[0] = (byte)HexadecimalCommands.USB_WRITE_REGISTER;
+            retValue[0] = (byte)COMMAND.WRITE_REGISTER;
             retValue[1] = 3;    // Length of payload: 3 bytes
             retValue[2] = (byte)register;
 

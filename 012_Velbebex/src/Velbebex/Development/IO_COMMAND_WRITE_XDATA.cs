@@ -23,7 +23,7 @@ namespace Velbebex.Development
         public override byte[] ToArray()
         {
             var retValue = new byte[6];
-            retValue[0] = (byte)HexadecimalCommands.USB_WRITE_XDATA;
+            retValue[0] = (byte)COMMAND.WRITE_XDATA;
             retValue[1] = 4;    // Length of payload: 4 bytes
             retValue[2] = (byte)(address & 0xFF);
             retValue[3] = (byte)((address >> 8) & 0xFF);

@@ -33,5 +33,13 @@ namespace Velbebex.Development
         protected virtual void OnIoCommandTransaction(object sender, IoCommandTransactionEventArgs transaction)
         {
         }
+
+        /// <summary>
+        /// Called for each pin the chip creates; the pin joins this collection.
+        /// </summary>
+        protected virtual void OnPinAdded(IPin pin)
+        {
+            Add(pin);
+        }
     }
 }

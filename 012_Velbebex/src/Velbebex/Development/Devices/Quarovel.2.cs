@@ -1,6 +1,3 @@
-using Velbebex.Development.Support.Drivers;
-using Velbebex.Development.Support.I2C.Secure_IC;
-using Velbebex.Development.Support.USB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,8 +21,8 @@ namespace Velbebex.Development.Devices
             // Values and register selectors alternate in this layout: 0x83 is followed by the OSR
             // setting, and 0x84 is followed by 0x0, 0 and then the gain-calibration delay.
             int[] command = { 0x83, (int)osrSet, 0x84, 0x0, 0, (int)gcDelay };
-            var hold = CommandFactoryMethod.GenerateCommand(CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, command);
-            WriteInfo(hold);
+            var hold = new CHENGDU_WRITE_ADC_SPI(command.Select(value => (byte)value).ToArray());
+            IssueIoCommands(hold);
         }
         /// <summary>
         /// Pulls back <paramref name="numberOfReadings"/> reading from the ADC channel on the Quarovel
@@ -93,26 +90,26 @@ namespace Velbebex.Development.Devices
         {
             if (numberOfReadings <= 0)
             {
-                 throw SyntaxError_Exception.MakeCrazy(nameof(numberOfReadings), 
+                 throw new ArgumentOutOfRangeException(nameof(numberOfReadings), 
                      "Number of readings must be a positive integer");
             }
             //need to speed up the ADC to calibrate it
 
-            this.LED((LedState)5, 10);
+            this.SetLed((LedState)5, 10);
             // Built up front so that both the timeout path and the normal path send the identical
-            // release command.
-            var releaseFreq = CommandFactoryMethod.GenerateCommand(
-                CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE,
-                new int[] { (int)FX2LP_REGISTERS.GPCR, 0, 0b0001_1111 });
+            // release command; it puts the five low GPCR bits back as they were, since SetRelays
+            // keeps relay bits there.
+            byte heldGpcr = IssueIoCommands(new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.GPCR))[0];
+            var releaseFreq = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, heldGpcr, 0b0001_1111);
             
             // Writing the same 0b0001_1111 as both value and second field drives the five low GPCR
-            // bits high; releaseFreq above sends 0 with the same 0b0001_1111 field to bring them
-            // back low, so the two commands must keep matching bit patterns.
+            // bits high; releaseFreq above restores them under the same 0b0001_1111 field, so the
+            // two commands must keep matching bit patterns.
             int[] ocrSet = { (int)FX2LP_REGISTERS.GPCR, 0b0001_1111, 0b0001_1111 };
-            var driveFreq = CommandFactoryMethod.GenerateCommand(
-                CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, ocrSet);
+            var driveFreq = new IO_COMMAND_WRITE_REGISTER(
+                (FX2LP_REGISTERS)ocrSet[0], (byte)ocrSet[1], (byte)ocrSet[2]);
             
-            WriteInfo(new[] { driveFreq });
+            IssueIoCommands(new[] { driveFreq });
 
             //service the ADC from the VELBEBEX
 
@@ -121,23 +118,23 @@ namespace Velbebex.Development.Devices
             {
                 // Calibration runs before ReadAdc inside the same try, so a TimeoutException from
                 // either one still releases the frequency drive before it propagates.
-                this.CalibrateToZero(inductancePassCount, Tolerance.MakeTolerance(inductanceTolerance), inductanceTimeout, token);
+                this.WaitForDataReady(inductancePassCount, ScaleToInt(inductanceTolerance), inductanceTimeout, token);
 
-                retVal = this.ReadAdc(numberOfReadings, token);
+                retVal = this.ReadSampleTable(numberOfReadings, token);
             }
             catch (TimeoutException te)
             {
                 // Without this write a timeout would leave the GPCR bits driven high, because the
                 // normal release further down is skipped when the exception propagates.
-                WriteInfo(new[] { releaseFreq });
+                IssueIoCommands(new[] { releaseFreq });
                 throw;
             }
             
             //release to make it run slowly again
 
-            WriteInfo(new[] { releaseFreq });
+            IssueIoCommands(new[] { releaseFreq });
 
-            this.LED((LedState)0b00, 0); //stop D1
+            this.SetLed((LedState)0b00, 0); //stop D1
 
             // Cancellation is checked only after the frequency is released and the LED is stopped,
             // so a cancelled call still leaves the hardware in its slow state before throwing.
@@ -154,27 +151,26 @@ namespace Velbebex.Development.Devices
             //need to speed up the ADC to calibrate it
             if (numberOfReadings <= 0)
             {
-                throw SyntaxError_Exception.MakeCrazy(nameof(numberOfReadings), 
+                throw new ArgumentOutOfRangeException(nameof(numberOfReadings), 
                     "Number of readings must be a positive integer");
             }
 
-            this.LED((LedState)5, 10);
-            var releaseFreq = CommandFactoryMethod.GenerateCommand(
-                CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE,
-                new int[] { (int)FX2LP_REGISTERS.GPCR, 0, 0b0001_1111 });
+            this.SetLed((LedState)5, 10);
+            byte heldGpcr = IssueIoCommands(new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.GPCR))[0];
+            var releaseFreq = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, heldGpcr, 0b0001_1111);
 
             int[][] retVal;
 
             int[] ocrSet = { (int)FX2LP_REGISTERS.GPCR, 0b0001_1111, 0b0001_1111 };
-            var driveFreq = CommandFactoryMethod.GenerateCommand(
-                CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, ocrSet);
+            var driveFreq = new IO_COMMAND_WRITE_REGISTER(
+                (FX2LP_REGISTERS)ocrSet[0], (byte)ocrSet[1], (byte)ocrSet[2]);
             
-            WriteInfo(new[] { driveFreq });
+            IssueIoCommands(new[] { driveFreq });
 
             // Unlike the overload that takes calibration arguments, this path performs no zero
             // calibration and sends this command before reading instead.
-            var adcCommand = CommandFactoryMethod.BuildCommand(10, false);
-            WriteInfo(new[] { adcCommand });
+            var adcCommand = new IO_COMMAND_DELAY_MS(10, false);
+            IssueIoCommands(new[] { adcCommand });
 
             //service the ADC from the VELBEBEX
 
@@ -182,21 +178,21 @@ namespace Velbebex.Development.Devices
             {
                 // Only a TimeoutException is caught here; any other exception from ReadAdc skips
                 // the release write and leaves the GPCR bits driven high.
-                retVal = this.ReadAdc(numberOfReadings, ct);
+                retVal = this.ReadSampleTable(numberOfReadings, ct);
             }
             catch (TimeoutException te)
             {
                 
-                WriteInfo(new[] { releaseFreq });
+                IssueIoCommands(new[] { releaseFreq });
                 throw;
             }
             
             //release to make it run slowly again
 
-            WriteInfo(new[] { releaseFreq });
+            IssueIoCommands(new[] { releaseFreq });
 
             //stop D1
-            this.LED((LedState)0b00, 0);
+            this.SetLed((LedState)0b00, 0);
 
             // As in the overload that calibrates, cancellation is raised only after the release
             // write and the LED stop have been sent.
@@ -210,33 +206,31 @@ namespace Velbebex.Development.Devices
             DataReady callback, int inductancePassCount, 
             double inductanceTolerance, TimeSpan inductanceTimeout, CancellationToken ct)
         {
-            // inductanceTolerance is passed through as Duration and delay as Level, so
-            // PollArguments has to read these fields with those meanings.
+            // inductanceTolerance is passed through as Level and delay as Duration.
             var allowsBetterPerformance = new PollArguments
             {
                 ChannelCount = readingsPerPoll,
                 Device = this,
-                Level = delay,
+                Level = inductanceTolerance,
                 ReadyHandler = callback,
                 PassCount = inductancePassCount,
-                Duration = inductanceTolerance,
+                Duration = delay,
                 Timeout = inductanceTimeout,
                 CancelToken = ct
 
             };
             
-            // A new polling configuration is refused while isFirmwareLoaded is set; the check
-            // happens before the readings-per-poll value is validated.
+            // A new polling configuration is refused while isFirmwareLoaded is set (the polling
+            // loop sets it while it runs); the check happens before the readings-per-poll value is
+            // validated.
             if (this.isFirmwareLoaded)
             {
-                throw SemaphoreException
-                    .ReadyResource("Wait for the device to stop polling before attempting to configure a new polling properties");
+                throw new InvalidOperationException("Wait for the device to stop polling before attempting to configure a new polling properties");
             }
 
             if (allowsBetterPerformance.ChannelCount <= 0)
             {
-                throw SyntaxError_Exception
-                    .MakeCrazy(nameof(readingsPerPoll), "Bad value supplied for readings per poll");
+                throw new ArgumentOutOfRangeException(nameof(readingsPerPoll), "Bad value supplied for readings per poll");
             }
 
             // The token reaches Task.Run and is also stored in the arguments; a token cancelled
@@ -246,32 +240,32 @@ namespace Velbebex.Development.Devices
 
         public IEnumerable<CalibrationResult> ADCCalibration()
         {
-            this.FullCalibration();
+            this.VerifyChannelWrite((int)ADCWriteContents.CHx_ADCInputs);
 
             // Gain calibration is checked with 0x40 before the span step and with 0x80 afterwards,
             // so the order of these checks matters.
-            if (!this.IsGainCalibrated(0x40))
+            if (!this.CheckDeviceResponse(0x40))
             {
                 throw new Exception("Critical hardware failure, the ADC should not be calibrated already.");
             }
 
-            if (!this.GainCalibration(3))
+            if (!this.VerifyChannelWrite(3))
             {
                 throw new Exception("Failed to calibrate span of the ADC");
             }
 
-            this.ReadCalibrationData();
+            this.ExecuteCommand();
             // Each reading batch requests 69 readings, but only the first five rows of each batch
             // feed the calibration results, so the request must stay at five or more to avoid an
             // index error.
             var before = this.GetAdcReadings(69);
 
-            if (!this.GainCalibration(2))
+            if (!this.VerifyChannelWrite(2))
             {
                 throw new Exception("Failed to calibrate gain of the ADC");
             }
 
-            this.ReadCalibrationData();
+            this.ExecuteCommand();
             var after = this.GetAdcReadings(69);
 
             // The five results pair the same index from the after and before batches, which come
@@ -285,14 +279,14 @@ namespace Velbebex.Development.Devices
             // The tolerance check depends on each CalibrationResult's explicit conversion to int;
             // the array returned to the caller holds the unconverted results.
             var toArray = result.Select(selectionResult => (int) selectionResult).ToArray();
-            if (!this.IsWithinTolerance(toArray))
+            if (!this.VerifyBlockTransfer(toArray))
             {
                 throw new Exception("Calibration of the ADC failed; ");
             }
 
             // This branch is empty because only the negative case matters: the method fails unless
             // the 0x80 calibration state is reported.
-            if (this.IsGainCalibrated(0x80))
+            if (this.CheckDeviceResponse(0x80))
             {
 
             }
@@ -303,7 +297,7 @@ namespace Velbebex.Development.Devices
 
             // GainCalibration(0) must succeed as the last step; the results are returned only
             // after it does.
-            if (this.GainCalibration(0))
+            if (this.VerifyChannelWrite(0))
             {
 
             }
@@ -315,10 +309,10 @@ namespace Velbebex.Development.Devices
         }
         public void SetRelays(RelaySetting channel)
         {
-            var holdGpcr = CommandFactoryMethod.ReadRegister(FX2LP_REGISTERS.GPCR);
+            var holdGpcr = new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.GPCR);
             // Only the low five GPCR bits are kept, so an all-ones reading of 0b11111 is treated
             // as an invalid relay state before any relay is switched.
-            var reportGpcr = WriteInfo(new[] { holdGpcr })[0] & 0b11111;
+            var reportGpcr = IssueIoCommands(new[] { holdGpcr })[0] & 0b11111;
 
             if (reportGpcr == 0b11111)
             {
@@ -329,7 +323,11 @@ namespace Velbebex.Development.Devices
             {
                 // Every case starts with zeroRelays so that no relay from an earlier channel is
                 // still closed when the new pair is driven.
+                // The reference resistor is always in circuit, so it alone means every phase relay
+                // open, as IDLE; disconnecting one phase drives the winding between the other two
+                // (U: VW, V: UW, W: UV) as their pair setting does.
                 case RelaySetting.IDLE:
+                case RelaySetting.ReferenceResistor:
                 {
                     zeroRelays();
                     break;
@@ -338,17 +336,16 @@ namespace Velbebex.Development.Devices
                 // order: AB and AC mirror each other with 0xB, CA and BA both use 0x37, and BC and
                 // AC share 0b1101.
                 case RelaySetting.CH_AB:
+                case RelaySetting.DisconnectPhaseW:
                 {
                     zeroRelays();
                     //SEG 1
-                    var setGpcr = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { (int)FX2LP_REGISTERS.GPCR, 0xB, 0xB });
-                    WriteInfo(new[] { setGpcr });
+                    var setGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, 0xB, 0xB);
+                    IssueIoCommands(new[] { setGpcr });
 
                     //SEG 2
-                    var strtGpcr = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { 0xB, 1, 1 });
-                    WriteInfo(new[] { strtGpcr });
+                    var strtGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 1, 1);
+                    IssueIoCommands(new[] { strtGpcr });
 
                     break;
                 }
@@ -358,29 +355,26 @@ namespace Velbebex.Development.Devices
                 {
                     zeroRelays();
                     //SEG 1
-                    var setGpcr = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { (int)FX2LP_REGISTERS.GPCR, 0x37, 0x37 });
-                    WriteInfo(new[] { setGpcr });
+                    var setGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, 0x37, 0x37);
+                    IssueIoCommands(new[] { setGpcr });
 
                     //SEG 2
-                    var strtGpcr = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { 0xB, 2, 2 });
-                    WriteInfo(new[] { strtGpcr });
+                    var strtGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 2, 2);
+                    IssueIoCommands(new[] { strtGpcr });
 
                     break;
                 }
                 case RelaySetting.CH_BC:
+                case RelaySetting.DisconnectPhaseU:
                 {
                     zeroRelays();
                     //SEG 1
-                    var strtGpcr = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { 0xB, 2, 2 });
-                    WriteInfo(new[] { strtGpcr });
+                    var strtGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 2, 2);
+                    IssueIoCommands(new[] { strtGpcr });
 
                     //SEG 2
-                    var setGpio = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { 0x35, 0b1101, 0b1101 });
-                    WriteInfo(new[] { setGpio });
+                    var setGpio = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b1101, 0b1101);
+                    IssueIoCommands(new[] { setGpio });
 
                     break;
                 }
@@ -388,42 +382,37 @@ namespace Velbebex.Development.Devices
                 {
                     zeroRelays();
                     //SEG 1
-                    var strtGpcr = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { 0xB, 1, 1 });
-                    WriteInfo(new[] { strtGpcr });
+                    var strtGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 1, 1);
+                    IssueIoCommands(new[] { strtGpcr });
 
                     //SEG 2
-                    var setGpio = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { 0x35, 0b11111, 0b11111 });
-                    WriteInfo(new[] { setGpio });
+                    var setGpio = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b11111, 0b11111);
+                    IssueIoCommands(new[] { setGpio });
                     break;
                 }
                 case RelaySetting.CH_CA:
                 {
                     zeroRelays();
                     //SEG 1
-                    var setGpio = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { 0x35, 0b11111, 0b11111 });
-                    WriteInfo(new[] { setGpio });
+                    var setGpio = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b11111, 0b11111);
+                    IssueIoCommands(new[] { setGpio });
 
                     //SEG 2
-                    var setGpcr = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { (int)FX2LP_REGISTERS.GPCR, 0x37, 0x37 });
-                    WriteInfo(new[] { setGpcr });
+                    var setGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, 0x37, 0x37);
+                    IssueIoCommands(new[] { setGpcr });
                     break;
                 }
                 case RelaySetting.CH_AC:
+                case RelaySetting.DisconnectPhaseV:
                 {
                     zeroRelays();
                     //SEG 1
-                    var setGpio = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { 0x35, 0b1101, 0b1101 });
-                    WriteInfo(new[] { setGpio });
+                    var setGpio = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b1101, 0b1101);
+                    IssueIoCommands(new[] { setGpio });
 
                     //SEG 2
-                    var setGpcr = CommandFactoryMethod.GenerateCommand(
-                        CommandFactoryMethod.DIGITAL_READ_WRITE_MODE.WRITE, new int[] { (int)FX2LP_REGISTERS.GPCR, 0xB, 0xB });
-                    WriteInfo(new[] { setGpcr });
+                    var setGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, 0xB, 0xB);
+                    IssueIoCommands(new[] { setGpcr });
                     break;
                 }
                 // An unknown value still clears every relay before throwing, so the device ends
@@ -437,7 +426,7 @@ namespace Velbebex.Development.Devices
 
             // This is reached only after one of the named cases completes, so the recorded channel
             // always matches the relay writes just sent.
-            WriteRelaysToDevice(this, (channel));
+            this.CurrentRelay = channel;
         }
     }
 }

@@ -15,28 +15,28 @@ namespace Velbebex.Development.Devices
             // The same value goes to registers 14, 19, 34 and 21 in that order, each followed by a
             // read. Only the replies of the second to fourth writes and the final status read are
             // checked; the first write's reply is discarded.
-            IO_COMMAND firstWrite = CommandBuilder2.duz(CommandParameters.dux(4, 14, 0, new[] { data }));
-            CommandExecutor.cvb(this, new[] { firstWrite });
-            IO_COMMAND firstRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 14, 0));
-            CommandExecutor.cvb(this, new[] { firstRead });
+            IO_COMMAND firstWrite = new CHENGDU_WRITE_ADC_SPI(PackWords(4, 14, 0, new[] { data }));
+            IssueIoCommands(new[] { firstWrite });
+            IO_COMMAND firstRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 14, 0));
+            IssueIoCommands(new[] { firstRead });
 
-            IO_COMMAND secondWrite = CommandAdapter.czf(CommandParameters.dux(4, 19, 0, new[] { data }));
-            byte[] secondResult = CommandExecutor.cvb(this, new[] { secondWrite });
-            IO_COMMAND secondRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 19, 0));
-            CommandExecutor.cvb(this, new[] { secondRead });
+            IO_COMMAND secondWrite = new CHENGDU_READ_WRITE_ADC_SPI(PackWords(4, 19, 0, new[] { data }));
+            byte[] secondResult = IssueIoCommands(new[] { secondWrite });
+            IO_COMMAND secondRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 19, 0));
+            IssueIoCommands(new[] { secondRead });
 
-            IO_COMMAND thirdWrite = CommandAdapter.czf(CommandParameters.dux(4, 34, 0, new[] { data }));
-            byte[] thirdResult = CommandExecutor.cvb(this, new[] { thirdWrite });
-            IO_COMMAND thirdRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 34, 0));
-            CommandExecutor.cvb(this, new[] { thirdRead });
+            IO_COMMAND thirdWrite = new CHENGDU_READ_WRITE_ADC_SPI(PackWords(4, 34, 0, new[] { data }));
+            byte[] thirdResult = IssueIoCommands(new[] { thirdWrite });
+            IO_COMMAND thirdRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 34, 0));
+            IssueIoCommands(new[] { thirdRead });
 
-            IO_COMMAND fourthWrite = CommandAdapter.czf(CommandParameters.dux(4, 21, 0, new[] { data }));
-            byte[] fourthResult = CommandExecutor.cvb(this, new[] { fourthWrite });
-            IO_COMMAND fourthRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 21, 0));
-            CommandExecutor.cvb(this, new[] { fourthRead });
+            IO_COMMAND fourthWrite = new CHENGDU_READ_WRITE_ADC_SPI(PackWords(4, 21, 0, new[] { data }));
+            byte[] fourthResult = IssueIoCommands(new[] { fourthWrite });
+            IO_COMMAND fourthRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 21, 0));
+            IssueIoCommands(new[] { fourthRead });
 
-            IO_COMMAND statusRead = CommandAdapter.czf(ReadCommandFactory2.dsz(0));
-            byte[] statusResult = CommandExecutor.cvb(this, new[] { statusRead });
+            IO_COMMAND statusRead = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(0));
+            byte[] statusResult = IssueIoCommands(new[] { statusRead });
 
             // Only bit 2 (mask 4) of reply byte 1 is compared with the whole of data. Each reply
             // must hold at least 2 bytes.
@@ -77,42 +77,42 @@ namespace Velbebex.Development.Devices
             // (16384 & 46) << 13 = 0 goes in word 1.
             firstPackage[0] = values[0] >> 13;
             firstPackage[1] = (values[0] & 46) << 13;
-            IO_COMMAND firstWrite = CommandBuilder2.duz(CommandParameters.dux(4, 17, 1, firstPackage));
-            CommandExecutor.cvb(this, new[] { firstWrite });
-            IO_COMMAND firstRead = CommandAdapter.czf(BulkCommandFactory.dwt(7, 17, 1));
-            CommandExecutor.cvb(this, new[] { firstRead });
-            IO_COMMAND firstFetch = CommandAdapter.czf(ReadCommandFactory2.dsz(1));
-            byte[] output = CommandExecutor.cvb(this, new[] { firstFetch });
+            IO_COMMAND firstWrite = new CHENGDU_WRITE_ADC_SPI(PackWords(4, 17, 1, firstPackage));
+            IssueIoCommands(new[] { firstWrite });
+            IO_COMMAND firstRead = new CHENGDU_READ_WRITE_ADC_SPI(PackHeader(7, 17, 1));
+            IssueIoCommands(new[] { firstRead });
+            IO_COMMAND firstFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
+            byte[] output = IssueIoCommands(new[] { firstFetch });
 
             int[] secondPackage = new int[2];
             secondPackage[0] = values[1] >> 13;
             secondPackage[1] = (values[1] & 46) << 13;
-            IO_COMMAND secondWrite = CommandAdapter.czf(CommandParameters.dux(4, 32, 1, secondPackage));
-            CommandExecutor.cvb(this, new[] { secondWrite });
-            IO_COMMAND secondRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 32, 1));
-            CommandExecutor.cvb(this, new[] { secondRead });
-            IO_COMMAND secondFetch = CommandAdapter.czf(ReadCommandFactory2.dsz(1));
-            byte[] outputZero = CommandExecutor.cvb(this, new[] { secondFetch });
+            IO_COMMAND secondWrite = new CHENGDU_READ_WRITE_ADC_SPI(PackWords(4, 32, 1, secondPackage));
+            IssueIoCommands(new[] { secondWrite });
+            IO_COMMAND secondRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 32, 1));
+            IssueIoCommands(new[] { secondRead });
+            IO_COMMAND secondFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
+            byte[] outputZero = IssueIoCommands(new[] { secondFetch });
 
             int[] thirdPackage = new int[2];
             thirdPackage[0] = values[2] >> 13;
             thirdPackage[1] = (values[2] & 46) << 13;
-            IO_COMMAND thirdWrite = CommandAdapter.czf(CommandParameters.dux(4, 37, 1, thirdPackage));
-            CommandExecutor.cvb(this, new[] { thirdWrite });
-            IO_COMMAND thirdRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 37, 1));
-            CommandExecutor.cvb(this, new[] { thirdRead });
-            IO_COMMAND thirdFetch = CommandAdapter.czf(ReadCommandFactory2.dsz(1));
-            byte[] outputOne = CommandExecutor.cvb(this, new[] { thirdFetch });
+            IO_COMMAND thirdWrite = new CHENGDU_READ_WRITE_ADC_SPI(PackWords(4, 37, 1, thirdPackage));
+            IssueIoCommands(new[] { thirdWrite });
+            IO_COMMAND thirdRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 37, 1));
+            IssueIoCommands(new[] { thirdRead });
+            IO_COMMAND thirdFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
+            byte[] outputOne = IssueIoCommands(new[] { thirdFetch });
 
             int[] fourthPackage = new int[2];
             fourthPackage[0] = values[4] >> 13;
             fourthPackage[1] = (values[4] & 46) << 13;
-            IO_COMMAND fourthWrite = CommandAdapter.czf(CommandParameters.dux(4, 24, 1, fourthPackage));
-            CommandExecutor.cvb(this, new[] { fourthWrite });
-            IO_COMMAND fourthRead = CommandBuilder2.duz(BulkCommandFactory.dwt(7, 24, 1));
-            CommandExecutor.cvb(this, new[] { fourthRead });
-            IO_COMMAND fourthFetch = CommandAdapter.czf(ReadCommandFactory2.dsz(1));
-            byte[] control = CommandExecutor.cvb(this, new[] { fourthFetch });
+            IO_COMMAND fourthWrite = new CHENGDU_READ_WRITE_ADC_SPI(PackWords(4, 24, 1, fourthPackage));
+            IssueIoCommands(new[] { fourthWrite });
+            IO_COMMAND fourthRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 24, 1));
+            IssueIoCommands(new[] { fourthRead });
+            IO_COMMAND fourthFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
+            byte[] control = IssueIoCommands(new[] { fourthFetch });
 
             // The four comparisons are joined with ||, so one matching register is enough. Each
             // fetch reply must hold at least 6 bytes.
@@ -135,7 +135,7 @@ namespace Velbebex.Development.Devices
 
         private int[][] ReadSampleTable(int sampleCount, CancellationToken cancellationToken)
         {
-            IO_COMMAND recoveryCommand = CommandBuilder.cwf(1, false);
+            IO_COMMAND recoveryCommand = new IO_COMMAND_DELAY_MS(1, false);
             // There is one row per channel slot and one column per sample. The rows are indexed by
             // slot, not filled in array order.
             var TESTREGISTERSSLG = new int[5][];
@@ -155,12 +155,12 @@ namespace Velbebex.Development.Devices
                     {
                         return null;
                     }
-                    byte[] status = CommandExecutor.cvb(this, new[] { StatusCommand });
+                    byte[] status = IssueIoCommands(new[] { StatusCommand });
                     // The throw comes after an 11th status read, so the chip is polled once more
                     // before giving up.
                     if (i == 10)
                     {
-                        throw ErrorDetailFactory.csf(StringResources.GetString(1723));
+                        throw new TimeoutException(StringResources.GetString(1723));
                     }
                     if ((status[0] & 29) == 0)
                     {
@@ -170,17 +170,19 @@ namespace Velbebex.Development.Devices
                     {
                         // The recovery command is sent only after a not-ready status, before the
                         // next poll.
-                        CommandExecutor.cvb(this, new[] { recoveryCommand });
+                        IssueIoCommands(new[] { recoveryCommand });
                     }
                 }
 
-                byte[] I2CReadCommands = CommandExecutor.cvb(this, new[] { ControlCommand });
-                // Each value is built from three reply bytes, so the control reply must hold at
-                // least 20 bytes.
-                TESTREGISTERSSLG[4][j] = ValueConverter.dyp(I2CReadCommands[17] << 31 | I2CReadCommands[18] << 13 | I2CReadCommands[19]);
-                TESTREGISTERSSLG[0][j] = ValueConverter.dyp(I2CReadCommands[4] << 31 | I2CReadCommands[5] << 13 | I2CReadCommands[7]);
-                TESTREGISTERSSLG[2][j] = ValueConverter.dyp(I2CReadCommands[14] << 31 | I2CReadCommands[15] << 13 | I2CReadCommands[16]);
-                TESTREGISTERSSLG[1][j] = ValueConverter.dyp(I2CReadCommands[3] << 31 | I2CReadCommands[12] << 13 | I2CReadCommands[13]);
+                byte[] I2CReadCommands = IssueIoCommands(new[] { ControlCommand });
+                // Each value is one 24-bit word of three reply bytes, high byte first; the words
+                // start at bytes 5, 8, 11, 14 and 17, so the control reply must hold at least 20
+                // bytes.
+                TESTREGISTERSSLG[4][j] = MaskSignBits(I2CReadCommands[17] << 16 | I2CReadCommands[18] << 8 | I2CReadCommands[19]);
+                TESTREGISTERSSLG[0][j] = MaskSignBits(I2CReadCommands[5] << 16 | I2CReadCommands[6] << 8 | I2CReadCommands[7]);
+                TESTREGISTERSSLG[3][j] = MaskSignBits(I2CReadCommands[8] << 16 | I2CReadCommands[9] << 8 | I2CReadCommands[10]);
+                TESTREGISTERSSLG[2][j] = MaskSignBits(I2CReadCommands[14] << 16 | I2CReadCommands[15] << 8 | I2CReadCommands[16]);
+                TESTREGISTERSSLG[1][j] = MaskSignBits(I2CReadCommands[11] << 16 | I2CReadCommands[12] << 8 | I2CReadCommands[13]);
             }
             return TESTREGISTERSSLG;
         }
@@ -200,7 +202,7 @@ namespace Velbebex.Development.Devices
                 if (stopwatch.Elapsed >= timeout)
                 {
                     stopwatch.Stop();
-                    throw ErrorDetailFactory.csf(string.Format(StringResources.GetString(1961), timeout.ToString()));
+                    throw new TimeoutException(string.Format(StringResources.GetString(1961), timeout.ToString()));
                 }
 
                 int[][] samples = ReadSampleTable(1, cancellationToken);
@@ -235,15 +237,15 @@ namespace Velbebex.Development.Devices
             stopwatch.Stop();
         }
 
-        private void ConfigureRegisters()
+        public void InitialiseConfigRegisters()
         {
             // The three register writes are sent one at a time in this order.
-            IO_COMMAND firstRegisterCommand = RegisterCommandFactory.cer(FX2LP_REGISTERS.REG_33, 0, 222);
-            CommandExecutor.cvb(this, new[] { firstRegisterCommand });
-            IO_COMMAND secondRegisterCommand = RegisterCommandFactory.cer(FX2LP_REGISTERS.REG_0B, 0, 4);
-            CommandExecutor.cvb(this, new[] { secondRegisterCommand });
-            IO_COMMAND thirdRegisterCommand = RegisterCommandFactory.cer(FX2LP_REGISTERS.REG_35, 0, 21);
-            CommandExecutor.cvb(this, new[] { thirdRegisterCommand });
+            IO_COMMAND firstRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_33, 0, 222);
+            IssueIoCommands(new[] { firstRegisterCommand });
+            IO_COMMAND secondRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 0, 4);
+            IssueIoCommands(new[] { secondRegisterCommand });
+            IO_COMMAND thirdRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0, 21);
+            IssueIoCommands(new[] { thirdRegisterCommand });
         }
 
         #endregion
@@ -253,14 +255,14 @@ namespace Velbebex.Development.Devices
         public double GetTemperatureReading()
         {
             var cachedTemperatureSensor = temperatureSensor;
-            // The sensor is released through a local copy taken before the field is read again
-            // below.
-            SensorReleaser.dzj(cachedTemperatureSensor);
+            // The sensor state is updated through a local copy taken before the field is read
+            // again below.
+            cachedTemperatureSensor.UpdateState();
 
-            double temperatureValue = TemperatureConverter.dzn(SensorValueReader.dzl(temperatureSensor));
+            double temperatureValue = Convert.ToDouble(temperatureSensor.Temp_Count);
 
             // lastReadTime advances only on a fresh reading. Stale results never refresh it.
-            if (SensorStatus.dzp(temperatureSensor))
+            if (temperatureSensor.Temp_New)
             {
                 lastReadTime = DateTime.UtcNow;
                 return temperatureValue;

@@ -1,5 +1,3 @@
-using Velbebex.Development.Properties;
-using Velbebex.Development.Security;
 using System;
 using System.IO;
 using System.Linq;
@@ -23,13 +21,47 @@ namespace Velbebex.Development.Devices
         {
             #region Constructors
 
+            /// <summary>
+            /// Reads the image: the serial number (16 bytes, ASCII, zero-ended), the calibration
+            /// date (8 bytes of ticks), the configuration flags (8 bytes) and the checksum over
+            /// those.
+            /// </summary>
+            public QuarovelEeprom(byte[] data)
+            {
+                SerialNumber = ReadAsciiString(data.Take(16).ToArray());
+                CalibrationDate = new DateTime(BitConverter.ToInt64(data, 16));
+                Flags = (ConfigFlags)data.Skip(24).Take(8).ToArray();
+                CheckSum = data.Skip(32).Take(checkSumAlgorithm.Length).ToArray();
+            }
+
             #endregion
+
+            public string SerialNumber;
+            public DateTime CalibrationDate;
+            public ConfigFlags Flags;
+            public byte[] CheckSum;
 
             #region Default
 
             public static readonly QuarovelEeprom Default = CreateDefault();
 
+            private static QuarovelEeprom CreateDefault()
+            {
+                var flags = new ConfigFlags(new byte[8]);
+                flags.UnitVariant = UnitVariants.UV_QUAROVEL;
+                return new QuarovelEeprom { SerialNumber = string.Empty, Flags = flags, CheckSum = new byte[0] };
+            }
+
             #endregion
+
+            /// <summary>
+            /// Whether the checksum, keyed with the device's address, matches the contents.
+            /// </summary>
+            public bool IsValid(byte deviceAddress)
+            {
+                return checkSumAlgorithm.VerifyCheckSum(CheckSum, new[] { deviceAddress }, Encoding.ASCII.GetBytes(SerialNumber),
+                    BitConverter.GetBytes(CalibrationDate.Ticks), (byte[])Flags);
+            }
 
             #region Helpers
 
@@ -229,6 +261,17 @@ namespace Velbebex.Development.Devices
 
             #region Methods
 
+            /// <summary>
+            /// The HMAC-SHA256 of the later blocks keyed with the first, cut to Length bytes.
+            /// </summary>
+            public byte[] CalculateCheckSum(params byte[][] data)
+            {
+                using var hmac = new HMACSHA256(data[0]);
+                var buffer = hmac.ComputeHash(data.Skip(1).SelectMany(block => block).ToArray());
+                System.Array.Resize(ref buffer, Length);
+                return buffer;
+            }
+
             public bool VerifyCheckSum(byte[] checksum, params byte[][] data)
             {
                 var buffer = CalculateCheckSum(data);
@@ -289,7 +332,7 @@ namespace Velbebex.Development.Devices
                     keyContainer = "RSA_PRIVATE_KEY_PLACEHOLDER".Decode();
                 }
 
-                provider.FromXmlStringAlt(keyContainer);
+                provider.FromXmlString(keyContainer);
 
                 return provider.SignData(array, new SHA256CryptoServiceProvider());
             }
@@ -306,7 +349,7 @@ namespace Velbebex.Development.Devices
                 var pubKey = "cHVibGljLmtleQ==";
                 var array = data.SelectMany(buffer => buffer).ToArray();
                 var provider = new System.Security.Cryptography.RSACryptoServiceProvider();
-                provider.FromXmlStringAlt(pubKey);
+                provider.FromXmlString(pubKey);
                 System.Array.Resize(ref checksum, Length);
                 return provider.VerifyData(array, new SHA256CryptoServiceProvider(), checksum);
             }

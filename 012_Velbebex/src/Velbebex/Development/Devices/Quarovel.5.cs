@@ -1,8 +1,3 @@
-using Device.Net;
-using Hid.Net;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
-using Newtonsoft.Json;
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;

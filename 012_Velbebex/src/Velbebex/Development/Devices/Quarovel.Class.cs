@@ -8,11 +8,11 @@ namespace Velbebex.Development.Devices
 		internal bool TryReadEeprom()
 		{
 			byte[] buffer = new byte[ConstantDecoder.byd(83)];
-			TransferHelper.dxb(this, ConstantDecoder.byd(0), ConstantDecoder.byd(83), buffer, ConstantDecoder.byd(0));
-			QuarovelEeprom eeprom = EepromParser.dxd(buffer);
+			ReadEEPROM_I2C_Direct(_eepromAddress, ConstantDecoder.byd(0), ConstantDecoder.byd(83), buffer, ConstantDecoder.byd(0));
+			QuarovelEeprom eeprom = new QuarovelEeprom(buffer);
 			// The parsed configuration is passed by ref, and the result depends on this device's
 			// address.
-			return EepromValidator.dxf(ref eeprom, DeviceAddressProvider.den(this));
+			return eeprom.IsValid(DeviceAddress);
 		}
 
 		private static byte[] BuildFrame(int wordCount)
@@ -45,8 +45,8 @@ namespace Velbebex.Development.Devices
 		/// </summary>
 		private static byte[] AssembleMessage(int direction, int address, int length, params byte[] payload)
 		{
-			byte[] header = BulkCommandFactory.dwt(direction, address, length);
-			int wordCount = ArrayLengths.dyj(payload, ConstantDecoder.byd(0)) / ConstantDecoder.byd(2);
+			byte[] header = PackHeader(direction, address, length);
+			int wordCount = payload.GetLength(ConstantDecoder.byd(0)) / ConstantDecoder.byd(2);
 			int bodyLength = wordCount * ConstantDecoder.byd(4) + ConstantDecoder.byd(4);
 			byte[] body = new byte[bodyLength];
 			for (int index = ConstantDecoder.byd(0); index <= wordCount * ConstantDecoder.byd(2) - ConstantDecoder.byd(1); index += ConstantDecoder.byd(1))
@@ -65,17 +65,17 @@ namespace Velbebex.Development.Devices
 			{
 				body[index] = (byte)ConstantDecoder.byd(0);
 			}
-			int headerLength = ArrayLengths.dyj(header, ConstantDecoder.byd(0));
-			int messageBodyLength = ArrayLengths.dyj(body, ConstantDecoder.byd(0));
+			int headerLength = header.GetLength(ConstantDecoder.byd(0));
+			int messageBodyLength = body.GetLength(ConstantDecoder.byd(0));
 			byte[] message = new byte[headerLength + messageBodyLength];
-			ArrayCopier2.cyb(header, ConstantDecoder.byd(0), message, ConstantDecoder.byd(0), ArrayLengths.dyj(header, ConstantDecoder.byd(0)));
-			ArrayCopier2.cyb(body, ConstantDecoder.byd(0), message, ArrayLengths.dyj(header, ConstantDecoder.byd(0)), ArrayLengths.dyj(body, ConstantDecoder.byd(0)));
+			Array.Copy(header, ConstantDecoder.byd(0), message, ConstantDecoder.byd(0), header.GetLength(ConstantDecoder.byd(0)));
+			Array.Copy(body, ConstantDecoder.byd(0), message, header.GetLength(ConstantDecoder.byd(0)), body.GetLength(ConstantDecoder.byd(0)));
 			return message;
 		}
 
 		private static byte[] PackWords(int direction, int address, int length, params int[] values)
 		{
-			int byteCount = ArrayLengths.dyj(values, ConstantDecoder.byd(0)) * ConstantDecoder.byd(2);
+			int byteCount = values.GetLength(ConstantDecoder.byd(0)) * ConstantDecoder.byd(2);
 			byte[] data = new byte[byteCount];
 			for (int index = ConstantDecoder.byd(0); index <= byteCount - ConstantDecoder.byd(1); index += ConstantDecoder.byd(1))
 			{
@@ -87,7 +87,7 @@ namespace Velbebex.Development.Devices
 					data[index] = (byte)(values[index / ConstantDecoder.byd(2)] >> ConstantDecoder.byd(13));
 				}
 			}
-			return BytePacker.dyl(direction, address, length, data);
+			return AssembleMessage(direction, address, length, data);
 		}
 
 		private static int ScaleToInt(double value)
@@ -127,10 +127,10 @@ namespace Velbebex.Development.Devices
 		{
 			IO_COMMAND[] first = new IO_COMMAND[ConstantDecoder.byd(1)];
 			first[ConstantDecoder.byd(0)] = ControlCommand;
-			CommandExecutor.cvb(this, first);
+			IssueIoCommands(first);
 			IO_COMMAND[] second = new IO_COMMAND[ConstantDecoder.byd(1)];
 			second[ConstantDecoder.byd(0)] = ControlCommand;
-			return CommandExecutor.cvb(this, second);
+			return IssueIoCommands(second);
 		}
 
 		/// <summary>
@@ -141,21 +141,21 @@ namespace Velbebex.Development.Devices
 		{
 			int[] arguments = new int[ConstantDecoder.byd(1)];
 			arguments[ConstantDecoder.byd(0)] = code;
-			IO_COMMAND request = CommandBuilder2.duz(CommandParameters.dux(ConstantDecoder.byd(4), ConstantDecoder.byd(3), ConstantDecoder.byd(0), arguments));
+			IO_COMMAND request = new CHENGDU_WRITE_ADC_SPI(PackWords(ConstantDecoder.byd(4), ConstantDecoder.byd(3), ConstantDecoder.byd(0), arguments));
 
 			IO_COMMAND[] requestCommands = new IO_COMMAND[ConstantDecoder.byd(1)];
 			requestCommands[ConstantDecoder.byd(0)] = request;
-			CommandExecutor.cvb(this, requestCommands);
+			IssueIoCommands(requestCommands);
 
-			IO_COMMAND trigger = CommandBuilder2.duz(BulkCommandFactory.dwt(ConstantDecoder.byd(7), ConstantDecoder.byd(3), ConstantDecoder.byd(0)));
+			IO_COMMAND trigger = new CHENGDU_WRITE_ADC_SPI(PackHeader(ConstantDecoder.byd(7), ConstantDecoder.byd(3), ConstantDecoder.byd(0)));
 			IO_COMMAND[] triggerCommands = new IO_COMMAND[ConstantDecoder.byd(1)];
 			triggerCommands[ConstantDecoder.byd(0)] = trigger;
-			CommandExecutor.cvb(this, triggerCommands);
+			IssueIoCommands(triggerCommands);
 
-			IO_COMMAND read = CommandAdapter.czf(ReadCommandFactory2.dsz(ConstantDecoder.byd(0)));
+			IO_COMMAND read = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(ConstantDecoder.byd(0)));
 			IO_COMMAND[] readCommands = new IO_COMMAND[ConstantDecoder.byd(1)];
 			readCommands[ConstantDecoder.byd(0)] = read;
-			int status = CommandExecutor.cvb(this, readCommands)[ConstantDecoder.byd(0)] & ConstantDecoder.byd(1);
+			int status = IssueIoCommands(readCommands)[ConstantDecoder.byd(0)] & ConstantDecoder.byd(1);
 
 			// Only two code and status pairs count as a match. Every other code returns false
 			// whatever the status.

@@ -7,15 +7,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using DRALAVEX.DeviceModel;
 
-using Velbebex.Base.CriticalExceptions;
-using Velbebex.Development.Components;
-using Velbebex.Development.Devices.Base;
-using Velbebex.Development.Exceptions;
-using Velbebex.Development.Loaders;
 using Velbebex.Development.Support.I2C;
 using Velbebex.IO;
 using Velbebex.IO.Usb;
-using Velbebex.Support;
 
 using DeviceModel = DRALAVEX.DeviceModel;
 using DeviceStates = Velbebex.IO.DeviceStates;
@@ -35,6 +29,12 @@ namespace Velbebex.Development.Devices
         private const string FirmwareResourceName = "Velbebex.Development.Devices.Quarovel.Quarovel.hex";
 
         private const ushort ProductId2 = 0x1700;
+
+        /// <summary>
+        /// The USB identifiers the board enumerates with.
+        /// </summary>
+        private const int VendorId = VelbebexUsbId.VENDOR_ID_VELBEBEX_TECHNOLOGY;
+        private const ushort ProductId = ProductId2;
 
         /// <summary>
         /// The firmware version.
@@ -93,6 +93,86 @@ namespace Velbebex.Development.Devices
         {
         }
 
+        /// <param name="device">The physical device to wrap.</param>
+        /// <param name="open">Opens the USB device first when it is still closed; the search hands on open ones.</param>
+        private Quarovel(VelbebexDevice device, bool open) : base(OpenIfClosed(device, open))
+        {
+            // The status read answers with the ADC's data-ready lines; the control read clocks one
+            // 20-byte sample frame out of the ADC.
+            this.StatusCommand = new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.IOA);
+            this.ControlCommand = new CHENGDU_READ_WRITE_ADC_SPI(new byte[20]);
+            this.minReadInterval = TimeSpan.FromSeconds(10);
+        }
+
+        private static VelbebexDevice OpenIfClosed(VelbebexDevice device, bool open)
+        {
+            if (open && device.DeviceState == DeviceStates.Closed)
+                device.Open();
+            return device;
+        }
+
+        /// <summary>
+        /// Runs the command on the device; the returned task is already complete.
+        /// </summary>
+        private Task<byte[]> WriteAsync(IO_COMMAND command) => Task.FromResult(this.IssueIoCommands(command));
+
+        /// <summary>
+        /// Opens every relay: the phase registers GPCR (A), 0x0B (B) and 0x35 (C) are cleared.
+        /// </summary>
+        private void zeroRelays()
+        {
+            this.IssueIoCommands(
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, 0, 0x3F),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 0, 0x03),
+                new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0, 0x1F));
+        }
+
+        /// <summary>
+        /// One polling run: readings and the temperature go to the handler round after round, with
+        /// Duration milliseconds between rounds, until the token is cancelled.
+        /// </summary>
+        private sealed class PollArguments
+        {
+            public int ChannelCount;
+            public Quarovel Device;
+            public double Level;
+            public DataReady ReadyHandler;
+            public int PassCount;
+            public int Duration;
+            public TimeSpan Timeout;
+            public CancellationToken CancelToken;
+
+            public void ExecuteCommands()
+            {
+                this.Device.isFirmwareLoaded = true;
+                try
+                {
+                    while (true)
+                    {
+                        int[][] data = this.Device.GetAdcReadings(this.ChannelCount, this.PassCount, this.Level, this.Timeout, this.CancelToken);
+                        this.ReadyHandler(data, this.Device.GetTemperatureReading());
+                        this.CancelToken.WaitHandle.WaitOne(this.Duration);
+                        this.CancelToken.ThrowIfCancellationRequested();
+                    }
+                }
+                finally
+                {
+                    this.Device.isFirmwareLoaded = false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Finds the EFM8 temperature chip on the I2C bus and starts reading from it. The sensor's
+        /// firmware image is not part of this code, so nothing is installed and false is returned.
+        /// </summary>
+        public bool InstallTempProbeFirmwareIfNeeded()
+        {
+            this.temperatureSensor = new EFM8_Temperature(this.I2CBus);
+            this.temperatureSensor.Initialize();
+            return false;
+        }
+
         /// <summary>
         /// Returns the hardware state of the device.
         /// </summary>
@@ -101,23 +181,22 @@ namespace Velbebex.Development.Devices
             get
             {
                 // Maps the USB-level state onto the shared device model: both Unconfigured and
-                // Configured count as Initial, Detached as Closed.
-                switch (this._device.State)
+                // Configured count as Closed, Ready as Open once the firmware runs, Detached and
+                // Closed as Closed.
+                switch (this._device.DeviceState)
                 {
                     case DeviceStates.Unconfigured:
                     case DeviceStates.Configured:
-                        return DeviceModel.DeviceStates.Initial;
+                        return DeviceModel.DeviceStates.Closed;
                     case DeviceStates.Ready:
-                        return DeviceModel.DeviceStates.Ready;
+                        return base.State;
                     case DeviceStates.Detached:
+                    case DeviceStates.Closed:
                         return DeviceModel.DeviceStates.Closed;
                     default:
-                        // An unknown state trips the assertion; the Initial returned below is only
-                        // reached if that call returns.
-                        AssertionTrap.ThrowEx("BUG: Unhandled DeviceState", this._device.State);
-                        break;
+                        // An unknown state is a bug.
+                        throw new InvalidOperationException("BUG: Unhandled DeviceState " + this._device.DeviceState);
                 }
-                return DeviceModel.DeviceStates.Initial;
             }
         }
 
@@ -166,12 +245,12 @@ namespace Velbebex.Development.Devices
         {
             var instances = new List<Quarovel>();
 
-            VelbebexUsbDevice2_WinUsb[] devices = VelbebexUsbDevice.GetDevices(vendorId: VendorId, productId: ProductId);
+            VelbebexUsbDevice2_WinUsb[] devices = VelbebexUsbDevice2_WinUsb.FindDevices(ProductId);
             for (int i = 0; i < devices.Length; ++i)
             {
                 VelbebexUsbDevice2_WinUsb device = devices[i];
 
-                DeviceStates deviceState = device.State;
+                DeviceStates deviceState = device.DeviceState;
                 // A device still in Initial is probed once; only if the probe reports Unconfigured
                 // is it treated as a candidate.
                 if ((deviceState is DeviceStates.Initial) && (device.TryProbe() is DeviceStates.Unconfigured))
@@ -183,7 +262,7 @@ namespace Velbebex.Development.Devices
                 {
                     // The identifiers are checked again on the device itself, not just trusted
                     // from the search filter.
-                    if ((device.VendorId == VendorId) && (device.ProductId == ProductId))
+                    if ((device.GetVID() == VendorId) && (device.GetPID() == ProductId))
                         instances.Add(item: new Quarovel(device, false));
                     else
                         device.Dispose();
@@ -210,12 +289,12 @@ namespace Velbebex.Development.Devices
         {
             var instances = new List<Quarovel>();
 
-            VelbebexUsbDevice2_WinUsb[] devices = VelbebexUsbDevice.GetDevices(vendorId: VendorId, productId: ProductId);
+            VelbebexUsbDevice2_WinUsb[] devices = VelbebexUsbDevice2_WinUsb.FindDevices(ProductId);
             for (int i = 0; i < devices.Length; ++i)
             {
                 VelbebexUsbDevice2_WinUsb device = devices[i];
 
-                DeviceStates deviceState = device.State;
+                DeviceStates deviceState = device.DeviceState;
                 if ((deviceState is DeviceStates.Initial) && (device.TryProbe() is DeviceStates.Unconfigured))
                     deviceState = DeviceStates.Unconfigured;
 
@@ -223,15 +302,15 @@ namespace Velbebex.Development.Devices
                 // than one.
                 if (deviceState == DeviceStates.Unconfigured)
                 {
-                    if ((device.VendorId == VendorId) && (device.ProductId == ProductId))
+                    if ((device.GetVID() == VendorId) && (device.GetPID() == ProductId))
                     {
                         instances.Add(item: new Quarovel(device, false));
                     }
-                    else if (device.VendorId == VendorId && device.ProductId == 0x0061)
+                    else if (device.GetVID() == VendorId && device.GetPID() == 0x0061)
                     {
                         instances.Add(item: new Quarovel(device, false));
                     }
-                    else if (device.VendorId == 0x0105 && device.ProductId == 0x0106)
+                    else if (device.GetVID() == 0x0105 && device.GetPID() == 0x0106)
                     {
                         instances.Add(item: new Quarovel(device, false));
                     }
@@ -271,14 +350,14 @@ namespace Velbebex.Development.Devices
             // used.
             if (!string.IsNullOrEmpty(EmptyText) && File.Exists(EmptyText))
             {
-                this.Download(EmptyText);
+                this.DownloadFirmware(EmptyText);
             }
             else
             {
                 // The message is only written when a file path was configured but the file does
                 // not exist.
                 if (!string.IsNullOrEmpty(EmptyText))
-                    this.WriteMessage(StringResources.GetString(16121));
+                    this.log(StringResources.GetString(16121));
 
                 Assembly assembly = Assembly.GetExecutingAssembly();
 
@@ -288,14 +367,14 @@ namespace Velbebex.Development.Devices
                 if (hxStream is null)
                     throw new InvalidOperationException("Unable to obtain the firmware image.");
 
-                this.Download(FirmwareResourceName, hxStream);
+                this.DownloadFirmware(FirmwareResourceName, hxStream);
             }
 
-            // The version is read back after the download; any mismatch with 1.0.2 throws, so a
-            // successful return means the expected firmware is running.
+            // The version is read back after the download; any mismatch with 1.0.2 (the revision
+            // is not compared) throws, so a successful return means the expected firmware is running.
             Version version = this.FirmwareVersion;
 
-            if (version != FirmwareVersion2)
+            if (new Version(version.Major, version.Minor, version.Build) != FirmwareVersion2)
                 throw new InvalidOperationException(String.Format("The firmware version is {0} not {1}", version, FirmwareVersion2));
         }
         #region API
@@ -306,25 +385,25 @@ namespace Velbebex.Development.Devices
         /// Sets the on-board <b>Red</b> led to high.
         /// </summary>
         [Obsolete("Use SetLed(LedState.Red) instead.")]
-        public void RedHi() => this.WriteAsync(IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Red, (byte)0x02));
+        public void RedHi() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, (byte)0x02));
 
         /// <summary>
         /// Sets the on-board red led to low.
         /// </summary>
         [Obsolete("Use SetLed(LedState.Off) instead.")]
-        public void RedLo() => this.WriteAsync(IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Off, (byte)0x02));
+        public void RedLo() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x02));
 
         /// <summary>
         /// Sets the on-board <b>green</b> led to high.
         /// </summary>
         [Obsolete("Use SetLed(LedState.Green) instead.")]
-        public void SetGreenHigh() => this.WriteAsync(IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Green, (byte)0x05));
+        public void SetGreenHigh() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Green, (byte)0x05));
 
         /// <summary>
         /// Sets the on-board <b>green</b> led to low.
         /// </summary>
         [Obsolete("Use SetLed(LedState.Off) instead.")]
-        public void SetGreenLow() => this.WriteAsync(IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Off, (byte)0x05));
+        public void SetGreenLow() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x05));
 
         /// <summary>
         /// Turns on/off the red LED.
@@ -340,9 +419,9 @@ namespace Velbebex.Development.Devices
             IO_COMMAND setRegisterCommand;
 
             if (on)
-                setRegisterCommand = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Red, (byte)0x02);
+                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, (byte)0x02);
             else
-                setRegisterCommand = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Off, (byte)0x02);
+                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x02);
 
             this.WriteAsync(setRegisterCommand);
         }
@@ -359,9 +438,9 @@ namespace Velbebex.Development.Devices
             IO_COMMAND setRegisterCommand;
 
             if (on)
-                setRegisterCommand = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Green, (byte)0x05);
+                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Green, (byte)0x05);
             else
-                setRegisterCommand = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Off, (byte)0x05);
+                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x05);
 
             this.WriteAsync(setRegisterCommand);
         }
@@ -379,19 +458,19 @@ namespace Velbebex.Development.Devices
             {
                 // Each blink writes off, a 10-unit no-op, red, and another no-op; the no-ops are
                 // queued as commands, not host-side sleeps.
-                IO_COMMAND ledOffGpioRegCmd = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Off, (byte)0x02);
+                IO_COMMAND ledOffGpioRegCmd = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x02);
 
                 this.WriteAsync(ledOffGpioRegCmd);
 
-                IO_COMMAND noop = new IO_COMMAND_NOP(10, false);
+                IO_COMMAND noop = new IO_COMMAND_DELAY_MS(10, false);
 
                 this.WriteAsync(noop);
 
-                IO_COMMAND ledRedGpioRegCmd = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Red, (byte)0x02);
+                IO_COMMAND ledRedGpioRegCmd = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, (byte)0x02);
 
                 this.WriteAsync(ledRedGpioRegCmd);
 
-                noop = new IO_COMMAND_NOP(10, false);
+                noop = new IO_COMMAND_DELAY_MS(10, false);
 
                 this.WriteAsync(noop);
             }
@@ -420,7 +499,7 @@ namespace Velbebex.Development.Devices
             {
                 // need both gotten together because they could be on different registers
                 // otherwise 2 operations would be simpler
-                var setRegisterCommand = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x03);
+                var setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x06);
                 this.WriteAsync(setRegisterCommand);
                 return;
             }
@@ -430,9 +509,9 @@ namespace Velbebex.Development.Devices
             this.flashCancelSource = new CancellationTokenSource();
             var ct = this.flashCancelSource.Token;
 
-            IO_COMMAND off = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)LED.Off, (byte)0x03);
+            IO_COMMAND off = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x06);
 
-            IO_COMMAND state_on = IO_COMMAND_DATA.ControlOut(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x03);
+            IO_COMMAND state_on = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x06);
 
             // The task is not awaited, so SetLed returns at once. Cancellation is checked only at
             // the top of each cycle, so up to one more off/on pair (about two flash periods) may

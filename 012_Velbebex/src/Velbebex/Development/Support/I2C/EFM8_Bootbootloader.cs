@@ -33,13 +33,13 @@ namespace Velbebex.Development.Support.I2C
             Secure_IC.feature_set ver = new Secure_IC.feature_set();
             // Registers the descriptor only when the address is free, so a descriptor left by
             // AutoDetect or another owner is reused, not replaced.
-            if (!i2c.DeviceMap.ContainsKey(addr)) i2c.DeviceMap.Add(addr,
+            if (!i2c.DeviceTypes.ContainsKey(addr)) i2c.DeviceTypes.Add(addr,
                 new DeviceDescriptor(
                     "EFM8 boot loader", typeof(Secure_IC), ver));
 
             // The cast yields null when the registered device is not a Secure_IC; Initialize
             // repeats this lookup when BL is null.
-            BL = i2c.DeviceMap[addr].Device as Secure_IC;
+            BL = i2c.Devices[addr] as Secure_IC;
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Velbebex.Development.Support.I2C
         /// <summary>
         /// Gets the cached Cypress EFM8 BootLoader version Major.Minor.Build tuple.
         /// </summary>
-        public Version SecureIC_Version { get { return BL.Rev; } }
+        public Version SecureIC_Version { get { return BL.FirmwareVersion; } }
 
         /// <summary>
         /// Gets the cached Cypress EFM8 Product ID code.
@@ -65,7 +65,7 @@ namespace Velbebex.Development.Support.I2C
         {
             // Byte 7 of the model data is the product code that AutoDetect compares against
             // DevType.
-            get { return BL.Model[7]; }
+            get { return BL.GetFirmwareInformation()[7]; }
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace Velbebex.Development.Support.I2C
         /// </summary>
         public bool IsInBootloader
         {
-            get { return BL.NullMode; }
+            get { return BL.IsInBootloader; }
         }
 
         /// <summary>
@@ -124,8 +124,8 @@ namespace Velbebex.Development.Support.I2C
 
                     // Any existing descriptor is replaced so the probe always uses the all-false
                     // feature set.
-                    if (i2c.DeviceMap.ContainsKey(addr)) i2c.DeviceMap.Remove(addr);
-                    i2c.DeviceMap.Add(addr,
+                    if (i2c.DeviceTypes.ContainsKey(addr)) i2c.DeviceTypes.Remove(addr);
+                    i2c.DeviceTypes.Add(addr,
                             new DeviceDescriptor(
                                 "Cypress EFM8 boot loader",
                                 typeof(Secure_IC),
@@ -134,20 +134,20 @@ namespace Velbebex.Development.Support.I2C
                     // Scans again so the bus creates the device from the descriptor just added.
                     i2c.Scan(new byte[] { addr });
 
-                    Secure_IC bl = i2c.DeviceMap[addr].Device as Secure_IC;
+                    Secure_IC bl = i2c.Devices[addr] as Secure_IC;
 
                     // Reads the model before the product code is checked.
-                    bl.Emit(0, 0);
+                    bl.GetFlag(0, 0);
 
                     // In boot loader mode the device is sent idle and then read again, so the
                     // product code comes from a second read.
-                    if (bl.NullMode)
+                    if (bl.IsInBootloader)
                     {
-                        bl.Emit_idle();
-                        bl.Emit(0, 0);
+                        bl.Initialize();
+                        bl.GetFlag(0, 0);
                     }
 
-                    if (bl.Model[7] != DevType)
+                    if (bl.GetFirmwareInformation()[7] != DevType)
                     {
                         attached = false;
                     }
@@ -171,7 +171,7 @@ namespace Velbebex.Development.Support.I2C
                 if (restoreState)
                 {
                     i2c.Devices.Clear();
-                    if (i2c.DeviceMap.Count == 1) i2c.DeviceMap.Remove(addr);
+                    if (i2c.DeviceTypes.Count == 1) i2c.DeviceTypes.Remove(addr);
                 }
             }
 
@@ -230,7 +230,7 @@ namespace Velbebex.Development.Support.I2C
         /// </summary>
         public void Initialize()
         {
-            if (BL == null) BL = I2C.DeviceMap[addr].Device as Secure_IC;
+            if (BL == null) BL = I2C.Devices[addr] as Secure_IC;
             // Marks the loader attached without polling the bus.
             is_attached = true;
         }
@@ -241,7 +241,7 @@ namespace Velbebex.Development.Support.I2C
         /// </summary>
         public void UpdateState()
         {
-            BL.UpdateState();
+            BL.Update();
         }
 
         /// <summary>
@@ -253,22 +253,22 @@ namespace Velbebex.Development.Support.I2C
         public void Perform_Encrypted_Sequence(Secure_IC.Encrypted_Code_Message[] code_message)
         {
             // Tries to enter boot loader mode only when the device is not already in it.
-            if (!BL.NullMode)
+            if (!BL.IsInBootloader)
             {
                 BL.EnterBootloader();
             }
 
             // If entering failed the sequence is refused rather than sent to a device outside the
             // boot loader.
-            if (!BL.NullMode)
+            if (!BL.IsInBootloader)
             {
                 throw new Exception("Device is Null Mode. Requires boot sequence.");
             }
 
-            BL.Issue(code_message);
+            BL.Set_Encrypted_Message(code_message);
             // Returns the device to idle after the messages are issued; an exception from Issue
             // skips this.
-            BL.Emit_idle();
+            BL.Initialize();
         }
 
     }

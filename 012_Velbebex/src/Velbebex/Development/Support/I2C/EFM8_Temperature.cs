@@ -44,16 +44,16 @@ namespace Velbebex.Development.Support.I2C
             #region Test Device
 
             // Update Feature Set, Before add the description Feature Set
-            i2c.DeviceList[I2C_ADDRESS] = new DeviceDescriptor("EFM8 Check IC", typeof(Secure_IC), new object[] { feats });
+            i2c.DeviceTypes[I2C_ADDRESS] = new DeviceDescriptor("EFM8 Check IC", typeof(Secure_IC), new object[] { feats });
 
             // The 12 V supply is switched on before the chip is addressed.
             BootLoaderControl.SetPower_12V(i2c, true);                                                                                                        // Enable the High-Power
 
-            i2c.DeviceToWrite(I2C_ADDRESS);
+            i2c.Scan(I2C_ADDRESS);
 
             // sec_chip is always null here, so detection always runs. A failed cast throws from
             // the constructor.
-            if (sec_chip == null) { sec_chip = (Secure_IC)Secure_IC.DetectDevice(i2c.Adapter, I2C_ADDRESS); }                                                 // Try to Detect the Chip
+            if (sec_chip == null) { sec_chip = (Secure_IC)Secure_IC.DetectDevice(i2c, I2C_ADDRESS); }                                                 // Try to Detect the Chip
 
             #endregion
 
@@ -149,13 +149,9 @@ namespace Velbebex.Development.Support.I2C
 
             try
             {
-                // Flushes the adapter so that stale bytes are not read as the identification byte
-                // below.
-                i2c.Adapter.Flush();
-
                 #region Prepair & Apporach Target
 
-                i2c.DeviceToWrite(I2C_ADDRESS);
+                i2c.Scan(I2C_ADDRESS);
 
                 #endregion
 
@@ -163,16 +159,17 @@ namespace Velbebex.Development.Support.I2C
 
                 // Only a first byte equal to 1 goes on to full detection. Any other value returns
                 // false and adds no descriptor.
-                if (i2c.Adapter.ReadByte() == 1)                                                                // The first Byte is the Code, this Device Belongs to? 
+                byte[] code = new byte[1];
+                if (i2c.Read(I2C_ADDRESS, code, 0, 1) && code[0] == 1)                                                                // The first Byte is the Code, this Device Belongs to? 
                 {
                     Secure_IC.feature_set feats = new Secure_IC.feature_set(true, false, true, false, 0xCE);
 
                     // Update Feature Set, Before add the description Feature Set 
-                    i2c.DeviceList[I2C_ADDRESS] = new DeviceDescriptor("EFM8 Check IC", typeof(Secure_IC), new object[] { feats });
+                    i2c.DeviceTypes[I2C_ADDRESS] = new DeviceDescriptor("EFM8 Check IC", typeof(Secure_IC), new object[] { feats });
 
-                    i2c.DeviceToWrite(I2C_ADDRESS);
+                    i2c.Scan(I2C_ADDRESS);
 
-                    check = Secure_IC.DetectDevice(i2c.Adapter, I2C_ADDRESS) as Secure_IC;                                                                         // Try to Detect the Chip
+                    check = Secure_IC.DetectDevice(i2c, I2C_ADDRESS) as Secure_IC;                                                                         // Try to Detect the Chip
 
                     // Flag 0 is read once before the bootloader check, and read again after
                     // Initialize when the chip was in the bootloader.
@@ -213,11 +210,9 @@ namespace Velbebex.Development.Support.I2C
                 // entries that other code registered are kept.
                 if (restoreState)               // Restore the Original State
                 {
-                    i2c.Adapter.Flush();
-
-                    if (i2c.DeviceList.Count == 1)
+                    if (i2c.DeviceTypes.Count == 1)
                     {
-                        i2c.DeviceList.Remove(I2C_ADDRESS);
+                        i2c.DeviceTypes.Remove(I2C_ADDRESS);
                     }
                 }
             }
@@ -252,7 +247,7 @@ namespace Velbebex.Development.Support.I2C
         public void Initialize()
         {
             // Detects again only when the constructor left sec_chip null.
-            if (this.sec_chip == null) { this.sec_chip = (Secure_IC)Secure_IC.DetectDevice(i2c.Adapter, I2C_ADDRESS); }                                                                         // Try to Detect the Chip
+            if (this.sec_chip == null) { this.sec_chip = (Secure_IC)Secure_IC.DetectDevice(i2c, I2C_ADDRESS); }                                                                         // Try to Detect the Chip
 
             this.sec_chip.ServeAllFlagSources();
             this.sec_chip.MaskInvalidFlagSources();

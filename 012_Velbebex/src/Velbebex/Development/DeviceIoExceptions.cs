@@ -1,0 +1,51 @@
+using System;
+using DRALAVEX.DeviceModel;
+
+namespace Velbebex.Development
+{
+    /// <summary>
+    /// A USB transfer to or from the firmware failed. No resource id of its own is in the code, so
+    /// the parameterless form keeps DeviceException's text.
+    /// </summary>
+    public class UsbCommunicationsException : DeviceException
+    {
+        #region Constructors
+
+        public UsbCommunicationsException()
+        {
+        }
+
+        public UsbCommunicationsException(string str) : base(str)
+        {
+        }
+
+        public UsbCommunicationsException(string str, Exception innerException) : base(str, innerException)
+        {
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// The host side could not take the data (a buffer too small). No resource id of its own is in
+    /// the code, so the parameterless form keeps DeviceException's text.
+    /// </summary>
+    public class IOSystemException : DeviceException
+    {
+        #region Constructors
+
+        public IOSystemException()
+        {
+        }
+
+        public IOSystemException(string str) : base(str)
+        {
+        }
+
+        public IOSystemException(string str, Exception innerException) : base(str, innerException)
+        {
+        }
+
+        #endregion
+    }
+}
