@@ -24,7 +24,7 @@ public static class AdcHelper
         // scale using the third gain multiplier.
         try
         {
-            return (PowerSupply.GainVoltsPerVoltMultipliers[0] * averageCounts) / calibrationResults.First().Gain;
+            return (PowerSupply.GainVoltsPerVoltMultipliers[0] * averageCounts) / calibrationResults.First().GainCoefficient;
         }
         catch (InvalidOperationException)
         {

@@ -19,6 +19,11 @@ public record Conductor
     {
     }
 
+    /// <summary>
+    /// The built-in aluminum conductor of the embedded list.
+    /// </summary>
+    public static Conductor Aluminum => ConductorManager.Current.Get(new Guid("8703CD2C-CA4C-4E43-95D3-06D4FA322CB4"))!;
+
     [XmlAttribute(AttributeName = "guid")]
     public Guid Id
     {

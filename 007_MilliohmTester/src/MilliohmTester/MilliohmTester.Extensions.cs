@@ -24,12 +24,12 @@ public static class MotorPhaseExtensions
     {
         return channel switch
         {
-            MotorPhase.PhaseUV => Resources.EvaluatingPhaseUV,
-            MotorPhase.PhaseUW => Resources.EvaluatingPhaseUW,
-            MotorPhase.PhaseVU => Resources.EvaluatingPhaseVU,
-            MotorPhase.PhaseVW => Resources.EvaluatingPhaseVW,
-            MotorPhase.PhaseWU => Resources.EvaluatingPhaseWU,
-            MotorPhase.PhaseWV => Resources.EvaluatingPhaseWV,
+            MotorPhase.PhaseUV => Resources.PhaseNameUV,
+            MotorPhase.PhaseUW => Resources.PhaseNameUW,
+            MotorPhase.PhaseVU => Resources.PhaseNameVU,
+            MotorPhase.PhaseVW => Resources.PhaseNameVW,
+            MotorPhase.PhaseWU => Resources.PhaseNameWU,
+            MotorPhase.PhaseWV => Resources.PhaseNameWV,
             _ => "Unknown Phase",
         };
     }
@@ -41,12 +41,12 @@ public static class MotorPhaseExtensions
     {
         return phase switch
         {
-            MotorPhase.PhaseUV => RelaySetting.PhaseUV,
-            MotorPhase.PhaseVU => RelaySetting.PhaseVU,
-            MotorPhase.PhaseUW => RelaySetting.PhaseUW,
-            MotorPhase.PhaseWU => RelaySetting.PhaseWU,
-            MotorPhase.PhaseVW => RelaySetting.PhaseVW,
-            MotorPhase.PhaseWV => RelaySetting.PhaseWV,
+            MotorPhase.PhaseUV => RelaySetting.CH_AB,
+            MotorPhase.PhaseVU => RelaySetting.CH_BA,
+            MotorPhase.PhaseUW => RelaySetting.CH_AC,
+            MotorPhase.PhaseWU => RelaySetting.CH_CA,
+            MotorPhase.PhaseVW => RelaySetting.CH_BC,
+            MotorPhase.PhaseWV => RelaySetting.CH_CB,
             MotorPhase.None => RelaySetting.ReferenceResistor,// None corresponds to the reference resistor
             _ => RelaySetting.ReferenceResistor,// this should never happen
         };
@@ -78,12 +78,12 @@ public static class RelaySettingsExtensions
     {
         return setting switch
         {
-            RelaySetting.PhaseUV => MotorPhase.PhaseUV,
-            RelaySetting.PhaseVU => MotorPhase.PhaseVU,
-            RelaySetting.PhaseUW => MotorPhase.PhaseUW,
-            RelaySetting.PhaseWU => MotorPhase.PhaseWU,
-            RelaySetting.PhaseVW => MotorPhase.PhaseVW,
-            RelaySetting.PhaseWV => MotorPhase.PhaseWV,
+            RelaySetting.CH_AB => MotorPhase.PhaseUV,
+            RelaySetting.CH_BA => MotorPhase.PhaseVU,
+            RelaySetting.CH_AC => MotorPhase.PhaseUW,
+            RelaySetting.CH_CA => MotorPhase.PhaseWU,
+            RelaySetting.CH_BC => MotorPhase.PhaseVW,
+            RelaySetting.CH_CB => MotorPhase.PhaseWV,
             _ => MotorPhase.None
         };
     }

@@ -2,6 +2,7 @@ using Velbebex.Development.Devices;
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using DRALAVEX.DeviceModel;
 
 namespace MilliohmTester
@@ -9,6 +10,11 @@ namespace MilliohmTester
 
 	public partial class QuarovelDemoDevice : IQuarovel
 	{
+		// Made-up resistances in ohms read by ADC rows 1 to 3 (windings UV, UW, VW) against the
+		// reference resistor of row 0.
+		private static readonly double[] _rowOhms = { 1.0, 0.512, 0.498, 0.505 };
+		private const double ReferenceCounts = 1_000_000;
+
 		private DeviceStates _state;
 		private RelaySetting _currentRelay;
 
@@ -78,6 +84,49 @@ namespace MilliohmTester
 
 		public void InitialiseConfigRegisters()
 		{
+		}
+
+		public void UserConfigRegisters(ADCWriteContents osrSet, ADCWriteContents gcDelay)
+		{
+			// The demo has no ADC registers to configure.
+		}
+
+		public Task PollAdcReadings(int readingsPerPoll, int delay, DataReady callback, int inductancePassCount, double inductanceTolerance, TimeSpan inductanceTimeout, CancellationToken ct)
+		{
+			// Hands readings and temperature to the callback every delay ms until ct is cancelled,
+			// which ends the task as cancelled.
+			return Task.Run(async () =>
+			{
+				while (true)
+				{
+					int[][] readings = GetAdcReadings(readingsPerPoll, inductancePassCount, inductanceTolerance, inductanceTimeout, ct);
+					callback(readings, GetTemperatureReading());
+					await Task.Delay(delay, ct).ConfigureAwait(false);
+				}
+			}, ct);
+		}
+
+		private int[][] GenerateAdcReadings(int numberOfReadings)
+		{
+			// Row 0 always reads the reference resistor; the row of the winding the relays connect
+			// (with one phase disconnected, the other two) reads it against that; other rows read noise.
+			int row = CurrentRelay switch
+			{
+				RelaySetting.DisconnectPhaseU => 3,
+				RelaySetting.DisconnectPhaseV => 2,
+				RelaySetting.DisconnectPhaseW => 1,
+				_ => CurrentRelay.AsMotorPhase().PhaseAdcIndex()
+			};
+			var readings = new int[5][];
+			for (int i = 0; i < readings.Length; i++)
+			{
+				readings[i] = new int[numberOfReadings];
+				for (int j = 0; j < numberOfReadings; j++)
+				{
+					readings[i][j] = (int)((i == 0 || i == row) ? ReferenceCounts * _rowOhms[i] : 0) + Random.Shared.Next(-100, 101);
+				}
+			}
+			return readings;
 		}
 
 		public bool InstallTempProbeFirmwareIfNeeded()

@@ -1,6 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using MilliohmTester.Model;
-using MilliohmTester.Extentions;
 
 namespace MilliohmTester.ViewModel
 {
@@ -34,7 +32,7 @@ namespace MilliohmTester.ViewModel
 		{
 			IsEmpty = true;
 			IsSecondaryVisible = true;
-			Phase = MotorPhase.MotorPhase1;
+			Phase = MotorPhase.None;
 		}
 
 		public MeasurementItemViewModel(MotorPhase phase, double maxSpec)
@@ -55,22 +53,22 @@ namespace MilliohmTester.ViewModel
 		{
 			// Any assigned value, NaN included, marks the reading filled.
 			IsEmpty = false;
-			// NaN marks a missing reading: phase 1 reports it as BeyondResolution, other phases as
+			// NaN marks a missing reading: phase None reports it as BeyondResolution, other phases as
 			// NoConductor.
-			if (Phase == MotorPhase.MotorPhase1 && double.IsNaN(value))
+			if (Phase == MotorPhase.None && double.IsNaN(value))
             {
 				OutOfLimitsError = LimitError.BeyondResolution;
 			}
 			else
-			if (Phase != MotorPhase.MotorPhase1 && double.IsNaN(value))
+			if (Phase != MotorPhase.None && double.IsNaN(value))
             {
 				OutOfLimitsError = LimitError.NoConductor;
 			}
 			else
 			{
-				// Phase 1 readings are never checked against maxSpec, so only other phases can
+				// Phase None readings are never checked against maxSpec, so only other phases can
 				// report Limits. A value equal to maxSpec still counts as within limits.
-				OutOfLimitsError = Phase != MotorPhase.MotorPhase1 && value > maxSpec ? LimitError.Limits : LimitError.None;
+				OutOfLimitsError = Phase != MotorPhase.None && value > maxSpec ? LimitError.Limits : LimitError.None;
 			}
 			OutOfLimits = OutOfLimitsError != LimitError.None;
 		}
