@@ -69,9 +69,9 @@ public partial class ConductorEditor
     {
         try
         {
-            // Conductor.GetById signals an unknown id with InvalidOperationException, which is
-            // turned into a false return below. Any other exception propagates to the caller.
-            var conductor = Conductor.GetById(id);
+            // ConductorManager.Current.Get returns null for an unknown id, and selecting null
+            // returns false. Any exception propagates to the caller.
+            var conductor = ConductorManager.Current.Get(id);
             return this.SelectConductor(conductor);
         }
         catch (InvalidOperationException)
@@ -90,11 +90,20 @@ public partial class ConductorEditor
     public bool SelectConductor([NotNullWhen(true)] Conductor conductor)
     {
         var viewModel = ((ConductorEditorViewModel)this.DataContext);
-        // A null conductor, or one that is not in Conductor.Conductors, leaves the current
-        // selection unchanged and returns false.
-        if (conductor is null || !Conductor.Conductors.Contains(conductor)) return false;
+        // A null conductor, or one that is not in ConductorManager.Current.Conductors, leaves the
+        // current selection unchanged and returns false.
+        if (conductor is null || !ConductorManager.Current.Conductors.Contains(conductor)) return false;
         viewModel.SelectedConductor = conductor;
         return true;
+    }
+
+    /// <summary>
+    /// 導体の選択が変わったことを導体変更イベントで通知します。解除された場合、SelectedConductorはnullです。
+    /// </summary>
+    private void ConductorSelector_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        // The combo box's SelectedItem binding has already updated the view model's SelectedConductor.
+        this.RaiseEvent(new RoutedEventArgs(ConductorEditor.SelectedConductorEvent, this));
     }
 
     private void SpinBoxOnMouseDoubleClick(object sender, RoutedEventArgs e)
@@ -160,12 +169,14 @@ public partial class ConductorEditor
     /// </param>
     private void DeleteConductor(object sender, RoutedEventArgs e)
     {
-        var isAppliableConductor = Conductor.Conductors
+        // Only a custom conductor is removed (and saved); a built-in one stays in the list.
+        ((ConductorEditorViewModel)this.DataContext).RemoveConductor();
+        var isAppliableConductor = ConductorManager.Current.Conductors
                                             .Any(conductor => conductor == this.ConductorSelector.SelectedItem);
         if (!isAppliableConductor)
         {
             // An index of -1 clears the combo box when its selected item is no longer in
-            // Conductor.Conductors.
+            // ConductorManager.Current.Conductors.
             this.ConductorSelector.SelectedIndex = -1;
             this.ConductorSelector.UpdateLayout();
         }

@@ -142,4 +142,20 @@ public class MilliohmTesterTests
         Assert.ThrowsAny<OperationCanceledException>(() => device.GetAdcReadings(20, 1, 0.2, TimeSpan.FromSeconds(1), cts.Token));
         Assert.True(watch.ElapsedMilliseconds < 1000);
     }
+
+    [Fact]
+    public void ConductorEditor_AddsANamedCustomConductorFromTheChosenOneAndRemovesIt()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+        var editor = new ConductorEditorViewModel { SelectedConductor = ConductorManager.Current.Default };
+        // No name, no conductor.
+        Assert.False(editor.AddConductorCommand.CanExecute(null));
+        editor.Name = "Winding alloy";
+        editor.AddConductorCommand.Execute(null);
+        Conductor added = editor.SelectedConductor;
+        Assert.Equal(("Winding alloy", 0.00404, 20.0, true), (added.Name, added.Coefficient, added.ReferenceTemperature, added.IsCustom));
+        Assert.Contains(added, editor.Conductors);
+        Assert.True(editor.RemoveConductor());
+        Assert.DoesNotContain(added, editor.Conductors);
+    }
 }
