@@ -18,6 +18,7 @@ namespace ElectricMotorTest
         public int InductanceWaitTimeout { get; set; } = 10;
         public bool MeasureTemperature { get; set; } = true;
         public bool PerformPreTestChecks { get; set; } = true;
+        public int NumberOfReadings { get; set; } = 10;
         public Conductor Conductor { get; set; } = Conductor.Aluminum;
 
         /// <summary>
@@ -27,6 +28,44 @@ namespace ElectricMotorTest
         private int[][] DetectInductance(int channel, CancellationToken cancellationToken) { try { cancellationToken.ThrowIfCancellationRequested(); return MilliohmTester.InductanceMatcher.Measure(this.Device, channel, this.InductancePassCount, this.InductanceTolerance, new TimeSpan(0, 0, 0, this.InductanceWaitTimeout), cancellationToken); } 
             catch (TimeoutException ex) { ElectricMotorTest.AsyncTestProvider.log.Error(ex); return Array.Empty<int[]>(); } } 
         private static readonly NLog.Logger log = NLog.LogManager.GetCurrentClassLogger();
+
+        public Task<TestResult> StartAsync(CancellationToken cancellationToken)
+        {
+            IsRunning = true;
+            // Made on the calling thread, so reports reach its context; TestViewModel casts the
+            // event's Progress back to Progress<TestProgress>.
+            var progress = new Progress<TestProgress>();
+            TestStarting?.Invoke(this, new TestStartingEventArgs { Progress = progress });
+            return TestAsync(progress, cancellationToken);
+        }
+
+        /// <summary>
+        /// The conductor chosen in the settings; one that no longer exists gives the default.
+        /// </summary>
+        public Conductor GetConductor(DeviceMode mode)
+        {
+            return ConductorManager.Current.Get(Properties.Settings.Default.WindingConductor) ?? ConductorManager.Current.Default;
+        }
+
+        /// <summary>
+        /// With one phase disconnected the other two are read in the ADC row of their pair.
+        /// </summary>
+        private bool HasInductance(RelaySetting relay, CancellationToken cancellationToken)
+        {
+            Device.SetRelays(relay);
+            var pair = relay == RelaySetting.DisconnectPhaseU ? MotorPhase.PhaseVW : relay == RelaySetting.DisconnectPhaseV ? MotorPhase.PhaseUW : MotorPhase.PhaseUV;
+            return DetectInductance(pair.PhaseAdcIndex(), cancellationToken).Length > 0;
+        }
+
+        /// <summary>
+        /// Resistance of the phase pair in ohms: its ADC row against the reference row 0.
+        /// </summary>
+        private double MeasureResistance(MotorPhase phase, CancellationToken cancellationToken)
+        {
+            Device.SetRelays(phase.AsRelaySetting());
+            var rows = Device.GetAdcReadings(NumberOfReadings, InductancePassCount, InductanceTolerance, new TimeSpan(0, 0, 0, InductanceWaitTimeout), cancellationToken);
+            return AdcHelper.ToOhms(rows[phase.PhaseAdcIndex()], rows[0]);
+        }
 
         public async Task<TestResult> TestAsync(IProgress<TestProgress> progress, CancellationToken cancellationToken)
         {
@@ -84,7 +123,7 @@ namespace ElectricMotorTest
                             // On a failed connection check the result carries zero temperature and
                             // zero readings, and TestCompleted is not raised. TestEnded still
                             // fires from the finally block.
-                            return new TestResult(Conductor, Device.DeviceInformation(), 0, 0, 0, 0);
+                            return new TestResult(Conductor, Device.DeviceInformation, 0, 0, 0, 0);
                         }
                     }
 
@@ -93,9 +132,9 @@ namespace ElectricMotorTest
                     // temperature reading.
                     var steps = MeasureTemperature ? 7 : 6;
                     var step = 0.0;
-                    // This stays 0.0 when temperature is not measured, and that zero is what gets
-                    // passed to CompensateValue and TestResult.
-                    var temperature = 0.0;
+                    // When temperature is not measured the conductor's reference temperature is
+                    // passed to the compensation and TestResult, so the averages stay as measured.
+                    var temperature = Conductor.ReferenceTemperature;
                     o.Message = "Starting electric motor test procedure.";
                     log.Log(o);
                     if (MeasureTemperature)
@@ -103,12 +142,12 @@ namespace ElectricMotorTest
                         progress.Report(new TestProgress(0, TestType.None, null, null, TestType.Temperature));
                         // The first temperature reading is thrown away. Only the reading taken
                         // after the 50 ms delay is kept.
-                        Device.ReadTemperature();
+                        Device.GetTemperatureReading();
                         await Task.Delay(50, cancellationToken).ConfigureAwait(false);
                         cancellationToken.ThrowIfCancellationRequested();
-                        temperature = Device.ReadTemperature();
+                        temperature = Device.GetTemperatureReading();
                         step++;
-                        progress.Report(new TestProgress(step / steps, TestType.Temperature, temperature, Conductor.ReferenceTemperature(), TestType.UV));
+                        progress.Report(new TestProgress(step / steps, TestType.Temperature, temperature, Conductor.ReferenceTemperature, TestType.UV));
                         log.Debug("Temperature Reading: " + temperature);
                         cancellationToken.ThrowIfCancellationRequested();
                     }
@@ -117,40 +156,40 @@ namespace ElectricMotorTest
                         progress.Report(new TestProgress(0, TestType.None, null, null, TestType.UV));
                     }
 
-                    var forward = MeasureResistance(MotorPhase.UV, cancellationToken);
+                    var forward = MeasureResistance(MotorPhase.PhaseUV, cancellationToken);
                     step++;
                     progress.Report(new TestProgress(step / steps, TestType.UV, null, null, TestType.VU));
                     cancellationToken.ThrowIfCancellationRequested();
-                    var reverse = MeasureResistance(MotorPhase.VU, cancellationToken);
+                    var reverse = MeasureResistance(MotorPhase.PhaseVU, cancellationToken);
                     // Each phase pair is measured in both directions and the absolute values are
                     // averaged, so a polarity offset cancels out. The result is scaled by 1000, so
                     // a forward reading of 0.0012 and a reverse of -0.0014 give 1.3.
                     var averageUV = (Math.Abs(forward) + Math.Abs(reverse)) / 2.0 * 1000.0;
-                    var compensatedUV = Conductor.CompensateValue(averageUV, temperature);
+                    var compensatedUV = Conductor.GetTemperatureAdjustedResistance(averageUV, temperature);
                     step++;
                     progress.Report(new TestProgress(step / steps, TestType.VU, averageUV, compensatedUV, TestType.VW));
                     log.Debug("UV/VU Average: " + averageUV);
                     cancellationToken.ThrowIfCancellationRequested();
 
-                    forward = MeasureResistance(MotorPhase.VW, cancellationToken);
+                    forward = MeasureResistance(MotorPhase.PhaseVW, cancellationToken);
                     step++;
                     progress.Report(new TestProgress(step / steps, TestType.VW, null, null, TestType.WV));
                     cancellationToken.ThrowIfCancellationRequested();
-                    reverse = MeasureResistance(MotorPhase.WV, cancellationToken);
+                    reverse = MeasureResistance(MotorPhase.PhaseWV, cancellationToken);
                     var averageVW = (Math.Abs(forward) + Math.Abs(reverse)) / 2.0 * 1000.0;
-                    var compensatedVW = Conductor.CompensateValue(averageVW, temperature);
+                    var compensatedVW = Conductor.GetTemperatureAdjustedResistance(averageVW, temperature);
                     step++;
                     progress.Report(new TestProgress(step / steps, TestType.WV, averageVW, compensatedVW, TestType.WU));
                     log.Debug("VW/WV Average: " + averageVW);
                     cancellationToken.ThrowIfCancellationRequested();
 
-                    forward = MeasureResistance(MotorPhase.WU, cancellationToken);
+                    forward = MeasureResistance(MotorPhase.PhaseWU, cancellationToken);
                     step++;
                     progress.Report(new TestProgress(step / steps, TestType.WU, null, null, TestType.UW));
                     cancellationToken.ThrowIfCancellationRequested();
-                    reverse = MeasureResistance(MotorPhase.UW, cancellationToken);
+                    reverse = MeasureResistance(MotorPhase.PhaseUW, cancellationToken);
                     var averageWU = (Math.Abs(forward) + Math.Abs(reverse)) / 2.0 * 1000.0;
-                    var compensatedWU = Conductor.CompensateValue(averageWU, temperature);
+                    var compensatedWU = Conductor.GetTemperatureAdjustedResistance(averageWU, temperature);
                     step++;
                     progress.Report(new TestProgress(step / steps, TestType.UW, averageWU, compensatedWU, TestType.Complete));
                     log.Debug("UW/WU Average: " + averageWU);
@@ -161,23 +200,14 @@ namespace ElectricMotorTest
                     log.Log(o);
                     // The compensated values are only reported through progress. The result is
                     // built from the measured temperature and the raw averages.
-                    var r = new TestResult(Conductor, Device.DeviceInformation(), temperature, averageUV, averageVW, averageWU);
+                    var r = new TestResult(Conductor, Device.DeviceInformation, temperature, averageUV, averageVW, averageWU);
                     // The delegate is copied to a local so that a handler unsubscribing between
                     // the null check and the call cannot cause a null invocation.
                     var eh = TestCompleted;
                     if (eh != null)
                     {
-                        var v = new TestCompleteEventArgs();
-                        v.Result = r;
+                        var v = new TestCompleteEventArgs { Result = r };
                         eh(this, v);
-                    }
-
-                    // TestEnded is raised here and again in finally, so on success handlers get it
-                    // twice.
-                    var ej = TestEnded;
-                    if (ej != null)
-                    {
-                        ej(this, EventArgs.Empty);
                     }
                     return r;
                 }

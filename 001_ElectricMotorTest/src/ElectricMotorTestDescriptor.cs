@@ -11,9 +11,9 @@ namespace ElectricMotorTest
         {
             // Fixed identifier for this plug-in descriptor; changing it makes the host treat it as
             // a different plug-in.
-            DescriptorId = new Guid("8064E86B-E513-4C69-A475-8029016C7756");
+            Id = new Guid("8064E86B-E513-4C69-A475-8029016C7756");
 
-            ProductName = Resources.ProductName;
+            Name = Properties.Resources.PluginName;
 
             Version = new Version(1, 0, 0, 2);
 

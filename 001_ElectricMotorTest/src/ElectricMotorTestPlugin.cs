@@ -39,8 +39,7 @@ namespace ElectricMotorTest
 
         public Func<bool> CanExecutePrint
         {
-            // Printability is computed each time from GetPrintDocument, so it follows the current
-            // result.
+            // Printability is computed each time from the current result.
             get { return new Func<bool>(IsPrintable); }
         }
 
@@ -91,9 +90,9 @@ namespace ElectricMotorTest
             if (Device != null)
             {
                 return new ConnectedDevice(
-                    Device.Name,
-                    Device.SerialNumber,
-                    Device.Version.ToString());
+                    Device.DeviceInformation.Name,
+                    Device.DeviceInformation.SerialNumber,
+                    Device.DeviceInformation.Version.ToString());
             }
 
             // No device yet, or it has been disposed or dropped after a failed test.
@@ -184,7 +183,12 @@ namespace ElectricMotorTest
 
                     // Demo mode calls OnDeviceFound synchronously, which disposes and clears the
                     // source just created.
-                    OnDeviceFound(new DemoDevice());
+                    var demoDevice = new QuarovelDemoDevice();
+
+                    // Handed over open, as the device search hands over the devices it finds.
+                    demoDevice.Open();
+
+                    OnDeviceFound(demoDevice);
                     break;
                 }
 
@@ -212,12 +216,15 @@ namespace ElectricMotorTest
 
                 Device = device;
 
-                TestProvider = new AsyncTestProvider();
-
                 // Configure Test Provider
-                TestProvider.Device = Device;
+                TestProvider = new AsyncTestProvider
+                {
+                    Device = Device,
+                    MeasureTemperature = Properties.Settings.Default.MeasureTemperature,
+                    PerformPreTestChecks = Properties.Settings.Default.EnablePreCheck
+                };
 
-                TestProvider.TestComplete += TestProvider_TestComplete;
+                TestProvider.TestCompleted += TestProvider_TestComplete;
 
                 // Connection finished, so the search's cancel source is no longer needed; a null
                 // source is what lets a test start.
@@ -231,8 +238,8 @@ namespace ElectricMotorTest
 
         protected virtual bool CanExecuteTestSetup()
         {
-            // Setup needs a device that is neither busy nor faulted.
-            return Device != null ? !Device.IsBusy && Device.IsFunctional : false;
+            // Setup needs a device that is neither busy (a test running) nor faulted (no longer open).
+            return Device != null ? TestProvider?.IsRunning != true && Device.State == DRALAVEX.DeviceModel.DeviceStates.Open : false;
         }
 
         [RelayCommand(CanExecute = "CanExecuteTestSetup")]
@@ -292,12 +299,13 @@ namespace ElectricMotorTest
 
         private bool IsPrintable()
         {
-            return GetPrintDocument() != null;
+            // With no result there is nothing to print, and a print document may not be made.
+            return LastResult != null && GetPrintDocument() != null;
         }
 
         private Task RegisteredAsyncDelegateCallback()
         {
-            return DeviceSearch.StartAsync(OnDeviceFound, _cancelSource.Token);
+            return MT03A.FindDevices(OnDeviceFound, _cancelSource.Token);
         }
 
         private void AwaitStartTestCompletion()
@@ -323,7 +331,7 @@ namespace ElectricMotorTest
                     // Unhooked so a late completion from the discarded provider cannot set
                     // LastResult.
                     if (TestProvider != null)
-                        TestProvider.TestComplete -= TestProvider_TestComplete;
+                        TestProvider.TestCompleted -= TestProvider_TestComplete;
 
                     TestProvider = null;
 

@@ -1,6 +1,5 @@
 using MilliohmTester;
 using System;
-using Quarovel.Support;
 using ElectricMotorTest.ViewModel;
 using static ElectricMotorTest.TestProvider;
 
@@ -8,6 +7,15 @@ namespace ElectricMotorTest
 {
     public partial class TestProgress
     {
+        public TestProgress(double percentageComplete, TestType testCompleted, double? value, double? referenceValue, TestType nextTest)
+        {
+            PercentageComplete = percentageComplete;
+            TestCompleted = testCompleted;
+            Value = value;
+            ReferenceValue = referenceValue;
+            NextTest = nextTest;
+        }
+
         /// <summary>
         /// This is an error report. It always marks the progress as 100% complete with no current
         /// or next test, and the values are zeroed rather than left null.

@@ -1,11 +1,37 @@
 using System;
 using DRALAVEX.DeviceModel;
+using MilliohmTester;
 
 namespace ElectricMotorTest
 {
     [System.Serializable]
     public partial class TestResult
     {
+        /// <summary>
+        /// Resistances are in milliohm. Compensated values are corrected from the temperature to the
+        /// conductor's reference; deviances are percentages of the pair's mean, the maximum
+        /// deviances the largest difference between two windings.
+        /// </summary>
+        public TestResult(Conductor conductor, DeviceInformation testDevice, double temperature, double uv, double vw, double wu)
+        {
+            TestDevice = testDevice;
+            TestDate = DateTime.Now;
+            MeasuredTemperature = temperature;
+            ReferenceTemperature = conductor.ReferenceTemperature;
+            MeasuredUV = uv;
+            MeasuredVW = vw;
+            MeasuredWU = wu;
+            CompensatedUV = conductor.GetTemperatureAdjustedResistance(uv, temperature);
+            CompensatedVW = conductor.GetTemperatureAdjustedResistance(vw, temperature);
+            CompensatedWU = conductor.GetTemperatureAdjustedResistance(wu, temperature);
+            DeviancePercentageUVVW = RelativeDeviance(uv, vw) * 100.0;
+            DeviancePercentageUVWU = RelativeDeviance(uv, wu) * 100.0;
+            DeviancePercentageVWWU = RelativeDeviance(vw, wu) * 100.0;
+            MaxDeviance = Math.Max(Math.Abs(uv - vw), Math.Max(Math.Abs(uv - wu), Math.Abs(vw - wu)));
+            CompensatedMaxDeviance = Math.Max(Math.Abs(CompensatedUV - CompensatedVW), Math.Max(Math.Abs(CompensatedUV - CompensatedWU), Math.Abs(CompensatedVW - CompensatedWU)));
+            MaxPercentDeviance = Math.Max(DeviancePercentageUVVW, Math.Max(DeviancePercentageUVWU, DeviancePercentageVWWU));
+        }
+
         /// <summary>
         /// The values are read-only after construction, so a result cannot change once it has been
         /// published to TestCompleted handlers.

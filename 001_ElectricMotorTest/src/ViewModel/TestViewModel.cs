@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using MilliohmTester;
 using MilliohmTester.ViewModel;
 
 namespace ElectricMotorTest.ViewModel
@@ -34,7 +35,7 @@ namespace ElectricMotorTest.ViewModel
 
             // The settings singleton holds a reference to this view model through this handler for
             // as long as the handler stays attached.
-            MilliohmSettings.SettingsInstance.PropertyChanged += Settings_PropertyChanged;
+            Properties.Settings.Default.PropertyChanged += Settings_PropertyChanged;
 
             Reset();
         }
@@ -69,6 +70,18 @@ namespace ElectricMotorTest.ViewModel
             private set => SetProperty(ref lastTestResults, value);
         }
 
+        /// <summary>
+        /// Empty items for a new test; the temperature item (phase None, never checked against the
+        /// limit) only while temperature is measured.
+        /// </summary>
+        public void Reset()
+        {
+            UVMeasurement = new(MotorPhase.PhaseUV, MaxTemp);
+            VWMeasurement = new(MotorPhase.PhaseVW, MaxTemp);
+            WUMeasurement = new(MotorPhase.PhaseWU, MaxTemp);
+            TempMeasurement = Properties.Settings.Default.MeasureTemperature ? new() : null;
+        }
+
         private void Provider_TestStarting(object? sender, TestStartingEventArgs e)
         {
             // The cast assumes the provider always hands over a Progress<TestProgress>; any other
@@ -83,48 +96,48 @@ namespace ElectricMotorTest.ViewModel
         private void Provider_TestCompleted(object? sender, TestCompleteEventArgs e)
         {
             // LastTestResults keeps only the latest completed test and is not cleared by Reset.
-            LastTestResults = new(e);
+            LastTestResults = e.Result;
         }
 
         private void Provider_TestProgressChanged(object? sender, TestProgress e)
         {
             // Progress can report before both values are present; a half-filled reading is dropped
             // rather than written over the last value.
-            if (e.PrimaryValue == null || e.SecondaryValue == null)
+            if (e.Value == null || e.ReferenceValue == null)
             {
                 return;
             }
 
             // Each winding is reported in either direction (UV or VU, and so on), and both map to
             // the same item, so a reversed channel overwrites the same display.
-            switch (e.TestType)
+            switch (e.TestCompleted)
             {
-                case TestType.ChannelUV:
-                case TestType.ChannelVU:
-                    UVMeasurement.Value = e.PrimaryValue.Value;
-                    UVMeasurement.SecondaryValue = e.SecondaryValue.Value;
-                    logger.Debug($"Measurement Item Created for UV\nType: {UVMeasurement.Phase}\nError State: {UVMeasurement.Error}\nValue: {UVMeasurement.Value}\nSecondary Value: {UVMeasurement.SecondaryValue}");
+                case TestType.UV:
+                case TestType.VU:
+                    UVMeasurement.Value = e.Value.Value;
+                    UVMeasurement.SecondaryValue = e.ReferenceValue.Value;
+                    logger.Debug($"Measurement Item Created for UV\nType: {UVMeasurement.Phase}\nError State: {UVMeasurement.OutOfLimitsError}\nValue: {UVMeasurement.Value}\nSecondary Value: {UVMeasurement.SecondaryValue}");
                     break;
-                case TestType.ChannelVW:
-                case TestType.ChannelWV:
-                    VWMeasurement.Value = e.PrimaryValue.Value;
-                    VWMeasurement.SecondaryValue = e.SecondaryValue.Value;
-                    logger.Debug($"Measurement Item Created for VW\nType: {VWMeasurement.Phase}\nError State: {VWMeasurement.Error}\nValue: {VWMeasurement.Value}\nSecondary Value: {VWMeasurement.SecondaryValue}");
+                case TestType.VW:
+                case TestType.WV:
+                    VWMeasurement.Value = e.Value.Value;
+                    VWMeasurement.SecondaryValue = e.ReferenceValue.Value;
+                    logger.Debug($"Measurement Item Created for VW\nType: {VWMeasurement.Phase}\nError State: {VWMeasurement.OutOfLimitsError}\nValue: {VWMeasurement.Value}\nSecondary Value: {VWMeasurement.SecondaryValue}");
                     break;
-                case TestType.ChannelUW:
-                case TestType.ChannelWU:
-                    WUMeasurement.Value = e.PrimaryValue.Value;
-                    WUMeasurement.SecondaryValue = e.SecondaryValue.Value;
-                    logger.Debug($"Measurement Item Created for WU\nType: {WUMeasurement.Phase}\nError State: {WUMeasurement.Error}\nValue: {WUMeasurement.Value}\nSecondary Value: {WUMeasurement.SecondaryValue}");
+                case TestType.UW:
+                case TestType.WU:
+                    WUMeasurement.Value = e.Value.Value;
+                    WUMeasurement.SecondaryValue = e.ReferenceValue.Value;
+                    logger.Debug($"Measurement Item Created for WU\nType: {WUMeasurement.Phase}\nError State: {WUMeasurement.OutOfLimitsError}\nValue: {WUMeasurement.Value}\nSecondary Value: {WUMeasurement.SecondaryValue}");
                     break;
                 case TestType.Temperature:
                     // TempMeasurement is null while temperature measuring is off, so a temperature
                     // report arriving then is logged and ignored.
                     if (TempMeasurement != null)
                     {
-                        TempMeasurement.Value = e.PrimaryValue.Value;
-                        TempMeasurement.SecondaryValue = e.SecondaryValue.Value;
-                        logger.Debug($"Measurement Item Created for Temperature\nType: {TempMeasurement.Phase}\nError State: {TempMeasurement.Error}\nValue: {TempMeasurement.Value}\nSecondary Value: {TempMeasurement.SecondaryValue}");
+                        TempMeasurement.Value = e.Value.Value;
+                        TempMeasurement.SecondaryValue = e.ReferenceValue.Value;
+                        logger.Debug($"Measurement Item Created for Temperature\nType: {TempMeasurement.Phase}\nError State: {TempMeasurement.OutOfLimitsError}\nValue: {TempMeasurement.Value}\nSecondary Value: {TempMeasurement.SecondaryValue}");
                     }
                     else
                     {
@@ -138,11 +151,11 @@ namespace ElectricMotorTest.ViewModel
 
         private void Settings_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(MilliohmSettings.MeasureTemperature))
+            if (e.PropertyName == nameof(Properties.Settings.MeasureTemperature))
             {
                 // Readings are cleared on a temperature switch only when all three windings are
                 // Valid; if any winding is in another state, the readings stay shown.
-                if (UVMeasurement.Error == LimitError.Valid && VWMeasurement.Error == LimitError.Valid && WUMeasurement.Error == LimitError.Valid)
+                if (UVMeasurement.OutOfLimitsError == LimitError.None && VWMeasurement.OutOfLimitsError == LimitError.None && WUMeasurement.OutOfLimitsError == LimitError.None)
                 {
                     Reset();
                 }
