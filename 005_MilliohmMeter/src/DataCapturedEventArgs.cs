@@ -20,7 +20,7 @@ public class DataCapturedEventArgs: EventArgs
     /// <summary>
     /// Gets the target temperature in degrees Celsius.
     /// </summary>
-    public double ReferenceTemperature => Conductor.AsTemperatureCompensationTarget();
+    public double ReferenceTemperature => Conductor.ReferenceTemperature;
 
     /// <summary>
     /// Gets the captured data point.
@@ -34,7 +34,7 @@ public class DataCapturedEventArgs: EventArgs
     /// <summary>
     /// Gets the captured data point with temperature compensation.
     /// </summary>
-    public double TempCompensatedData => Conductor.CompensateTemperature(DataPoint, Temperature);
+    public double TempCompensatedData => Conductor.GetTemperatureAdjustedResistance(DataPoint, Temperature);
 
     /// <summary>
     /// Gets the current temperature in degrees Celsius from the type K thermocouple thermometer.

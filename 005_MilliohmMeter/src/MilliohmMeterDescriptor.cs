@@ -15,9 +15,9 @@ namespace MilliohmMeter
             // it as a different plugin.
             Id = new Guid("DADA43F6-4C12-4FFF-A416-F435B04E1F86");
 
-            FriendlyName = Properties.Resources.FriendlyName;
+            Name = Properties.Resources.FriendlyName;
 
-            Order = 2;
+            DisplayPriority = 2;
 
             var fileVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
             // A missing file version falls back to 0.0. A file version string that Version cannot

@@ -8,6 +8,7 @@ using Velbebex.Development.Devices;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Threading;
 using System.Threading.Tasks;
 using DRALAVEX.DeviceModel;
@@ -69,8 +70,11 @@ namespace MilliohmMeter {
         }
 
         public abstract object GetPrintDocument();
-        public Func<bool> CanExecutePrint => () => true;
-        void IQuarovelPluginPrintable.RegisterNotifyCanExecutePrintChanged(Action action) { }
+        /// <summary>
+        /// The chart, and so something to print, is there only while a device is connected.
+        /// </summary>
+        public Func<bool> CanExecutePrint => () => Device != null;
+        void IQuarovelPluginPrintable.RegisterNotifyCanExecutePrintChanged(Action action) { RegisterNotifyCanExecutePrintChanged(action); }
 
         private void _unsafePerformCurrentPhaseChangedWork() {
             _lockedKeepCapturePhasesInSync();
@@ -79,9 +83,9 @@ namespace MilliohmMeter {
         public ConnectedDevice GetDeviceInformation() {
             if (Device is IQuarovel quarovelDevice) {
                 return new ConnectedDevice(
-                    quarovelDevice.Name,
-                    quarovelDevice.SerialNumber,
-                    new Version(quarovelDevice.FirmwareVersion));
+                    quarovelDevice.DeviceInformation.Name,
+                    quarovelDevice.DeviceInformation.SerialNumber,
+                    quarovelDevice.DeviceInformation.Version.ToString());
             }
             return null;
         }
@@ -131,7 +135,8 @@ namespace MilliohmMeter {
         }
 
         protected virtual void BeginDeviceConnection(bool reconnecting = false) {
-            BeginDeviceConnection(reconnecting, false);
+            // A missing or unparsable "DemoMode" application setting means the real device.
+            BeginDeviceConnection(reconnecting, bool.TryParse(ConfigurationManager.AppSettings["DemoMode"], out bool demoMode) && demoMode);
         }
 
         protected virtual void BeginDeviceConnection(bool reconnecting, bool demoMode) {
@@ -145,6 +150,7 @@ namespace MilliohmMeter {
             }
 
             Device = null;
+            NotifyCanExecutePrintChanged();
 
             // A fresh token for each attempt; OnDeviceFound disposes it and clears the field once
             // a device arrives.
@@ -157,7 +163,7 @@ namespace MilliohmMeter {
 
                 // A demo device is reported at once on the calling thread, so no search task is
                 // started and _refreshTask keeps any earlier value.
-                OnDeviceFound(DemoDevice.Create());
+                OnDeviceFound(new QuarovelDemoDevice());
                 return;
             }
 
@@ -165,7 +171,7 @@ namespace MilliohmMeter {
         }
 
         private Task _refreshAsync() {
-            return DeviceFinder.FindGlobalDeviceAsync(OnDeviceFound, _cancelTokenSource.Token);
+            return MT03A.FindDevices(OnDeviceFound, _cancelTokenSource.Token);
         }
 
         protected virtual void OnDeviceFound(IQuarovel device) {
@@ -189,6 +195,7 @@ namespace MilliohmMeter {
             // Each found device gets a new collector bound to it; any earlier collector is
             // replaced without being disposed here.
             DataCollector = new() { Device = Device };
+            NotifyCanExecutePrintChanged();
 
             if (_cancelTokenSource is CancellationTokenSource cst) {
                 cst.Dispose();
@@ -206,7 +213,7 @@ namespace MilliohmMeter {
                     new InvalidOperationException("Device is not capturing.");
             }
 
-            DataCollector.EndCapture();
+            DataCollector.StopCapture();
         }
 
         /// <summary>
@@ -219,7 +226,7 @@ namespace MilliohmMeter {
             }
 
             try {
-                DataCollector.BeginCapture(phase);
+                DataCollector.StartCapture(phase);
                 return true;
             }
             catch (DeviceDisconnectedException) {
@@ -241,7 +248,7 @@ namespace MilliohmMeter {
                     return;
                 }
 
-                DataCollector.Phase = CurrentPhase;
+                DataCollector.SetChannel(CurrentPhase);
             }
         }
     }

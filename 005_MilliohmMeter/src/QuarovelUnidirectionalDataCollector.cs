@@ -2,6 +2,7 @@ using Velbebex.Development.Devices;
 using MilliohmTester;
 using NLog;
 using Velbebex.Development;
+using MilliohmMeter.Properties;
 
 namespace MilliohmMeter
 {
@@ -14,6 +15,7 @@ namespace MilliohmMeter
         private readonly object _syncObject = new();
         private CancellationTokenSource? _cancellationTokenSource;
         private Task? _pollingTask;
+        private Task? _monitorTask;
         private bool _restartPending;
 
         public QuarovelUnidirectionalDataCollector()
@@ -96,7 +98,18 @@ namespace MilliohmMeter
             set => _inductanceWaitTimeout = value;
         }
         
-        public Conductor Conductor { get; set; } = Conductor.Copper;
+        public Conductor Conductor { get; set; } = ConductorManager.Current.GetOrDefault(Settings.Default.WindingConductor);
+
+        /// <summary>
+        /// The lowest level of the holding pulse, as <see cref="GetFrequency"/> gives it, at which a
+        /// capture carries a resistance.
+        /// </summary>
+        private const double MinimumFrequency = 1D;
+
+        /// <summary>
+        /// Scales the averaged working-pulse counts to milliohms.
+        /// </summary>
+        private const double WorkingDataMultiplier = 0.001D;
 
         public void StartCapture(MotorPhase phase)
         {
@@ -112,27 +125,26 @@ namespace MilliohmMeter
                 SetChannel(phase);
                 _cancellationTokenSource = new CancellationTokenSource();
 
-                Device.SetChannel(phase);
+                Device.SetRelays(phase.AsRelaySetting());
+                // Calibration is read before polling starts, so DataReady always has it.
+                _calibration = Device.ADCCalibration();
 
                 // The wait timeout is whole seconds, so the default of 100 gives a 100 s wait.
-                _pollingTask = Device.PollAsync(1,
+                _pollingTask = Device.PollAdcReadings(1,
                                                 (int) QuarovelHvm.BaseSamplingRateDivisor,
                                                 DataReady,
                                                 InductancePassCount,
                                                 InductanceTolerance,
                                                 new TimeSpan(0, 0, 0, InductanceWaitTimeout),
                                                 _cancellationTokenSource.Token);
-                // Calibration is read after polling starts. DataReady throws if a reading arrives
-                // while _calibration is still null.
-                _calibration = Device.GetCalibration();
 
                 // Raise the capture started event.
                 DataCaptureStarted?.Invoke(this,
                                            new DataCaptureStartedEventArgs {Phase = phase});
 
-                // This is fire-and-forget. The monitor waits for polling to end and then raises
+                // The monitor waits for polling to end, ends the capture and then raises
                 // DataCaptureStopped exactly once per polling task.
-                _ = Task.Run(MonitorPollingTask);
+                _monitorTask = Task.Run(MonitorPollingTask);
             }
         }
 
@@ -140,31 +152,29 @@ namespace MilliohmMeter
         {
             if (!IsCapturing) return;
 
-            // Cancel first, then block this thread with no timeout until the polling task reports
-            // it has ended.
+            // Cancel first, then block this thread with no timeout until the monitor has seen
+            // polling end, ended the capture and raised DataCaptureStopped.
             _cancellationTokenSource?.Cancel();
 
-            // Wait for polling to stop.
-            SpinWait.SpinUntil(HasPollingStopped);
-
-            // Clearing the token source is what makes IsCapturing false, which allows a later
-            // StartCapture.
-            _pollingTask = null;
-
-            _cancellationTokenSource?.Dispose();
-            _cancellationTokenSource = null;
+            _monitorTask?.Wait();
         }
 
         public void SetChannel(MotorPhase phase)
         {
-            // While this flag is set, the monitor reports StopReason.None instead of TaskCanceled,
-            // because the stop is part of a channel change.
-            _restartPending = true;
+            // While this flag is set, the monitor reports StopReason.Configuration instead of
+            // Cancelled, because the stop is part of a channel change; the capture then starts
+            // again on the new phase, and StartCapture sets the phase and raises ChannelChanged.
+            _restartPending = IsCapturing;
             StopCapture();
+            if (_restartPending)
+            {
+                _restartPending = false;
+                StartCapture(phase);
+                return;
+            }
             Phase = phase;
             
             ChannelChanged?.Invoke(this, new ChannelChangedEventArgs { Phase = phase });
-            _restartPending = false;
         }
         
         public void Dispose()
@@ -226,21 +236,24 @@ namespace MilliohmMeter
         {
             SpinWait.SpinUntil(HasPollingEnded);
 
-            // Both cancellation and normal completion end up here as TaskCanceled.
-            var stopReason = StopReason.TaskCanceled;
+            // Both cancellation and normal completion end up here as Cancelled.
+            var stopReason = StopReason.Cancelled;
             if (_restartPending)
             {
-                stopReason = StopReason.None;
+                stopReason = StopReason.Configuration;
             }
             else if (_pollingTask is not null && _pollingTask.IsFaulted)
             {
                 // Log the reason for polling error.
                 Logger.Warn(_pollingTask.Exception, "Polling stopped due to task fault.");
                 stopReason = StopReason.Fault;
-                // On a fault, capture is stopped here to clear the token source. Otherwise
-                // IsCapturing would stay true and block restarts.
-                StopCapture();
             }
+
+            // The capture ends here whatever stopped polling, so IsCapturing is false when the
+            // event is raised and a handler may start again.
+            _pollingTask = null;
+            _cancellationTokenSource?.Dispose();
+            _cancellationTokenSource = null;
 
             DataCaptureStopped?.Invoke(this,
                                        new DataCaptureStoppedEventArgs {Reason = stopReason});
@@ -251,9 +264,34 @@ namespace MilliohmMeter
             return _pollingTask is null || _pollingTask.IsCanceled || _pollingTask.IsFaulted || _pollingTask.IsCompleted;
         }
 
-        private bool HasPollingStopped()
+        /// <summary>
+        /// The level of the holding pulse, scaled as <see cref="AdcHelper.ToAmps"/> does: by the
+        /// first channel's gain when the device is calibrated, else by the uncalibrated gain.
+        /// </summary>
+        private static double GetFrequency(int[] holdingPulse, IEnumerable<CalibrationResult> calibration)
         {
-            return _pollingTask is null || _pollingTask.IsCanceled || _pollingTask.IsFaulted || _pollingTask.IsCompleted;
+            return AdcHelper.ToAmps(holdingPulse, calibration);
+        }
+
+        /// <summary>
+        /// The ADC row that reads the phase's winding.
+        /// </summary>
+        private static int GetWorkingPulse(MotorPhase phase)
+        {
+            return phase.PhaseAdcIndex();
+        }
+
+        /// <summary>
+        /// The size of the difference of each working-pulse reading from its holding-pulse reading.
+        /// </summary>
+        private static int[] Subtract(int[] workingPulse, int[] holdingPulse)
+        {
+            return workingPulse.Zip(holdingPulse, (working, holding) => Math.Abs(working - holding)).ToArray();
+        }
+
+        private static double GetAverage(int[] values)
+        {
+            return values.Average();
         }
     }
 }

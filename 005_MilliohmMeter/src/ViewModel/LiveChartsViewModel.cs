@@ -20,7 +20,7 @@ namespace MilliohmMeter.ViewModel;
 
 [ObservableObject]
 #pragma warning disable CA1001
-public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyPropertyChanging
+public partial class LiveChartsViewModel
 #pragma warning restore CA1001
 {
     private const double freq = 1D;
@@ -78,7 +78,7 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
     private readonly object sync = new();
     /// <summary>
     /// maxSpec is kept as OutOfRangeThreshold. The temperature series and axis start hidden when
-    /// the stored temperature range mode is None.
+    /// the stored temperature range mode is Off.
     /// </summary>
     public LiveChartsViewModel(IQuarovelDataCollector collector, double maxSpec)
     {
@@ -100,13 +100,13 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
         Series.Add(temperatureSeriesId, new IdentifiableLineSeries<TimeSpanPoint>
         {
             Id = temperatureSeriesId,
-            Name = MeasurementUnits == MeasurementUnits.Farenheit ? ElectricalTempeatureConverter.FarenheitUnitName : ElectricalTempeatureConverter.CelsiusUnitName,
+            Name = MeasurementUnits == MeasurementUnits.Imperial ? MilliohmTester.Properties.Resources.SymbolFahrenheit : MilliohmTester.Properties.Resources.SymbolCelsius,
             Values = temperatureChartPoints,
             Fill = null,
             ScalesYAt = 1,
             GeometrySize = 0D,
             LineSmoothness = 0D,
-            IsVisible = temperatureRangeMode != RangeMode.None
+            IsVisible = temperatureRangeMode != RangeMode.Off
         });
         YAxes.Add(resistanceAxis, new IdentifiableAxis
         {
@@ -119,12 +119,12 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
         YAxes.Add(temperatureAxis, new IdentifiableAxis
         {
             Id = temperatureAxis,
-            Name = MeasurementUnits == MeasurementUnits.Farenheit ? ElectricalTempeatureConverter.FarenheitUnitName : ElectricalTempeatureConverter.CelsiusUnitName,
+            Name = MeasurementUnits == MeasurementUnits.Imperial ? MilliohmTester.Properties.Resources.SymbolFahrenheit : MilliohmTester.Properties.Resources.SymbolCelsius,
             MaxLimit = TemperatureUpperBound,
             MinLimit = TemperatureLowerBound,
             Position = AxisPosition.End,
             ShowSeparatorLines = false,
-            IsVisible = temperatureRangeMode != RangeMode.None,
+            IsVisible = temperatureRangeMode != RangeMode.Off,
             Padding = new Padding(0D, 2D, 0D, 10D)
         });
         // X values are TimeSpan ticks; the labeler turns them back into a short time string, and
@@ -174,6 +174,22 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
         }
     }
     private static double CelsiusToFahrenheit(double celsius) => 1.8D * celsius + 32D;
+    /// <summary>
+    /// A new channel starts an empty chart: both lines and moving averages are cleared and time
+    /// starts again at zero in the first window.
+    /// </summary>
+    private void ChannelChangedHandler(object? sender, ChannelChangedEventArgs arg)
+    {
+        lock (Sync)
+        {
+            resistances.Clear();
+            resistanceChartPoints.Clear();
+            temperatureChartPoints.Clear();
+            temperatures.Clear();
+            elapsedTime = TimeSpan.Zero;
+        }
+        TimeWindow = new SKPoint(0F, (float)visibleTimeSpan.Ticks);
+    }
     private void DataCapturedHandler(object? sender, DataCapturedEventArgs arg)
     {
         // When the next sample would pass the right edge of the window, the window jumps forward
@@ -203,23 +219,23 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
         {
             // Readings arrive in Celsius; conversion happens before rounding to one decimal, so
             // 21.34 °C becomes 70.4 °F.
-            temperature = MeasurementUnits == MeasurementUnits.Farenheit
+            temperature = MeasurementUnits == MeasurementUnits.Imperial
                 ? Math.Round(CelsiusToFahrenheit(arg.Temperature), 1)
                 : Math.Round(arg.Temperature, 1);
         }
         double? resistance = null;
-        if (!double.IsNaN(arg.Resistance))
+        if (!double.IsNaN(arg.TempCompensatedData))
         {
-            resistance = Math.Round(arg.Resistance, 1);
+            resistance = Math.Round(arg.TempCompensatedData, 1);
         }
         lock (Sync)
         {
             resistanceChartPoints.Add(new TimeSpanPoint(elapsedTime, resistance));
             if (resistance.HasValue)
-                resistances.Enqueue(resistance.Value);
+                resistances.Push(resistance.Value);
             temperatureChartPoints.Add(new TimeSpanPoint(elapsedTime, temperature));
             if (temperature.HasValue)
-                temperatures.Enqueue(temperature.Value);
+                temperatures.Push(temperature.Value);
         }
         // Elapsed time advances by the fixed interval per event, not by wall-clock time, so missed
         // or late events do not shift the axis.
@@ -230,18 +246,18 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
     {
         if (resistanceChartPoints.Count > 0)
         {
-            double? maxResistance = resistances.Maximum;
-            double? minResistance = resistances.Minimum;
-            if (resistanceRangeMode != RangeMode.None)
+            double? maxResistance = resistances.Max;
+            double? minResistance = resistances.Min;
+            if (resistanceRangeMode != RangeMode.Off)
             {
                 // Spec limits take priority: OutOfBounds compares the moving-average extremes to
-                // the spec fields and is set in every mode except None. Comparisons with a null
+                // the spec fields and is set in every mode except Off. Comparisons with a null
                 // extreme are false, so an empty average reports no error.
                 ResistanceError = maxResistance > maximumResistance || minResistance < minimumResistance
                     ? ChartSeriesErrorKind.OutOfBounds
                     : ChartSeriesErrorKind.None;
             }
-            if (resistanceRangeMode == RangeMode.Max)
+            if (resistanceRangeMode == RangeMode.Auto)
             {
                 var axis = YAxes[resistanceAxis];
                 // In Max mode the axis follows the data: for data from 3.4 to 7.6 the bounds
@@ -254,7 +270,7 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
                     ResistanceLowerBound = 0D;
                 }
             }
-            else if (resistanceRangeMode == RangeMode.Range && ResistanceError != ChartSeriesErrorKind.OutOfBounds)
+            else if (resistanceRangeMode == RangeMode.Manual && ResistanceError != ChartSeriesErrorKind.OutOfBounds)
             {
                 ResistanceError = maxResistance > ResistanceUpperBound || minResistance < ResistanceLowerBound
                     ? ChartSeriesErrorKind.OutOfRange
@@ -263,21 +279,21 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
         }
         if (temperatureChartPoints.Count > 0)
         {
-            double? maxTemperature = temperatures.Maximum;
-            double? minTemperature = temperatures.Minimum;
-            if (temperatureRangeMode != RangeMode.None)
+            double? maxTemperature = temperatures.Max;
+            double? minTemperature = temperatures.Min;
+            if (temperatureRangeMode != RangeMode.Off)
             {
                 TemperatureError = maxTemperature > maximumTemperature || minTemperature < minimumTemperature
                     ? ChartSeriesErrorKind.OutOfBounds
                     : ChartSeriesErrorKind.None;
             }
-            if (temperatureRangeMode == RangeMode.Max)
+            if (temperatureRangeMode == RangeMode.Auto)
             {
                 var axis = YAxes[temperatureAxis];
                 TemperatureUpperBound = Math.Round(axis.DataBounds.Max) + 1D;
                 TemperatureLowerBound = Math.Round(axis.DataBounds.Min) - 1D;
             }
-            else if (temperatureRangeMode == RangeMode.Range && TemperatureError != ChartSeriesErrorKind.OutOfBounds)
+            else if (temperatureRangeMode == RangeMode.Manual && TemperatureError != ChartSeriesErrorKind.OutOfBounds)
             {
                 TemperatureError = maxTemperature > TemperatureUpperBound || minTemperature < TemperatureLowerBound
                     ? ChartSeriesErrorKind.OutOfRange
@@ -297,10 +313,10 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
         if (arg.PropertyName == "TemperatureRangeMode")
         {
             // Showing happens before the stored mode changes and hiding after it, so the series
-            // and axis become visible before a non-None mode takes effect and stay visible until
-            // None is stored.
+            // and axis become visible before a non-Off mode takes effect and stay visible until
+            // Off is stored.
             bool hide = false;
-            if (Settings.Default.TemperatureRangeMode != RangeMode.None)
+            if (Settings.Default.TemperatureRangeMode != RangeMode.Off)
             {
                 Series[temperatureSeriesId].IsVisible = true;
                 YAxes[temperatureAxis].IsVisible = true;
@@ -431,9 +447,9 @@ public partial class LiveChartsViewModel : INotifyPropertyChanged, INotifyProper
     /// </summary>
     partial void OnMeasurementUnitsChanged(MeasurementUnits value)
     {
-        string temperatureUnitName = value == MeasurementUnits.Farenheit
-            ? ElectricalTempeatureConverter.FarenheitUnitName
-            : ElectricalTempeatureConverter.CelsiusUnitName;
+        string temperatureUnitName = value == MeasurementUnits.Imperial
+            ? MilliohmTester.Properties.Resources.SymbolFahrenheit
+            : MilliohmTester.Properties.Resources.SymbolCelsius;
         Series[temperatureSeriesId].Name = temperatureUnitName;
         YAxes[temperatureAxis].Name = temperatureUnitName;
     }

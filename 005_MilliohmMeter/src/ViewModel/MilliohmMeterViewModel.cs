@@ -1,8 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Mvvm.ComponentModel;
 using MilliohmTester;
-using MilliohmTester.Collections.Generic;
 using MilliohmTester.ViewModel;
+using MilliohmMeter.Properties;
 using Quarovel;
 
 namespace MilliohmMeter.ViewModel
@@ -18,6 +18,19 @@ namespace MilliohmMeter.ViewModel
         private readonly MeasurementItemViewModel _temperatureMeasurement;
 
         public MeasurementItemViewModel TemperatureMeasurement => _temperatureMeasurement;
+
+        /// <summary>
+        /// Starts on the collector's phase; the temperature shows unless its range mode is Off.
+        /// </summary>
+        public MilliohmMeterViewModel(IQuarovelDataCollector collector, double maxSpec)
+        {
+            ArgumentNullException.ThrowIfNull(collector, nameof(collector));
+            _temperatureMeasurement = TemperatureService.GetTemperatureMeasurement(MinimumVoltageTemperature);
+            _isTemperatureVisible = Settings.Default.TemperatureRangeMode != RangeMode.Off;
+            Settings.Default.PropertyChanged += EditingService_PropertyChanged;
+            _phase = collector.Phase;
+            OnPhaseChanged(_phase);
+        }
 
 
         private MeasurementItemViewModel _currentMeasurementItem;
@@ -37,12 +50,12 @@ namespace MilliohmMeter.ViewModel
 
         private void EditingService_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(IEditingService.TemperatureRangeMode))
+            if (e.PropertyName == nameof(Settings.TemperatureRangeMode))
             {
-                // Any mode other than NotInUse shows the temperature; the current item is updated
+                // Any mode other than Off shows the temperature; the current item is updated
                 // too so it matches the view model.
-                IsTemperatureVisible = EditingService.TemperatureRangeMode != TemperatureRangeMode.NotInUse;
-                CurrentMeasurementItem.IsTemperatureVisible = IsTemperatureVisible;
+                IsTemperatureVisible = Settings.Default.TemperatureRangeMode != RangeMode.Off;
+                CurrentMeasurementItem.IsSecondaryVisible = IsTemperatureVisible;
             }
         }
 
@@ -57,7 +70,7 @@ namespace MilliohmMeter.ViewModel
             var tempMeasurement = TemperatureService.GetTemperatureMeasurement(MinimumVoltageTemperature);
             // The visibility flag is set before the item is published, so it shows the current
             // mode from the start.
-            tempMeasurement.IsTemperatureVisible = EditingService.TemperatureRangeMode != TemperatureRangeMode.NotInUse;
+            tempMeasurement.IsSecondaryVisible = Settings.Default.TemperatureRangeMode != RangeMode.Off;
             CurrentMeasurementItem = tempMeasurement;
         }
     }
