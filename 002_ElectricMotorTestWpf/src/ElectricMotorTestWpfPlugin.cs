@@ -7,6 +7,7 @@ using Quarovel.Wpf.Controls;
 using Quarovel.Wpf.Plugins;
 using Quarovel.Wpf.Toolbar;
 using NLog;
+using Velbebex.Development.Devices;
 
 namespace ElectricMotorTest.Wpf;
 
@@ -25,6 +26,27 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
     private readonly InputBindingCollection inputBindings;
     private Type? currentSidePanelType;
 
+    /// <summary>
+    /// Initializes a new instance of the <see cref="ElectricMotorTestWpfPlugin"/> object and starts
+    /// looking for the tester.
+    /// </summary>
+    public ElectricMotorTestWpfPlugin()
+    {
+        this.ui = new SlidingContentControl { AnimationsEnabled = true };
+
+        // The toolbar: the start/stop toggle and the test setup button, both on the generated
+        // commands; Enter starts or stops a test as the toggle does.
+        this.measureTemperatureButton = new SwitchToggleButton { CheckedContent = Resources.ButtonRunning, UncheckedContent = Resources.ButtonStopped, Command = this.ExecuteStartTestCommand };
+        this.measureTemperatureButton.Checked += this.MeasureTemperatureButton_Checked;
+        this.measureTemperatureButton.Unchecked += this.MeasureTemperatureButton_Unchecked;
+        this.printButton = new GeometryButton { Content = Resources.ButtonTestSetup, Command = this.TestSetupCommand };
+        this.ContextButtons = new List<object> { this.measureTemperatureButton, this.printButton };
+        this.inputBindings = new InputBindingCollection { new InputBinding(this.ExecuteStartTestCommand, new KeyGesture(Key.Enter)) };
+
+        Settings.Default.PropertyChanged += this.Descriptor_PropertyChanged;
+        this.BeginDeviceConnection();
+    }
+
     /// <inheritdoc/>
     public override object Content => this.ui;
 
@@ -34,22 +56,21 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
     /// <inheritdoc/>
     public override object GetPrintDocument()
     {
-        // Printing needs a finished test; DeviceInformation is assumed to be set whenever
-        // TestResult is, so only TestResult is checked.
-        if (this.TestResult is null)
+        // Printing needs a finished test; the device information comes with the result.
+        if (this.LastResult is null)
         {
             throw new InvalidOperationException("The application is not in a state to print.");
         }
 
-        return new PrintDocumentTemplate(this.TestResult, this.DeviceInformation!);
+        return new PrintDocumentTemplate(this.LastResult, this.LastResult.TestDevice);
     }
 
     /// <inheritdoc/>
     protected override void BeginDeviceConnection(bool reconnecting = false)
     {
         DeviceConnectionControl control = new DeviceConnectionControl();
-        control.Name = "MT03A Milliohm and Motor Tester";
-        control.ShortName = "MT03A";
+        control.DeviceFullName = "MT03A Milliohm and Motor Tester";
+        control.DeviceType = "MT03A";
 
         // On reconnect the existing content is replaced through ReplaceContent, while on first
         // connection the content is assigned directly.
@@ -62,9 +83,10 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
             this.ui.Content = control;
         }
 
-        // Start Test is only enabled while a TestView is shown, so its state must be refreshed
-        // once the connection control takes over.
-        this.StartTestCommand.NotifyCanExecuteChanged();
+        // Start Test and Test Setup are only enabled while a TestView is shown, so their state
+        // must be refreshed once the connection control takes over.
+        this.ExecuteStartTestCommand.NotifyCanExecuteChanged();
+        this.TestSetupCommand.NotifyCanExecuteChanged();
 
         // A missing or unparsable DemoMode setting leaves demo false, so the real device path is
         // used.
@@ -73,15 +95,45 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
             Logger.Debug("Initializing connection with Demo MT03A device.");
         }
 
-        this.ListenForDeviceResponses(reconnecting, demo);
+        this.BeginDeviceConnection(reconnecting, demo);
+    }
+
+    /// <inheritdoc/>
+    protected override void OnDeviceFound(IQuarovel device)
+    {
+        base.OnDeviceFound(device);
+
+        // The device search reports from a worker thread; the views are built on the UI thread.
+        Application.Current.Dispatcher.Invoke(() =>
+        {
+            if (this.IsDisposed)
+            {
+                return;
+            }
+
+            // The views follow the new provider; the hazardous voltage notice comes first and its
+            // acceptance shows the test view.
+            ViewModelProvider.SetTestProvider(this.TestProvider, threshold);
+            this.TestProvider.TestStarting += this.TestProvider_TestStarting;
+            this.TestProvider.TestEnded += this.TestProvider_TestEnded;
+            this.ui.SlideIn(new HazardousVoltageControl(this.ShowTestView));
+        });
+    }
+
+    /// <inheritdoc/>
+    protected override void Dispose(bool disposing)
+    {
+        // The settings outlive the plug-in, so their handler is taken off.
+        Settings.Default.PropertyChanged -= this.Descriptor_PropertyChanged;
+        base.Dispose(disposing);
     }
 
     /// <inheritdoc/>
     protected override bool CanExecuteTestSetup()
     {
-        // Test setup stays disabled while the temperature button is checked; unchecked or null
-        // both allow it.
-        return this.measureTemperatureButton.IsChecked != true;
+        // Test setup needs the test view (a found device) and stays disabled while the start/stop
+        // button is checked; unchecked or null both allow it.
+        return this.ui.Content is TestView && this.measureTemperatureButton.IsChecked != true;
     }
 
     /// <inheritdoc/>
@@ -139,6 +191,9 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
 
     private void Descriptor_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
+        // Every change made in the settings panel is saved, so the settings persist.
+        Settings.Default.Save();
+
         // A settings change is pushed to the provider only when a provider exists; otherwise it is
         // dropped.
         if (e.PropertyName == "MeasureTemperature")
@@ -156,9 +211,45 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
         {
             if (this.TestProvider is not null)
             {
-                this.TestProvider.EnablePreCheck = Settings.Default.EnablePreCheck;
+                this.TestProvider.PerformPreTestChecks = Settings.Default.EnablePreCheck;
             }
         }
+    }
+
+    private void ShowTestView()
+    {
+        this.ui.SlideIn(new TestView { DataContext = ViewModelProvider.GetElectricMotorTestViewModel() });
+        this.ExecuteStartTestCommand.NotifyCanExecuteChanged();
+        this.TestSetupCommand.NotifyCanExecuteChanged();
+    }
+
+    /// <summary>
+    /// Raised on the UI thread when a test starts (by the button or by Enter): the button shows
+    /// the running test and the result area its progress.
+    /// </summary>
+    private void TestProvider_TestStarting(object? sender, TestStartingEventArgs e)
+    {
+        this.measureTemperatureButton.IsChecked = true;
+        var progressView = new TestInProgressView();
+        ((Progress<TestProgress>)e.Progress).ProgressChanged += (s, progress) => progressView.DataContext = progress;
+        ((TestView)this.ui.Content).ResultArea.ReplaceContent(progressView);
+    }
+
+    /// <summary>
+    /// Raised on a worker thread however the test ends: the button is released, and a test that
+    /// made no result leaves its last report (canceled, connector error) shown.
+    /// </summary>
+    private void TestProvider_TestEnded(object? sender, EventArgs e)
+    {
+        Application.Current.Dispatcher.InvokeAsync(() =>
+        {
+            this.measureTemperatureButton.IsChecked = false;
+
+            if (this.ui.Content is TestView view && view.ResultArea.Content is TestInProgressView progressView)
+            {
+                progressView.Cursor = null;
+            }
+        });
     }
 
     private void MeasureTemperatureButton_Checked(object? sender, RoutedEventArgs e)

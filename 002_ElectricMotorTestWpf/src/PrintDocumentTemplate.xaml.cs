@@ -22,9 +22,27 @@ public partial class PrintDocumentTemplate : FlowDocument
     private readonly bool outOfBalance;
 
     /// <summary>
+    /// Initializes a new instance of the <see cref="PrintDocumentTemplate"/> object: the report of
+    /// a finished test on the given device.
+    /// </summary>
+    /// <param name="testResult">The finished test.</param>
+    /// <param name="deviceInfo">The device the test ran on.</param>
+    public PrintDocumentTemplate(TestResult testResult, DeviceInformation deviceInfo)
+    {
+        this.testResult = testResult;
+        this.deviceInfo = deviceInfo;
+        this.temperature = string.Format(CultureInfo.CurrentCulture, "{0:F1} °C", testResult.MeasuredTemperature);
+        this.localRefTemp = testResult.ReferenceTemperature.ToString("F1", CultureInfo.CurrentCulture);
+        this.refTemp = this.localRefTemp + " °C";
+
+        this.InitializeComponent();
+        this.DataContext = this;
+    }
+
+    /// <summary>
     /// Gets the date the test was completed.
     /// </summary>
-    public DateTime Date => this.testResult.TestCompletedDate;
+    public DateTime Date => this.testResult.TestDate;
 
     /// <summary>
     /// Gets the device temperature formatted for the current culture.
@@ -44,12 +62,12 @@ public partial class PrintDocumentTemplate : FlowDocument
     /// <summary>
     /// Gets the device model code.
     /// </summary>
-    public string Model => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.DeviceModel, this.deviceInfo.Name);
+    public string Model => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.ReportModel, this.deviceInfo.Name);
 
     /// <summary>
     /// Gets the device serial number.
     /// </summary>
-    public string Serial => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.DeviceSerial, this.deviceInfo.SerialNumber);
+    public string Serial => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.ReportSerial, this.deviceInfo.SerialNumber);
 
     /// <summary>
     /// Gets the device calibration date.
@@ -66,22 +84,22 @@ public partial class PrintDocumentTemplate : FlowDocument
     public double MeasuredWU => this.testResult.MeasuredWU;
 
     /// <inheritdoc cref="TestResult.CompensatedUV"/>
-    public string CompensatedUV => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.CompensatedResistance, this.ReferenceTemperature, this.testResult.CompensatedUV.ToString("F1", CultureInfo.CurrentCulture));
+    public string CompensatedUV => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.ReportTemperatureCompensated, this.ReferenceTemperature, this.testResult.CompensatedUV.ToString("F1", CultureInfo.CurrentCulture));
 
     /// <inheritdoc cref="TestResult.CompensatedVW"/>
-    public string CompensatedVW => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.CompensatedResistance, this.ReferenceTemperature, this.testResult.CompensatedVW.ToString("F1", CultureInfo.CurrentCulture));
+    public string CompensatedVW => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.ReportTemperatureCompensated, this.ReferenceTemperature, this.testResult.CompensatedVW.ToString("F1", CultureInfo.CurrentCulture));
 
     /// <inheritdoc cref="TestResult.CompensatedWU"/>
-    public string CompensatedWU => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.CompensatedResistance, this.ReferenceTemperature, this.testResult.CompensatedWU.ToString("F1", CultureInfo.CurrentCulture));
+    public string CompensatedWU => string.Format(CultureInfo.CurrentCulture, ElectricMotorTest.Properties.Resources.ReportTemperatureCompensated, this.ReferenceTemperature, this.testResult.CompensatedWU.ToString("F1", CultureInfo.CurrentCulture));
 
-    /// <inheritdoc cref="TestResult.CalculateCompensatedDeviance"/>
+    /// <inheritdoc cref="TestResult.CompensatedMaxDeviance"/>
     public bool IsOutOfBalance => this.outOfBalance;
 
     /// <inheritdoc cref="TestResult.MaxDeviance"/>
     public double MaxDeviance => this.testResult.MaxDeviance;
 
-    /// <inheritdoc cref="TestResult.CalculateCompensatedDeviance"/>
-    public double CompensatedMaxDeviance => this.testResult.CalculateCompensatedDeviance();
+    /// <inheritdoc cref="TestResult.CompensatedMaxDeviance"/>
+    public double CompensatedMaxDeviance => this.testResult.CompensatedMaxDeviance;
 
     /// <inheritdoc cref="TestResult.MaxPercentDeviance"/>
     public double MaxPercentDeviance => this.testResult.MaxPercentDeviance;

@@ -1,4 +1,5 @@
 using ElectricMotorTest.ViewModel;
+using MilliohmTester;
 using MilliohmTester.Wpf.Controls;
 using MilliohmTester.ViewModel;
 using Quarovel;
@@ -18,7 +19,7 @@ namespace ElectricMotorTest.Wpf
         {
             // The conductor is stored before ApplyNextAction runs, so the next action sees the new
             // choice rather than the old one.
-            ViewModelProvider.GetElectricMotorTestViewModel().UpdateSelectedConductor(((ConductorEditor)sender!).SelectedConductor());
+            ViewModelProvider.GetElectricMotorTestViewModel().UpdateSelectedConductor(((ConductorEditor)sender!).SelectedConductor);
             ViewModelProvider.GetElectricMotorTestViewModel().ApplyNextAction();
         }
 
@@ -31,13 +32,26 @@ namespace ElectricMotorTest.Wpf
             // library default is then used so the editor never opens with nothing chosen.
             if (!ConductorEditControl.SelectConductor(ViewModelProvider.GetElectricMotorTestViewModel().SelectedConductor()))
             {
-                ConductorEditControl.SelectConductor(ConductorLibrary.Instance.DefaultConductor);
+                ConductorEditControl.SelectConductor(ConductorManager.Current.Default);
             }
         }
 
         public string Caption
         {
-            get => Res.TestResults;
+            get => ElectricMotorTest.Properties.Resources.ButtonTestSetup;
+        }
+
+        public bool PopupVisible
+        {
+            get => ConductorEditControl.PopupVisible;
+        }
+
+        public bool ClosePopup()
+        {
+            // Reports whether the keypad was open, so the host's Escape closes it before the panel.
+            bool wasVisible = ConductorEditControl.PopupVisible;
+            ConductorEditControl.PopupVisible = false;
+            return wasVisible;
         }
 
         public void Close()

@@ -24,7 +24,7 @@ namespace ElectricMotorTest.Wpf
                     // are ignored.
                     if (e.PropertyName == nameof(TestViewModel.LastTestResults))
                     {
-                        TestResult? results = viewModel.LastTestResults();
+                        TestResult? results = viewModel.LastTestResults;
                         // A null result leaves the previous chart in place instead of clearing it.
                         if (results != null)
                         {
@@ -32,13 +32,13 @@ namespace ElectricMotorTest.Wpf
                             // new chart slides in downward.
                             ResultArea.IsContentHidden = false;
                             ResultArea.SlideDirection = Direction.Down;
-                            ResultArea.IsSlideEnabled = true;
+                            ResultArea.AnimationsEnabled = true;
                             ResultArea.Content = new TestResultView(
-                                viewModel.LastTestResults(),
-                                viewModel.MeasurementImage(),
-                                viewModel.MeasurementPath(),
-                                viewModel.Ratings(),
-                                viewModel.SelectedConductorIndex());
+                                viewModel.LastTestResults,
+                                viewModel.UVMeasurement,
+                                viewModel.VWMeasurement,
+                                viewModel.WUMeasurement,
+                                viewModel.TempMeasurement);
                         }
                     }
                 });

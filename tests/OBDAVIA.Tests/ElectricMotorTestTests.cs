@@ -231,4 +231,24 @@ public class ElectricMotorTestTests
             EmtSettings.Default.MeasureTemperature = true;
         }
     }
+
+    // The conductor chosen in the settings panel is the one the next test compensates with; none chosen
+    // (a removed custom conductor) stores the default.
+    [Fact]
+    public void ViewModel_ConductorChosenInSettingsIsTheNextTestsAndNoneFallsBackToTheDefault()
+    {
+        AsyncTestProvider provider = Provider(new QuarovelDemoDevice());
+        var view = new TestViewModel(provider, 2000.0);
+        try
+        {
+            view.UpdateSelectedConductor(Conductor.Aluminum);
+            Assert.Equal((Conductor.Aluminum, Conductor.Aluminum), (view.SelectedConductor(), provider.GetConductor(DeviceMode.CurrentTest)));
+        }
+        finally
+        {
+            view.UpdateSelectedConductor(null);
+        }
+
+        Assert.Equal(ConductorManager.Current.Default, view.SelectedConductor());
+    }
 }

@@ -82,6 +82,25 @@ namespace ElectricMotorTest.ViewModel
             TempMeasurement = Properties.Settings.Default.MeasureTemperature ? new() : null;
         }
 
+        /// <summary>
+        /// The conductor chosen in the settings; null when it no longer exists.
+        /// </summary>
+        public Conductor? SelectedConductor() => ConductorManager.Current.Get(Properties.Settings.Default.WindingConductor);
+
+        /// <summary>
+        /// Stores the conductor chosen in the settings panel; none (a removed custom conductor)
+        /// stores the default.
+        /// </summary>
+        public void UpdateSelectedConductor(Conductor? conductor)
+        {
+            Properties.Settings.Default.WindingConductor = (conductor ?? ConductorManager.Current.Default).Id;
+        }
+
+        /// <summary>
+        /// Saves the settings, so the next test and the next start use the stored choice.
+        /// </summary>
+        public void ApplyNextAction() => Properties.Settings.Default.Save();
+
         private void Provider_TestStarting(object? sender, TestStartingEventArgs e)
         {
             // The cast assumes the provider always hands over a Progress<TestProgress>; any other
