@@ -9,8 +9,6 @@ using EmtSettings = ElectricMotorTest.Properties.Settings;
 
 namespace OBDAVIA.Tests;
 
-// Shares the test host's appSettings file (DemoMode) with MilliohmMeterTests, so the two never run at once.
-[Collection("DemoMode")]
 public class ElectricMotorTestTests
 {
     // Hands progress on at once and in order, as a UI dispatcher does one report after another.

@@ -14,7 +14,6 @@ using Velbebex.Development.Devices;
 
 namespace OBDAVIA.Tests;
 
-[Collection("DemoMode")]
 public class MilliohmMeterTests
 {
     // Settings are saved under the user's LocalApplicationData (~/.local/share), whose path is fixed
