@@ -4,8 +4,10 @@ using Quarovel.Wpf;
 using Quarovel.Wpf.Controls;
 using Quarovel.Wpf.Plugins;
 using Quarovel.Wpf.Toolbar;
+using MilliohmMeter.Properties;
 using MilliohmMeter.Wpf.View;
 using MilliohmTester;
+using Velbebex.Development.Devices;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -63,16 +65,16 @@ namespace MilliohmMeter.Wpf
 
             // A second press while collecting stops collection; the button state and
             // IsConfigurable are not touched on this path.
-            if (DataCollector.IsCollecting)
+            if (DataCollector.IsCapturing)
             {
-                StopCollection();
+                StopCapture();
                 return;
             }
 
-            // StartCollection's result is treated as failure when true: the button is unchecked
-            // and the toolbar stays configurable. On false, collection is running and the controls
-            // are locked below.
-            if (StartCollection(((Channel)channels.CurrentItem).MotorPhase))
+            // StartCapture returns false when the device is lost during start: the button is
+            // unchecked and the toolbar stays configurable. On true, capture is running and the
+            // controls are locked below.
+            if (!StartCapture(((Channel)channels.CurrentItem).Phase))
             {
                 startStopButton.IsChecked = false;
                 return;
@@ -99,19 +101,61 @@ namespace MilliohmMeter.Wpf
             // command toggles.
             if (activeSettingsView == typeof(ChannelSettingsView))
             {
-                SettingsView = null;
+                ShowSidePanel(null);
                 activeSettingsView = null;
             }
             else
             {
                 activeSettingsView = typeof(ChannelSettingsView);
 
-                SettingsView = new ChannelSettingsView((ICollectionView)channelSelector.Items, new Action(OnChannelSettingsViewClosed));
+                ShowSidePanel(new ChannelSettingsView((ICollectionView)channelSelector.Items, new Action(OnChannelSettingsViewClosed)));
             }
 
             // Focus goes back to the content area within the toolbar's focus scope, which keeps
             // the Enter key binding reaching the start/stop command.
             FocusManager.SetFocusedElement(FocusManager.GetFocusScope(channelSelector), contentControl);
+        }
+
+        /// <summary>
+        /// Opens the resistance panel, or closes it when it is open.
+        /// </summary>
+        [RelayCommand()]
+        private void ShowResistanceSettingsView()
+        {
+            if (activeSettingsView == typeof(ResistanceSettingsView))
+            {
+                ShowSidePanel(null);
+                activeSettingsView = null;
+            }
+            else
+            {
+                activeSettingsView = typeof(ResistanceSettingsView);
+
+                ShowSidePanel(new ResistanceSettingsView(new Action(OnResistanceSettingsViewClosed)));
+            }
+
+            FocusManager.SetFocusedElement(FocusManager.GetFocusScope(resistanceRangeSelector), contentControl);
+        }
+
+        /// <summary>
+        /// Opens the temperature panel, or closes it when it is open.
+        /// </summary>
+        [RelayCommand()]
+        private void ShowTemepratureSettingsView()
+        {
+            if (activeSettingsView == typeof(TemperatureSettingsView))
+            {
+                ShowSidePanel(null);
+                activeSettingsView = null;
+            }
+            else
+            {
+                activeSettingsView = typeof(TemperatureSettingsView);
+
+                ShowSidePanel(new TemperatureSettingsView(new Action(OnTemperatureSettingsViewClosed)));
+            }
+
+            FocusManager.SetFocusedElement(FocusManager.GetFocusScope(temperatureRangeSelector), contentControl);
         }
 
         #endregion
@@ -130,32 +174,55 @@ namespace MilliohmMeter.Wpf
         private readonly ICollectionView channels;
         private readonly InputBindingCollection inputBindings;
 
-        private void OnChannelCurrentChanged(object sender, EventArgs e) => SelectMotorPhase(((Channel)channels.CurrentItem).MotorPhase);
+        /// <summary>
+        /// Whether the toolbar is in its setup state: true until a capture starts, and again once it stops.
+        /// </summary>
+        private bool IsConfigurable { get; set; }
+
+        private void OnChannelCurrentChanged(object sender, EventArgs e) => CurrentPhase = ((Channel)channels.CurrentItem).Phase;
+
+        /// <summary>
+        /// Runs on the collector's thread while StopCapture waits for it, so the toolbar is reset
+        /// later on the UI thread. A Configuration stop is a channel change: the capture starts
+        /// again at once, so the button stays on.
+        /// </summary>
+        private void OnDataCaptureStopped(object sender, DataCaptureStoppedEventArgs e)
+        {
+            if (e.Reason == StopReason.Configuration)
+                return;
+
+            contentControl.Dispatcher.BeginInvoke(() =>
+            {
+                startStopButton.IsChecked = false;
+                IsConfigurable = true;
+            });
+        }
 
         private void OnSettingsPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "WindingConductor")
             {
-                Conductor con = ConductorLibrary.Instance.GetConductor(MilliohmMeterSettings.Instance.WindingConductor);
+                Conductor con = ConductorManager.Current.Get(Settings.Default.WindingConductor);
 
                 // A conductor is only swapped onto a collector that already has one, and an
                 // unknown conductor name is ignored rather than clearing it.
                 if (DataCollector != null && DataCollector.Conductor != null && con != null)
                     DataCollector.Conductor = con;
+                Settings.Default.Save();
             }
 
             if (e.PropertyName == "ResistanceRangeMode")
             {
-                resistanceRangeSelector.IsAutoRange = MilliohmMeterSettings.Instance.ResistanceRangeMode == RangeMode.Auto;
+                resistanceRangeSelector.IsAutoRange = Settings.Default.ResistanceRangeMode == RangeMode.Auto;
                 // Both the auto flag and the range are refreshed, so changing the mode in the
                 // settings panel updates the toolbar immediately.
-                resistanceRangeSelector.Range = MilliohmMeterSettings.Instance.ResistanceRangeMode.ToCeilingRange();
+                resistanceRangeSelector.Range = Settings.Default.ResistanceRangeMode.ToCeilingRange();
             }
 
             if (e.PropertyName == "TemperatureRangeMode")
             {
-                temperatureRangeSelector.IsAutoRange = MilliohmMeterSettings.Instance.TemperatureRangeMode == RangeMode.Auto;
-                temperatureRangeSelector.Range = MilliohmMeterSettings.Instance.TemperatureRangeMode.ToCeilingRange();
+                temperatureRangeSelector.IsAutoRange = Settings.Default.TemperatureRangeMode == RangeMode.Auto;
+                temperatureRangeSelector.Range = Settings.Default.TemperatureRangeMode.ToCeilingRange();
             }
         }
 
@@ -194,22 +261,24 @@ namespace MilliohmMeter.Wpf
         public MilliohmMeterWpfPlugin()
         {
             contentControl = new() { TransitionSpeed = (double)Application.Current.FindResource("TransitionSpeed.Normal"), AnimationsEnabled = true };
-            startStopButton = new() { AnimationsEnabled = true, ContentActive = MilliohmMeter.Resources.Images.Start_Stop_000_small, ContentInactive = MilliohmMeter.Resources.Images.Start_Stop_100_small };
-            // IsSynchronizedWithCurrentItem is false, so the selector does not move the
-            // collection's current item; it is driven only by the channel settings view.
-            channelSelector = new() { AnimationsEnabled = true, Icon = MilliohmMeter.Resources.Images.Channel_small, HorizontalAlignment = HorizontalAlignment.Left, IsSynchronizedWithCurrentItem = false, PropertyPath = "Name" };
-            resistanceRangeSelector = new() { AnimationsEnabled = true, RangeSource = ResistanceRanges.All, Range = MilliohmMeterSettings.Instance.ResistanceRangeMode.ToCeilingRange(), IsAutoRange = MilliohmMeterSettings.Instance.ResistanceRangeMode == RangeMode.Auto, Title = "", Units = "", Icon = MilliohmMeter.Resources.Images.Resistance_small, HighlightsSelectedRange = false };
-            temperatureRangeSelector = new() { AnimationsEnabled = true, RangeSource = TemperatureRanges.All, Range = MilliohmMeterSettings.Instance.TemperatureRangeMode.ToCeilingRange(), IsAutoRange = MilliohmMeterSettings.Instance.TemperatureRangeMode == RangeMode.Auto, HighlightsSelectedRange = false, Title = "" };
+            startStopButton = new() { AnimationsEnabled = true, CheckedContent = new Image { Source = MilliohmMeter.Resources.Images.Start_Stop_000_small }, UncheckedContent = new Image { Source = MilliohmMeter.Resources.Images.Start_Stop_100_small } };
+            // IsSynchronizedWithCurrentItem keeps the selector's item and the collection's current
+            // item together, so the selector shows the channel the settings view or its arrows chose.
+            channelSelector = new() { AnimationsEnabled = true, Icon = MilliohmMeter.Resources.Images.Channel_small, HorizontalAlignment = HorizontalAlignment.Left, IsSynchronizedWithCurrentItem = true, DisplayMemberPath = "Name" };
+            // Minimum and Maximum are the spec limits the chart flags readings beyond: DefaultLimit
+            // either way, as nothing sets tighter ones.
+            resistanceRangeSelector = new() { AnimationsEnabled = true, RangeSource = ResistanceRanges.All, Range = Settings.Default.ResistanceRangeMode.ToCeilingRange(), IsAutoRange = Settings.Default.ResistanceRangeMode == RangeMode.Auto, Header = "", DisplayUnits = "", Icon = MilliohmMeter.Resources.Images.Resistance_small, HighlightsSelectedRange = false, Maximum = DefaultLimit };
+            temperatureRangeSelector = new() { AnimationsEnabled = true, RangeSource = TemperatureRanges.All, Range = Settings.Default.TemperatureRangeMode.ToCeilingRange(), IsAutoRange = Settings.Default.TemperatureRangeMode == RangeMode.Auto, HighlightsSelectedRange = false, Header = "", Minimum = -DefaultLimit, Maximum = DefaultLimit };
             // The array order sets the order of channels in the selector and which phase starts as
-            // current: V1.
+            // current: V1 (PhaseVW). 1 is each terminal's forward pair, 2 its reverse pair.
             channels = CollectionViewSource.GetDefaultView(new Channel[]
             {
-                new() {MotorPhase = MotorPhase.V1},
-                new() {MotorPhase = MotorPhase.V2},
-                new() {MotorPhase = MotorPhase.W1},
-                new () {MotorPhase = MotorPhase.W2},
-                new () {MotorPhase = MotorPhase.U1},
-                new () {MotorPhase = MotorPhase.U2}
+                new() {Phase = MotorPhase.PhaseVW},
+                new() {Phase = MotorPhase.PhaseVU},
+                new() {Phase = MotorPhase.PhaseWU},
+                new () {Phase = MotorPhase.PhaseWV},
+                new () {Phase = MotorPhase.PhaseUV},
+                new () {Phase = MotorPhase.PhaseUW}
             });
             inputBindings = new();
             List<object> a = new();
@@ -219,7 +288,7 @@ namespace MilliohmMeter.Wpf
 
             InputBindings.Add(new InputBinding(ExecuteStartStopCommand, new KeyGesture(Key.Enter)));
 
-            channelSelector.Items = channels;
+            channelSelector.ItemsSource = channels;
             channelSelector.Command = ShowChannelSettingsViewCommand;
             a.Add(channelSelector);
             resistanceRangeSelector.Command = ShowResistanceSettingsViewCommand;
@@ -228,18 +297,20 @@ namespace MilliohmMeter.Wpf
             // Throws when the "MeasurementUnits" application property is missing or is not a
             // MeasurementUnits value; it has to be set before the plugin is built.
             MeasurementUnits units = (MeasurementUnits)Application.Current.Properties["MeasurementUnits"];
+            // The chart reads its units from the settings.
+            Settings.Default.MeasurementUnits = units;
 
             if (units == MeasurementUnits.Metric)
             {
                 temperatureRangeSelector.Icon = MilliohmMeter.Resources.Images.Temperature_001_small;
-                temperatureRangeSelector.Units = "";
+                temperatureRangeSelector.DisplayUnits = "";
                 temperatureRangeSelector.UnitsFormat = "";
                 temperatureRangeSelector.UnitsSuffix = "";
             }
             else
             {
                 temperatureRangeSelector.Icon = MilliohmMeter.Resources.Images.Temperature_003_small;
-                temperatureRangeSelector.Units = "";
+                temperatureRangeSelector.DisplayUnits = "";
                 temperatureRangeSelector.UnitsFormat = "";
                 temperatureRangeSelector.UnitsSuffix = "";
             }
@@ -247,14 +318,16 @@ namespace MilliohmMeter.Wpf
             temperatureRangeSelector.Command = ShowTemepratureSettingsViewCommand;
             a.Add(temperatureRangeSelector);
 
-            ToolbarItems = a;
+            ContextButtons = a;
 
             // Handlers are attached only after every control is set up, so events cannot reach
             // half-initialized fields.
             channels.CurrentChanged += new EventHandler(OnChannelCurrentChanged);
-            MilliohmMeterSettings.Instance.PropertyChanged += new PropertyChangedEventHandler(OnSettingsPropertyChanged);
+            Settings.Default.PropertyChanged += new PropertyChangedEventHandler(OnSettingsPropertyChanged);
             // The toolbar starts configurable and stays so until collection starts.
             IsConfigurable = true;
+
+            BeginDeviceConnection();
         }
 
         /// <inheritdoc />
@@ -269,7 +342,7 @@ namespace MilliohmMeter.Wpf
             // On a reconnect the panel is swapped in place; the slide animation is used only for
             // the first connection.
             if (reconnecting)
-                contentControl.Replace(connectionControl);
+                contentControl.ReplaceContent(connectionControl);
             else
                 contentControl.SlideIn(connectionControl);
 
@@ -278,7 +351,27 @@ namespace MilliohmMeter.Wpf
             if (bool.TryParse(ConfigurationManager.AppSettings["DemoMode"], out bool demoMode) && demoMode)
                 logger.Info("Initializing connection with Demo MT03A device.");
 
-            ConnectDevice(reconnecting, demoMode);
+            base.BeginDeviceConnection(reconnecting, demoMode);
+        }
+
+        /// <inheritdoc />
+        protected override void OnDeviceFound(IQuarovel device)
+        {
+            base.OnDeviceFound(device);
+
+            if (IsDisposed)
+                return;
+
+            var collector = DataCollector;
+            collector.DataCaptureStopped += OnDataCaptureStopped;
+
+            // The device may be found on a search thread: the view is built on the UI thread, and
+            // printing is offered once the chart exists.
+            contentControl.Dispatcher.BeginInvoke(() =>
+            {
+                contentControl.SlideIn(new MilliohmMeterView(collector, channelSelector, resistanceRangeSelector, temperatureRangeSelector, DefaultLimit));
+                NotifyCanExecutePrintChanged();
+            });
         }
 
         #endregion

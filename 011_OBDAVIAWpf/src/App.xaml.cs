@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Quarovel;
@@ -161,6 +162,8 @@ public partial class App : Application
         {
             ((ChangeableResourceDictionary)Resources.MergedDictionaries.Single(m => (m is ChangeableResourceDictionary res && res.Identifier == "Skin"))).Transform
                 = (int)settings.Theme;
+            // The plug-ins' views restyle themselves on this message.
+            WeakReferenceMessenger.Default.Send(new SettingChangedMessage(settings.Theme, e.SettingName));
         }
         else if (e.SettingName == "ApplicationCulture")
         {

@@ -31,6 +31,22 @@ namespace MilliohmMeter.Wpf.View
 
         #endregion
 
+        #region Public Contructors
+
+        /// <summary>
+        /// Checks the current channel's button and follows later moves of the current channel.
+        /// </summary>
+        public ChannelSettingsView(ICollectionView selectedChannel, Action closeAction)
+        {
+            this.InitializeComponent();
+            this._selectedChannel = selectedChannel;
+            this.CloseAction = closeAction;
+            this.SelectPhase(((Channel)selectedChannel.CurrentItem).Phase);
+            this._selectedChannel.CurrentChanged += this.SelectedChannelView_CurrentChanged;
+        }
+
+        #endregion
+
         #region Public Properties
 
         /// <summary>

@@ -5,11 +5,15 @@ namespace MilliohmMeter.Wpf.View
     using CommunityToolkit.Mvvm.Messaging;
     using Quarovel;
     using Quarovel.Wpf.Toolbar;
+    using SkiaSharp;
+    using MilliohmMeter.Properties;
     using MilliohmMeter.ViewModel;
     using System;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
+    using System.Windows.Media;
+    using System.Windows.Media.Imaging;
 
     #endregion
 
@@ -42,14 +46,14 @@ namespace MilliohmMeter.Wpf.View
             var viewModel = new LiveChartsViewModel(dataCollector, numPoints)
             {
                 MeasurementUnits = (MeasurementUnits)Settings.Default["MeasurementUnits"],
-                ResistanceLowerBoundMeasure = resistanceSpinBox.LowerBoundMeasure,
-                ResistanceLowerBound = resistanceSpinBox.LowerBound,
-                ResistanceUpperBoundMeasure = resistanceSpinBox.UpperBoundMeasure,
-                ResistanceUpperBound = resistanceSpinBox.UpperBound,
-                TemperatureLowerBoundMeasure = temperatureSpinBox.LowerBoundMeasure,
-                TemperatureLowerBound = temperatureSpinBox.LowerBound,
-                TemperatureUpperBoundMeasure = temperatureSpinBox.UpperBoundMeasure,
-                TemperatureUpperBound = temperatureSpinBox.UpperBound,
+                MinimumResistance = resistanceSpinBox.Minimum,
+                ResistanceLowerBound = resistanceSpinBox.LowerValue,
+                MaximumResistance = resistanceSpinBox.Maximum,
+                ResistanceUpperBound = resistanceSpinBox.UpperValue,
+                MinimumTemperature = temperatureSpinBox.Minimum,
+                TemperatureLowerBound = temperatureSpinBox.LowerValue,
+                MaximumTemperature = temperatureSpinBox.Maximum,
+                TemperatureUpperBound = temperatureSpinBox.UpperValue,
             };
 
             // One-way bindings from the view model to the spin boxes: when the chart changes its
@@ -100,13 +104,45 @@ namespace MilliohmMeter.Wpf.View
 
         #endregion
 
+        #region Public Methods
+
+        /// <summary>
+        /// Colours the chart from the host's skin: its text and dashed grid take the skin's foreground,
+        /// resistance is blue and temperature orange in either skin.
+        /// </summary>
+        public void ApplyTheme()
+        {
+            var viewModel = (LiveChartsViewModel)this.DataContext;
+            var foreground = (this.TryFindResource("WindowForegroundBrush") as SolidColorBrush)?.Color ?? Colors.Black;
+
+            viewModel.TextColor = new SKColor(foreground.R, foreground.G, foreground.B);
+            viewModel.GridColor = viewModel.TextColor.WithAlpha(0x60);
+            viewModel.ResistanceColor = SKColors.DodgerBlue;
+            viewModel.TemperatureColor = SKColors.DarkOrange;
+            viewModel.AxisTextSize = 12D;
+            viewModel.AxisLabelSize = 14D;
+        }
+
+        /// <summary>
+        /// An image of the chart as it is shown now, at its shown size.
+        /// </summary>
+        public ImageSource CaptureImage()
+        {
+            var image = new RenderTargetBitmap((int)Math.Ceiling(this.ActualWidth), (int)Math.Ceiling(this.ActualHeight), 96D, 96D, PixelFormats.Pbgra32);
+            image.Render(this);
+            image.Freeze();
+            return image;
+        }
+
+        #endregion
+
         #region Private Methods
 
         private void MessageHandler(object recipient, SettingChangedMessage message)
         {
             // Only a change to the Theme setting triggers a restyle; other settings are ignored
             // here.
-            if (string.Equals(message.PropertyName, "Theme"))
+            if (string.Equals(message.SettingName, "Theme"))
             {
                 this.ApplyTheme();
             }

@@ -52,7 +52,7 @@ namespace MilliohmMeter.Wpf.View
             var viewModel = new MilliohmMeterViewModel(dataCollector, numPoints);
             // Taken from CurrentItem at construction because CurrentChanged is raised only on
             // later moves; a null current item here throws.
-            viewModel.SelectedChannel = ((Channel)this.selectChannelView.CurrentItem).Phase;
+            viewModel.Phase = ((Channel)this.selectChannelView.CurrentItem).Phase;
 
             this.DataContext = viewModel;
         }
@@ -67,7 +67,7 @@ namespace MilliohmMeter.Wpf.View
         /// </summary>
         private void SelectedChannelView_CurrentChanged(object sender, System.EventArgs e)
         {
-            ((MilliohmMeterViewModel)this.DataContext).SelectedChannel = ((Channel)selectChannelView.CurrentItem).Phase;
+            ((MilliohmMeterViewModel)this.DataContext).Phase = ((Channel)selectChannelView.CurrentItem).Phase;
         }
         #endregion
     }
