@@ -8,7 +8,6 @@ using Quarovel.Vehicle;
 using Quarovel.Wpf.Plugins;
 using OBDAVIA.Wpf;
 using OBDAVIA.Wpf.Dialogs;
-using OBDAVIA.Wpf.Settings;
 using OBDAVIA.Wpf.View;
 using NLog;
 using System;
@@ -138,7 +137,7 @@ internal sealed partial class MainViewModel : IDisposable
 		if (plugin is IQuarovelWpfPlugin wpfPlugin)
 			this.InputBindings = wpfPlugin.InputBindings;
 
-		AppSettings.SaveMostRecentlyUsedPlugin(this._appSettings, e.PluginId);
+		this._appSettings.StartupPlugin = e.PluginId;
 		logger.Info("Plug-in opened: " + plugin.Descriptor.Name);
 	}
 
@@ -187,8 +186,8 @@ internal sealed partial class MainViewModel : IDisposable
 
 		if (this.ActiveSidePanel is not null)
 		{
-			// The side panel steps back one page before it is dropped, so it does not keep a
-			// sub-page for its next display.
+			// The side panel's popup is closed before the panel is dropped, so it is not open
+			// at the panel's next display.
 			if (this.ActiveSidePanel.PopupVisible)
 				this.ActiveSidePanel.ClosePopup();
 
@@ -250,7 +249,7 @@ internal sealed partial class MainViewModel : IDisposable
 		}
 
 		// navigate to the requested page
-		this.settingsView.DisplaySettingsPage(pageType);
+		this.settingsView.SelectTab(pageType);
 		this.ActiveSidePanel = this.settingsView;
 	}
 
@@ -260,15 +259,15 @@ internal sealed partial class MainViewModel : IDisposable
 		if (this.ActivePlugin is Quarovel.Plugins.IQuarovelPluginPrintable pluginWithReport)
 		{
 			var document = (FlowDocument)pluginWithReport.GetPrintDocument();
-			var printDialog = new PrintDialog(document) { OwnerWindow = System.Windows.Application.Current.MainWindow };
-			printDialog.Print();
+			var printDialog = new PrintDialog(document) { Owner = System.Windows.Application.Current.MainWindow };
+			printDialog.ShowDialog();
 		}
 	}
 
 	[RelayCommand]
 	private void About()
 	{
-		var aboutDialog = new AboutDialog(this.ActivePlugin?.GetDeviceInformation()) { OwnerWindow = System.Windows.Application.Current.MainWindow };
+		var aboutDialog = new AboutDialog(this.ActivePlugin?.GetDeviceInformation()) { Owner = System.Windows.Application.Current.MainWindow };
 		aboutDialog.ShowDialog();
 	}
 
@@ -403,8 +402,8 @@ internal sealed partial class MainViewModel : IDisposable
 		if (this.ActiveSidePanel is null)
 			return;
 
-		// Each call steps back one page, and the panel is hidden only when there is no page left
-		// to go back to. Repeated Escape presses therefore unwind the pages before closing.
+		// Each call first closes an open popup, and the panel is hidden only when no popup is
+		// open. Repeated Escape presses therefore close the popup before the panel.
 		if (this.ActiveSidePanel.PopupVisible)
 		{
 			this.ActiveSidePanel.ClosePopup();

@@ -23,7 +23,7 @@ internal partial class PluginSelectionViewModel
         var mruId = Guid.Empty;
 
         _settings = settings;
-        mruId = AppSettings.GetMostRecentlyUsedPlugin(settings);
+        mruId = settings.StartupPlugin;
 
         var plugins = pluginManager.Plugins;
         foreach (var plugin in plugins)
@@ -68,7 +68,7 @@ internal partial class PluginSelectionViewModel
         // The blank entry is not null, so choosing it saves Guid.Empty as the most recently used
         // plugin.
         if(value is not null)
-            AppSettings.SaveMostRecentlyUsedPlugin(_settings, value.Id);
+            _settings.StartupPlugin = value.Id;
     }
 
 

@@ -7,12 +7,4 @@ namespace Quarovel.Wpf.Controls;
 /// </summary>
 public class VelbebexWindow : Window
 {
-    /// <summary>
-    /// Gets or sets the window that owns the dialog.
-    /// </summary>
-    public Window OwnerWindow
-    {
-        get => Owner;
-        set => Owner = value;
-    }
 }

@@ -9,8 +9,8 @@ using System.Windows.Input;
 namespace Quarovel.Wpf.Plugins;
 
 /// <summary>
-/// Links a plug-in's input bindings to the host's: the host's bindings are appended to the plug-in's collection,
-/// so a plug-in binding for the same gesture comes first and wins.
+/// Links a plug-in's input bindings to the host's: the host's bindings are put before the plug-in's in its collection;
+/// WPF takes the last binding that matches a gesture, so a plug-in binding for the same gesture wins.
 /// </summary>
 public static class InputBindingCollectionAssistant
 {
@@ -23,23 +23,23 @@ public static class InputBindingCollectionAssistant
     #region Public Methods
 
     /// <summary>
-    /// Appends the bindings of <paramref name="parent"/> to <paramref name="bindings"/>, replacing an earlier link.
+    /// Puts the bindings of <paramref name="parent"/> before those of <paramref name="bindings"/>, replacing an earlier link.
     /// </summary>
     public static void LinkParentBindings(this InputBindingCollection bindings, InputBindingCollection parent)
     {
         UnLinkBindings(bindings);
         var added = parent.Cast<InputBinding>().Where(binding => !bindings.Contains(binding)).ToArray();
 
-        foreach (var binding in added)
+        for (var index = 0; index < added.Length; index++)
         {
-            bindings.Add(binding);
+            bindings.Insert(index, added[index]);
         }
 
         linkedBindings.AddOrUpdate(bindings, added);
     }
 
     /// <summary>
-    /// Removes the bindings that <see cref="LinkParentBindings"/> appended.
+    /// Removes the bindings that <see cref="LinkParentBindings"/> put in.
     /// </summary>
     public static void UnLinkBindings(InputBindingCollection bindings)
     {

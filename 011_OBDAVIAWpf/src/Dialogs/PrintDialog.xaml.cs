@@ -43,11 +43,6 @@ namespace OBDAVIA.Wpf.Dialogs
 		}
 
 		/// <summary>
-		/// Shows the dialog; it prints when the user confirms.
-		/// </summary>
-		public void Print() => ShowDialog();
-
-		/// <summary>
 		/// Shows the printer driver's preferences for the printer and keeps what the user chose in the settings.
 		/// </summary>
 		private void ShowPrinterPreferences(PrinterSettings printerSettings)

@@ -245,6 +245,8 @@ internal partial class VehicleDialog : VelbebexWindow {
         SaveRecent();
     }
     private static void SaveRecent() {
+        // The user-level configuration folder exists only once the user settings have been saved.
+        Directory.CreateDirectory(Path.GetDirectoryName(config)!);
         XmlSerializer serializer = new(typeof(VehicleInformation[]));
         using TextWriter file = File.CreateText(config);
         // The file is rewritten in full from the current list each time, as an array of the same

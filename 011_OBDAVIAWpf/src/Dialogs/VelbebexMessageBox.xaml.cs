@@ -23,7 +23,7 @@ namespace OBDAVIA.Wpf.Dialogs {
         /// </summary>
         private VelbebexMessageBox(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) {
             this.InitializeComponent();
-            this.OwnerWindow = owner;
+            this.Owner = owner;
             this.Title = caption;
             this.DisplayText.Text = messageBoxText;
             this.availableButtons = button;

@@ -64,7 +64,7 @@ namespace OBDAVIA.Wpf.View {
     #endregion
     #region Menu
     private void SidePanelControl_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) {
-      // Acts only when the side panel reports it is not open.
+      // Acts only when the side panel reports no open popup.
       if (this.SidePanelControl.Content is ISidePanel sidePanel && !sidePanel.PopupVisible) {
         Point point = e.GetPosition(this);
         Point clickLocation = point;

@@ -14,8 +14,6 @@ namespace OBDAVIA.Wpf.View {
       this.tabControl.Items.Add(startupSettings);
     }
 
-    public void DisplaySettingsPage(Type pageType) => this.SelectTab(pageType);
-
     /// <summary>
     /// Selects tabs that are instances of the given TabItem type; a null or non-TabItem type
     /// selects the first tab.
