@@ -23,7 +23,7 @@ public class VelbebexDevelopmentTests
 		var fifoIn = new IO_COMMAND_READ_FIFO(0x12345678, 2, IO_COMMAND_FIFO_FLAGS.ReturnStatus);
 		Assert.Equal(new byte[] { 0x07, 6, 0x78, 0x56, 0x34, 0x12, 2, 2 }, fifoIn.ToArray());
 		Assert.Equal(1, fifoIn.ResponseLength);
-		var fifoOut = new IO_COMMAND_WRITE_FIFO(1, 5, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING);
+		var fifoOut = new IO_COMMAND_WRITE_FIFO(1, 5, IO_COMMAND_FIFO_FLAGS.Blocking);
 		Assert.Equal(new byte[] { 0x74, 6, 1, 0, 0, 0, 5, 1 }, fifoOut.ToArray());
 		Assert.Equal(0, fifoOut.ResponseLength);
 		Assert.Throws<ArgumentOutOfRangeException>(() => new IO_COMMAND_READ_FIFO(0, 4, IO_COMMAND_FIFO_FLAGS.NonBlocking));
@@ -47,7 +47,8 @@ public class VelbebexDevelopmentTests
 	[Fact]
 	public void Issued_commands_get_their_own_reply_bytes_and_reach_the_chip_io_and_i2c_listeners()
 	{
-		using var device = new Velbebex.Development.Devices.Quarovel(new Mt03aBoard.Board());
+		var board = new Mt03aBoard.Board();
+		using var device = new Velbebex.Development.Devices.Quarovel(board);
 		device.Open();
 		var transactions = new List<IO_COMMAND_TRANSACTION>();
 		var i2c = new List<TransactionEventArgs>();
@@ -67,8 +68,9 @@ public class VelbebexDevelopmentTests
 		var read = i2c[1];
 		Assert.Equal((0x29, Directions.Read, 0, 2, true), (read.Address, read.Direction, read.Offset, read.Count, read.Acknowledged));
 		Assert.Equal(new byte[] { 1, 0 }, read.Data);
-		// The read register only updates the cached pin levels.
+		// The read register only updates the cached pin levels: nothing is written back.
 		var io = (FX2_Io)device.ChipIo;
 		Assert.Equal(new[] { PinState.High, PinState.Low, PinState.High }, new[] { io.PA0, io.PA1, io.PA2 }.Select(p => p.CachedState));
+		Assert.Equal(0, board.Registers[0x80]);
 	}
 }

@@ -274,10 +274,8 @@ public enum FX2LP_EXTENDED_REGISTERS : ushort
     /// </summary>
     GPCR2 = 0xE50D,
     /// <summary>
-    /// The firmware's copy of the I2C control register, and the six bytes of the board ID the
-    /// firmware keeps below GPCR2.
+    /// The six bytes of the board ID the firmware keeps below GPCR2.
     /// </summary>
-    I2CCS_I2CS = I2CS,
     ID1_EEPROM_0 = 0xE507,
     ID2_EEPROM_0 = 0xE508,
     ID3_EEPROM_0 = 0xE509,
@@ -325,11 +323,5 @@ public enum IO_COMMAND_FIFO_FLAGS : byte
 {
     NonBlocking = 0x00,
     Blocking = 0x01,
-    ReturnStatus = 0x02,
-    // Other names: a start without waiting, a start that waits (and reports) the end.
-    FIFO_START = NonBlocking,
-    IO_COMMAND_FIFO_FLAG_ST = NonBlocking,
-    IO_COMMAND_FIFO_FLAGS_ACTIVATE_FIFO_AFTER_FILL = NonBlocking,
-    FIFO_BLOCKING = Blocking,
-    IO_COMMAND_FIFO_FLAG_EV = Blocking
+    ReturnStatus = 0x02
 }

@@ -13,13 +13,7 @@ namespace Velbebex.Development
         {
             Idle,
             Write,
-            Read,
-            // Other names of the same operations.
-            NORMAL = Idle,
-            None = Idle,
-            WRITE = Write,
-            WriteInProgress = Write,
-            ReadInProgress = Read
+            Read
         }
 
         public enum SpiSlaves

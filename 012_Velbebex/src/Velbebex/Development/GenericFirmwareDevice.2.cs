@@ -33,7 +33,7 @@ namespace Velbebex.Development
          // reports it as already loaded.
          if (_useBlockingReads || !this.ValidateFirmware())
          {
-            this.FirmwareStatus = FirmwareStatus.NotFound;
+            this.FirmwareStatus = FirmwareStatus.NoFirmware;
             this.DownloadFirmware();
          }
          else
@@ -48,14 +48,14 @@ namespace Velbebex.Development
                _device.FlushPipe(1);
             }
 
-            if (this.DeviceType == DeviceTypes.VelbebexRevFX3V1)
+            if (this.DeviceType == DeviceTypes.FX3)
             {
                var command = new byte[12];
                command[0] = 0x0D;
                this.WriteCommand(command);
             }
 
-            this.FirmwareStatus = FirmwareStatus.Good;
+            this.FirmwareStatus = FirmwareStatus.Success;
 
             this.GetFirmwareVersion();
             // As after a download, the running firmware is set up and the device information read.
@@ -147,10 +147,10 @@ namespace Velbebex.Development
       public int GetPipeMaxTransferSize(int pipeNumber)
       {
          DeviceTypes devType = this.DeviceType;
-         if (devType == DeviceTypes.VelbebexRev2U3V1 &&
+         if (devType == DeviceTypes.FX3 &&
             (pipeNumber == 0 || pipeNumber == 1))
          {
-            // For VelbebexRev2U3V1, pipes 0 and 1 report a fixed 55 bytes in place of the pipe's
+            // For FX3, pipes 0 and 1 report a fixed 55 bytes in place of the pipe's
             // MaxPacketSize.
             return 55;
          }
@@ -213,7 +213,7 @@ namespace Velbebex.Development
             // The device drops off the bus to run the new firmware; it is opened again before
             // its pipes are waited for.
             _device.ReOpen();
-            this.FirmwareStatus = FirmwareStatus.Downloading;
+            this.FirmwareStatus = FirmwareStatus.Updating;
             TimeSpan fwElapsed = DateTime.Now - fwTimer;
 
             if (_traceEnabled) Trace.WriteLine("Firmware Download in " + fwElapsed.TotalSeconds + " seconds.");
@@ -227,7 +227,7 @@ namespace Velbebex.Development
                elapsed = DateTime.Now - fwTimer;
                if (elapsed.TotalSeconds > 10.0)
                {
-                  this.FirmwareStatus = FirmwareStatus.Timeout;
+                  this.FirmwareStatus = FirmwareStatus.Failure;
                   throw new DeviceDriverException("The firmware download has timed out.", new Exception("Timeout occurred"));
                }
                if (_device.DeviceState == DeviceStates.Ready) // Don't do this in case of a download failure.
@@ -259,9 +259,9 @@ namespace Velbebex.Development
 
             this.log("Firmware Status: " + this.FirmwareStatus);
 
-            // The status is set to Good here whatever the poll reported; the poll result only
+            // The status is set to Success here whatever the poll reported; the poll result only
             // reaches the status message above it.
-            this.FirmwareStatus = FirmwareStatus.Good;
+            this.FirmwareStatus = FirmwareStatus.Success;
          }
 
          this.GetFirmwareVersion();
@@ -274,16 +274,16 @@ namespace Velbebex.Development
          {
             Trace.WriteLine("GenericFirmwareDevice.DownloadFirmware");
          }
-         // VelbebexRevFX3V1 needs SendOldCypressDeviceCommand sent before the command pipe lock is
+         // FX3 needs VelbebexResetFX3 sent before the command pipe lock is
          // taken and the download begins.
-         if (this.DeviceType == DeviceTypes.VelbebexRevFX3V1)
+         if (this.DeviceType == DeviceTypes.FX3)
          {
             this.VelbebexResetFX3();
          }
 
          lock (_deviceCommandPipeLock)
          {
-            this.FirmwareStatus = FirmwareStatus.Downloading;
+            this.FirmwareStatus = FirmwareStatus.Updating;
             DateTime fwTimer = DateTime.Now;
             _device.DownloadFirmware(filename, stream);
             // The device drops off the bus to run the new firmware; it is opened again before
@@ -301,7 +301,7 @@ namespace Velbebex.Development
                TimeSpan elapsed = DateTime.Now - fwTimer;
                if (elapsed.TotalSeconds > 10.0)
                {
-                  this.FirmwareStatus = FirmwareStatus.Timeout;
+                  this.FirmwareStatus = FirmwareStatus.Failure;
                   throw new DeviceDriverException("The firmware download has timed out.", new Exception("Timeout occurred"));
                }
                if (_device.DeviceState == DeviceStates.Ready) // Don't do this in case of a download failure.
@@ -325,11 +325,11 @@ namespace Velbebex.Development
 
             this.log("Firmware Status: " + this.FirmwareStatus);
 
-            this.FirmwareStatus = FirmwareStatus.Good;
+            this.FirmwareStatus = FirmwareStatus.Success;
          }
 
          // Unlike the filename overload, this one checks that the firmware is actually running and
-         // throws if it is not, even though the status was already set to Good.
+         // throws if it is not, even though the status was already set to Success.
          if (this.ValidateFirmware())
          {
             this.GetFirmwareVersion();
@@ -345,7 +345,7 @@ namespace Velbebex.Development
       {
          DeviceTypes devType = this.DeviceType;
 
-         if (devType != DeviceTypes.VelbebexRevFX3V1)
+         if (devType != DeviceTypes.FX3)
          {
             return;
          }
@@ -374,7 +374,7 @@ namespace Velbebex.Development
             TimeSpan elapsed = DateTime.Now - sendCmdTime;
             if (elapsed.TotalSeconds > 10.0)
             {
-               this.FirmwareStatus = FirmwareStatus.Timeout;
+               this.FirmwareStatus = FirmwareStatus.Failure;
                throw new DeviceDriverException("Command has timed out.", new Exception("Timeout occurred"));
             }
             if (_device.DeviceState == DeviceStates.Ready)

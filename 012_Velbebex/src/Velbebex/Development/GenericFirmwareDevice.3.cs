@@ -143,7 +143,7 @@ namespace Velbebex.Development
         /// </summary>
         public void ResetReadFifoPacketSize()
         {
-            if (DeviceType == DeviceTypes.FX2LP)
+            if (DeviceType == DeviceTypes.FX2)
             {
                 IssueIoCommands(new IO_COMMAND_SET_FIFO_PKT_SIZE(DATA_PIPE_IN));
                 // FX2LP boards get the command with no size, and the cached value is set to the
@@ -172,9 +172,9 @@ namespace Velbebex.Development
             bool retval = false;
             lock (_deviceFifoOperationLock)
             {
-                // Fails without waiting when any operation other than NORMAL is running, so the
+                // Fails without waiting when any operation other than Idle is running, so the
                 // caller decides whether to retry.
-                if (_deviceFifoOperation != FifoOperation.NORMAL)
+                if (_deviceFifoOperation != FifoOperation.Idle)
                 {
                     retval = false;
                 }
@@ -211,7 +211,7 @@ namespace Velbebex.Development
             {
                 // Wait is inside a loop because PulseAll wakes every waiter, and another thread
                 // may have claimed the FIFO before this one reacquires the lock.
-                while (_deviceFifoOperation != FifoOperation.NORMAL)
+                while (_deviceFifoOperation != FifoOperation.Idle)
                 {
                     System.Threading.Monitor.Wait(_deviceFifoOperationLock);
                 }
@@ -240,7 +240,7 @@ namespace Velbebex.Development
         {
             lock (_deviceFifoOperationLock)
             {
-                // Returns on the next pulse of any state change, not only a return to NORMAL; a
+                // Returns on the next pulse of any state change, not only a return to Idle; a
                 // pulse sent before this call is missed.
                 System.Threading.Monitor.Wait(_deviceFifoOperationLock);
             }
@@ -264,16 +264,16 @@ namespace Velbebex.Development
             lock (_deviceFifoWriteLock)
             {
                 _pendingOperationCount = 0;
-                SetFifoOperationWaitForIdle(FifoOperation.WRITE);
+                SetFifoOperationWaitForIdle(FifoOperation.Write);
                 try
                 {
                             RawWriteData(data, offset, count, pipe);
                 }
                 finally
                 {
-                    // Restoring NORMAL in finally wakes any thread blocked in
+                    // Restoring Idle in finally wakes any thread blocked in
                     // SetFifoOperationWaitForIdle, even when the kernel write fails.
-                    SetFifoOperation(FifoOperation.NORMAL);
+                    SetFifoOperation(FifoOperation.Idle);
                 }
             }
         }
@@ -293,10 +293,10 @@ namespace Velbebex.Development
             if (waveform == GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO) throw new ArgumentException("Use ReadFifo(mem) functions for simulated FIFO RD/WR!", "waveform");
             lock (_deviceFifoWriteLock)
             {
-                // The write lock serializes writers, and waiting for NORMAL keeps a write from
+                // The write lock serializes writers, and waiting for Idle keeps a write from
                 // starting while another FIFO operation is in progress.
                 _pendingOperationCount = 0;
-                SetFifoOperationWaitForIdle(FifoOperation.WRITE);
+                SetFifoOperationWaitForIdle(FifoOperation.Write);
                 try
                 {
                     // Sample size comes from the array element type, so the byte count sent to the
@@ -305,11 +305,11 @@ namespace Velbebex.Development
                     int bytecount = count * samplesize;
                     if (DeviceType == DeviceTypes.FX3 && _useProperBlockingFifoWrite)
                     {
-                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING));
+                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.Blocking));
                     }
                     else
                     {
-                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.FIFO_START));
+                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking));
                         if (DeviceType == DeviceTypes.FX3)
                         {
                             // Without blocking mode, FX3 boards get FIFO_START_DELAY after the
@@ -331,9 +331,9 @@ namespace Velbebex.Development
                 }
                 finally
                 {
-                    // The operation is restored to NORMAL even when the transfer throws, so
+                    // The operation is restored to Idle even when the transfer throws, so
                     // threads waiting for idle are released.
-                    SetFifoOperation(FifoOperation.NORMAL);
+                    SetFifoOperation(FifoOperation.Idle);
                 }
             }
         }
@@ -347,12 +347,12 @@ namespace Velbebex.Development
         /// </summary>
         public virtual void SwitchToSlaveFifo()
         {
-            // Waiting for idle and then setting NORMAL keeps this switch from interrupting a FIFO
+            // Waiting for idle and then setting Idle keeps this switch from interrupting a FIFO
             // transfer already in progress.
-            SetFifoOperationWaitForIdle(FifoOperation.NORMAL);
+            SetFifoOperationWaitForIdle(FifoOperation.Idle);
             // A zero-length blocking start with the simulated waveform puts the board into
             // device-to-host streaming, followed by the start delay.
-            IssueIoCommands(new IO_COMMAND_WRITE_FIFO(0u, GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO, IO_COMMAND_FIFO_FLAGS.FIFO_BLOCKING));
+            IssueIoCommands(new IO_COMMAND_WRITE_FIFO(0u, GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO, IO_COMMAND_FIFO_FLAGS.Blocking));
             Thread.Sleep(FIFO_START_DELAY);
         }
 

@@ -19,7 +19,7 @@ namespace Velbebex.Development
 
             // Only this USB chip type supports setting the interface frequency. Any other type
             // throws before a command is sent.
-            if (this.DeviceType != DeviceTypes.USB2)
+            if (this.DeviceType != DeviceTypes.FX2)
                 throw new Exception("Invalid enum for USB used: " + DeviceType.ToString());
 
             // An exact floating-point match against the two enum values is required. Any other
@@ -70,22 +70,22 @@ namespace Velbebex.Development
             lock(_deviceFifoWriteLock)
             {
                 this._pendingOperationCount = 0;
-                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.WriteInProgress);
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Write);
                 try
                 {
                     
                     // With blocking writes on this device, the start command also asks for an
                     // event. The event loop after the transfer waits for it, so the method only
                     // returns once the device reports completion.
-                    if ((this.DeviceType == DeviceTypes.USB2 ) && this._useProperBlockingFifoWrite)
+                    if ((this.DeviceType == DeviceTypes.FX2 ) && this._useProperBlockingFifoWrite)
                     {
                         //send command to start running of waveform (GEN WAVEFORM)
-                        this.IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST | IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_EV));
+                        this.IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking | IO_COMMAND_FIFO_FLAGS.Blocking));
                     }
                     else
                     {
-                        this.IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
-                        if (this.DeviceType == DeviceTypes.USB2)
+                        this.IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking));
+                        if (this.DeviceType == DeviceTypes.FX2)
                         {
                             // On this device, without event-based blocking, a fixed pause follows
                             // the start command so the device is ready before the data transfer
@@ -96,7 +96,7 @@ namespace Velbebex.Development
                     
                     //send data for the waveform to be processed (from PC -> uC (SRAM) -> FPGA) (GEN_USER_DATA)
                     this.WriteData(data, offset, count);
-                    if ((this.DeviceType == DeviceTypes.USB2) && this._useProperBlockingFifoWrite)
+                    if ((this.DeviceType == DeviceTypes.FX2) && this._useProperBlockingFifoWrite)
                     {
                         byte[] buf = default(byte[]);
                         // Polls one event at a time until the device reports the value 1. There is
@@ -126,10 +126,10 @@ namespace Velbebex.Development
                 throw new InvalidOperationException("This function cannot be used to perform multiple sweeps using the trigger line. Use RawReadFifo instead.");
 
             // The state is set before the command lock is taken and is not reset on failure. If a
-            // status check throws, the state stays ReadInProgress until EndFifoRead or another
+            // status check throws, the state stays Read until EndFifoRead or another
             // FIFO call changes it.
             this._pendingOperationCount = 0;
-            this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
+            this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Read);
             lock(_deviceCommandPipeLock)
             {
                 VelbebexStatus status = default(VelbebexStatus);
@@ -159,15 +159,15 @@ namespace Velbebex.Development
                     throw new IOException("Could not send command to device.");
                 }
                 //**********************************This is the command that starts the sweep *******************************************************
-                this.IssueIoCommands(new IO_COMMAND_READ_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
+                this.IssueIoCommands(new IO_COMMAND_READ_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking));
             }
         }
 
 
         public void EndFifoRead()
         {
-            // EndFifoRead is only valid after BeginFifoRead has set the ReadInProgress state.
-            if (this.GetFifoOperation() != GenericFirmwareDevice.FifoOperation.ReadInProgress)
+            // EndFifoRead is only valid after BeginFifoRead has set the Read state.
+            if (this.GetFifoOperation() != GenericFirmwareDevice.FifoOperation.Read)
                 throw new InvalidOperationException("The current operation progress is independent from the number of times");
             lock(_deviceCommandPipeLock)
             {
@@ -197,7 +197,7 @@ namespace Velbebex.Development
             {
                 VelbebexStatus status = default(VelbebexStatus);
                 this._pendingOperationCount = 0;
-                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Read);
 
                 try
                 {
@@ -237,7 +237,7 @@ namespace Velbebex.Development
             {
                 VelbebexStatus status = default(VelbebexStatus);
                 this._pendingOperationCount = 0;
-                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Read);
 
                 try
                 {
@@ -278,7 +278,7 @@ namespace Velbebex.Development
             {
                 this._pendingOperationCount = 0;
                 VelbebexStatus status = default(VelbebexStatus);
-                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Read);
                 try
                 {
                     // The command lock is held only while the transfer and start commands are
@@ -310,7 +310,7 @@ namespace Velbebex.Development
 
                         // The byte array count is passed through as the byte count the firmware
                         // should produce.
-                        this.IssueIoCommands(new IO_COMMAND[1] { new IO_COMMAND_READ_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST) });
+                        this.IssueIoCommands(new IO_COMMAND[1] { new IO_COMMAND_READ_FIFO((uint)count, waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking) });
                     }
 
                     status = ReadData(data, offset, count);
@@ -347,7 +347,7 @@ namespace Velbebex.Development
             {
                 this._pendingOperationCount = 0;
                 VelbebexStatus status = default(VelbebexStatus);
-                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.ReadInProgress);
+                this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Read);
                 try
                 {
                     lock (_deviceCommandPipeLock)
@@ -376,7 +376,7 @@ namespace Velbebex.Development
                         // The firmware counts in bytes, so the ushort element count is doubled.
                         // For example, 512 samples are requested as 1024 bytes, while the pipe
                         // read below still takes the element count.
-                        this.IssueIoCommands(new IO_COMMAND_READ_FIFO((uint)(count * 2), waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAG_ST));
+                        this.IssueIoCommands(new IO_COMMAND_READ_FIFO((uint)(count * 2), waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking));
                     }
                     status= ReadData(data, offset, count);
                     if (status != VelbebexStatus.VELBEBEX_OK)

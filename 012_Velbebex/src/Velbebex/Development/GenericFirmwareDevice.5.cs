@@ -75,7 +75,7 @@ namespace Velbebex.Development
                         // The stream length is given in bytes and each short sample is two bytes,
                         // so count = 1000 asks for 2000 bytes. (uint)(count * 2) wraps for a
                         // negative count or one above int.MaxValue / 2.
-                        IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_READ_FIFO((uint)(count * 2), waveform, IO_COMMAND_FIFO_FLAGS.IO_COMMAND_FIFO_FLAGS_ACTIVATE_FIFO_AFTER_FILL) });
+                        IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_READ_FIFO((uint)(count * 2), waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking) });
                     }
 
                     // FIFO has now started filling with waveform data
@@ -98,7 +98,7 @@ namespace Velbebex.Development
                 }
                 finally
                 {
-                    SetFifoOperation(FifoOperation.None);
+                    SetFifoOperation(FifoOperation.Idle);
                 }
             }
         }
@@ -188,9 +188,9 @@ namespace Velbebex.Development
 
             _device.ResetPipe(2);
             _device.AbortOperation(2);
-            // The FIFO state goes back to None here, since this can be called from outside
+            // The FIFO state goes back to Idle here, since this can be called from outside
             // ReadFifo's finally block.
-            SetFifoOperation(FifoOperation.None);
+            SetFifoOperation(FifoOperation.Idle);
 
             if (_pendingOperationCount == 0)
             {
@@ -370,7 +370,7 @@ namespace Velbebex.Development
                 {
                     switch (DeviceType)
                     {
-                        case DeviceTypes.FX2LP:
+                        case DeviceTypes.FX2:
                             IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_EXTENDED_REGISTER((FX2LP_EXTENDED_REGISTERS)0x56, ToSpeedFlag(value), 1) });
                             break;
                         case DeviceTypes.FX3:
@@ -465,7 +465,7 @@ namespace Velbebex.Development
                 log("\r\nKnown EEProm type: address offsets are 256");
                 _eepromAddress = 0x50 << 1;
                 // Both branches set the same 64 KiB size.
-                if (DeviceType == DeviceTypes.FX2LP)
+                if (DeviceType == DeviceTypes.FX2)
                 {
                     _eepromSize = 0x10000;
                 }

@@ -291,7 +291,7 @@ namespace Velbebex.Development
 
         private bool CheckWriteStatus(byte eepromAddress)
         {
-            if (DeviceType == DeviceTypes.FX2_LP)
+            if (DeviceType == DeviceTypes.FX2)
             {
                 IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WAIT_FOR_EEPROM_WRITE(eepromAddress, 0) });
                 return true;
@@ -339,7 +339,7 @@ namespace Velbebex.Development
 
         public void EnableSofStrobe(IPin pin)
         {
-            if (DeviceType == DeviceTypes.FX2_LP)
+            if (DeviceType == DeviceTypes.FX2)
             {
                 if (!(ChipIo as FX2_Io).Contains(pin))
                 {

@@ -11,7 +11,7 @@ namespace Velbebex.Development
 		public void EnableSofStrobe(FX2LP_REGISTERS pinReg, byte pinIndex)
 		{
 			// This function is only valid if we have an FX2LP.
-			if (DeviceType != DeviceTypes.Fx2Lp)
+			if (DeviceType != DeviceTypes.FX2)
 				throw new NotSupportedException("Unable to enable SOFstrobe on anything besides the FX2LP");
 
 			FX2LP_REGISTERS pinstrobe = MapRegisterAddress(pinReg);
@@ -468,7 +468,7 @@ namespace Velbebex.Development
 			{
 				// Only the FX3 has its inbound data pipe 2 cleared and reset and is configured;
 				// pipe 4 is reset for every device type.
-				if (DeviceType == DeviceTypes.Fx3)
+				if (DeviceType == DeviceTypes.FX3)
 				{
 					_device.FlushPipe(2);
 					_device.ResetPipe(2);

@@ -17,7 +17,7 @@ namespace Velbebex.Development
         {
             byte[] buf=null;
             var dt=DeviceType;
-            if (dt == DeviceTypes.PRO5V) //Pro
+            if (dt == DeviceTypes.FX2) //Pro
             {
                 buf= IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID1_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID2_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID3_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID4_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID5_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID6_EEPROM_0));
                 // Six single-register reads give six bytes, but ToUInt64 needs eight from offset
@@ -25,7 +25,7 @@ namespace Velbebex.Development
                 Array.Resize(ref buf, 13);
                 return BitConverter.ToUInt64(buf, 0);
             }
-            else if (DeviceType == DeviceTypes.PRO5V_EX) 
+            else if (DeviceType == DeviceTypes.FX3) 
             {
                 buf = IssueIoCommands(new IO_COMMAND_FX3_READ_REGISTER(FX3_REGISTERS.ID1), new IO_COMMAND_FX3_READ_REGISTER(FX3_REGISTERS.ID2));
                 // Assumes the two FX3 reads together return at least eight bytes; fewer would make
@@ -44,10 +44,10 @@ namespace Velbebex.Development
 
             switch (DeviceType)
             {
-                case DeviceTypes.PRO5V:
-                    // Bit 0 of the I2CCS_I2CS register selects fast mode; any other device type is
+                case DeviceTypes.FX2:
+                    // Bit 0 of the I2CS register selects fast mode; any other device type is
                     // reported as standard mode without querying.
-                    busSpeed = (((IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.I2CCS_I2CS)))[0] & 0b001) != 0) ? BusSpeed.I2C_400k : BusSpeed.I2C_100k;
+                    busSpeed = (((IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.I2CS)))[0] & 0b001) != 0) ? BusSpeed.I2C_400k : BusSpeed.I2C_100k;
                     break; 
                 default:
                     busSpeed = BusSpeed.I2C_100k;

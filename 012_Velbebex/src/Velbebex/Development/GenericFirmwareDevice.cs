@@ -177,7 +177,7 @@ namespace Velbebex.Development
                     listeners.Add(listener);
                 }
                 Trace.Listeners.Clear();
-                return Velbebex.IO.Usb.Cypress.CheckDeviceTypeFX3FX2(device) ? DeviceTypes.USB2 : DeviceTypes.USB3;
+                return Velbebex.IO.Usb.Cypress.CheckDeviceTypeFX3FX2(device) ? DeviceTypes.FX2 : DeviceTypes.FX3;
             }
             finally
             {
@@ -234,7 +234,7 @@ namespace Velbebex.Development
 
         private int _pendingOperationCount;
         private readonly bool _useBlockingReads;
-        private FirmwareStatus _firmwareStatus = FirmwareStatus.NotLoaded;
+        private FirmwareStatus _firmwareStatus = FirmwareStatus.NoFirmware;
         private Version _firmwareVersion;
         private string _firmwareId = string.Empty;
         private double _gpifClockFrequency;
@@ -303,7 +303,7 @@ namespace Velbebex.Development
                     case Velbebex.IO.DeviceStates.Opening:
                         return DRALAVEX.DeviceModel.DeviceStates.Closed;
                     case Velbebex.IO.DeviceStates.Open:
-                        if (FirmwareStatus != FirmwareStatus.Loaded)
+                        if (FirmwareStatus != FirmwareStatus.Success)
                             return DRALAVEX.DeviceModel.DeviceStates.Closed;
                         return DRALAVEX.DeviceModel.DeviceStates.Open;
                     default:
@@ -384,7 +384,7 @@ namespace Velbebex.Development
         /// </summary>
         private void PollFirmwareStatus()
         {
-            FirmwareStatus = ValidateFirmware() ? FirmwareStatus.Loaded : FirmwareStatus.Failure;
+            FirmwareStatus = ValidateFirmware() ? FirmwareStatus.Success : FirmwareStatus.Failure;
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace Velbebex.Development
             get { return _gpifClockFrequency; }
             protected set
             {
-                if (DeviceType == DeviceTypes.USB2)
+                if (DeviceType == DeviceTypes.FX2)
                 {
                     if (value != 0.0)
                         throw new ArgumentException("Unsupported GPIF clock frequency.");
@@ -439,7 +439,7 @@ namespace Velbebex.Development
                     return;
                 }
 
-                if (DeviceType != DeviceTypes.USB3)
+                if (DeviceType != DeviceTypes.FX3)
                     throw new DeviceDriverException(string.Format("Unexpected device type. deviceType={0}", DeviceType));
 
                 if (value != 0.0 && value != 100000000.0)
@@ -516,9 +516,9 @@ namespace Velbebex.Development
             _deviceType = deviceType;
             // The chip IO helper must match the generation. It is created before the I2C and SPI
             // buses, which receive this instance.
-            if (deviceType == DeviceTypes.USB2)
+            if (deviceType == DeviceTypes.FX2)
                 _io = new FX2_Io(this, 56);
-            else if (deviceType == DeviceTypes.USB3)
+            else if (deviceType == DeviceTypes.FX3)
                 _io = new FX3_Io(this);
             else
                 throw new ArgumentException(string.Format("Unexpected device type. Device type must be USB2 or USB3. deviceType={0}", deviceType), "deviceType");

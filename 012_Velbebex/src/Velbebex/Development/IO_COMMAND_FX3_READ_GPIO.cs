@@ -22,7 +22,7 @@ namespace Velbebex.Development
         {
             // Three bytes: opcode, payload length 1, GPIO number.
             var data = new byte[3];
-            data[0] = 0x7A;
+            data[0] = (byte)COMMAND.FX3_READ_GPIO;
             data[1] = 0x01;
             data[2] = GPIO;
 

@@ -116,7 +116,7 @@ namespace Velbebex.Development.Devices
             int[][] retVal;
             try
             {
-                // Calibration runs before ReadAdc inside the same try, so a TimeoutException from
+                // Calibration runs before ReadSampleTable inside the same try, so a TimeoutException from
                 // either one still releases the frequency drive before it propagates.
                 this.WaitForDataReady(inductancePassCount, ScaleToInt(inductanceTolerance), inductanceTimeout, token);
 
@@ -176,7 +176,7 @@ namespace Velbebex.Development.Devices
 
             try
             {
-                // Only a TimeoutException is caught here; any other exception from ReadAdc skips
+                // Only a TimeoutException is caught here; any other exception from ReadSampleTable skips
                 // the release write and leaves the GPCR bits driven high.
                 retVal = this.ReadSampleTable(numberOfReadings, ct);
             }
@@ -295,7 +295,7 @@ namespace Velbebex.Development.Devices
                 throw new Exception("Critical hardware failure, the ADC should be calibrated for span");
             }
 
-            // GainCalibration(0) must succeed as the last step; the results are returned only
+            // VerifyChannelWrite(0) must succeed as the last step; the results are returned only
             // after it does.
             if (this.VerifyChannelWrite(0))
             {

@@ -101,7 +101,6 @@ namespace Velbebex.Development.Devices
             // 20-byte sample frame out of the ADC.
             this.StatusCommand = new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.IOA);
             this.ControlCommand = new CHENGDU_READ_WRITE_ADC_SPI(new byte[20]);
-            this.minReadInterval = TimeSpan.FromSeconds(10);
         }
 
         private static VelbebexDevice OpenIfClosed(VelbebexDevice device, bool open)

@@ -266,7 +266,7 @@ namespace Velbebex.Development.Support.I2C
             }
 
             BL.Set_Encrypted_Message(code_message);
-            // Returns the device to idle after the messages are issued; an exception from Issue
+            // Returns the device to idle after the messages are issued; an exception from Set_Encrypted_Message
             // skips this.
             BL.Initialize();
         }

@@ -16,20 +16,13 @@ namespace Velbebex.Development.Support.I2C
         internal const byte CMD_POWER_12V = 0x0B;
 
         /// <summary>
-        /// What the chip offers; the bus passes it to the constructor from the descriptor.
+        /// What the chip offers; the bus passes it to the constructor from the descriptor. Nothing
+        /// reads it back.
         /// </summary>
         public struct feature_set
         {
-            public bool InputBuffer, OutputBuffer, FlagSources, Encryption;
-            public byte Code;
-
             public feature_set(bool inputBuffer, bool outputBuffer, bool flagSources, bool encryption, byte code)
             {
-                InputBuffer = inputBuffer;
-                OutputBuffer = outputBuffer;
-                FlagSources = flagSources;
-                Encryption = encryption;
-                Code = code;
             }
         }
 
