@@ -24,7 +24,7 @@ public class PinTests
 		adapter.Present.Remove(0x20);
 		bus.Scan();
 		Assert.True(link.IsOrphaned);
-		Assert.Throws<OrphanedLinkException>(() => link.State = PinState.Low);
+		Assert.Equal("The pin link has no target pin.", Assert.Throws<OrphanedLinkException>(() => link.State = PinState.Low).Message);
 
 		adapter.Present.Add(0x20);
 		bus.Scan();
