@@ -8,7 +8,6 @@ using Velbebex.Development.Devices;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Configuration;
 using System.Threading;
 using System.Threading.Tasks;
 using DRALAVEX.DeviceModel;
@@ -135,8 +134,7 @@ namespace MilliohmMeter {
         }
 
         protected virtual void BeginDeviceConnection(bool reconnecting = false) {
-            // A missing or unparsable "DemoMode" application setting means the real device.
-            BeginDeviceConnection(reconnecting, bool.TryParse(ConfigurationManager.AppSettings["DemoMode"], out bool demoMode) && demoMode);
+            BeginDeviceConnection(reconnecting, false);
         }
 
         protected virtual void BeginDeviceConnection(bool reconnecting, bool demoMode) {

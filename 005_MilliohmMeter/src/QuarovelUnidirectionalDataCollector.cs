@@ -282,11 +282,11 @@ namespace MilliohmMeter
         }
 
         /// <summary>
-        /// The size of the difference of each working-pulse reading from its holding-pulse reading.
+        /// Each working-pulse reading less its holding-pulse reading.
         /// </summary>
         private static int[] Subtract(int[] workingPulse, int[] holdingPulse)
         {
-            return workingPulse.Zip(holdingPulse, (working, holding) => Math.Abs(working - holding)).ToArray();
+            return workingPulse.Zip(holdingPulse, (working, holding) => working - holding).ToArray();
         }
 
         private static double GetAverage(int[] values)

@@ -70,7 +70,7 @@ public partial class ConductorEditor
         try
         {
             // ConductorManager.Current.Get returns null for an unknown id, and selecting null
-            // returns false. Any exception propagates to the caller.
+            // returns false. Any exception but InvalidOperationException propagates to the caller.
             var conductor = ConductorManager.Current.Get(id);
             return this.SelectConductor(conductor);
         }

@@ -90,17 +90,17 @@ public class ElectricMotorTestTests
         Assert.True(running);
         Assert.Equal((1, false), (ended, provider.IsRunning));
 
-        // The demo reads the pairs UV, VW, WU as 0.512, 0.505, 0.498 ohm at 275.5 degC; windings are copper.
+        // The demo reads the pairs UV, VW, WU as 1.512, 1.505, 1.498 ohm at 275.5 degC; windings are copper.
         Conductor copper = ConductorManager.Current.Default;
-        Assert.Equal(512, result!.MeasuredUV, 0.5);
-        Assert.Equal(505, result.MeasuredVW, 0.5);
-        Assert.Equal(498, result.MeasuredWU, 0.5);
+        Assert.Equal(1512, result!.MeasuredUV, 0.5);
+        Assert.Equal(1505, result.MeasuredVW, 0.5);
+        Assert.Equal(1498, result.MeasuredWU, 0.5);
         Assert.Equal((275.5, copper.ReferenceTemperature), (result.MeasuredTemperature, result.ReferenceTemperature));
         Assert.Equal(copper.GetTemperatureAdjustedResistance(result.MeasuredUV, 275.5), result.CompensatedUV, 9);
         Assert.Equal(copper.GetTemperatureAdjustedResistance(result.MeasuredWU, 275.5), result.CompensatedWU, 9);
-        Assert.Equal(7 / 508.5 * 100, result.DeviancePercentageUVVW, 0.1);
-        Assert.Equal(7 / 501.5 * 100, result.DeviancePercentageVWWU, 0.1);
-        Assert.Equal(14 / 505.0 * 100, result.MaxPercentDeviance, 0.1);
+        Assert.Equal(7 / 1508.5 * 100, result.DeviancePercentageUVVW, 0.1);
+        Assert.Equal(7 / 1501.5 * 100, result.DeviancePercentageVWWU, 0.1);
+        Assert.Equal(14 / 1505.0 * 100, result.MaxPercentDeviance, 0.1);
         Assert.Equal(14, result.MaxDeviance, 0.5);
         Assert.Equal(copper.GetTemperatureAdjustedResistance(result.MaxDeviance, 275.5), result.CompensatedMaxDeviance, 9);
 
@@ -167,7 +167,10 @@ public class ElectricMotorTestTests
         config.Save(ConfigurationSaveMode.Modified);
         ConfigurationManager.RefreshSection("appSettings");
 
+        // Temperature measuring is off in the saved settings when the tester is found: its tests follow them.
+        EmtSettings.Default.MeasureTemperature = false;
         var plugin = new Plugin();
+        EmtSettings.Default.MeasureTemperature = true;
         var device = plugin.GetDeviceInformation()!;
         Assert.Equal(("MT03A Demo Device", "XXXXX/XXXX"), (device.Model, device.Serial));
         Assert.True(plugin.TestSetupCommand.CanExecute(null));
@@ -180,8 +183,10 @@ public class ElectricMotorTestTests
         Assert.False(plugin.TestSetupCommand.CanExecute(null));
         Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref notified) == 2, 10000));
         Assert.True(plugin.CanExecutePrint());
-        // The conductor is the one the settings choose (copper by default).
-        Assert.Equal(ConductorManager.Current.Default.ReferenceTemperature, ((TestResult)plugin.GetPrintDocument()).ReferenceTemperature);
+        // The conductor is the one the settings choose (copper by default); no temperature was read.
+        var result = (TestResult)plugin.GetPrintDocument();
+        double copper = ConductorManager.Current.Default.ReferenceTemperature;
+        Assert.Equal((copper, copper), (result.ReferenceTemperature, result.MeasuredTemperature));
     }
 
     // A connector is flagged only when both of its checks fail; failures combine as bits.

@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.Configuration;
 using System.Reflection;
 using DRALAVEX.DeviceModel;
 using LiveChartsCore.Defaults;
@@ -70,11 +69,11 @@ public class MilliohmMeterTests
 
         Assert.Equal("Channel PhaseUV,Started PhaseUV,Data,Stopped Cancelled", Kinds(events));
         var data = events.OfType<DataCapturedEventArgs>().ToList();
-        // The demo's UV winding reads 0.512 ohm against its 1 ohm holding pulse.
-        Assert.All(data, d => Assert.InRange(d.DataPoint, 487, 489));
+        // Working less holding pulse: the demo's UV row reads 1.512 of its row 0.
+        Assert.All(data, d => Assert.InRange(d.DataPoint, 511, 513));
         Assert.All(data, d => Assert.Equal(275.5, d.Temperature));
         Assert.Equal(ConductorManager.Current.Default, data[0].Conductor);
-        Assert.InRange(data[0].TempCompensatedData, 230, 250);
+        Assert.InRange(data[0].TempCompensatedData, 245, 260);
 
         var lines = Lines(chart);
         Assert.Equal(data.Select(d => (double?)Math.Round(d.TempCompensatedData, 1)), lines[0].Select(p => p.Value));
@@ -101,7 +100,7 @@ public class MilliohmMeterTests
         var change = events.SkipWhile(e => e is not DataCaptureStoppedEventArgs).ToList();
         Assert.Equal("Stopped Configuration,Channel PhaseVW,Started PhaseVW,Data,Stopped Cancelled", Kinds(change));
         var data = change.OfType<DataCapturedEventArgs>().ToList();
-        Assert.All(data, d => Assert.InRange(d.DataPoint, 494, 496));
+        Assert.All(data, d => Assert.InRange(d.DataPoint, 504, 506));
         var lines = Lines(chart);
         Assert.Equal(data.Count, lines[0].Count);
         Assert.Equal(TimeSpan.Zero, lines[0][0].TimeSpan);
@@ -167,7 +166,7 @@ public class MilliohmMeterTests
         Settings.Default.ResistanceRangeMode = RangeMode.Manual;
         Settings.Default.TemperatureRangeMode = RangeMode.Manual;
         var (collector, events) = Collector();
-        // The demo reads about 240 milliohm (compensated) at 275.5 degC (527.9 degF).
+        // The demo reads about 252 milliohm (compensated) at 275.5 degC (527.9 degF).
         LiveChartsViewModel Chart(double maxResistance, double upperBound, MeasurementUnits units) => new(collector, 2000)
         {
             MeasurementUnits = units,
@@ -200,31 +199,21 @@ public class MilliohmMeterTests
         Settings.Default.ResistanceRangeMode = Settings.Default.TemperatureRangeMode = RangeMode.Auto;
     }
 
-    // What the WPF plug-in adds to the core: its content, the print document and the calls of its buttons.
+    // What the WPF plug-in adds to the core: its content, the print document, the demo-mode connection and the calls of its buttons.
     private sealed class MeterPlugin : MilliohmMeterPlugin
     {
         public override object? Content => null;
         public override object GetPrintDocument() => "chart";
-        public void Connect() => BeginDeviceConnection();
+        public void Connect() => BeginDeviceConnection(false, true);
         public bool Start(MotorPhase phase) => StartCapture(phase);
         public void Stop() => StopCapture();
         public MotorPhase Phase { set => CurrentPhase = value; }
         public QuarovelUnidirectionalDataCollector Collector => DataCollector;
     }
 
-    private static void UseDemoMode()
-    {
-        var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-        config.AppSettings.Settings.Remove("DemoMode");
-        config.AppSettings.Settings.Add("DemoMode", "true");
-        config.Save();
-        ConfigurationManager.RefreshSection("appSettings");
-    }
-
     [Fact]
     public void Plugin_InDemoMode_ConnectsTheDemoDeviceAndFollowsThePhase()
     {
-        UseDemoMode();
         using var plugin = new MeterPlugin();
         int printChanges = 0;
         ((IQuarovelPluginPrintable)plugin).RegisterNotifyCanExecutePrintChanged(() => printChanges++);
@@ -251,7 +240,6 @@ public class MilliohmMeterTests
         Assert.Throws<InvalidOperationException>(() => plugin.Start(MotorPhase.PhaseUV));
         Assert.Throws<InvalidOperationException>(plugin.Stop);
 
-        UseDemoMode();
         plugin.Connect();
         Assert.True(plugin.Start(MotorPhase.PhaseUV));
         Assert.Throws<InvalidOperationException>(() => plugin.Start(MotorPhase.PhaseUV));

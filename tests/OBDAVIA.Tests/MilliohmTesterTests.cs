@@ -15,7 +15,7 @@ public class MilliohmTesterTests
         SpinWait.SpinUntil(() => { try { return check(Reload()); } catch (Exception) { return false; } }, 5000);
 
     [Fact]
-    public void ConductorManager_LoadsBuiltInsAndPersistsCustomConductors()
+    public void Conductors_BuiltInsLoadAndTheEditorsCustomConductorIsSavedAndRemoved()
     {
         // LocalApplicationData on Linux.
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
@@ -24,9 +24,16 @@ public class MilliohmTesterTests
         Assert.DoesNotContain(manager.Conductors, c => c.Name.StartsWith("Conductor"));
         Assert.Equal(("Copper", "Aluminum"), (manager.Default.Name, Conductor.Aluminum.Name));
 
-        Conductor custom = manager.AddCustomConductor("Test alloy", 0.002, 25);
+        // Through the conductor editor (008): a named conductor from the values of the chosen one.
+        var editor = new ConductorEditorViewModel { SelectedConductor = manager.Default };
+        Assert.False(editor.AddConductorCommand.CanExecute(null));
+        editor.Name = "Test alloy";
+        editor.AddConductorCommand.Execute(null);
+        Conductor custom = editor.SelectedConductor;
+        Assert.Equal(("Test alloy", 0.00404, 20.0, true), (custom.Name, custom.Coefficient, custom.ReferenceTemperature, custom.IsCustom));
+        Assert.Contains(custom, editor.Conductors);
         Assert.True(Eventually(m => custom.Equals(m.Get(custom.Id))));
-        Assert.True(manager.RemoveCustomConductor(custom));
+        Assert.True(editor.RemoveConductor());
         Assert.True(Eventually(m => m.Get(custom.Id) is null));
     }
 
@@ -141,21 +148,5 @@ public class MilliohmTesterTests
         var watch = System.Diagnostics.Stopwatch.StartNew();
         Assert.ThrowsAny<OperationCanceledException>(() => device.GetAdcReadings(20, 1, 0.2, TimeSpan.FromSeconds(1), cts.Token));
         Assert.True(watch.ElapsedMilliseconds < 1000);
-    }
-
-    [Fact]
-    public void ConductorEditor_AddsANamedCustomConductorFromTheChosenOneAndRemovesIt()
-    {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
-        var editor = new ConductorEditorViewModel { SelectedConductor = ConductorManager.Current.Default };
-        // No name, no conductor.
-        Assert.False(editor.AddConductorCommand.CanExecute(null));
-        editor.Name = "Winding alloy";
-        editor.AddConductorCommand.Execute(null);
-        Conductor added = editor.SelectedConductor;
-        Assert.Equal(("Winding alloy", 0.00404, 20.0, true), (added.Name, added.Coefficient, added.ReferenceTemperature, added.IsCustom));
-        Assert.Contains(added, editor.Conductors);
-        Assert.True(editor.RemoveConductor());
-        Assert.DoesNotContain(added, editor.Conductors);
     }
 }

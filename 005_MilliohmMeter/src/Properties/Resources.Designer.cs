@@ -13,8 +13,8 @@ namespace MilliohmMeter.Properties;
 [DebuggerNonUserCode]
 public class Resources
 {
-    private static ResourceManager? resourceMan;
-    private static CultureInfo? resourceCulture;
+    private static ResourceManager resourceMan;
+    private static CultureInfo resourceCulture;
 
     internal Resources()
     {
@@ -30,7 +30,7 @@ public class Resources
     /// Overrides the current thread's CurrentUICulture property for all resource lookups using this class.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Advanced)]
-    public static CultureInfo? Culture
+    public static CultureInfo Culture
     {
         get => resourceCulture;
         set => resourceCulture = value;

@@ -260,7 +260,7 @@ public partial class LiveChartsViewModel
             if (resistanceRangeMode == RangeMode.Auto)
             {
                 var axis = YAxes[resistanceAxis];
-                // In Max mode the axis follows the data: for data from 3.4 to 7.6 the bounds
+                // In Auto mode the axis follows the data: for data from 3.4 to 7.6 the bounds
                 // become 2 and 9. The resistance floor is clamped at zero; temperature is not,
                 // since it can be negative.
                 ResistanceUpperBound = Math.Round(axis.DataBounds.Max) + 1D;

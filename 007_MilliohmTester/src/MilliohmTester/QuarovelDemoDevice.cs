@@ -11,8 +11,9 @@ namespace MilliohmTester
 	public partial class QuarovelDemoDevice : IQuarovel
 	{
 		// Made-up resistances in ohms read by ADC rows 1 to 3 (windings UV, UW, VW) against the
-		// reference resistor of row 0.
-		private static readonly double[] _rowOhms = { 1.0, 0.512, 0.498, 0.505 };
+		// reference resistor of row 0. They lie above the reference, so the meter's working less
+		// holding pulse (row 0) stays positive too.
+		private static readonly double[] _rowOhms = { 1.0, 1.512, 1.498, 1.505 };
 		private const double ReferenceCounts = 1_000_000;
 
 		private DeviceStates _state;
