@@ -123,11 +123,13 @@ namespace MilliohmMeter
                 // returns at once. SetChannel still updates Phase and raises ChannelChanged before
                 // polling begins.
                 SetChannel(phase);
-                _cancellationTokenSource = new CancellationTokenSource();
 
                 Device.SetRelays(phase.AsRelaySetting());
                 // Calibration is read before polling starts, so DataReady always has it.
                 _calibration = Device.ADCCalibration();
+                // The token source is made only once the device has taken both calls, so a start
+                // that throws leaves IsCapturing false.
+                _cancellationTokenSource = new CancellationTokenSource();
 
                 // The wait timeout is whole seconds, so the default of 100 gives a 100 s wait.
                 _pollingTask = Device.PollAdcReadings(1,

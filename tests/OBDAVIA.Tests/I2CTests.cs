@@ -118,6 +118,7 @@ public class I2CTests
 		public event EventHandler<TransactionEventArgs> I2CTransaction;
 		public byte[] Scan() => Present.Order().ToArray();
 		public byte[] Scan(params byte[] addressMasks) => addressMasks.Where(Present.Contains).ToArray();
+		public void Flush() { }
 
 		public bool Write(byte address, byte[] data, int offset, int count)
 		{

@@ -161,6 +161,21 @@ public class MilliohmMeterTests
     }
 
     [Fact]
+    public void FailedStart_OnTheBoard_LeavesTheCollectorFreeToStartAgain()
+    {
+        // The stand-in board takes the relays; its calibration stops at a hidden constant.
+        using var board = new Velbebex.Development.Devices.Quarovel(new Mt03aBoard.Board());
+        board.Open();
+        var (collector, events) = Collector(board);
+
+        string first = Assert.Throws<NotSupportedException>(() => collector.StartCapture(MotorPhase.PhaseUV)).Message;
+        Assert.False(collector.IsCapturing);
+        Assert.Equal(first, Assert.Throws<NotSupportedException>(() => collector.StartCapture(MotorPhase.PhaseVW)).Message);
+        Assert.Equal((false, RelaySetting.CH_BC), (collector.IsCapturing, board.CurrentRelay));
+        Assert.Equal("Channel PhaseUV,Channel PhaseVW", Kinds(events));
+    }
+
+    [Fact]
     public void RangeModesAndLimits_FlagReadingsAndFollowUnits()
     {
         Settings.Default.ResistanceRangeMode = RangeMode.Manual;

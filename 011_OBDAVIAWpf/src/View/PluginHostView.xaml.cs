@@ -109,9 +109,9 @@ namespace OBDAVIA.Wpf.View {
     #endregion
     #region NavigationRequestedHandler
     private void NavigationRequestedHandler(object? sender, NavigationRequestedEventArgs e) {
-      // Only requests raised by this window switch the page of the side panel.
+      // Only requests raised by this window switch the main content.
       if ((sender as PluginHostView) != null) { // If this is the sender
-        this.SidePanelControl.Show(e.DestinationType);
+        this.MainContentControl.Show(e.DestinationType);
       }
     }
     #endregion

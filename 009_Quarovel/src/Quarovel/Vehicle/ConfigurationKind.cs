@@ -6,36 +6,37 @@ namespace Quarovel.Vehicle;
 /// An enumeration of all the valid engine configuration kinds.
 /// </summary>
 [Serializable]
-public enum ConfigurationKind {
-    /// <summary>
-    /// Inline configuration.
-    /// </summary>
-    Inline = 0,
+public enum ConfigurationKind
+{
+  /// <summary>
+  /// Inline configuration.
+  /// </summary>
+  Inline = 0,
 
-    /// <summary>
-    /// Flat configuration (also called Boxer).
-    /// </summary>
-    Flat = 1,
+  /// <summary>
+  /// Flat configuration (also called Boxer).
+  /// </summary>
+  Flat = 1,
 
-    /// <summary>
-    /// V configuration.
-    /// </summary>
-    V = 2,
+  /// <summary>
+  /// V configuration.
+  /// </summary>
+  V = 2,
 
-    /// <summary>
-    /// Rotary configuration.
-    /// </summary>
-    Rotary = 3,
+  /// <summary>
+  /// Rotary configuration.
+  /// </summary>
+  Rotary = 3,
 
-    /// <summary>
-    /// W configuration.
-    /// </summary>
-    W = 4,
+  /// <summary>
+  /// W configuration.
+  /// </summary>
+  W = 4,
 
-    /// <summary>
-    /// An unspecified configuration kind.
-    /// </summary>
-    Other = 5,
+  /// <summary>
+  /// An unspecified configuration kind.
+  /// </summary>
+  Other = 5,
 }
 
 public static class ConfigurationKindExtensions

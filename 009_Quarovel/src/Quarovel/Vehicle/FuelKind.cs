@@ -6,51 +6,52 @@ namespace Quarovel.Vehicle;
 /// An enumeration of all the valid engine fuel kinds.
 /// </summary>
 [Serializable]
-public enum FuelKind {
-    /// <summary>
-    /// Gasoline.
-    /// </summary>
-    Gasoline = 0,
+public enum FuelKind
+{
+  /// <summary>
+  /// Gasoline.
+  /// </summary>
+  Gasoline = 0,
 
-    /// <summary>
-    /// Diesel.
-    /// </summary>
-    Diesel = 1,
+  /// <summary>
+  /// Diesel.
+  /// </summary>
+  Diesel = 1,
 
-    /// <summary>
-    /// Propane.
-    /// </summary>
-    Propane = 2,
+  /// <summary>
+  /// Propane.
+  /// </summary>
+  Propane = 2,
 
-    /// <summary>
-    /// Electric.
-    /// </summary>
-    Electric = 3,
+  /// <summary>
+  /// Electric.
+  /// </summary>
+  Electric = 3,
 
-    /// <summary>
-    /// Hydrogen.
-    /// </summary>
-    Hydrogen = 4,
+  /// <summary>
+  /// Hydrogen.
+  /// </summary>
+  Hydrogen = 4,
 
-    /// <summary>
-    /// An unknown fuel kind.
-    /// </summary>
-    Other = 5,
+  /// <summary>
+  /// An unknown fuel kind.
+  /// </summary>
+  Other = 5,
 
-    /// <summary>
-    /// Hybrid (fuel and electric).
-    /// </summary>
-    Hybrid = 6,
+  /// <summary>
+  /// Hybrid (fuel and electric).
+  /// </summary>
+  Hybrid = 6,
 
-    /// <summary>
-    /// Flex fuel (gasoline and ethanol blends).
-    /// </summary>
-    FlexFuel = 7,
+  /// <summary>
+  /// Flex fuel (gasoline and ethanol blends).
+  /// </summary>
+  FlexFuel = 7,
 
-    /// <summary>
-    /// Natural gas.
-    /// </summary>
-    NaturalGas = 8,
+  /// <summary>
+  /// Natural gas.
+  /// </summary>
+  NaturalGas = 8,
 }
 
 public static class FuelKindExtensions

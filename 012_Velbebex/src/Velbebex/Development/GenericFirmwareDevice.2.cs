@@ -44,8 +44,7 @@ namespace Velbebex.Development
             {
                _device.ResetPipe(0);
                _device.ResetPipe(1);
-               _device.FlushPipe(0);
-               _device.FlushPipe(1);
+               this.Flush();
             }
 
             if (this.DeviceType == DeviceTypes.FX3)

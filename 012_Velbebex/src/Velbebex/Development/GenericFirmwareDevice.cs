@@ -273,6 +273,19 @@ namespace Velbebex.Development
             set { _traceEnabled = value; }
         }
 
+        /// <summary>
+        /// Flushes the command and reply pipes (0 and 1) under the command pipe lock. This is the
+        /// I2C adapter's flush.
+        /// </summary>
+        public void Flush()
+        {
+            lock (_deviceCommandPipeLock)
+            {
+                _device.FlushPipe(0);
+                _device.FlushPipe(1);
+            }
+        }
+
         public DeviceInformation DeviceInformation
         {
             get { return _deviceInformation; }

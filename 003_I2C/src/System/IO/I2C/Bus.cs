@@ -61,6 +61,15 @@ namespace System.IO.I2C
 		}
 
 
+		public System.IO.I2C.IBusAccess Adapter
+		{
+			get
+			{
+				return busAccess;
+			}
+		}
+
+
 		public System.IO.I2C.DeviceCollection Devices
 		{
 			get
@@ -161,6 +170,10 @@ namespace System.IO.I2C
         bool IBusAccess.Read(Byte addr, Byte[] data,Int32 offset,Int32 count)
         {
             return busAccess.Read(addr,data,offset,count);
+        }
+        void IBusAccess.Flush()
+        {
+            busAccess.Flush();
         }
 
 		private void AddScanableDevices(Byte[] addresses)

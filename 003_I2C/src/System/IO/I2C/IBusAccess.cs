@@ -13,6 +13,7 @@ namespace System.IO.I2C
         /// </summary>
         bool Write(byte deviceAddress, byte[] data, int offset, int count);
         bool Read(byte deviceAddress, byte[] data, int offset, int count);
+        void Flush();
 
 
         event EventHandler<TransactionEventArgs> I2CTransaction;

@@ -149,6 +149,10 @@ namespace Velbebex.Development.Support.I2C
 
             try
             {
+                // Flushes the adapter so that stale bytes are not read as the identification byte
+                // below.
+                i2c.Adapter.Flush();
+
                 #region Prepair & Apporach Target
 
                 i2c.Scan(I2C_ADDRESS);
@@ -210,6 +214,8 @@ namespace Velbebex.Development.Support.I2C
                 // entries that other code registered are kept.
                 if (restoreState)               // Restore the Original State
                 {
+                    i2c.Adapter.Flush();
+
                     if (i2c.DeviceTypes.Count == 1)
                     {
                         i2c.DeviceTypes.Remove(I2C_ADDRESS);
