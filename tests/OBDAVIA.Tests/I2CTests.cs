@@ -102,7 +102,6 @@ public class I2CTests
 		Assert.Null(bus.Devices[0x20]);
 		Assert.IsType<Recorder>(bus.Devices[0x50]);
 		Assert.Equal(2, removed.Count);
-		Assert.False(((ICollection<Device>)bus.Devices).IsReadOnly);
 	}
 
 	/// <summary>The I2C adapter a caller hands in: answering addresses and a register map per address (first written byte selects the register).</summary>

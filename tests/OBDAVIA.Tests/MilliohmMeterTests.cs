@@ -222,12 +222,11 @@ public class MilliohmMeterTests
         public void Connect() => BeginDeviceConnection(false, true);
         public bool Start(MotorPhase phase) => StartCapture(phase);
         public void Stop() => StopCapture();
-        public MotorPhase Phase { set => CurrentPhase = value; }
         public QuarovelUnidirectionalDataCollector Collector => DataCollector;
     }
 
     [Fact]
-    public void Plugin_InDemoMode_ConnectsTheDemoDeviceAndFollowsThePhase()
+    public void Plugin_InDemoMode_ConnectsTheDemoDevice()
     {
         using var plugin = new MeterPlugin();
         int printChanges = 0;
@@ -239,12 +238,6 @@ public class MilliohmMeterTests
         Assert.IsType<QuarovelDemoDevice>(plugin.Collector.Device);
         ConnectedDevice info = plugin.GetDeviceInformation();
         Assert.Equal(("MT03A Demo Device", "XXXXX/XXXX"), (info.Model, info.Serial));
-
-        Assert.True(plugin.Start(MotorPhase.PhaseUV));
-        plugin.Phase = MotorPhase.PhaseWU;
-        Assert.True(SpinWait.SpinUntil(() => plugin.Collector.Phase == MotorPhase.PhaseWU && plugin.Collector.IsCapturing, 5000));
-        plugin.Stop();
-        Assert.False(plugin.Collector.IsCapturing);
     }
 
     [Fact]

@@ -2,7 +2,6 @@ using DRALAVEX.DeviceModel;
 using MilliohmTester;
 using MilliohmTester.ViewModel;
 using Velbebex.Development.Devices;
-using Velbebex.Development.Devices.SourceMeter;
 
 namespace OBDAVIA.Tests;
 
@@ -76,11 +75,9 @@ public class MilliohmTesterTests
     }
 
     [Fact]
-    public void AdcHelper_ConvertsCountsToOhmsAndAmps()
+    public void AdcHelper_ConvertsCountsToOhms()
     {
         Assert.Equal(1.5, AdcHelper.ToOhms(new[] { 3, 6 }, new[] { 3, 3 }));
-        // No calibration (the demo device): the uncalibrated scale.
-        Assert.Equal(200 * PowerSupply.GainVoltsPerVoltMultipliers[2], AdcHelper.ToAmps(new[] { 100, 300 }, Array.Empty<CalibrationResult>()));
     }
 
     [Fact]

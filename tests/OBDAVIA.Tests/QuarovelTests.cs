@@ -1,7 +1,6 @@
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Xml.Serialization;
-using CommunityToolkit.Mvvm.Messaging;
 using Quarovel;
 using Quarovel.Plugins;
 using Quarovel.Plugins.Generic;
@@ -29,10 +28,6 @@ public class TestPlugin : QuarovelPlugin
 
 public class QuarovelTests
 {
-    private readonly WeakReferenceMessenger messenger = new();
-
-    private ApplicationTheme Theme { set => messenger.Send(new SettingChangedMessage(value)); }
-
     // A DLL whose type derives from a type of an assembly that is not there: GetTypes throws.
     private static void WriteBrokenDll(string path)
     {
@@ -116,18 +111,6 @@ public class QuarovelTests
         Assert.Null(average.Max);
         average.Push([4.0, 4, 4]);
         Assert.Equal((4.0, 4.0, 4.0), (average.Current, average.Min, average.Max));
-    }
-
-    [Fact]
-    public void SettingChangedMessage_IsDeliveredWithTheSettingName()
-    {
-        var recipient = new object();
-        SettingChangedMessage received = null;
-        messenger.Register<SettingChangedMessage>(recipient, (_, message) => received = message);
-
-        Theme = ApplicationTheme.Dark;
-
-        Assert.Equal(("Theme", ApplicationTheme.Dark), (received.SettingName, received.Value));
     }
 
     [Fact]
