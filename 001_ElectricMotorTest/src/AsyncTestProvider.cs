@@ -44,7 +44,7 @@ namespace ElectricMotorTest
         /// </summary>
         public Conductor GetConductor(DeviceMode mode)
         {
-            return ConductorManager.Current.Get(Properties.Settings.Default.WindingConductor) ?? ConductorManager.Current.Default;
+            return ConductorManager.Current.GetOrDefault(Properties.Settings.Default.WindingConductor);
         }
 
         /// <summary>

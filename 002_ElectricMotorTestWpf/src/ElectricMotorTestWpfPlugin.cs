@@ -194,8 +194,8 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
         // Every change made in the settings panel is saved, so the settings persist.
         Settings.Default.Save();
 
-        // A settings change is pushed to the provider only when a provider exists; otherwise it is
-        // dropped.
+        // A settings change is pushed to the provider only when a provider exists; otherwise the
+        // provider reads the saved settings when it is made.
         if (e.PropertyName == "MeasureTemperature")
         {
             AsyncTestProvider? provider = this.TestProvider;

@@ -31,9 +31,9 @@ public partial class PrintDocumentTemplate : FlowDocument
     {
         this.testResult = testResult;
         this.deviceInfo = deviceInfo;
-        this.temperature = string.Format(CultureInfo.CurrentCulture, "{0:F1} °C", testResult.MeasuredTemperature);
+        this.temperature = string.Format(CultureInfo.CurrentCulture, "{0:F1} {1}", testResult.MeasuredTemperature, MilliohmTester.Properties.Resources.SymbolCelsius);
         this.localRefTemp = testResult.ReferenceTemperature.ToString("F1", CultureInfo.CurrentCulture);
-        this.refTemp = this.localRefTemp + " °C";
+        this.refTemp = this.localRefTemp + " " + MilliohmTester.Properties.Resources.SymbolCelsius;
 
         this.InitializeComponent();
         this.DataContext = this;

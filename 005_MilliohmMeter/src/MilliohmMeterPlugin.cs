@@ -193,7 +193,6 @@ namespace MilliohmMeter {
             // Each found device gets a new collector bound to it; any earlier collector is
             // replaced without being disposed here.
             DataCollector = new() { Device = Device };
-            NotifyCanExecutePrintChanged();
 
             if (_cancelTokenSource is CancellationTokenSource cst) {
                 cst.Dispose();

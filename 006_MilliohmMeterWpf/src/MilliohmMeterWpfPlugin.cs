@@ -64,7 +64,7 @@ namespace MilliohmMeter.Wpf
                 throw new Exception("Application is not in a state to start collecting.");
 
             // A second press while collecting stops collection; the button state and
-            // IsConfigurable are not touched on this path.
+            // IsConfigurable are reset by OnDataCaptureStopped, not on this path.
             if (DataCollector.IsCapturing)
             {
                 StopCapture();

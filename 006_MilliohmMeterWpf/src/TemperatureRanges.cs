@@ -5,5 +5,5 @@ namespace MilliohmMeter.Wpf;
 /// </summary>
 internal static class TemperatureRanges
 {
-    public static IReadOnlyList<string> All { get; } = Enum.GetValues<RangeMode>().Select(mode => mode.ToCeilingRange()).ToArray();
+    public static IReadOnlyList<string> All => ResistanceRanges.All;
 }

@@ -48,8 +48,8 @@ public sealed unsafe class Board : VelbebexUsbDevice2
 	}
 
 	/// <summary>Made-up winding resistances in ohms of phases U, V and W to the star point.</summary>
-	public double[] PhaseOhms { get; init; } = { 0.250, 0.262, 0.241 };
-	public double ReferenceOhms { get; init; } = 1.0;
+	static readonly double[] PhaseOhms = { 0.250, 0.262, 0.241 };
+	const double ReferenceOhms = 1.0;
 	/// <summary>The made-up temperature (degrees C) the temperature chip measures.</summary>
 	public ushort Temperature { get; init; } = 23;
 	/// <summary>The version the firmware reports once it runs.</summary>

@@ -5,8 +5,8 @@ using Velbebex.Development;
 using Velbebex.Development.Devices;
 using ModelStates = DRALAVEX.DeviceModel.DeviceStates;
 
-// Opening a board detaches every Trace listener for a moment (GenericFirmwareDevice.DetectCypressDeviceType),
-// and the demo-mode tests share the test host's appSettings file: the tests run one class at a time.
+// Opening a board detaches every Trace listener for a moment (GenericFirmwareDevice.DetectCypressDeviceType):
+// the tests run one class at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace OBDAVIA.Tests;

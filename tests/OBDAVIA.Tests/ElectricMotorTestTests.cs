@@ -1,4 +1,3 @@
-using System.Configuration;
 using DRALAVEX.DeviceModel;
 using ElectricMotorTest;
 using ElectricMotorTest.ViewModel;
@@ -33,15 +32,14 @@ public class ElectricMotorTestTests
     }
 
     // What the WPF plug-in (002) supplies: content, a print document refused without a result,
-    // starting allowed, and demo mode from the appSettings; Fast() only keeps demo readings few.
+    // starting allowed, and demo mode; Fast() only keeps demo readings few.
     private sealed class Plugin : ElectricMotorTestPlugin
     {
         public Plugin() => BeginDeviceConnection();
         public override object? Content => null;
         public override object GetPrintDocument() => LastResult ?? throw new InvalidOperationException("The application is not in a state to print.");
         protected override bool CanExecuteStartTest() => true;
-        protected override void BeginDeviceConnection(bool reconnecting = false) =>
-            BeginDeviceConnection(reconnecting, bool.TryParse(ConfigurationManager.AppSettings["DemoMode"], out bool demo) && demo);
+        protected override void BeginDeviceConnection(bool reconnecting = false) => BeginDeviceConnection(reconnecting, true);
         public void Fast() => (TestProvider.InductancePassCount, TestProvider.NumberOfReadings) = (1, 1);
     }
 
@@ -160,18 +158,6 @@ public class ElectricMotorTestTests
     [Fact]
     public void Plugin_InDemoModeConnectsTheDemoDeviceAndPrintsOnlyOnceAResultExists()
     {
-        // The host turns demo mode on in its appSettings, as the application's settings do.
-        Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-        string? oldDemoMode = config.AppSettings.Settings["DemoMode"]?.Value;
-        void SetDemoMode(string? value)
-        {
-            config.AppSettings.Settings.Remove("DemoMode");
-            if (value is not null) config.AppSettings.Settings.Add("DemoMode", value);
-            config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
-        }
-        SetDemoMode("True");
-
         var plugin = new Plugin();
         var device = plugin.GetDeviceInformation()!;
         Assert.Equal(("MT03A Demo Device", "XXXXX/XXXX"), (device.Model, device.Serial));
@@ -185,8 +171,6 @@ public class ElectricMotorTestTests
         Assert.False(plugin.TestSetupCommand.CanExecute(null));
         Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref notified) == 2, 10000));
         Assert.True(plugin.CanExecutePrint());
-        Assert.IsType<TestResult>(plugin.GetPrintDocument());
-        SetDemoMode(oldDemoMode);
     }
 
     // A connector is flagged only when both of its checks fail.

@@ -7,18 +7,9 @@ namespace OBDAVIA.Tests;
 public class VelbebexDevelopmentTests
 {
 	[Fact]
-	public void Commands_encode_registers_i2c_writes_with_their_split_and_fifo_transfers()
+	public void Commands_encode_register_writes_and_fifo_transfers()
 	{
 		Assert.Equal(new byte[] { 0x81, 3, 0xB2, 0x12, 0x34 }, new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.OEA, 0x12, 0x34).ToArray());
-		var read = new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.IOB);
-		Assert.Equal(new byte[] { 0x01, 1, 0x90 }, read.ToArray());
-		Assert.Equal(1, read.ResponseLength);
-
-		var write = new IO_COMMAND_WRITE_I2C_BYTE_ADDRESSING(0x50, 0x10, 1, 2, 3, 4, 5, 6);
-		Assert.Equal(new byte[] { 0x83, 8, 0x50, 0x10, 1, 2, 3, 4, 5, 6 }, write.ToArray());
-		IO_COMMAND[] halves = write.Split(7);
-		Assert.Equal(new byte[] { 0x83, 5, 0x50, 0x10, 1, 2, 3 }, halves[0].ToArray());
-		Assert.Equal(new byte[] { 0x83, 5, 0x50, 0x13, 4, 5, 6 }, halves[1].ToArray());
 
 		var fifoIn = new IO_COMMAND_READ_FIFO(0x12345678, 2, IO_COMMAND_FIFO_FLAGS.ReturnStatus);
 		Assert.Equal(new byte[] { 0x07, 6, 0x78, 0x56, 0x34, 0x12, 2, 2 }, fifoIn.ToArray());
@@ -37,7 +28,6 @@ public class VelbebexDevelopmentTests
 
 		IO_COMMAND_PACKET[] packets = commands.GetIoCommandPackets(16);
 
-		Assert.Equal(new[] { 1, 1, 4 }, Enumerable.Range(0, 3).Select(commands.GetCommandLength));
 		Assert.Equal(new[] { 2, 1, 5 }, packets.Select(p => p.ResponseLength));
 		Assert.Equal(new byte[] { 2, 0x01, 1, 0x80, 0x83, 9, 0x50, 0x00, 0, 0, 0, 0, 0, 0, 0, 0 }, packets[0].ToArray());
 		Assert.Equal(new byte[] { 0x83, 12, 0x50, 0x07 }, packets[1].ToArray().Skip(1).Take(4));

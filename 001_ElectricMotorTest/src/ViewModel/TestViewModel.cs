@@ -173,7 +173,7 @@ namespace ElectricMotorTest.ViewModel
             if (e.PropertyName == nameof(Properties.Settings.MeasureTemperature))
             {
                 // Readings are cleared on a temperature switch only when all three windings are
-                // Valid; if any winding is in another state, the readings stay shown.
+                // within limits (None); if any winding is in another state, the readings stay shown.
                 if (UVMeasurement.OutOfLimitsError == LimitError.None && VWMeasurement.OutOfLimitsError == LimitError.None && WUMeasurement.OutOfLimitsError == LimitError.None)
                 {
                     Reset();

@@ -23,11 +23,10 @@ public static class InputBindingCollectionAssistant
     #region Public Methods
 
     /// <summary>
-    /// Puts the bindings of <paramref name="parent"/> before those of <paramref name="bindings"/>, replacing an earlier link.
+    /// Puts the bindings of <paramref name="parent"/> before those of <paramref name="bindings"/>.
     /// </summary>
     public static void LinkParentBindings(this InputBindingCollection bindings, InputBindingCollection parent)
     {
-        UnLinkBindings(bindings);
         var added = parent.Cast<InputBinding>().Where(binding => !bindings.Contains(binding)).ToArray();
 
         for (var index = 0; index < added.Length; index++)

@@ -2,8 +2,8 @@ namespace DRALAVEX.DeviceModel;
 
 /// <summary>
 /// What a device tells about itself; a test result keeps it, so it is serializable. Manufacturer
-/// and model are taken but read by no caller. The calibration date is not in the constructor: the
-/// device sets it once it has read it.
+/// and model are taken but read by no caller. The calibration date is not in the constructor and
+/// keeps its default.
 /// </summary>
 [Serializable]
 public class DeviceInformation
@@ -21,5 +21,5 @@ public class DeviceInformation
 
     public Version Version { get; }
 
-    public DateTime CalibrationDate { get; set; }
+    public DateTime CalibrationDate { get; }
 }

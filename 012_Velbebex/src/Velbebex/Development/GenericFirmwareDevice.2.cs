@@ -246,7 +246,7 @@ namespace Velbebex.Development
             elapsed = DateTime.Now - fwTimer;
             if (_traceEnabled) Trace.WriteLine("Firmware Download complete in " + elapsed.TotalSeconds + " seconds.");
 
-            // The status is polled before re-enumeration because ReenumerateDevice may drop the
+            // The status is polled before re-enumeration because ReOpen may drop the
             // connection and throw, and that exception is swallowed.
             this.PollFirmwareStatus();
             try

@@ -300,7 +300,7 @@ namespace Velbebex.Development
 
         /// <summary>
         /// Maps the underlying USB state onto the device model. An Open USB handle still reports
-        /// Closed until the firmware is Loaded, so Open here means usable firmware is running.
+        /// Closed until the firmware status is Success, so Open here means usable firmware is running.
         /// Opening also reports Closed.
         /// </summary>
         public virtual DRALAVEX.DeviceModel.DeviceStates State
@@ -392,7 +392,7 @@ namespace Velbebex.Development
         }
 
         /// <summary>
-        /// Reads back whether the device runs usable firmware: Loaded when it offers the command
+        /// Reads back whether the device runs usable firmware: Success when it offers the command
         /// and data pipes, Failure otherwise.
         /// </summary>
         private void PollFirmwareStatus()

@@ -32,18 +32,11 @@ namespace Velbebex.Development
         }
 
         /// <summary>
-        /// Eight bytes: opcode, payload length 6, GPIO number, frequency low byte first, duty in
-        /// percent.
+        /// The frequency and duty are not packed in this class.
         /// </summary>
         public override byte[] ToArray()
         {
-            var data = new byte[8];
-            data[0] = 0x7D;
-            data[1] = 0x06;
-            data[2] = number;
-            BitConverter.GetBytes(frequency).CopyTo(data, 3);
-            data[7] = (byte)Math.Round(duty * 100);
-            return data;
+            throw new NotSupportedException();
         }
 
         public override string ToString()

@@ -1,7 +1,8 @@
 namespace Velbebex.IO
 {
     /// <summary>
-    /// Open and Idle share the value 1, so converting 1 back to a name may give either of them.
+    /// Several names share a value (see the other names below), so converting a value back to a
+    /// name may give any of them.
     /// </summary>
     public enum DeviceStates : int
     {

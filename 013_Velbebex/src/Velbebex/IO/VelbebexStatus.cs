@@ -78,10 +78,7 @@ namespace Velbebex.IO
         NotUsed = 0x3F,
         InvalidSampleratio = 0x40,
         InvalidState = 0x41,
-        FILE_NOT_LOADED = 0x42,
         IOError = 0x43,
-        PipeBusy = 0x44,
-        OperationAborted = 0x45,
         DeviceNotConnected = 0x46,
         OperationTimedOut = 0x47,
         PipeError = 0x48,
@@ -95,6 +92,9 @@ namespace Velbebex.IO
         DEVICE_NOT_CONNECTED = DeviceNotConnected,
         VELBEBEX_DEVICE_DISCONNECTED = DeviceNotConnected,
         Timedout = OperationTimedOut,
-        VELBEBEX_TOO_MANY_SAMPLES = TooManySamples
+        VELBEBEX_TOO_MANY_SAMPLES = TooManySamples,
+        FILE_NOT_LOADED = FirmwareFail,
+        PipeBusy = Busy,
+        OperationAborted = Cancelled
     }
 }

@@ -126,7 +126,7 @@ namespace Quarovel.Plugins.Generic
                         object instance = Activator.CreateInstance(type);
                         if (instance is T plugin)
                         {
-                            if (!mPlugins.Any(p => mComparer is null ? p.Id == plugin.Id : mComparer.Equals(p, plugin)))
+                            if (mComparer is null ? !Has(plugin.Id) : !mPlugins.Any(p => mComparer.Equals(p, plugin)))
                             {
                                 mPlugins.Add(plugin);
                                 LogEventInfo info = LogEventInfo.Create(LogLevel.Info, null, $"Plug-in discovered: {assembly.GetName()}");
@@ -182,11 +182,7 @@ namespace Quarovel.Plugins.Generic
 
         public static IReadOnlyDictionary<string, string> CreatePluginMetaData()
         {
-            return new Dictionary<string, string>
-            {
-                ["PluginType"] = typeof(T).FullName,
-                ["FrameworkVersion"] = typeof(PluginManager<T>).Assembly.GetName().Version?.ToString()
-            };
+            return new Dictionary<string, string>();
         }
 
         public void ReloadPlugins()

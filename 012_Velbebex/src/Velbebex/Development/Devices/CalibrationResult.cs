@@ -23,8 +23,8 @@ public struct CalibrationResult {
             throw new ArgumentOutOfRangeException(StringResources.GetString(15778), StringResources.GetString(15804));
         }
         this.channel = channel;
-        // Both voltage averages must be computed before the coefficients, because the calls that
-        // follow read this instance's state by reference.
+        // Both voltage averages must be computed before the coefficients, because the coefficient
+        // lines read them.
         avgPosVolt = ToDouble(CalculateClipped(averageValues));
         avgNegVolt = ToDouble(CalculateClipped(minValues));
         // Coefficient divides by a high-minus-low difference; equal readings would give infinity

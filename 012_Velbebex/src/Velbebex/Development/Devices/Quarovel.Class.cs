@@ -10,8 +10,7 @@ namespace Velbebex.Development.Devices
 			byte[] buffer = new byte[ConstantDecoder.byd(83)];
 			ReadEEPROM_I2C_Direct(_eepromAddress, ConstantDecoder.byd(0), ConstantDecoder.byd(83), buffer, ConstantDecoder.byd(0));
 			QuarovelEeprom eeprom = new QuarovelEeprom(buffer);
-			// The parsed configuration is passed by ref, and the result depends on this device's
-			// address.
+			// The result depends on this device's address.
 			return eeprom.IsValid(DeviceAddress);
 		}
 

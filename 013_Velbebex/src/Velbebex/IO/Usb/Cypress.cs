@@ -55,7 +55,7 @@ namespace Velbebex.IO.Usb
         /// </summary>
         internal static VelbebexStatus DownloadFirmwareRecords(VelbebexUsbDevice2 device, IntelHexRecord[] records)
         {
-            if (device.QueryDeviceState() != DeviceStates.ER_NONE)
+            if (device.DeviceState != DeviceStates.ER_NONE)
             {
                 throw new InvalidOperationException("Unable to call DownloadFirmware. Device is in wrong state.");
             }

@@ -69,12 +69,6 @@ namespace Velbebex.IO.Usb
             return false;
         }
 
-        /// <summary>The state the device is in; firmware is only loaded into a device in ER_NONE.</summary>
-        internal DeviceStates QueryDeviceState()
-        {
-            return DeviceState;
-        }
-
         #endregion "Internal/Private"
 
         #region "Public"

@@ -129,8 +129,7 @@ namespace Velbebex.Development.Support.I2C
         byte[] Query(int count, params byte[] command)
         {
             Write(command);
-            byte[] data = new byte[count];
-            Read(data, 0, count);
+            Read(count, out byte[] data);
             return data;
         }
     }
