@@ -126,6 +126,10 @@ internal sealed class Inflater
                 table = DeflateTables.CreateTable(literalCodes, distanceCodes);
                 blockEnded = false;
             }
+            else
+            {
+                throw new InvalidDataException();
+            }
             return true;
         }
 
@@ -448,8 +452,9 @@ internal sealed class Inflater
         /// </summary>
         internal void ReadBytes(byte[] buffer, int offset, int count)
         {
-            int read = stream.Read(buffer, offset, count);
-            BitsRead += read << 3;
+            // A short read is filled up; the end of input throws EndOfStreamException.
+            stream.ReadExactly(buffer, offset, count);
+            BitsRead += count << 3;
         }
     }
 

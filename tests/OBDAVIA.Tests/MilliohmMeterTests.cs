@@ -1,14 +1,17 @@
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Reflection;
 using DRALAVEX.DeviceModel;
 using LiveChartsCore.Defaults;
 using LiveChartsCore.SkiaSharpView;
+using LiveChartsCore.SkiaSharpView.Painting;
 using MilliohmMeter;
 using MilliohmMeter.Properties;
 using MilliohmMeter.ViewModel;
 using MilliohmTester;
 using Quarovel;
 using Quarovel.Plugins;
+using SkiaSharp;
 using Velbebex.Development.Devices;
 
 namespace OBDAVIA.Tests;
@@ -80,6 +83,13 @@ public class MilliohmMeterTests
         Assert.All(lines[1], p => Assert.Equal(275.5, p.Value));
         Assert.Equal(new[] { TimeSpan.Zero, TimeSpan.FromMilliseconds(500) }, lines[0].Take(2).Select(p => p.TimeSpan));
         Assert.Equal(Resources.Resistance, chart.Series.Values.First().Name);
+
+        // A specific Chinese culture also names its region; the axis text still takes the CJK font.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("zh-Hans-CN");
+        chart.ResistanceColor = SKColors.Red;
+        CultureInfo.CurrentCulture = culture;
+        Assert.Equal("Microsoft Yahei", ((SolidColorPaint)chart.YAxes.Values.First().NamePaint!).FontFamily);
     }
 
     [Fact]

@@ -341,11 +341,11 @@ public partial class LiveChartsViewModel
     private void ApplySeriesColor(Guid seriesId, Guid axisId, SKColor color)
     {
         string fontFamily = "Roboto";
-        if (CultureInfo.CurrentCulture.EnglishName == "Chinese (Simplified)")
+        if (CultureInfo.CurrentCulture.EnglishName.StartsWith("Chinese (Simplified", StringComparison.OrdinalIgnoreCase))
         {
             fontFamily = "Microsoft Yahei";
         }
-        if (CultureInfo.CurrentCulture.EnglishName == "Chinese (Traditional)")
+        if (CultureInfo.CurrentCulture.EnglishName.StartsWith("Chinese (Traditional", StringComparison.OrdinalIgnoreCase))
         {
             fontFamily = "Microsoft JhengHei";
         }

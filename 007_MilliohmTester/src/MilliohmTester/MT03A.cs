@@ -55,9 +55,11 @@ namespace MilliohmTester
 					}
 					catch (DeviceInvalidOperationException)
 					{
+						device?.Dispose();
 					}
 					catch (DeviceDisconnectedException)
 					{
+						device?.Dispose();
 					}
 				}
 				if (flag)

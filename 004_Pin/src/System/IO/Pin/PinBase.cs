@@ -329,7 +329,7 @@ namespace System.IO.Pin
             // This event sets no guard flag, so handlers may read and set DefaultState.
             try
             {
-                defaultStateChanged?.Invoke(this, null!);
+                defaultStateChanged?.Invoke(this, EventArgs.Empty);
             }
             catch (Exception ex)
             {
