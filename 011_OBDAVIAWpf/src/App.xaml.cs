@@ -195,12 +195,12 @@ public partial class App : Application
     #region Override Methods
 
     /// <summary>
-    /// async void: exceptions after the await are not returned to any caller, and
-    /// ConfigureAwait(false) may continue off the UI thread.
+    /// async void: exceptions after the await are not returned to any caller; the await
+    /// continues on the UI thread.
     /// </summary>
     protected override async void OnStartup(StartupEventArgs e)
     {
-        await AppHost!.StartAsync().ConfigureAwait(false);
+        await AppHost!.StartAsync();
         var UserSettings = AppHost!.Services.GetRequiredService<IUserApplicationSettings>();
         var pluginManager = AppHost!.Services.GetRequiredService<IPluginManager<IQuarovelWpfPluginDescriptor>>();
 
@@ -225,11 +225,11 @@ public partial class App : Application
         base.OnStartup(e);
     }
 
-    protected override async void OnExit(ExitEventArgs e)
+    protected override void OnExit(ExitEventArgs e)
     {
         // LogManager is flushed and shut down after the host stops, so messages from stopping
         // services can still be written.
-        await AppHost!.StopAsync().ConfigureAwait(false);
+        AppHost!.StopAsync().GetAwaiter().GetResult();
         _logger?.Trace("Trace Closing");
         LogManager.Flush();
         LogManager.Shutdown();

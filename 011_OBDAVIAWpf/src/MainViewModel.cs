@@ -235,10 +235,9 @@ internal sealed partial class MainViewModel : IDisposable
 	[RelayCommand]
 	private void Settings(Type pageType = null)
 	{
-		// A page request toggles the panel: if settings are already shown, it closes them instead
-		// of navigating. A null pageType, as sent by Escape and the startup branch, always opens
-		// settings.
-		if (pageType != null)
+		// A request for no particular page (F7, the Settings button) toggles the panel: if settings
+		// are already shown, it closes them. A page request always navigates to that page.
+		if (pageType == null)
 		{
 			// close the settings if they are already shown
 			if (this.ActiveSidePanel is SettingsView)

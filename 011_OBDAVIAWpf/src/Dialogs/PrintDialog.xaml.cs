@@ -127,7 +127,7 @@ namespace OBDAVIA.Wpf.Dialogs
 
 		private void PreferencesButton_Click(object sender, RoutedEventArgs e)
 		{
-			if (PrinterSelector.MouseCaptureIndex < 0)
+			if (PrinterSelector.SelectedIndex < 0)
 				return;
 
 			string? printerName = PrinterSelector.SelectedItem?.ToString();

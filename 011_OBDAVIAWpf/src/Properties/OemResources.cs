@@ -8,7 +8,7 @@ namespace OBDAVIA.Wpf.Properties
 {
     internal class OemResources
     {
-        private const string OemLibPath = "./OBDAVIAOem.dll";
+        private static readonly string OemLibPath = Path.Combine(AppContext.BaseDirectory, "OBDAVIAOem.dll");
 
         private static System.Resources.ResourceManager? oemResourceMan;
 
