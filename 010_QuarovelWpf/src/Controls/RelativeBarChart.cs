@@ -269,8 +269,8 @@ public partial class RelativeBarChart : Control
             }
             case NotifyCollectionChangedAction.Remove:
             {
-                // As with bars, the visual is looked up before any dictionary change. Axis line
-                // entries are not removed from the dictionary on removal.
+                // As with bars, the visual is looked up before the shared cleanup below removes
+                // the dictionary entries.
                 if (GetTemplateChild("LayoutRoot") is Canvas layoutRoot 
                     && e.OldItems is not null)
                 {
@@ -306,6 +306,29 @@ public partial class RelativeBarChart : Control
             {
                 ResetAxisLines();
                 break;
+            }
+        }
+
+        // As with bars, every action but a move attaches the new items and detaches the old ones.
+        if (e.Action != NotifyCollectionChangedAction.Move)
+        {
+            if (e.NewItems is not null)
+            {
+                foreach (RelativeAxisLine axisLine in e.NewItems)
+                {
+                    AddLogicalChild(axisLine);
+                    axisLine.RenderTransformed += AxisLine_RenderTransformed;
+                }
+            }
+
+            if (e.OldItems is not null)
+            {
+                foreach (RelativeAxisLine axisLine in e.OldItems)
+                {
+                    _axisLines.Remove(axisLine.Id);
+                    RemoveLogicalChild(axisLine);
+                    axisLine.RenderTransformed -= AxisLine_RenderTransformed;
+                }
             }
         }
 

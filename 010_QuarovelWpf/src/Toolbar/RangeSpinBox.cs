@@ -502,9 +502,9 @@ public partial class RangeSpinBox : Control
             return;
         }
 
-        // Only the event is raised here. The enabled states of the buttons are not recomputed when
-        // IsChecked changes, even though UpdateButtons reads it.
         rs.IsCheckedChanged?.Invoke(rs, new RoutedEventArgs());
+        // The buttons are re-evaluated because UpdateButtons reads IsChecked.
+        UpdateButtons(rs);
     }
 
     private static void OnIsRangeEnabledPropertyChanged(object? sender, DependencyPropertyChangedEventArgs e)
@@ -524,8 +524,9 @@ public partial class RangeSpinBox : Control
     {
         if (sender is RangeSpinBox rs)
         {
-            // Changing Minimum or Maximum only raises TagChanged. The current values are not
-            // clamped again until one of them changes.
+            // Changing Minimum or Maximum clamps the current values again and refreshes the
+            // buttons, then raises TagChanged.
+            OnUpperValuePropertyChanged(rs, e);
             rs.TagChanged?.Invoke(rs, new RoutedEventArgs());
         }
     }
@@ -573,10 +574,11 @@ public partial class RangeSpinBox : Control
         var change = UseLargeChange ? LargeChange : SmallChange;
         // When the lower value is off the step grid, the first press only removes the remainder so
         // it lands on a multiple of the step. For example, LowerValue 0.35 with step 0.1 gives a
-        // remainder of about 0.05, so the value becomes about 0.3. Later presses then move by the
-        // full step. Doubles are inexact, so the remainder may be a tiny nonzero amount even when
-        // the value looks aligned.
-        var modulo = LowerValue % change;
+        // remainder of about 0.05, so the value becomes about 0.3. The remainder is taken as
+        // positive, so -0.35 also goes down to about -0.4. Later presses then move by the full
+        // step. Doubles are inexact, so the remainder may be a tiny nonzero amount even when the
+        // value looks aligned.
+        var modulo = (LowerValue % change + change) % change;
         if (modulo != 0)
         {
             change = modulo;
@@ -595,7 +597,7 @@ public partial class RangeSpinBox : Control
         // Mirror of the lower decrement: an off-grid value first moves up to the next multiple of
         // the step, and the lower value never passes EffectiveLowerMaximum.
         var change = UseLargeChange ? LargeChange : SmallChange;
-        var modulo = LowerValue % change;
+        var modulo = (LowerValue % change + change) % change;
         if (modulo != 0)
         {
             change -= modulo;
@@ -610,7 +612,7 @@ public partial class RangeSpinBox : Control
     private void IncrementButton_Click(object sender, RoutedEventArgs e)
     {
         var change = UseLargeChange ? LargeChange : SmallChange;
-        var modulo = UpperValue % change;
+        var modulo = (UpperValue % change + change) % change;
         if (modulo != 0)
         {
             change -= modulo;
@@ -625,7 +627,7 @@ public partial class RangeSpinBox : Control
     private void DecrementButton_Click(object sender, RoutedEventArgs e)
     {
         var change = UseLargeChange ? LargeChange : SmallChange;
-        var modulo = UpperValue % change;
+        var modulo = (UpperValue % change + change) % change;
         if (modulo != 0)
         {
             change = modulo;
