@@ -576,9 +576,10 @@ public partial class RangeSpinBox : Control
         // it lands on a multiple of the step. For example, LowerValue 0.35 with step 0.1 gives a
         // remainder of about 0.05, so the value becomes about 0.3. The remainder is taken as
         // positive, so -0.35 also goes down to about -0.4. Later presses then move by the full
-        // step. Doubles are inexact, so the remainder may be a tiny nonzero amount even when the
-        // value looks aligned.
-        var modulo = (LowerValue % change + change) % change;
+        // step. Doubles are inexact, so the remainder is counted in steps rounded to nine places:
+        // a value such as 0.03 with step 0.01, off the grid only by that inexactness, counts as
+        // aligned and is not left stuck by a tiny change.
+        var modulo = (Math.Round(LowerValue / change, 9) % 1 + 1) % 1 * change;
         if (modulo != 0)
         {
             change = modulo;
@@ -597,7 +598,7 @@ public partial class RangeSpinBox : Control
         // Mirror of the lower decrement: an off-grid value first moves up to the next multiple of
         // the step, and the lower value never passes EffectiveLowerMaximum.
         var change = UseLargeChange ? LargeChange : SmallChange;
-        var modulo = (LowerValue % change + change) % change;
+        var modulo = (Math.Round(LowerValue / change, 9) % 1 + 1) % 1 * change;
         if (modulo != 0)
         {
             change -= modulo;
@@ -612,7 +613,7 @@ public partial class RangeSpinBox : Control
     private void IncrementButton_Click(object sender, RoutedEventArgs e)
     {
         var change = UseLargeChange ? LargeChange : SmallChange;
-        var modulo = (UpperValue % change + change) % change;
+        var modulo = (Math.Round(UpperValue / change, 9) % 1 + 1) % 1 * change;
         if (modulo != 0)
         {
             change -= modulo;
@@ -627,7 +628,7 @@ public partial class RangeSpinBox : Control
     private void DecrementButton_Click(object sender, RoutedEventArgs e)
     {
         var change = UseLargeChange ? LargeChange : SmallChange;
-        var modulo = (UpperValue % change + change) % change;
+        var modulo = (Math.Round(UpperValue / change, 9) % 1 + 1) % 1 * change;
         if (modulo != 0)
         {
             change = modulo;
