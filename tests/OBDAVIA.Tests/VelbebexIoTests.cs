@@ -31,6 +31,25 @@ public class VelbebexIoTests
 	}
 
 	[Fact]
+	public void Image_firmware_from_a_stream_that_reads_in_pieces_reaches_the_board_and_a_request_without_data_goes_out()
+	{
+		var board = new Mt03aBoard.Board();
+		board.Open();
+		Assert.Equal(VelbebexStatus.Success, board.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor, 0xA0, 0x1000, 0, Array.Empty<byte>()));
+		// "CY" header, one word for 0x1000, the end of the sections, then the entry address
+		byte[] image = { (byte)'C', (byte)'Y', 0, 0, 1, 0, 0, 0, 0x00, 0x10, 0, 0, 0xDE, 0xAD, 0xBE, 0xEF, 0, 0, 0, 0, 0x00, 0x10, 0, 0 };
+
+		Assert.Equal(VelbebexStatus.Success, board.DownloadFirmware("fx3.img", new TrickleStream(image)));
+	}
+
+	/// <summary>A stream as a caller may hand it in: one byte per read call.</summary>
+	private sealed class TrickleStream(byte[] bytes) : MemoryStream(bytes)
+	{
+		public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+		public override int Read(Span<byte> buffer) => base.Read(buffer[..Math.Min(buffer.Length, 1)]);
+	}
+
+	[Fact]
 	public void Guard_refuses_a_second_owner_until_released_also_after_a_refused_attempt()
 	{
 		string name = SingleInstanceGuard.GetGlobalName("obdavia-test-" + Guid.NewGuid().ToString("N"));

@@ -70,7 +70,11 @@ namespace System.IO.Usb
     public struct URB_CONTROL_FEATURE_REQUEST
     {
         public URB_HEADER Hdr;
-        public unsafe fixed byte Reserved[20];
+        public IntPtr Reserved;
+        public uint Reserved2;
+        public uint Reserved3;
+        public IntPtr Reserved4;
+        public IntPtr Reserved5;
         public unsafe URB* UrbLink;
         public URB_HCD_AREA HcdArea;
         public ushort Reserved0;
@@ -308,7 +312,7 @@ namespace System.IO.Usb
         public byte SubClass;
         public byte Protocol;
         public byte Reserved;
-        public uint InterfaceHandle;
+        public IntPtr/*PVOID*/ InterfaceHandle;
         public uint NumberOfPipes;
     }
     #endregion

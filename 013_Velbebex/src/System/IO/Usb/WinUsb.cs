@@ -511,9 +511,10 @@ namespace System.IO.Usb
         /// Buffer for storing received data.
         /// Number of bytes to read.
         /// Bytes read.
-        /// Handle to a user-allocated WINUSB_OVERLAPPED structure, or NULL for a synchronous request.
+        /// Must be NULL: the array is pinned only for the call, so an overlapped request takes the byte* overload.
         public static bool ReadPipe(WinUsbInterfaceHandle InterfaceHandle, byte PipeID, byte[] Buffer, uint BufferLength, out uint LengthTransferred, IntPtr Overlapped)
         {
+            if (Overlapped != IntPtr.Zero) throw new ArgumentException("An overlapped read needs the byte* overload and memory kept fixed until it completes.", nameof(Overlapped));
             try
             {
                 Log1("WinUsb_ReadPipe", InterfaceHandle, PipeID, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);
@@ -525,12 +526,13 @@ namespace System.IO.Usb
         }
 
         /// <summary>
-        /// Formats a pointer as "0x" and eight uppercase hex digits, with the invariant culture so
-        /// the log text does not depend on locale. For example, 0xABCD is written as 0x0000ABCD.
+        /// Formats a pointer as "0x" and at least eight uppercase hex digits, with the invariant
+        /// culture so the log text does not depend on locale. For example, 0xABCD is written as
+        /// 0x0000ABCD.
         /// </summary>
         private static unsafe string PointerToString(void* Pointer)
         {
-            return "0x" + ((int) Pointer).ToString("X8", CultureInfo.InvariantCulture);
+            return "0x" + ((ulong) Pointer).ToString("X8", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -573,9 +575,10 @@ namespace System.IO.Usb
         /// Buffer containing the data to write.
         /// Number of bytes to write.
         /// Bytes written.
-        /// Handle to a user-allocated WINUSB_OVERLAPPED structure, or NULL for a synchronous request.
+        /// Must be NULL: the array is pinned only for the call, so an overlapped request takes the byte* overload.
         public static bool WritePipe(WinUsbInterfaceHandle InterfaceHandle, byte PipeID, byte[] Buffer, uint BufferLength, out uint LengthTransferred, IntPtr Overlapped)
         {
+            if (Overlapped != IntPtr.Zero) throw new ArgumentException("An overlapped write needs the byte* overload and memory kept fixed until it completes.", nameof(Overlapped));
             try
             {
                 Log1("WinUsb_WritePipe", InterfaceHandle, PipeID, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);
@@ -624,9 +627,10 @@ namespace System.IO.Usb
         /// Buffer for the data to transfer.
         /// Size of the buffer.
         /// Bytes transferred.
-        /// Handle to a user-allocated WINUSB_OVERLAPPED structure, or NULL for a synchronous request.
+        /// Must be NULL: the array is pinned only for the call, so it cannot wait for an overlapped request.
         public static bool ControlTransfer(WinUsbInterfaceHandle InterfaceHandle, WinUsbSetupPacket SetupPacket, byte[] Buffer, uint BufferLength, out int LengthTransferred, IntPtr Overlapped)
         {
+            if (Overlapped != IntPtr.Zero) throw new ArgumentException("An overlapped control transfer needs memory kept fixed until it completes.", nameof(Overlapped));
             try
             {
                 Log1("WinUsb_ControlTransfer", InterfaceHandle, SetupPacket, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);

@@ -107,13 +107,13 @@ namespace Velbebex.IO.Usb
         }
 
         /// <summary>
-        /// Reads the whole stream into memory and hands it to DownloadImage. Only the count
-        /// returned by Read is not checked, so a short read leaves zero bytes at the tail.
+        /// Reads the whole stream into memory and hands it to DownloadImage. ReadExactly keeps
+        /// reading until the buffer is full, also from a stream that returns less per call.
         /// </summary>
         private static VelbebexStatus DownloadFirmwareImage(VelbebexUsbDevice2 device, Stream stream)
         {
             byte[] buffer = new byte[stream.Length];
-            stream.Read(buffer, 0, buffer.Length);
+            stream.ReadExactly(buffer, 0, buffer.Length);
             uint length = (uint)buffer.Length;
 
             if (!DownloadImage(device, ref buffer, ref length))

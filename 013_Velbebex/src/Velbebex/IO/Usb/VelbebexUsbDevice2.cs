@@ -181,13 +181,13 @@ namespace Velbebex.IO.Usb
         }
 
         /// <summary>
-        /// Pins the buffer at start for the native call. start must be a valid index even when
-        /// length is 0, otherwise indexing throws. The length is truncated to 16 bits to fit
-        /// wLength.
+        /// Pins the buffer at start for the native call. start may equal the array's length, as
+        /// for a request without a data stage; the pointer is then null. The length is truncated
+        /// to 16 bits to fit wLength.
         /// </summary>
         internal virtual unsafe VelbebexStatus ControlTransfer(RequestTypes bmRequestType, Byte bRequest, ushort wValue, ushort wIndex, Byte[] pData, int start, int length)
         {
-            fixed (byte* pDataPtr = &pData[start]) return ControlTransferPointer(bmRequestType, bRequest, wValue, wIndex, pDataPtr, (ushort)length);
+            fixed (byte* pDataPtr = pData.AsSpan(start)) return ControlTransferPointer(bmRequestType, bRequest, wValue, wIndex, pDataPtr, (ushort)length);
         }
 
         #endregion "Virtual/Overridable"

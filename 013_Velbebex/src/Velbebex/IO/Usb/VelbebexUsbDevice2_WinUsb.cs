@@ -53,6 +53,7 @@ namespace Velbebex.IO.Usb
         internal static int CloseAllDevices()
         {
             VelbebexUsbDevice2_WinUsb[] devices = Enumerate();
+            int closed = 0;
 
             for (int i = 0; i < devices.Length; i++)
             {
@@ -60,11 +61,12 @@ namespace Velbebex.IO.Usb
                 if (devices[i].DeviceState != DeviceStates.DeviceNull)
                 {
                     devices[i].Close();
+                    closed++;
                 }
                 devices[i] = null;
             }
 
-            return devices.Length;
+            return closed;
         }
 
 
@@ -359,8 +361,7 @@ namespace Velbebex.IO.Usb
 
                 if (deviceHandle.IsInvalid)
                 {
-                    // CreateFile failed after the guard was taken, so the guard is released here;
-                    // Dispose would not do it because the state is not yet Open or Closed.
+                    // CreateFile failed after the guard was taken, so the guard is released here.
                     ReleaseInstanceGuard();
                     DeviceState = DeviceStates.DeviceInUse;
                     return DeviceStates.DeviceInUse;
@@ -461,7 +462,7 @@ namespace Velbebex.IO.Usb
                                 throw new IOException(Strings.GetText(15504));
                             }
 
-                            Marshal.ThrowExceptionForHR(error);
+                            throw new Win32Exception(error);
                         }
                     }
                 }
@@ -742,8 +743,7 @@ namespace Velbebex.IO.Usb
 
             // A nonzero offset copies the range into a new array of count bytes because the native
             // call writes from the start of the array; with offset 0 the caller's buffer is passed
-            // directly, and in that case data read from the device lands in the caller's buffer
-            // only then.
+            // directly. Data read from the device is copied back into the caller's range.
             if (offset > 0)
             {
                 data = new byte[count];
@@ -751,6 +751,11 @@ namespace Velbebex.IO.Usb
             }
 
             bool success = WinUsb.ControlTransfer(winusb_deviceHandle, packet, data, packet.Length, out transferred, IntPtr.Zero);
+
+            if (offset > 0 && (requestType & RequestTypes.DeviceToHost) != 0)
+            {
+                Buffer.BlockCopy(data, 0, buffer, offset, count);
+            }
 
             if (!success)
             {
@@ -895,13 +900,14 @@ namespace Velbebex.IO.Usb
         {
             Trace.TraceInformation(Strings.GetText(14591));
 
-            // Handles and the guard are released only in the Open or Closed states; Closed means
-            // the device vanished while it was open, so its handles are still held.
-            if (DeviceState == DeviceStates.DeviceOpen || DeviceState == DeviceStates.DeviceClosed)
+            // Handles and the guard are released in the Open or Closed states, and while the guard
+            // is held after an Open that failed in DeviceNull; Closed means the device vanished
+            // while it was open, so its handles are still held.
+            if (DeviceState == DeviceStates.DeviceOpen || DeviceState == DeviceStates.DeviceClosed || instanceGuard != null)
             {
                 WinUsb.Free(winusb_deviceHandle);
                 winusb_deviceHandle = default(WinUsbInterfaceHandle);
-                deviceHandle.Close();
+                deviceHandle?.Close();
                 ReleaseInstanceGuard();
             }
 
@@ -986,8 +992,9 @@ namespace Velbebex.IO.Usb
                         retry = false;
 
                         // Error classification: above the first blob threshold, one code means
-                        // abort and another ends the loop with Success; code 2 (file not found)
-                        // means the device is gone; everything else is retried.
+                        // abort and another ends the loop with Success (a short read then gives
+                        // IOError below); code 2 (file not found) means the device is gone;
+                        // everything else is retried.
                         if (error > Blobs.GetInt(76))
                         {
                             if (error == Blobs.GetInt(77))
@@ -997,6 +1004,10 @@ namespace Velbebex.IO.Usb
                             else if (error != Blobs.GetInt(78))
                             {
                                 retry = true;
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else if (error == 2)
