@@ -80,7 +80,7 @@ namespace OBDAVIA.Wpf.View {
           }
         } else if (this.SidePanelControl.HorizontalAlignment == HorizontalAlignment.Right) {
           // Mirror of the left case, measured from the right edge of the window.
-          if (clickLocation.X < this.Width - (this.SidePanelControl.Width + this.SidePanelControl.Margin.Left + this.SidePanelControl.Margin.Right)) {
+          if (clickLocation.X < this.ActualWidth - (this.SidePanelControl.Width + this.SidePanelControl.Margin.Left + this.SidePanelControl.Margin.Right)) {
             UndoAction((MainViewModel)this.DataContext);
           }
         }
