@@ -77,6 +77,16 @@ internal sealed class ReflectionBinder : Binder {
 			if (mismatch) {
 				continue;
 			}
+			if (isGeneric) {
+				try {
+					// As in SelectMethod, the definition is constructed with the generic arguments,
+					// so parameters of type T are compared as their substituted types and the
+					// returned method can be invoked.
+					method = ((MethodInfo)method).MakeGenericMethod(genericArguments);
+				} catch (System.Exception) {
+					continue;
+				}
+			}
 			var (_, ps) = (method, method.GetParameters());
 			// The first method in array order wins, so the order of match decides between equal
 			// candidates.
@@ -207,9 +217,12 @@ internal sealed class ReflectionBinder : Binder {
 			return false;
 		}
 		for (index = 0; index < parameters.Length; index++) {
-			// Every argument must be non-null, and its runtime type must equal the parameter type
-			// exactly. An int argument never matches an object or long parameter.
-			differs = !parameters[index].ParameterType.Equals(arguments[index].GetType());
+			// A null argument matches a parameter that can hold null; any other argument's runtime
+			// type must equal the parameter type exactly. An int argument never matches an object
+			// or long parameter.
+			differs = arguments[index] == null
+				? parameters[index].ParameterType.IsValueType && Nullable.GetUnderlyingType(parameters[index].ParameterType) == null
+				: !parameters[index].ParameterType.Equals(arguments[index].GetType());
 			if (differs) {
 				return false;
 			}

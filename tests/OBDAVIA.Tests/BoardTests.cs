@@ -35,6 +35,12 @@ public class BoardTests
 		Assert.Equal(("Quarovel", board.SerialNumber, new Version(1, 0, 2, 0)), (quarovel.DeviceInformation.Name, quarovel.DeviceInformation.SerialNumber, quarovel.DeviceInformation.Version));
 		quarovel.SetLed(LedState.Green);
 		Assert.Equal(LedState.Green, (LedState)(board.Registers[0x0A] & 6));
+		// A steady state set while the LED flashes (here in its off half) stays.
+		quarovel.SetLed(LedState.Green, 200);
+		Thread.Sleep(50);
+		quarovel.SetLed(LedState.Red);
+		Thread.Sleep(300);
+		Assert.Equal(LedState.Red, (LedState)(board.Registers[0x0A] & 6));
 		quarovel.Dispose();
 		Assert.Equal((LedState.Red, Velbebex.IO.DeviceStates.Closed), ((LedState)(board.Registers[0x0A] & 6), board.DeviceState));
 	}
@@ -103,6 +109,9 @@ public class BoardTests
 
 		Assert.False(quarovel.InstallTempProbeFirmwareIfNeeded());
 
+		Assert.Equal(board.Temperature, quarovel.GetTemperatureReading());
+		// A chip found in its boot loader is sent back to its application.
+		((Velbebex.Development.Support.I2C.Secure_IC)quarovel.I2CBus.Devices[0x29]).EnterBootloader();
 		Assert.Equal(board.Temperature, quarovel.GetTemperatureReading());
 	}
 

@@ -18,6 +18,11 @@ public class VelbebexDevelopmentTests
 		Assert.Equal(new byte[] { 0x74, 6, 1, 0, 0, 0, 5, 1 }, fifoOut.ToArray());
 		Assert.Equal(0, fifoOut.ResponseLength);
 		Assert.Throws<ArgumentOutOfRangeException>(() => new IO_COMMAND_READ_FIFO(0, 4, IO_COMMAND_FIFO_FLAGS.NonBlocking));
+		// FPGA: a command byte after the two address bytes; a register exchange of 2 (under 4) answers 1 byte.
+		Assert.Equal(new byte[] { 0x85, 3, 0x34, 0x12, 0x56 }, new IO_COMMAND_WRITE_FPGA_COMMAND(0x1234, 0x56).ToArray());
+		var fpga = new IO_COMMAND_READ_WRITE_FPGA_REGISTER(0x10, 2, new byte[] { 0xAA });
+		Assert.Equal(new byte[] { 0x09, 5, 0x10, 0, 2, 0, 0xAA }, fpga.ToArray());
+		Assert.Equal(1, fpga.ResponseLength);
 	}
 
 	[Fact]

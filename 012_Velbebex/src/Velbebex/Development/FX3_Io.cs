@@ -157,9 +157,9 @@ namespace Velbebex.Development
 
         public FX3_Io(GenericFirmwareDevice device) : base(device)
         {
-            // This registers pins 0 through 58 only. Any other PinNames value has no entry in
+            // This registers pins 0 through 60 (O60). Any other PinNames value has no entry in
             // pins.
-            for (int i = 0; i < 59; i++)
+            for (int i = 0; i < 61; i++)
             {
                 AddPin((PinNames)i);
             }
@@ -210,7 +210,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO4];
+                return pins[PinNames.GPIO3];
             }
         }
 
@@ -218,7 +218,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO5];
+                return pins[PinNames.GPIO4];
             }
         }
 
@@ -226,7 +226,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO7];
+                return pins[PinNames.GPIO5];
             }
         }
 
@@ -234,7 +234,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO3];
+                return pins[PinNames.GPIO6];
             }
         }
 
@@ -242,7 +242,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO12];
+                return pins[PinNames.GPIO7];
             }
         }
 
@@ -250,7 +250,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO13];
+                return pins[PinNames.GPIO8];
             }
         }
 
@@ -258,7 +258,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO14];
+                return pins[PinNames.GPIO9];
             }
         }
 
@@ -266,7 +266,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO15];
+                return pins[PinNames.GPIO10];
             }
         }
 
@@ -274,7 +274,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO16];
+                return pins[PinNames.GPIO11];
             }
         }
 
@@ -282,7 +282,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO17];
+                return pins[PinNames.GPIO12];
             }
         }
 
@@ -290,7 +290,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO18];
+                return pins[PinNames.GPIO13];
             }
         }
 
@@ -298,7 +298,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO19];
+                return pins[PinNames.GPIO14];
             }
         }
 
@@ -306,7 +306,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO20];
+                return pins[PinNames.GPIO15];
             }
         }
 
@@ -314,7 +314,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO31];
+                return pins[PinNames.GPIO16];
             }
         }
 
@@ -322,7 +322,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO32];
+                return pins[PinNames.GPIO17];
             }
         }
 
@@ -330,7 +330,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO33];
+                return pins[PinNames.GPIO18];
             }
         }
 
@@ -338,7 +338,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO34];
+                return pins[PinNames.GPIO19];
             }
         }
 
@@ -346,7 +346,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO35];
+                return pins[PinNames.GPIO20];
             }
         }
 
@@ -354,7 +354,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO36];
+                return pins[PinNames.GPIO21];
             }
         }
 
@@ -362,7 +362,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO37];
+                return pins[PinNames.GPIO22];
             }
         }
 
@@ -370,7 +370,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO38];
+                return pins[PinNames.GPIO23];
             }
         }
 
@@ -378,7 +378,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO21];
+                return pins[PinNames.GPIO24];
             }
         }
 
@@ -386,7 +386,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO22];
+                return pins[PinNames.GPIO25];
             }
         }
 
@@ -394,7 +394,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO23];
+                return pins[PinNames.GPIO26];
             }
         }
 
@@ -402,7 +402,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO24];
+                return pins[PinNames.GPIO27];
             }
         }
 
@@ -410,7 +410,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO25];
+                return pins[PinNames.GPIO28];
             }
         }
 
@@ -418,7 +418,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO26];
+                return pins[PinNames.GPIO29];
             }
         }
 
@@ -426,7 +426,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO27];
+                return pins[PinNames.GPIO30];
             }
         }
 
@@ -434,7 +434,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO28];
+                return pins[PinNames.GPIO31];
             }
         }
 
@@ -442,7 +442,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO29];
+                return pins[PinNames.GPIO32];
             }
         }
 
@@ -450,7 +450,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO30];
+                return pins[PinNames.GPIO33];
             }
         }
 
@@ -458,7 +458,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO39];
+                return pins[PinNames.GPIO34];
             }
         }
 
@@ -466,7 +466,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO40];
+                return pins[PinNames.GPIO35];
             }
         }
 
@@ -474,7 +474,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO41];
+                return pins[PinNames.GPIO36];
             }
         }
 
@@ -482,7 +482,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO42];
+                return pins[PinNames.GPIO37];
             }
         }
 
@@ -490,7 +490,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO43];
+                return pins[PinNames.GPIO38];
             }
         }
 
@@ -498,7 +498,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO44];
+                return pins[PinNames.GPIO39];
             }
         }
 
@@ -506,7 +506,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.O60];
+                return pins[PinNames.GPIO40];
             }
         }
 
@@ -514,7 +514,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)61];
+                return pins[PinNames.GPIO41];
             }
         }
 
@@ -522,7 +522,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)62];
+                return pins[PinNames.GPIO42];
             }
         }
 
@@ -530,7 +530,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)63];
+                return pins[PinNames.GPIO43];
             }
         }
 
@@ -538,7 +538,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)64];
+                return pins[PinNames.GPIO44];
             }
         }
 
@@ -546,7 +546,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)65];
+                return pins[PinNames.GPIO45];
             }
         }
 
@@ -554,7 +554,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)66];
+                return pins[PinNames.GPIO46];
             }
         }
 
@@ -562,7 +562,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)67];
+                return pins[PinNames.GPIO47];
             }
         }
 
@@ -570,7 +570,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO58];
+                return pins[PinNames.GPIO48];
             }
         }
 
@@ -578,7 +578,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)68];
+                return pins[PinNames.GPIO49];
             }
         }
 
@@ -586,7 +586,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)69];
+                return pins[PinNames.GPIO50];
             }
         }
 
@@ -594,7 +594,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)70];
+                return pins[PinNames.GPIO51];
             }
         }
 
@@ -602,7 +602,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)71];
+                return pins[PinNames.GPIO52];
             }
         }
 
@@ -610,7 +610,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)72];
+                return pins[PinNames.GPIO53];
             }
         }
 
@@ -618,7 +618,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)73];
+                return pins[PinNames.GPIO54];
             }
         }
 
@@ -626,7 +626,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)74];
+                return pins[PinNames.GPIO55];
             }
         }
 
@@ -634,7 +634,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[PinNames.GPIO9];
+                return pins[PinNames.GPIO56];
             }
         }
 
@@ -642,7 +642,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)75];
+                return pins[PinNames.GPIO57];
             }
         }
 
@@ -650,7 +650,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)76];
+                return pins[PinNames.GPIO58];
             }
         }
 
@@ -658,7 +658,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)77];
+                return pins[PinNames.GPIO59];
             }
         }
 
@@ -666,7 +666,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return pins[(PinNames)78];
+                return pins[PinNames.O60];
             }
         }
 

@@ -365,8 +365,8 @@ namespace Velbebex.Development
          DateTime sendCmdTime = DateTime.Now;
 
          // After the reset command, this waits for the pipe count to fall to 0, which shows the
-         // device has dropped off, and times out after 10 seconds. Note the reversed condition
-         // compared with the download loops.
+         // device has dropped off (a device that is no longer Ready counts as 0), and times out
+         // after 10 seconds. Note the reversed condition compared with the download loops.
          pipes = 0;
          do
          {
@@ -379,6 +379,10 @@ namespace Velbebex.Development
             if (_device.DeviceState == DeviceStates.Ready)
             {
                pipes = ((Usb.VelbebexUsbDevice2)_device).GetPipeCount();
+            }
+            else
+            {
+               pipes = 0;
             }
          } while (pipes != 0);
       }

@@ -62,12 +62,13 @@ namespace Velbebex.Development
                     // response buffer.
                     if (transfercount == 0) continue;
                     st = ReadCommand(res, ref transfercount);
-                    // Only InvalidParameter and PipeError are thrown; any other failing status
-                    // falls through and its buffer is appended as read.
+                    // InvalidParameter throws InvalidOperationException and any other failing
+                    // status (PipeError, a time-out, ...) IOException, so an unread buffer is
+                    // never returned as a reply.
                     if (st != VelbebexStatus.Success)
                     {
                         if (st == VelbebexStatus.InvalidParameter) throw new InvalidOperationException();
-                        if (st == VelbebexStatus.PipeError) throw new IOException();
+                        throw new IOException();
                     }
                     deviceresponsedata.AddRange(res);
                 }
@@ -240,9 +241,12 @@ namespace Velbebex.Development
         {
             lock (_deviceFifoOperationLock)
             {
-                // Returns on the next pulse of any state change, not only a return to Idle; a
-                // pulse sent before this call is missed.
-                System.Threading.Monitor.Wait(_deviceFifoOperationLock);
+                // Returns once the operation is back at Idle, at once when it already is; the loop
+                // waits again after a pulse of any other state change.
+                while (_deviceFifoOperation != FifoOperation.Idle)
+                {
+                    System.Threading.Monitor.Wait(_deviceFifoOperationLock);
+                }
             }
         }
 

@@ -260,10 +260,10 @@ namespace Velbebex.Development
         {
             List<byte> devices = new List<byte>();
 
-            // With no mask, addresses 0 to 0x54 are probed one by one, and each probe may hit a
-            // bus time-out.
+            // With no mask, addresses 0 to 0xFE (the shifted EEPROM addresses 0xA0 and 0xC0
+            // included) are probed one by one, and each probe may hit a bus time-out.
             if (addressMask == null)
-                for (byte i = 0; i < 0x55; ++i)
+                for (byte i = 0; i < 0xFF; ++i)
                 {
                     if (ScanI2C(i))
                     {

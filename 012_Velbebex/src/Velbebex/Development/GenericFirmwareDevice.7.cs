@@ -16,14 +16,12 @@ namespace Velbebex.Development
 
 			FX2LP_REGISTERS pinstrobe = MapRegisterAddress(pinReg);
 
-			// The pin mask is built from pinIndex with its low two bits cleared, so indices 0–3
-			// all give bit 0 and 4–7 give bit 4; indices of 8 or more shift past the byte and the
-			// cast leaves zero.
-			byte pinVal = (byte)(1 << (pinIndex & 0xFC));
+			// The pin mask is the bit of pinIndex within its port (0-7).
+			byte pinVal = (byte)(1 << (pinIndex & 0x07));
 
 			// The strobe pin is driven through an IO command before the enable packet on the data
 			// pipe tells the device which register and mask to strobe.
-			IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_REGISTER(pinstrobe, 0x01, pinVal) });
+			IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_REGISTER(pinstrobe, pinVal, pinVal) });
 
 			byte[] args = new byte[4];
 			bool enable = true;

@@ -153,7 +153,7 @@ namespace Velbebex.Development
             for (int i = 0; i < firmwareDevices.Length; i++)
             {
                 // The chosen device is left open because ownership passes to the caller.
-                if (firmwareDevices[i] != firmwareDevice && firmwareDevices[i].State != DRALAVEX.DeviceModel.DeviceStates.Closed)
+                if (firmwareDevices[i] != firmwareDevice && firmwareDevices[i].GetDeviceState() != Velbebex.IO.DeviceStates.Closed)
                     firmwareDevices[i].Close();
                 firmwareDevices[i] = null;
             }

@@ -164,10 +164,14 @@ namespace Velbebex.Development
                 // The modulo makes remaining wrap back to size exactly when offset reaches size,
                 // e.g. offset 55 of 55 gives 55.
                 remaining = size - offset % size;
-                // A packet filled to the last byte is returned at once and any further commands
-                // are not written.
+                // A packet filled to the last byte is returned at once; a further command has no
+                // room and throws.
                 if (remaining == size)
                 {
+                    if (i < Commands.Count - 1)
+                    {
+                        throw new Exception(StringResources.GetString(11640));
+                    }
                     return buffer;
                 }
             }

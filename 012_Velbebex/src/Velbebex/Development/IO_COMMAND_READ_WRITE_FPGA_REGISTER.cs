@@ -18,8 +18,8 @@ namespace Velbebex.Development
         {
             get
             {
-                // Integer division, so a length of 10 gives 2 and any length under 4 gives 0.
-                return (Length / 4);
+                // Rounded up, so a length of 10 gives 3 and any length from 1 to 4 gives 1.
+                return (int)Math.Ceiling(Length / 4D);
             }
         }
 
@@ -45,7 +45,7 @@ namespace Velbebex.Development
         {
             List<byte> commandBuff = new List<byte>();
             commandBuff.Add(0x09);
-            // The second byte is ResponseLength plus 4, so a length of 8 sends 6; above 1019 the
+            // The second byte is ResponseLength plus 4, so a length of 8 sends 6; above 1004 the
             // cast to byte drops the high bits.
             commandBuff.Add((byte)(ResponseLength + 0x04));
             // Address and length are sent low byte first.

@@ -22,8 +22,8 @@ namespace Velbebex.Development
 		{
 			List<byte> buf = new List<byte>();
 			buf.Add(COMMAND_WRITE_FPGA_REGISTER);
-			// The length byte is 2 even though three payload bytes follow.
-			buf.Add(2);
+			// The length byte counts the three payload bytes: the address and the command.
+			buf.Add(3);
 			buf.Add((byte)(this.address & 0xFF));
 			buf.Add((byte)(this.address >> 8 & 0xFF));
 			buf.Add(this.command);

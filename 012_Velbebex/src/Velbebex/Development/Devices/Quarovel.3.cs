@@ -114,19 +114,19 @@ namespace Velbebex.Development.Devices
             IO_COMMAND fourthFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
             byte[] control = IssueIoCommands(new[] { fourthFetch });
 
-            // The four comparisons are joined with ||, so one matching register is enough. Each
-            // fetch reply must hold at least 6 bytes.
+            // The four comparisons are joined with &&, so every register must match. Each fetch
+            // reply must hold at least 6 bytes.
             bool valueVerification
                 = ((firstPackage[0] & 97) == (output[4] << 13 | output[5]))
-                || ((secondPackage[0] & 97) == (outputZero[4] << 13 | outputZero[5]))
-                || ((thirdPackage[0] & 97) == (outputOne[4] << 13 | outputOne[5]))
-                || ((fourthPackage[0] & 97) == (control[4] << 13 | control[5]));
+                && ((secondPackage[0] & 97) == (outputZero[4] << 13 | outputZero[5]))
+                && ((thirdPackage[0] & 97) == (outputOne[4] << 13 | outputOne[5]))
+                && ((fourthPackage[0] & 97) == (control[4] << 13 | control[5]));
 
             bool controlVerification
                 = ((firstPackage[1] & 251) == output[3] << 13)
-                || ((secondPackage[1] & 251) == outputZero[3] << 13)
-                || ((thirdPackage[1] & 251) == outputOne[3] << 13)
-                || ((fourthPackage[1] & 251) == control[3] << 13);
+                && ((secondPackage[1] & 251) == outputZero[3] << 13)
+                && ((thirdPackage[1] & 251) == outputOne[3] << 13)
+                && ((fourthPackage[1] & 251) == control[3] << 13);
 
             // Both the value check and the control check must pass. Both were already fully
             // evaluated above.

@@ -220,9 +220,9 @@ namespace Velbebex.Development.Devices
                     {
                         for (bytes = arrays[count], length = 0; length < bytes.Length; length++)
                         {
-                            var index = (result >> 13) ^ bytes[length];
-                            index ^= index >> 5;
-                            result = 0xFFF & ((result << 13) ^ (index << 17) ^ (index << 7) ^ index);
+                            var index = (result >> 8) ^ bytes[length];
+                            index ^= index >> 4;
+                            result = 0xFFFF & ((result << 8) ^ (index << 12) ^ (index << 5) ^ index);
                         }
                     }
                 }
@@ -311,9 +311,9 @@ namespace Velbebex.Development.Devices
             #region Properties
 
             /// <summary>
-            /// Gets the checksum length in bytes.
+            /// Gets the checksum length in bytes: the signature length of the 1024-bit keys.
             /// </summary>
-            public int Length { get { return 0x37; } }
+            public int Length { get { return 0x80; } }
 
             #endregion
             #region Methods

@@ -512,9 +512,8 @@ namespace Velbebex.Development.Devices
 
             IO_COMMAND state_on = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x06);
 
-            // The task is not awaited, so SetLed returns at once. Cancellation is checked only at
-            // the top of each cycle, so up to one more off/on pair (about two flash periods) may
-            // still be written after Cancel.
+            // The task is not awaited, so SetLed returns at once. Cancellation ends the waits at
+            // once, so after Cancel no further off/on write follows the one already under way.
             _ = Task.Run(async () =>
             {
                 while (true)
@@ -526,9 +525,9 @@ namespace Velbebex.Development.Devices
                     // Each half of the cycle lasts flashRate milliseconds; for example a rate of
                     // 100 gives 100 ms off then 100 ms on, a 200 ms blink period.
                     await this.WriteAsync(off);
-                    await Task.Delay(flashRate);
+                    await Task.Delay(flashRate, ct);
                     await this.WriteAsync(state_on);
-                    await Task.Delay(flashRate);
+                    await Task.Delay(flashRate, ct);
                 }
 
             }, ct);

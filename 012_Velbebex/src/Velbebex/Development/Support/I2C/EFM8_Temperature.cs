@@ -285,8 +285,8 @@ namespace Velbebex.Development.Support.I2C
             this.sec_chip.ClearCommand();                                                                                                                   // Clear the Register
 
             // This is read again after ClearCommand, not taken from the earlier check.
-            // ExitBootloader is called only when the chip now reports it is not in the bootloader.
-            if (!this.sec_chip.IsInBootloader)
+            // ExitBootloader is called only when the chip now reports it is in the bootloader.
+            if (this.sec_chip.IsInBootloader)
             {
                 this.sec_chip.ExitBootloader();
             }
