@@ -201,22 +201,22 @@ public partial class App : Application
     protected override async void OnStartup(StartupEventArgs e)
     {
         await AppHost!.StartAsync();
-        var UserSettings = AppHost!.Services.GetRequiredService<IUserApplicationSettings>();
+        var userSettings = AppHost!.Services.GetRequiredService<IUserApplicationSettings>();
         var pluginManager = AppHost!.Services.GetRequiredService<IPluginManager<IQuarovelWpfPluginDescriptor>>();
 
         // Plugins are located with the PluginTypeId comparer so each plugin type is kept once.
         pluginManager.Locate(new PluginDescriptorComparer());
 
         AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
-        ((ChangeableResourceDictionary)Resources.MergedDictionaries.Single(m => (m is ChangeableResourceDictionary res && res.Identifier == "Skin"))).Transform = (int)UserSettings.Theme;
-        Current.Properties["SafeModeStartUp"] = UserSettings.SafeMode;
-        Current.Properties["DemoModeStartUp"] = UserSettings.DemoMode;
-        Current.Properties["MeasurementUnits"] = ResolveMeasurementUnits(UserSettings.MeasurementUnitsSelection);
+        ((ChangeableResourceDictionary)Resources.MergedDictionaries.Single(m => (m is ChangeableResourceDictionary res && res.Identifier == "Skin"))).Transform = (int)userSettings.Theme;
+        Current.Properties["SafeModeStartUp"] = userSettings.SafeMode;
+        Current.Properties["DemoModeStartUp"] = userSettings.DemoMode;
+        Current.Properties["MeasurementUnits"] = ResolveMeasurementUnits(userSettings.MeasurementUnitsSelection);
 
         // Handlers are attached after the initial values are copied into Current.Properties, so
         // startup does not trigger them.
-        UserSettings.UserSettingChanging += new EventHandler<UserSettingChangingEventArgs>(OnUserSettingChanging);
-        UserSettings.UserSettingChanged += new EventHandler<UserSettingChangedEventArgs>(OnUserSettingChanged);
+        userSettings.UserSettingChanging += new EventHandler<UserSettingChangingEventArgs>(OnUserSettingChanging);
+        userSettings.UserSettingChanged += new EventHandler<UserSettingChangedEventArgs>(OnUserSettingChanged);
 
         (pluginManager as PluginManager<IQuarovelWpfPluginDescriptor>)!.PluginMetaData
             = PluginManager<IQuarovelWpfPluginDescriptor>.CreatePluginMetaData();

@@ -18,7 +18,7 @@ class SidePanelPositionToHorizontalAlignmentConverter : IValueConverter
 	public object ConvertBack(object? value, Type? targetType, object? parameter, System.Globalization.CultureInfo? culture)
 	{
 		// Every alignment other than Right, including Center and Stretch, maps back to Left.
-		HorizontalAlignment position = (HorizontalAlignment)value!;
-		return position == HorizontalAlignment.Right ? SidePanelPosition.Right : SidePanelPosition.Left;
+		HorizontalAlignment alignment = (HorizontalAlignment)value!;
+		return alignment == HorizontalAlignment.Right ? SidePanelPosition.Right : SidePanelPosition.Left;
     }
 }

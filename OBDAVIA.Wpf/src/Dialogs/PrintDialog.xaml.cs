@@ -75,7 +75,7 @@ namespace OBDAVIA.Wpf.Dialogs
 			// A null server name makes PrintServer use the local print server.
 			string? printServerName = null;
 
-			string prnName;
+			string queueName;
 			if (printerName.StartsWith(@"\\", StringComparison.InvariantCulture))
 			{
 				// network printer; split unc path into print server unc path and printer name
@@ -84,15 +84,15 @@ namespace OBDAVIA.Wpf.Dialogs
 				// A name like \\server\queue becomes server \\server and queue name queue; every
 				// segment but the last forms the server path.
 				printServerName = @"\\" + string.Join(@"\", splits[..^1]);
-				prnName = splits.Last();
+				queueName = splits.Last();
 			}
 			else
 			{
-				prnName = printerName;
+				queueName = printerName;
 			}
 
 			using (System.Printing.PrintServer printServer = new(printServerName))
-			using (System.Printing.PrintQueue printQueue = new(printServer, prnName))
+			using (System.Printing.PrintQueue printQueue = new(printServer, queueName))
 			{
 				System.Windows.Controls.PrintDialog printDialog = new System.Windows.Controls.PrintDialog();
 
@@ -154,10 +154,10 @@ namespace OBDAVIA.Wpf.Dialogs
 			if ((FlowDocumentViewer.Document.PageWidth < FlowDocumentViewer.Document.PageHeight) && showingLandscape
 				|| ((!showingLandscape) && (FlowDocumentViewer.Document.PageHeight < FlowDocumentViewer.Document.PageWidth)))
 			{
-				var swap = FlowDocumentViewer.Document;
-				var (height, width) = (swap.PageWidth, swap.PageHeight);
-				swap.PageWidth = width;
-				swap.PageHeight = height;
+				var document = FlowDocumentViewer.Document;
+				var (height, width) = (document.PageWidth, document.PageHeight);
+				document.PageWidth = width;
+				document.PageHeight = height;
 			}
 			// The preview is 576 by 792, a 6 by 8.25 inch frame at 96 units per inch, turned for
 			// landscape.

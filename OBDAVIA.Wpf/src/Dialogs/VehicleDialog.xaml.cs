@@ -23,8 +23,8 @@ namespace OBDAVIA.Wpf.Dialogs;
 [CommunityToolkit.Mvvm.ComponentModel.ObservableObject]
 internal partial class VehicleDialog : VelbebexWindow {
     internal sealed class ConfigurationItem {
-        public ConfigurationItem(ConfigurationKind in_Kind) {
-            Kind = in_Kind;
+        public ConfigurationItem(ConfigurationKind kind) {
+            Kind = kind;
         }
         public string DisplayName { get { return Kind.GetLocalizedString(); } }
         public ConfigurationKind Kind { get; }
@@ -33,7 +33,7 @@ internal partial class VehicleDialog : VelbebexWindow {
     /// The per-user recent-vehicle file sits beside the user-level configuration file of the
     /// executable.
     /// </summary>
-    private readonly static string config = new FileInfo(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath).Directory!.FullName + Path.DirectorySeparatorChar + "vehicles.config";
+    private readonly static string recentVehiclesFile = new FileInfo(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath).Directory!.FullName + Path.DirectorySeparatorChar + "vehicles.config";
     private readonly VehicleInformation info;
     [ObservableProperty, NotifyPropertyChangedFor(nameof(SelectedCylinder))]
     private VehicleInformation vehicleInfo;
@@ -49,9 +49,9 @@ internal partial class VehicleDialog : VelbebexWindow {
         VehicleInfo.CopyFrom(info);
         // Recent is static, so the file is read only while the list is still empty; later dialogs
         // in the same process reuse the list in memory.
-        if (Recent.Count == 0 && File.Exists(config)) {
+        if (Recent.Count == 0 && File.Exists(recentVehiclesFile)) {
             XmlSerializer serializer = new(typeof(VehicleInformation[]));
-            using TextReader file = File.OpenText(config);
+            using TextReader file = File.OpenText(recentVehiclesFile);
             using XmlReader reader = XmlReader.Create(file);
             try {
                 if (serializer.Deserialize(reader) is IEnumerable<VehicleInformation> data) {
@@ -165,8 +165,8 @@ internal partial class VehicleDialog : VelbebexWindow {
                 TransmissionKind kind = (TransmissionKind)button.Tag;
                 button.IsChecked = kind == VehicleInfo.Transmission;
             }
-            var config = VehicleInfo.Configuration;
-            if (configurations.SingleOrDefault(h => h.Kind == config) is { } item) {
+            var configuration = VehicleInfo.Configuration;
+            if (configurations.SingleOrDefault(h => h.Kind == configuration) is { } item) {
                 VehicleConfig.SelectedItem = item;
             } else {
                 VehicleConfig.SelectedIndex = -1;
@@ -194,7 +194,7 @@ internal partial class VehicleDialog : VelbebexWindow {
     /// <summary>
     /// Removes the selected recent vehicle from the list and the file.
     /// </summary>
-    private void Button_Click(object sender, RoutedEventArgs e) {
+    private void RemoveButton_Click(object sender, RoutedEventArgs e) {
         if (RecentVehicleList.SelectedItem is VehicleInformation vehicle) {
             Recent.Remove(vehicle);
             RecentVehicleList.Items.Refresh();
@@ -246,9 +246,9 @@ internal partial class VehicleDialog : VelbebexWindow {
     }
     private static void SaveRecent() {
         // The user-level configuration folder exists only once the user settings have been saved.
-        Directory.CreateDirectory(Path.GetDirectoryName(config)!);
+        Directory.CreateDirectory(Path.GetDirectoryName(recentVehiclesFile)!);
         XmlSerializer serializer = new(typeof(VehicleInformation[]));
-        using TextWriter file = File.CreateText(config);
+        using TextWriter file = File.CreateText(recentVehiclesFile);
         // The file is rewritten in full from the current list each time, as an array of the same
         // type the constructor reads back.
         serializer.Serialize(file, Recent.ToArray());

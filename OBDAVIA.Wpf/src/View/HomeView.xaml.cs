@@ -36,7 +36,7 @@ namespace OBDAVIA.Wpf.View {
       this.plugins = plugins;
       this.resources = Application.Current.Resources;
       this.InitializeComponent();
-      ((System.Collections.Specialized.INotifyCollectionChanged)plugins.Plugins).CollectionChanged += PluginButtonItems_CollectionChanged;
+      ((System.Collections.Specialized.INotifyCollectionChanged)plugins.Plugins).CollectionChanged += Plugins_CollectionChanged;
       this.CreatePluginButtons();
     }
     /// <summary>
@@ -72,7 +72,7 @@ namespace OBDAVIA.Wpf.View {
     /// <summary>
     /// Rebuilds the whole list rather than applying the individual change.
     /// </summary>
-    private void PluginButtonItems_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) {
+    private void Plugins_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) {
       pluginButtonItems.Clear();
       CreatePluginButtons();
     }
