@@ -49,7 +49,7 @@ internal sealed partial class MainViewModel : IDisposable
 	{
 		this.pluginManager = pluginManager;
 		this._appSettings = appSettings;
-		this.SidePanelPosition = (SidePanelPosition)appSettings.SidePanelPosition;
+		this.SidePanelPosition = appSettings.SidePanelPosition;
 		this.settingsView = settingsView;
 
 		this.pluginSelector = pluginSelector;
@@ -115,7 +115,7 @@ internal sealed partial class MainViewModel : IDisposable
 		// Only the side panel position is mirrored here, and other setting changes are ignored.
 		if (e.SettingName == nameof(IUserApplicationSettings.SidePanelPosition))
 		{
-			this.SidePanelPosition = (SidePanelPosition)this._appSettings.SidePanelPosition;
+			this.SidePanelPosition = this._appSettings.SidePanelPosition;
 		}
 	}
 

@@ -25,8 +25,7 @@ internal partial class PluginSelectionViewModel
         _settings = settings;
         mruId = settings.StartupPlugin;
 
-        var plugins = pluginManager.Plugins;
-        foreach (var plugin in plugins)
+        foreach (var plugin in pluginManager.Plugins)
         {
             var newPluginItem = new PluginItem
             {

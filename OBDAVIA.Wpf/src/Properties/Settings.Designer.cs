@@ -21,8 +21,7 @@ namespace OBDAVIA.Wpf.Properties {
         [global::System.Configuration.DefaultSettingValueAttribute("System")]
         public global::OBDAVIA.Wpf.Preferences.MeasurementUnitsOption MeasurementUnits {
             get {
-                object temp = this["MeasurementUnits"];
-                return ((global::OBDAVIA.Wpf.Preferences.MeasurementUnitsOption)(temp));
+                return ((global::OBDAVIA.Wpf.Preferences.MeasurementUnitsOption)(this["MeasurementUnits"]));
             }
             set {
                 this["MeasurementUnits"] = value;

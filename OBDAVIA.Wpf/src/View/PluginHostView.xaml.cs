@@ -66,8 +66,7 @@ namespace OBDAVIA.Wpf.View {
     private void SidePanelControl_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) {
       // Acts only when the side panel reports no open popup.
       if (this.SidePanelControl.Content is ISidePanel sidePanel && !sidePanel.PopupVisible) {
-        Point point = e.GetPosition(this);
-        Point clickLocation = point;
+        Point clickLocation = e.GetPosition(this);
 
         // A negative Y means the click landed above the window content.
         if (clickLocation.Y < 0) {
