@@ -24,8 +24,7 @@ namespace OBDAVIA.Wpf.Properties
                 // every read.
                 if (object.ReferenceEquals(oemResourceMan, null))
                 {
-                    var fileExists = File.Exists(OemLibPath);
-                    if(fileExists)
+                    if(File.Exists(OemLibPath))
                     {
                         oemResourceMan = new System.Resources.ResourceManager("OBDAVIAOem.Properties.Resources", System.Reflection.Assembly.LoadFrom(OemLibPath));
                     }
@@ -68,11 +67,11 @@ namespace OBDAVIA.Wpf.Properties
                 if (value != null)
                     return value;
 
-                var value2 = Properties.Resources.ResourceManager.GetString(key, Culture);
+                var defaultValue = Properties.Resources.ResourceManager.GetString(key, Culture);
 
                 // The literal text is returned when neither resource set has the key, so callers
                 // never get null.
-                return value2 is null ? "Application Name Not Found" : value2;
+                return defaultValue is null ? "Application Name Not Found" : defaultValue;
             }
         }
 

@@ -23,7 +23,7 @@ internal class PluginButtonItem {
 
 namespace OBDAVIA.Wpf.View {
   internal partial class HomeView : UserControl, IPluginSelector {
-    private readonly IPluginManager<IQuarovelWpfPluginDescriptor> plugins;
+    private readonly IPluginManager<IQuarovelWpfPluginDescriptor> pluginManager;
     private readonly ResourceDictionary resources;
 
     public event EventHandler<LoadPluginRequestedEventArgs> LoadPluginRequested; // Gets raised when a button is clicked
@@ -32,11 +32,11 @@ namespace OBDAVIA.Wpf.View {
     public ObservableCollection<PluginButtonItem> PluginButtonItems {
       get => pluginButtonItems;
     }
-    public HomeView(IPluginManager<IQuarovelWpfPluginDescriptor> plugins) {
-      this.plugins = plugins;
+    public HomeView(IPluginManager<IQuarovelWpfPluginDescriptor> pluginManager) {
+      this.pluginManager = pluginManager;
       this.resources = Application.Current.Resources;
       this.InitializeComponent();
-      ((System.Collections.Specialized.INotifyCollectionChanged)plugins.Plugins).CollectionChanged += Plugins_CollectionChanged;
+      ((System.Collections.Specialized.INotifyCollectionChanged)pluginManager.Plugins).CollectionChanged += Plugins_CollectionChanged;
       this.CreatePluginButtons();
     }
     /// <summary>
@@ -48,7 +48,7 @@ namespace OBDAVIA.Wpf.View {
       int colorIndex = 0;
       // Each lambda captures its own loop variable, so every button loads the plug-in it was built
       // for.
-      foreach (IQuarovelWpfPluginDescriptor plugin in this.plugins.Plugins.OrderBy(plugin => plugin.DisplayPriority)) {
+      foreach (IQuarovelWpfPluginDescriptor plugin in this.pluginManager.Plugins.OrderBy(plugin => plugin.DisplayPriority)) {
         pluginButtonItems.Add(new PluginButtonItem {
           Id = plugin.Id,
           Caption = plugin.Name,
