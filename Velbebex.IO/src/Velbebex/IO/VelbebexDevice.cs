@@ -28,10 +28,10 @@ namespace Velbebex.IO
 		PipeOperations[] _pipeOperations;
 
 		//minimum internal buffer size for BulkIn()
-		const int _defaultInternalBufferSize = 16 * 1024; //16KB
+		const int _minimumInternalBufferSize = 16 * 1024; //16KB
 
 		//maximum internal buffer size for BulkIn()
-		const int _defaultReadWriteAheadBytes = 1 * 1024 * 1024; //1MB
+		const int _maximumInternalBufferSize = 1 * 1024 * 1024; //1MB
 
 		//async I/O temporary storages
 		object[] _writeSyncObjects;
@@ -86,13 +86,13 @@ namespace Velbebex.IO
 			get { return _supportedFiles; }
 		}
 
-		private static int GetInternalBufferSize()
+		private static int CountDevices()
 		{
 			return Usb.VelbebexUsbDevice2_WinUsb.Enumerate().Length;
 		}
-		private static int GetInternalBufferSizeEx(params ushort[] alignments)
+		private static int CountDevicesMatching(params ushort[] productIds)
 		{
-			return Usb.VelbebexUsbDevice2_WinUsb.FindDevices(alignments).Length;
+			return Usb.VelbebexUsbDevice2_WinUsb.FindDevices(productIds).Length;
 		}
 		public static VelbebexDevice[] Enumerate()
 		{
@@ -102,11 +102,11 @@ namespace Velbebex.IO
 
 			return list.ToArray();
 		}
-		private static VelbebexDevice[] EnumerateEx(params ushort[] alignments)
+		private static VelbebexDevice[] EnumerateMatching(params ushort[] productIds)
 		{
 			List<VelbebexDevice> list = new List<VelbebexDevice>();
 
-			list.AddRange(Usb.VelbebexUsbDevice2_WinUsb.FindDevices(alignments));
+			list.AddRange(Usb.VelbebexUsbDevice2_WinUsb.FindDevices(productIds));
 
 			return list.ToArray();
 		}
@@ -219,11 +219,11 @@ namespace Velbebex.IO
 			const string FORMAT_UNSUPPORTED_HEX = "Failed to process .HEX file. ({0})";
 
 			//.HEX FILE
-			IntelHexRecord[] ba;
+			IntelHexRecord[] records;
 
 			try
 			{
-				ba = IntelHexRecord.ParseStream(stream);
+				records = IntelHexRecord.ParseStream(stream);
 			}
 			catch (Exception ex)
 			{
@@ -232,7 +232,7 @@ namespace Velbebex.IO
 				throw new IOException(string.Format(CultureInfo.InvariantCulture, FORMAT_UNSUPPORTED_HEX, ex.Message), ex);
 			}
 
-			return DownloadFirmware(ba);
+			return DownloadFirmware(records);
 		}
 
 		public virtual VelbebexStatus DownloadFirmware(string filename, Stream stream)
@@ -379,7 +379,7 @@ namespace Velbebex.IO
 				int total_bytes = (count) * elem_size;
 
 				//determine asyncbuffer size
-				int internal_buffer_bytes = Math.Min(Math.Max(total_bytes, _defaultInternalBufferSize), _defaultReadWriteAheadBytes); 
+				int internal_buffer_bytes = Math.Min(Math.Max(total_bytes, _minimumInternalBufferSize), _maximumInternalBufferSize); 
 
 				//realloc
 				if (_asyncBuffers[pipeNumber] == null || _asyncBuffers[pipeNumber].Length < internal_buffer_bytes)
