@@ -30,14 +30,14 @@ namespace Velbebex.IO.Usb
         //instance variables
         string devicePath;
         SingleInstanceGuard instanceGuard;
-        string deviceVendor;
+        string deviceHardwareId;
         string deviceDesc;
-        string serialString;
+        string deviceFriendlyName;
         bool isWin32;
         USB_DEVICE_DESCRIPTOR desc;
         WinUsbPipeInformation[] pipeInfos;
-        bool inputDataReceived;
-        string inputDataReceivedBuffer;
+        bool serialStringKept;
+        string serialString;
         SafeFileHandle deviceHandle;
         WinUsbInterfaceHandle winusb_deviceHandle;
 
@@ -98,7 +98,7 @@ namespace Velbebex.IO.Usb
         /// </summary>
         /// <returns>
         /// A collection of all USB devices using WinUSB, in the form of an array
-        /// of <see cref="VelbebexUsbDevice"/>-derived objects.
+        /// of <see cref="VelbebexUsbDevice2"/>-derived objects.
         /// </returns>
         public static VelbebexUsbDevice2_WinUsb[] Enumerate()
         {
@@ -107,7 +107,7 @@ namespace Velbebex.IO.Usb
 
             Guid guid;
             HDEVINFO hDevInfo;
-            uint devInd;
+            uint memberIndex;
             uint reqSize = 0;
             SP_DEVICE_INTERFACE_DETAIL_DATA devDetail;
             string devicePath, hardwareId, friendlyName, deviceDescription;
@@ -126,15 +126,15 @@ namespace Velbebex.IO.Usb
             }
 
             // Loops through all existing USB devices
-            SP_DEVICE_INTERFACE_DATA devInfoData = new SP_DEVICE_INTERFACE_DATA();
+            SP_DEVICE_INTERFACE_DATA interfaceData = new SP_DEVICE_INTERFACE_DATA();
             // cbSize must hold the managed size of the struct or SetupAPI rejects the call.
-            devInfoData.cbSize = (uint)Marshal.SizeOf(devInfoData);
-            devInd = 0;
+            interfaceData.cbSize = (uint)Marshal.SizeOf(interfaceData);
+            memberIndex = 0;
 
             while (true)
             {
                 if (SetupApi.SetupDiEnumDeviceInterfaces(hDevInfo, IntPtr.Zero,
-                    ref guid, devInd, ref devInfoData) != true)
+                    ref guid, memberIndex, ref interfaceData) != true)
                 {
                     // ERROR_NO_MORE_ITEMS is the normal end of the index walk; any other failure
                     // throws, so a partially built list is never returned.
@@ -147,7 +147,7 @@ namespace Velbebex.IO.Usb
                 }
 
                 // First call gets size value needed for allocating device detail structure
-                if (SetupApi.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref devInfoData, IntPtr.Zero,
+                if (SetupApi.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref interfaceData, IntPtr.Zero,
                     (uint)0, out reqSize, IntPtr.Zero) != true)
                 {
                     if (Marshal.GetLastWin32Error() != VelbebexWin32ErrorCodes.ERROR_INSUFFICIENT_BUFFER)
@@ -156,22 +156,22 @@ namespace Velbebex.IO.Usb
                     }
                 }
 
-                SP_DEVINFO_DATA da = new SP_DEVINFO_DATA();
+                SP_DEVINFO_DATA deviceInfoData = new SP_DEVINFO_DATA();
 
-                devInfoData.cbSize = (uint)Marshal.SizeOf(devInfoData);
+                interfaceData.cbSize = (uint)Marshal.SizeOf(interfaceData);
                 devDetail = new SP_DEVICE_INTERFACE_DETAIL_DATA(true);
-                da.cbSize = (uint)Marshal.SizeOf(da);
+                deviceInfoData.cbSize = (uint)Marshal.SizeOf(deviceInfoData);
 
-                if (!SetupApi.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref devInfoData, ref devDetail, reqSize, IntPtr.Zero, ref da))
+                if (!SetupApi.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref interfaceData, ref devDetail, reqSize, IntPtr.Zero, ref deviceInfoData))
                 {
                     throw new Exception("error accessing WinUSB devices");
                 }
 
                 devicePath = devDetail.DevicePath;
 
-                hardwareId = GetStringProperty(hDevInfo, ref da, SPDRP.SPDRP_HARDWAREID);
-                deviceDescription = GetStringProperty(hDevInfo, ref da, SPDRP.SPDRP_DEVICEDESC);
-                friendlyName = GetStringProperty(hDevInfo, ref da, SPDRP.SPDRP_FRIENDLYNAME);
+                hardwareId = GetStringProperty(hDevInfo, ref deviceInfoData, SPDRP.SPDRP_HARDWAREID);
+                deviceDescription = GetStringProperty(hDevInfo, ref deviceInfoData, SPDRP.SPDRP_DEVICEDESC);
+                friendlyName = GetStringProperty(hDevInfo, ref deviceInfoData, SPDRP.SPDRP_FRIENDLYNAME);
 
                 if (devicePath != null)
                 {
@@ -184,7 +184,7 @@ namespace Velbebex.IO.Usb
                     throw new Exception("error adding WinUSB device");
                 }
 
-                devInd++;
+                memberIndex++;
             }
 
             return uDevList.ToArray();
@@ -202,7 +202,7 @@ namespace Velbebex.IO.Usb
         /// </param>
         /// <returns>
         /// The matching USB devices using WinUSB, in the form of an array of
-        /// <see cref="VelbebexUsbDevice"/>-derived objects.
+        /// <see cref="VelbebexUsbDevice2"/>-derived objects.
         /// </returns>
         public static VelbebexUsbDevice2_WinUsb[] FindDevices(params ushort[] productIds)
         {
@@ -245,7 +245,7 @@ namespace Velbebex.IO.Usb
         /// <summary>
         /// Reads a string-type device property from the registry.
         /// </summary>
-        static unsafe string GetStringProperty(HDEVINFO hDevInfo, ref SP_DEVINFO_DATA devInfoData, SPDRP propertyKey)
+        static unsafe string GetStringProperty(HDEVINFO hDevInfo, ref SP_DEVINFO_DATA deviceInfoData, SPDRP propertyKey)
         {
             uint regType = 0, reqSize = 0;
             byte[] buf;
@@ -253,7 +253,7 @@ namespace Velbebex.IO.Usb
 
             // This gets the required allocation size value
             // by purposely failing to get the string
-            if (SetupApi.SetupDiGetDeviceRegistryProperty(hDevInfo, ref devInfoData, propertyKey,
+            if (SetupApi.SetupDiGetDeviceRegistryProperty(hDevInfo, ref deviceInfoData, propertyKey,
                 out regType, null, 0, out reqSize) == true)
             {
                 throw new Exception(Strings.GetText(16287) + propertyKey.ToString() + Strings.GetText(15949));
@@ -276,7 +276,7 @@ namespace Velbebex.IO.Usb
             buf = new byte[reqSize];
 
             // Gets the string associated with the property of the device
-            if (SetupApi.SetupDiGetDeviceRegistryProperty(hDevInfo, ref devInfoData, propertyKey,
+            if (SetupApi.SetupDiGetDeviceRegistryProperty(hDevInfo, ref deviceInfoData, propertyKey,
                 IntPtr.Zero, buf, reqSize, IntPtr.Zero) != true)
             {
                 // Property does not exist
@@ -307,9 +307,9 @@ namespace Velbebex.IO.Usb
             this.devicePath = devicePath;
             // Upper-casing with the invariant culture keeps the fixed-offset parsing of the
             // hardware ID independent of the current culture.
-            deviceVendor = hardwareId.ToUpper(CultureInfo.InvariantCulture);
+            deviceHardwareId = hardwareId.ToUpper(CultureInfo.InvariantCulture);
             deviceDesc = description;
-            serialString = friendlyName;
+            deviceFriendlyName = friendlyName;
             DeviceState = DeviceStates.DeviceNull;
         }
 
@@ -416,10 +416,10 @@ namespace Velbebex.IO.Usb
 
                 // The serial string is captured only on the first successful open; a later ReOpen
                 // keeps the earlier value even if the device reports a different serial.
-                if (!inputDataReceived)
+                if (!serialStringKept)
                 {
-                    inputDataReceived = serialFound;
-                    inputDataReceivedBuffer = serial;
+                    serialStringKept = serialFound;
+                    serialString = serial;
                 }
 
                 Trace.TraceInformation(Strings.GetText(15639));
@@ -559,9 +559,9 @@ namespace Velbebex.IO.Usb
                         // Identity fields are copied from the match before Open, so ToString and
                         // the PID fallbacks reflect the reattached device.
                         devicePath = devices[i].devicePath;
-                        deviceVendor = devices[i].deviceVendor.ToUpper(CultureInfo.InvariantCulture);
+                        deviceHardwareId = devices[i].deviceHardwareId.ToUpper(CultureInfo.InvariantCulture);
                         deviceDesc = devices[i].deviceDesc;
-                        serialString = devices[i].serialString;
+                        deviceFriendlyName = devices[i].deviceFriendlyName;
                         Open();
 
                         if (DeviceState == DeviceStates.DeviceOpen)
@@ -643,7 +643,7 @@ namespace Velbebex.IO.Usb
 
         public override string GetSerialString()
         {
-            return inputDataReceivedBuffer;
+            return serialString;
         }
 
 
@@ -919,9 +919,9 @@ namespace Velbebex.IO.Usb
 
         public override string ToString()
         {
-            if (serialString != null)
+            if (deviceFriendlyName != null)
             {
-                return serialString;
+                return deviceFriendlyName;
             }
 
             if (deviceDesc != null)
@@ -1206,13 +1206,13 @@ namespace Velbebex.IO.Usb
 
         int ParseVendorId()
         {
-            if (deviceVendor != null)
+            if (deviceHardwareId != null)
             {
-                if (deviceVendor.StartsWith(Strings.GetText(9942), StringComparison.OrdinalIgnoreCase))
+                if (deviceHardwareId.StartsWith(Strings.GetText(9942), StringComparison.OrdinalIgnoreCase))
                 {
                     // The vendor ID is the 4 hex digits at offset 8 of the upper-cased hardware
                     // ID; this is used only when isWin32 is false.
-                    return ushort.Parse(deviceVendor.Substring(8, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                    return ushort.Parse(deviceHardwareId.Substring(8, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
                 }
             }
 
@@ -1222,16 +1222,16 @@ namespace Velbebex.IO.Usb
 
         int ParseProductId()
         {
-            if (deviceVendor != null)
+            if (deviceHardwareId != null)
             {
-                if (deviceVendor.ToUpper(CultureInfo.InvariantCulture).StartsWith(Strings.GetText(9870), StringComparison.Ordinal))
+                if (deviceHardwareId.ToUpper(CultureInfo.InvariantCulture).StartsWith(Strings.GetText(9870), StringComparison.Ordinal))
                 {
-                    if (deviceVendor.ToUpper(CultureInfo.InvariantCulture).Contains(Strings.GetText(9863)))
+                    if (deviceHardwareId.ToUpper(CultureInfo.InvariantCulture).Contains(Strings.GetText(9863)))
                     {
                         // The product ID is taken from offset 17 and the revision from offset 26,
                         // both as 4 hex digits, so the hardware ID must follow the fixed prefix
                         // layout that the StartsWith and Contains checks test.
-                        return ushort.Parse(deviceVendor.Substring(17, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                        return ushort.Parse(deviceHardwareId.Substring(17, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -1242,13 +1242,13 @@ namespace Velbebex.IO.Usb
 
         int ParseDeviceRevision()
         {
-            if (deviceVendor != null)
+            if (deviceHardwareId != null)
             {
-                if (deviceVendor.ToUpper(CultureInfo.InvariantCulture).StartsWith(Strings.GetText(9888), StringComparison.Ordinal))
+                if (deviceHardwareId.ToUpper(CultureInfo.InvariantCulture).StartsWith(Strings.GetText(9888), StringComparison.Ordinal))
                 {
-                    if (deviceVendor.ToUpper(CultureInfo.InvariantCulture).Contains(Strings.GetText(9913)))
+                    if (deviceHardwareId.ToUpper(CultureInfo.InvariantCulture).Contains(Strings.GetText(9913)))
                     {
-                        return ushort.Parse(deviceVendor.Substring(26, 4)
+                        return ushort.Parse(deviceHardwareId.Substring(26, 4)
                             .Replace(Strings.GetText(9907), Strings.GetText(9905))
                             .Replace(Strings.GetText(9551), Strings.GetText(9549))
                             .Replace(Strings.GetText(9547), Strings.GetText(9545))
