@@ -65,13 +65,13 @@ namespace Velbebex.IO.Usb
             byte[] status = new byte[1] { 1 };
 
             //put the processor in reset mode
-            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status) != 0)
+            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status) != VelbebexStatus.Success)
             {
                 Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                 return VelbebexStatus.FILE_NOT_LOADED;
             }
             //put the processor in reset mode
-            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_FX3_CPUCS, 0, status) != 0)
+            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_FX3_CPUCS, 0, status) != VelbebexStatus.Success)
             {
                 Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                 return VelbebexStatus.FILE_NOT_LOADED;
@@ -82,7 +82,7 @@ namespace Velbebex.IO.Usb
             // one. Without it, indexing runs past the end and throws.
             while (records[i].DataLength != 0)
             {
-                if (device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, records[i].Address, 0, records[i].Data, 0, records[i].DataLength) != 0)
+                if (device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, records[i].Address, 0, records[i].Data, 0, records[i].DataLength) != VelbebexStatus.Success)
                 {
                     Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                     return VelbebexStatus.FILE_NOT_LOADED;
@@ -92,13 +92,13 @@ namespace Velbebex.IO.Usb
 
             //remove processor from reset mode
             status[0] = 0;
-            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status) != 0)
+            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status) != VelbebexStatus.Success)
             {
                 Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                 return VelbebexStatus.FILE_NOT_LOADED;
             }
             //remove processor from reset mode
-            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_FX3_CPUCS, 0, status) != 0)
+            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_FX3_CPUCS, 0, status) != VelbebexStatus.Success)
             {
                 Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                 return VelbebexStatus.FILE_NOT_LOADED;
@@ -161,15 +161,15 @@ namespace Velbebex.IO.Usb
                 {
                     // Chunks are capped at len (0x3d = 61 bytes); for example, 0x400 bytes go out
                     // as 16 full chunks and one 48-byte chunk.
-                    uint num1 = Math.Min(cnt, len);
+                    uint chunkLength = Math.Min(cnt, len);
                     for (uint retry = 2; retry > 0; retry--)
                     {
-                        if (!WriteMemory(device, ref data, (int)dataAddress, (int)num1, address))
+                        if (!WriteMemory(device, ref data, (int)dataAddress, (int)chunkLength, address))
                         {
                             if (retry == 1)
                                 return false;
                         }
-                        else if (!ReadMemory(device, ref buffer, 0, (int)num1, address))
+                        else if (!ReadMemory(device, ref buffer, 0, (int)chunkLength, address))
                         {
                             if (retry == 1)
                                 return false;
@@ -177,7 +177,7 @@ namespace Velbebex.IO.Usb
                         else
                         {
                             int errors = 0;
-                            for (int index = 0; index < num1; ++index)
+                            for (int index = 0; index < chunkLength; ++index)
                             {
                                 if (data[index + dataAddress] != buffer[index])
                                     ++errors;
@@ -190,9 +190,9 @@ namespace Velbebex.IO.Usb
                                 return false;
                         }
                     }
-                    address += num1;
-                    dataAddress += num1;
-                    cnt -= num1;
+                    address += chunkLength;
+                    dataAddress += chunkLength;
+                    cnt -= chunkLength;
                 }
             } while (dataAddress < size);
 
@@ -214,34 +214,32 @@ namespace Velbebex.IO.Usb
         public static bool CheckDeviceTypeFX3FX2(VelbebexUsbDevice2 device)
         {
             byte[] status = new byte[2];
-            return device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.DeviceToHost, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status, 1, 1) == 0;
+            return device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.DeviceToHost, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status, 1, 1) == VelbebexStatus.Success;
         }
 
         #endregion "Public"
 
         #region "Helpers"
 
-        private static bool TransferMemory(VelbebexUsbDevice2 device, ref byte[] data, int offset, int length, bool device_to_host, byte bRequest, uint requestedValue)
+        private static bool TransferMemory(VelbebexUsbDevice2 device, ref byte[] data, int offset, int length, bool device_to_host, byte bRequest, uint address)
         {
             // Splits the 32-bit address: the low 16 bits go to wValue and the high 16 bits to
             // wIndex. For example, 0x00401000 gives wValue 0x1000 and wIndex 0x0040.
-            ushort push_value = (ushort)(requestedValue & 0x0000ffff);
-            ushort pop_value = (ushort)((requestedValue & 0xffff0000) >> 0x10);
+            ushort addressLow = (ushort)(address & 0x0000ffff);
+            ushort addressHigh = (ushort)((address & 0xffff0000) >> 0x10);
 
-            return device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | (device_to_host ? VelbebexUsbDevice2.RequestTypes.DeviceToHost : VelbebexUsbDevice2.RequestTypes.HostToDevice), bRequest, push_value, pop_value, data, offset, length) == 0;
+            return device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | (device_to_host ? VelbebexUsbDevice2.RequestTypes.DeviceToHost : VelbebexUsbDevice2.RequestTypes.HostToDevice), bRequest, addressLow, addressHigh, data, offset, length) == VelbebexStatus.Success;
         }
 
         // Abbreviated method signatures
-        private static bool WriteMemory(VelbebexUsbDevice2 device, ref byte[] data, int offset, int length, uint requestedValue)
+        private static bool WriteMemory(VelbebexUsbDevice2 device, ref byte[] data, int offset, int length, uint address)
         {
-            byte bRequest = (byte)_VM_REQUEST_ACTION;
-            return TransferMemory(device, ref data, offset, length, false, bRequest, requestedValue);
+            return TransferMemory(device, ref data, offset, length, false, _VM_REQUEST_ACTION, address);
         }
 
-        private static bool ReadMemory(VelbebexUsbDevice2 device, ref byte[] data, int offset, int length, uint requestedValue)
+        private static bool ReadMemory(VelbebexUsbDevice2 device, ref byte[] data, int offset, int length, uint address)
         {
-            byte bRequest = (byte)_VM_REQUEST_ACTION;
-            return TransferMemory(device, ref data, offset, length, true, bRequest, requestedValue);
+            return TransferMemory(device, ref data, offset, length, true, _VM_REQUEST_ACTION, address);
         }
 
         /// <summary>

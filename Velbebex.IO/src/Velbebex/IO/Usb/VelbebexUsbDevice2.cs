@@ -143,7 +143,7 @@ namespace Velbebex.IO.Usb
                 rval = Cypress.DownloadFirmwareFromFile(this, filename, stream);
             }
             else throw new NotSupportedException(String.Format(CultureInfo.InvariantCulture, "Firmware format '{0}' is not supported.", ext));
-            if (rval == 0)
+            if (rval == VelbebexStatus.Success)
             {
                 Close();
                 DeviceState = DeviceStates.DRIVER_NOT_INSTALLED;
