@@ -68,9 +68,9 @@ namespace Microsoft.Win32
       // trace.
       try
       {
-        SetupApi.Debug(Strings.GetText(13065), (object) ClassGuid, (object) Enumerator, (object) hwndParent, (object) Flags);
+        SetupApi.Debug(Strings.GetText(13065), ClassGuid, Enumerator, hwndParent, Flags);
         SetupApi.HDEVINFO result = SetupApi._SetupDiGetClassDevs(ref ClassGuid, Enumerator, hwndParent, Flags);
-        SetupApi.Debug((object) result);
+        SetupApi.Debug(result);
         return result;
       }
       catch (Exception ex)
@@ -88,9 +88,9 @@ namespace Microsoft.Win32
     {
       try
       {
-        SetupApi.Debug(Strings.GetText(13077), (object) DeviceInfoSet, (object) DeviceInfoData, (object) InterfaceClassGuid, (object) MemberIndex, (object) DeviceInterfaceData);
+        SetupApi.Debug(Strings.GetText(13077), DeviceInfoSet, DeviceInfoData, InterfaceClassGuid, MemberIndex, DeviceInterfaceData);
         bool result = SetupApi._SetupDiEnumDeviceInterfaces(DeviceInfoSet, ref DeviceInfoData, ref InterfaceClassGuid, MemberIndex, ref DeviceInterfaceData);
-        SetupApi.Debug((object) result);
+        SetupApi.Debug(result);
         return result;
       }
       catch (Exception ex)
@@ -104,9 +104,9 @@ namespace Microsoft.Win32
     {
       try
       {
-        SetupApi.Debug(Strings.GetText(13113), (object) DeviceInfoSet, (object) DeviceInfoData, (object) InterfaceClassGuid, (object) MemberIndex, (object) DeviceInterfaceData);
+        SetupApi.Debug(Strings.GetText(13113), DeviceInfoSet, DeviceInfoData, InterfaceClassGuid, MemberIndex, DeviceInterfaceData);
         bool result = SetupApi._SetupDiEnumDeviceInterfaces(DeviceInfoSet, DeviceInfoData, ref InterfaceClassGuid, MemberIndex, ref DeviceInterfaceData);
-        SetupApi.Debug((object) result);
+        SetupApi.Debug(result);
         return result;
       }
       catch (Exception ex)
@@ -122,9 +122,9 @@ namespace Microsoft.Win32
       {
         // RequiredSize is an out parameter with no value yet, so fixed text is logged in its
         // place.
-        SetupApi.Debug(Strings.GetText(13275), (object) DeviceInfoSet, (object) DeviceInterfaceData, (object) DeviceInterfaceDetailData, (object) DeviceInterfaceDetailDataSize, (object) Strings.GetText(13307), (object) DeviceInfoData);
+        SetupApi.Debug(Strings.GetText(13275), DeviceInfoSet, DeviceInterfaceData, DeviceInterfaceDetailData, DeviceInterfaceDetailDataSize, Strings.GetText(13307), DeviceInfoData);
         bool result = SetupApi._SetupDiGetDeviceInterfaceDetail(DeviceInfoSet, ref DeviceInterfaceData, DeviceInterfaceDetailData, DeviceInterfaceDetailDataSize, out RequiredSize, DeviceInfoData);
-        SetupApi.Debug((object) result);
+        SetupApi.Debug(result);
         return result;
       }
       catch (Exception ex)
@@ -140,9 +140,9 @@ namespace Microsoft.Win32
       {
         // RequiredSize is passed here as a raw pointer. Fixed text is logged for it instead of its
         // value.
-        SetupApi.Debug(Strings.GetText(13192), (object) DeviceInfoSet, (object) DeviceInterfaceData, (object) DeviceInterfaceDetailData, (object) DeviceInterfaceDetailDataSize, (object) Strings.GetText(13222), (object) DeviceInfoData);
+        SetupApi.Debug(Strings.GetText(13192), DeviceInfoSet, DeviceInterfaceData, DeviceInterfaceDetailData, DeviceInterfaceDetailDataSize, Strings.GetText(13222), DeviceInfoData);
         bool result = SetupApi._SetupDiGetDeviceInterfaceDetail(DeviceInfoSet, ref DeviceInterfaceData, ref DeviceInterfaceDetailData, DeviceInterfaceDetailDataSize, RequiredSize, ref DeviceInfoData);
-        SetupApi.Debug((object) result);
+        SetupApi.Debug(result);
         return result;
       }
       catch (Exception ex)
@@ -163,9 +163,9 @@ namespace Microsoft.Win32
       {
         // The two out parameters are unset before the call, so fixed text stands in for them in
         // the log.
-        SetupApi.Debug(Strings.GetText(13239), (object) DeviceInfoSet, (object) DeviceInfoData, (object) Property, (object) Strings.GetText(12884), (object) PropertyBuffer, (object) PropertyBufferSize, (object) Strings.GetText(12922));
+        SetupApi.Debug(Strings.GetText(13239), DeviceInfoSet, DeviceInfoData, Property, Strings.GetText(12884), PropertyBuffer, PropertyBufferSize, Strings.GetText(12922));
         bool result = SetupApi._SetupDiGetDeviceRegistryProperty(DeviceInfoSet, ref DeviceInfoData, Property, out PropertyRegDataType, PropertyBuffer, PropertyBufferSize, out RequiredSize);
-        SetupApi.Debug((object) result);
+        SetupApi.Debug(result);
         return result;
       }
       catch (Exception ex)
@@ -181,9 +181,9 @@ namespace Microsoft.Win32
       {
         // In this overload both outputs are raw pointers and may be IntPtr.Zero when the caller
         // does not need them.
-        SetupApi.Debug(Strings.GetText(12811), (object) DeviceInfoSet, (object) DeviceInfoData, (object) Property, (object) PropertyRegDataType, (object) PropertyBuffer, (object) PropertyBufferSize, (object) RequiredSize);
+        SetupApi.Debug(Strings.GetText(12811), DeviceInfoSet, DeviceInfoData, Property, PropertyRegDataType, PropertyBuffer, PropertyBufferSize, RequiredSize);
         bool result = SetupApi._SetupDiGetDeviceRegistryProperty(DeviceInfoSet, ref DeviceInfoData, Property, PropertyRegDataType, PropertyBuffer, PropertyBufferSize, RequiredSize);
-        SetupApi.Debug((object) result);
+        SetupApi.Debug(result);
         return result;
       }
       catch (Exception ex)
@@ -223,7 +223,7 @@ namespace Microsoft.Win32
             {
               // If an argument's ToString throws, only the exception's type name is logged, so the
               // remaining arguments still appear.
-              text = "[Exp:" + (ex.GetType() == (Type) null ? (string) null : ex.GetType().ToString()) + "]";
+              text = "[Exp:" + (ex.GetType() == null ? null : ex.GetType().ToString()) + "]";
             }
             str = str + "," + text;
           }
@@ -287,23 +287,23 @@ namespace Microsoft.Win32
           str += objects[0].ToString();
         for (int index = 1; index < objects.Length; ++index)
         {
-          string text1;
+          string argumentText;
           try
           {
-            text1 = objects[index].ToString();
+            argumentText = objects[index].ToString();
           }
           catch (Exception ex)
           {
-            text1 = "[Exp:" + (ex.GetType() == (Type) null ? (string) null : ex.GetType().ToString()) + "]";
+            argumentText = "[Exp:" + (ex.GetType() == null ? null : ex.GetType().ToString()) + "]";
           }
-          str = str + "," + text1;
+          str = str + "," + argumentText;
         }
         // This method formats outside the lock and holds the lock only for the write, so other
         // threads wait less. The "!!!!" suffix marks these lines.
-        string str1 = str + "!!!!";
+        string markedLine = str + "!!!!";
         lock (SetupApi.Debug_Lock)
         {
-          SetupApi.Debug_Writer.WriteLine(str1);
+          SetupApi.Debug_Writer.WriteLine(markedLine);
           SetupApi.Debug_Writer.Flush();
         }
       }
@@ -370,7 +370,7 @@ namespace Microsoft.Win32
       }
     }
 
-    private static unsafe string H2S(void* h) => "hDevInfo=0x" + ((int) h).ToString("X16", (IFormatProvider) CultureInfo.InvariantCulture);
+    private static unsafe string HandleToString(void* h) => "hDevInfo=0x" + ((int) h).ToString("X16", CultureInfo.InvariantCulture);
 
     [StructLayout(LayoutKind.Sequential)]
     public struct HDEVINFO
@@ -382,7 +382,7 @@ namespace Microsoft.Win32
       /// SetupDiGetClassDevs returns INVALID_HANDLE_VALUE (-1) on failure, so check this before
       /// using the set.
       /// </summary>
-      public unsafe bool IsInvalid => (int) this._hHandle == -1;
+      public unsafe bool IsInvalid => (int) this._hHandle == INVALID_HANDLE_VALUE;
     }
 
     [Flags]
@@ -482,7 +482,7 @@ namespace Microsoft.Win32
       /// This is the size word that SetupAPI checks before writing the path.
       /// </summary>
       private readonly uint _CbSize;
-      private SetupApi.SP_DEVICE_INTERFACE_DETAIL_DATA.PathCharBuffer _Marshal_;
+      private SetupApi.SP_DEVICE_INTERFACE_DETAIL_DATA.PathCharBuffer _PathBuffer;
 
       /// <summary>
       /// cbSize is the size of the fixed part: 8 in a 64-bit process, and 6 (Unicode) or 5 (ANSI)
@@ -491,7 +491,7 @@ namespace Microsoft.Win32
       public SP_DEVICE_INTERFACE_DETAIL_DATA(bool unicode)
       {
         this._CbSize = IntPtr.Size == 8 ? 8u : (unicode ? 6u : 5u);
-        this._Marshal_ = default (SetupApi.SP_DEVICE_INTERFACE_DETAIL_DATA.PathCharBuffer);
+        this._PathBuffer = default (SetupApi.SP_DEVICE_INTERFACE_DETAIL_DATA.PathCharBuffer);
       }
 
       public uint CbSize => this._CbSize;
@@ -503,7 +503,7 @@ namespace Microsoft.Win32
           // The path is read as UTF-16 up to the first null character. The 2048-byte buffer
           // therefore holds at most 1023 characters plus the terminator. A path that fills the
           // buffer with no null would read past it.
-          fixed (void* fixedElementField = &this._Marshal_.FixedElementField)
+          fixed (void* fixedElementField = &this._PathBuffer.FixedElementField)
             return Marshal.PtrToStringUni(new IntPtr(fixedElementField));
         }
       }
