@@ -18,7 +18,7 @@ namespace System.IO.Usb
         /// second, runtime switch.
         /// </summary>
         [Conditional("TRACE")]
-        private static void Log0(string Message)
+        private static void LogText(string Message)
         {
             // Every log method returns before touching StreamLog when Tracing is false, so
             // StreamLog is only used while tracing is on.
@@ -41,11 +41,11 @@ namespace System.IO.Usb
 
         /// <summary>
         /// Builds one line per native call. The first parameter follows the "()" directly, and each
-        /// later one gets "; " in front. For example, Log1("WinUsb_ResetPipe", h, 3) writes
+        /// later one gets "; " in front. For example, LogCall("WinUsb_ResetPipe", h, 3) writes
         /// "WinUsb_ResetPipe()" plus h's ToString text, then "; 3", then CRLF.
         /// </summary>
         [Conditional("TRACE")]
-        private static void Log1(string Method, params object[] Parameters)
+        private static void LogCall(string Method, params object[] Parameters)
         {
             if (!Tracing) { return; }
 
@@ -82,7 +82,7 @@ namespace System.IO.Usb
         }
 
         [Conditional("TRACE")]
-        private static void Log2(string Message)
+        private static void LogLine(string Message)
         {
             if (!Tracing) { return; }
 
@@ -98,11 +98,11 @@ namespace System.IO.Usb
         }
 
         /// <summary>
-        /// Same format as Log1, but WriteLine adds a second line break after the CRLF appended
+        /// Same format as LogCall, but WriteLine adds a second line break after the CRLF appended
         /// here. Each entry is therefore followed by an empty line.
         /// </summary>
         [Conditional("TRACE")]
-        private static void Log3(string Method, params object[] Parameters)
+        private static void LogCallLine(string Method, params object[] Parameters)
         {
             if (!Tracing) { return; }
 
@@ -133,11 +133,11 @@ namespace System.IO.Usb
         }
 
         /// <summary>
-        /// Prefixes a line break so the exception text starts on a fresh line, even if a Log1-style
+        /// Prefixes a line break so the exception text starts on a fresh line, even if a LogCall-style
         /// entry was left open.
         /// </summary>
         [Conditional("TRACE")]
-        private static void Log4(string Message)
+        private static void LogExceptionText(string Message)
         {
             if (!Tracing) { return; }
 
@@ -153,8 +153,8 @@ namespace System.IO.Usb
         }
 
         /// <summary>
-        /// Writes the Boolean returned by the native call on the line after the entry from Log1.
-        /// Out values such as LengthTransferred are not logged; only their label ends the Log1
+        /// Writes the Boolean returned by the native call on the line after the entry from LogCall.
+        /// Out values such as LengthTransferred are not logged; only their label ends the LogCall
         /// line.
         /// </summary>
         [Conditional("TRACE")]
@@ -218,7 +218,7 @@ namespace System.IO.Usb
             {
                 // The out handle is only written by the native call, so just its label is logged
                 // here.
-                Log1("WinUsb_Initialize", DeviceHandle, ", InterfaceHandle: ");
+                LogCall("WinUsb_Initialize", DeviceHandle, ", InterfaceHandle: ");
                 // On success the returned handle must later be passed to Free. The struct holds a
                 // raw pointer and nothing releases it automatically. IsZero can be used to test
                 // the handle.
@@ -240,7 +240,7 @@ namespace System.IO.Usb
             {
                 // After Free returns, this handle and any handle copied from it must not be used
                 // again, because copies of the struct share the same pointer.
-                Log1("WinUsb_Free", InterfaceHandle);
+                LogCall("WinUsb_Free", InterfaceHandle);
                 bool Result = WinUsb_Free(InterfaceHandle);
                 LogResult(Result);
                 return Result;
@@ -259,7 +259,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_GetAssociatedInterface", InterfaceHandle, AssociatedInterfaceIndex, ", AssociatedInterfaceHandle: ");
+                LogCall("WinUsb_GetAssociatedInterface", InterfaceHandle, AssociatedInterfaceIndex, ", AssociatedInterfaceHandle: ");
                 bool Result = WinUsb_GetAssociatedInterface(InterfaceHandle, AssociatedInterfaceIndex, out AssociatedInterfaceHandle);
                 LogResult(Result);
                 return Result;
@@ -286,7 +286,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_GetDescriptor", InterfaceHandle, DescriptorType, Index, LanguageID, Buffer, BufferLength, ", LengthTransferred: ");
+                LogCall("WinUsb_GetDescriptor", InterfaceHandle, DescriptorType, Index, LanguageID, Buffer, BufferLength, ", LengthTransferred: ");
                 bool Result = WinUsb_GetDescriptor(InterfaceHandle, DescriptorType, Index, LanguageID, Buffer, BufferLength, out LengthTransferred);
                 LogResult(Result);
                 return Result;
@@ -313,7 +313,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_GetDescriptor", InterfaceHandle, DescriptorType, Index, LanguageID, Buffer, BufferLength, ", LengthTransferred: ");
+                LogCall("WinUsb_GetDescriptor", InterfaceHandle, DescriptorType, Index, LanguageID, Buffer, BufferLength, ", LengthTransferred: ");
                 bool Result = WinUsb_GetDescriptor(InterfaceHandle, DescriptorType, Index, LanguageID, Buffer, BufferLength, out LengthTransferred);
                 LogResult(Result);
                 return Result;
@@ -331,7 +331,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_QueryInterfaceSettings", InterfaceHandle, AlternateInterfaceNumber, ", UsbAltInterfaceDescriptor: ");
+                LogCall("WinUsb_QueryInterfaceSettings", InterfaceHandle, AlternateInterfaceNumber, ", UsbAltInterfaceDescriptor: ");
                 bool Result = WinUsb_QueryInterfaceSettings(InterfaceHandle, AlternateInterfaceNumber, ref UsbAltInterfaceDescriptor);
                 LogResult(Result);
                 return Result;
@@ -349,7 +349,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_SetCurrentAlternateSetting", InterfaceHandle, SettingNumber);
+                LogCall("WinUsb_SetCurrentAlternateSetting", InterfaceHandle, SettingNumber);
                 bool Result = WinUsb_SetCurrentAlternateSetting(InterfaceHandle, SettingNumber);
                 LogResult(Result);
                 return Result;
@@ -367,7 +367,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_GetCurrentAlternateSetting", InterfaceHandle, ", SettingNumber: ");
+                LogCall("WinUsb_GetCurrentAlternateSetting", InterfaceHandle, ", SettingNumber: ");
                 bool Result = WinUsb_GetCurrentAlternateSetting(InterfaceHandle, out SettingNumber);
                 LogResult(Result);
                 return Result;
@@ -389,7 +389,7 @@ namespace System.IO.Usb
             {
                 // PipeInformation is logged before the call, so the log shows its incoming
                 // contents, not the values the native code fills in.
-                Log1("WinUsb_QueryPipe", InterfaceHandle, AlternateInterfaceNumber, PipeIndex, PipeInformation);
+                LogCall("WinUsb_QueryPipe", InterfaceHandle, AlternateInterfaceNumber, PipeIndex, PipeInformation);
                 bool Result = WinUsb_QueryPipe(InterfaceHandle, AlternateInterfaceNumber, PipeIndex, ref PipeInformation);
                 LogResult(Result);
                 return Result;
@@ -415,7 +415,7 @@ namespace System.IO.Usb
             try
             {
                 // The log shows the policy value being set; ValueLength is not logged.
-                Log1("WinUsb_SetPipePolicy", InterfaceHandle, PipeIndex, PolicyType, Value);
+                LogCall("WinUsb_SetPipePolicy", InterfaceHandle, PipeIndex, PolicyType, Value);
                 bool Result = WinUsb_SetPipePolicy(InterfaceHandle, PipeIndex, PolicyType, ValueLength, ref Value);
                 LogResult(Result);
                 return Result;
@@ -440,7 +440,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_GetPipePolicy", InterfaceHandle, PipeIndex, PolicyType, ", Value: ");
+                LogCall("WinUsb_GetPipePolicy", InterfaceHandle, PipeIndex, PolicyType, ", Value: ");
                 bool Result = WinUsb_GetPipePolicy(InterfaceHandle, PipeIndex, PolicyType, ValueLength, out Value);
                 LogResult(Result);
                 return Result;
@@ -464,7 +464,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_SetPipePolicy", InterfaceHandle, PipeIndex, PolicyType, Value);
+                LogCall("WinUsb_SetPipePolicy", InterfaceHandle, PipeIndex, PolicyType, Value);
                 bool Result = WinUsb_SetPipePolicy(InterfaceHandle, PipeIndex, PolicyType, ValueLength, ref Value);
                 LogResult(Result);
                 return Result;
@@ -489,7 +489,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_GetPipePolicy", InterfaceHandle, PipeIndex, PolicyType, ", Value: ");
+                LogCall("WinUsb_GetPipePolicy", InterfaceHandle, PipeIndex, PolicyType, ", Value: ");
                 bool Result = WinUsb_GetPipePolicy(InterfaceHandle, PipeIndex, PolicyType, ValueLength, out Value);
                 LogResult(Result);
                 return Result;
@@ -517,7 +517,7 @@ namespace System.IO.Usb
             if (Overlapped != IntPtr.Zero) throw new ArgumentException("An overlapped read needs the byte* overload and memory kept fixed until it completes.", nameof(Overlapped));
             try
             {
-                Log1("WinUsb_ReadPipe", InterfaceHandle, PipeID, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);
+                LogCall("WinUsb_ReadPipe", InterfaceHandle, PipeID, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);
                 bool Result = WinUsb_ReadPipe(InterfaceHandle, PipeID, Buffer, BufferLength, out LengthTransferred, Overlapped);
                 LogResult(Result);
                 return Result;
@@ -554,7 +554,7 @@ namespace System.IO.Usb
             try
             {
                 // The buffer is logged as an address, because there is no array to print.
-                Log1("WinUsb_ReadPipe", InterfaceHandle, PipeID, PointerToString(Buffer), BufferLength, ", LengthTransferred: ", Overlapped);
+                LogCall("WinUsb_ReadPipe", InterfaceHandle, PipeID, PointerToString(Buffer), BufferLength, ", LengthTransferred: ", Overlapped);
                 bool Result = WinUsb_ReadPipe(InterfaceHandle, PipeID, Buffer, BufferLength, out LengthTransferred, Overlapped);
                 LogResult(Result);
                 return Result;
@@ -581,7 +581,7 @@ namespace System.IO.Usb
             if (Overlapped != IntPtr.Zero) throw new ArgumentException("An overlapped write needs the byte* overload and memory kept fixed until it completes.", nameof(Overlapped));
             try
             {
-                Log1("WinUsb_WritePipe", InterfaceHandle, PipeID, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);
+                LogCall("WinUsb_WritePipe", InterfaceHandle, PipeID, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);
                 bool Result = WinUsb_WritePipe(InterfaceHandle, PipeID, Buffer, BufferLength, out LengthTransferred, Overlapped);
                 LogResult(Result);
                 return Result;
@@ -607,7 +607,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_WritePipe", InterfaceHandle, PipeID, PointerToString(Buffer), BufferLength, ", LengthTransferred: ", Overlapped);
+                LogCall("WinUsb_WritePipe", InterfaceHandle, PipeID, PointerToString(Buffer), BufferLength, ", LengthTransferred: ", Overlapped);
                 bool Result = WinUsb_WritePipe(InterfaceHandle, PipeID, Buffer, BufferLength, out LengthTransferred, Overlapped);
                 LogResult(Result);
                 return Result;
@@ -633,7 +633,7 @@ namespace System.IO.Usb
             if (Overlapped != IntPtr.Zero) throw new ArgumentException("An overlapped control transfer needs memory kept fixed until it completes.", nameof(Overlapped));
             try
             {
-                Log1("WinUsb_ControlTransfer", InterfaceHandle, SetupPacket, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);
+                LogCall("WinUsb_ControlTransfer", InterfaceHandle, SetupPacket, Buffer, BufferLength, ", LengthTransferred: ", Overlapped);
                 // SetupPacket is passed by value as its 8 bytes. For device-to-host requests,
                 // Buffer receives up to BufferLength bytes.
                 bool Result = _ControlTransfer(InterfaceHandle, SetupPacket, Buffer, BufferLength, out LengthTransferred, Overlapped);
@@ -658,7 +658,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_ResetPipe", InterfaceHandle, PipeID);
+                LogCall("WinUsb_ResetPipe", InterfaceHandle, PipeID);
                 bool Result = WinUsb_ResetPipe(InterfaceHandle, PipeID);
                 LogResult(Result);
                 return Result;
@@ -676,7 +676,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_AbortPipe", InterfaceHandle, PipeID);
+                LogCall("WinUsb_AbortPipe", InterfaceHandle, PipeID);
                 bool Result = WinUsb_AbortPipe(InterfaceHandle, PipeID);
                 LogResult(Result);
                 return Result;
@@ -694,7 +694,7 @@ namespace System.IO.Usb
         {
             try
             {
-                Log1("WinUsb_FlushPipe", InterfaceHandle, PipeID);
+                LogCall("WinUsb_FlushPipe", InterfaceHandle, PipeID);
                 bool Result = WinUsb_FlushPipe(InterfaceHandle, PipeID);
                 LogResult(Result);
                 return Result;
