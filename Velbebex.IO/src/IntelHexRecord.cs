@@ -63,12 +63,12 @@ internal partial struct IntelHexRecord
     /// <summary>
     /// The first two characters form the high byte, so "1A2B" gives 0x1A2B.
     /// </summary>
-    private static ushort ParseHexWord(char c1, char c2, char c3, char c4) => (ushort)((int)ParseHexByte(c1, c2) << 8 | (int)ParseHexByte(c3, c4));
+    private static ushort ParseHexWord(char c1, char c2, char c3, char c4) => (ushort)(ParseHexByte(c1, c2) << 8 | ParseHexByte(c3, c4));
 
     /// <summary>
     /// The high digit shifts left by four, so 'F','0' gives 0xF0.
     /// </summary>
-    private static byte ParseHexByte(char high, char low) => (byte)((int)ParseHexDigit(high) << 4 | (int)ParseHexDigit(low));
+    private static byte ParseHexByte(char high, char low) => (byte)(ParseHexDigit(high) << 4 | ParseHexDigit(low));
 
     private static byte ParseHexDigit(char hexChar)
     {

@@ -761,7 +761,7 @@ namespace Velbebex.IO.Usb
         public VendorInfo(int idVendor, string vendorName, string vendorDescription)
         {
             this.VendorId = idVendor;
-            this.VendorName = vendorName; ;
+            this.VendorName = vendorName;
             this.VendorDescription = vendorDescription;
         }
     }
