@@ -1,3 +1,5 @@
+using System.IO.Usb;
+
 namespace Velbebex.IO.Usb
 {
     /// <summary>
@@ -10,7 +12,7 @@ namespace Velbebex.IO.Usb
         /// <summary>
         /// Gets the direction of data transfer for this USB pipe.
         /// </summary>
-        public IO.Usb.PipeDirection Direction => (EndpointAddress & 0x80) != 0 ? PipeDirection.In : PipeDirection.Out;
+        public IO.Usb.PipeDirection Direction => (EndpointAddress & Usb100.USB_ENDPOINT_DIRECTION_MASK) != 0 ? PipeDirection.In : PipeDirection.Out;
 
         /// <summary>
         /// Gets the endpoint number of a pipe (ignoring DATA in/out bit).
