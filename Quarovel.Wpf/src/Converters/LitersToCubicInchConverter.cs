@@ -17,24 +17,9 @@ namespace Quarovel.Wpf.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            double cubicInch;
+            double displacementInLiter;
             // Only a boxed double is accepted; an int or a string from a binding lands in the
             // exception branch.
-            if (value is double d)
-            {
-                cubicInch = d;
-            }
-            else
-            {
-                throw new QuarovelException("Value must be of type double.", nameof(value));
-            }
-            // For example 5.0 liters gives about 305.12 cubic inches.
-            return cubicInch * CubicInchesInLiter;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            double displacementInLiter;
             if (value is double d)
             {
                 displacementInLiter = d;
@@ -43,9 +28,24 @@ namespace Quarovel.Wpf.Converters
             {
                 throw new QuarovelException("Value must be of type double.", nameof(value));
             }
+            // For example 5.0 liters gives about 305.12 cubic inches.
+            return displacementInLiter * CubicInchesInLiter;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            double cubicInch;
+            if (value is double d)
+            {
+                cubicInch = d;
+            }
+            else
+            {
+                throw new QuarovelException("Value must be of type double.", nameof(value));
+            }
 
             // Inverse of Convert: 305.1187 cubic inches gives 5.0 liters.
-            return displacementInLiter / CubicInchesInLiter;
+            return cubicInch / CubicInchesInLiter;
         }
     }
 }

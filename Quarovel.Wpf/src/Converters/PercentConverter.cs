@@ -55,8 +55,7 @@ namespace Quarovel.Wpf.Converters
 
             if (value is string strValue)
             {
-                double retVal = ParsePercent(strValue, culture);
-                return retVal;
+                return ParsePercent(strValue, culture);
             }
 
             // Non-string values are converted with no percent handling, so 0.5 stays 0.5.
