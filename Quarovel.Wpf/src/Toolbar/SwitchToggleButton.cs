@@ -77,13 +77,12 @@ public class SwitchToggleButton : ToggleButton
     /// Both overloads pick CheckedContent only when IsChecked is true; false and null (the
     /// indeterminate state) both show UncheckedContent.
     /// </summary>
-    private static void OnCheckedChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+    private static void OnCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        if (a is SwitchToggleButton c)
+        if (d is SwitchToggleButton toggleButton)
         {
-            SwitchToggleButton toggleButton = c;
             // This overwrites Content, so any Content set directly is replaced on the next change.
-            toggleButton.Content = c.IsChecked ?? false ? c.CheckedContent : c.UncheckedContent;
+            toggleButton.Content = toggleButton.IsChecked ?? false ? toggleButton.CheckedContent : toggleButton.UncheckedContent;
         }
     }
 
@@ -91,12 +90,11 @@ public class SwitchToggleButton : ToggleButton
     /// Routed-event form of the same swap, for use as a Checked or Unchecked handler; it only acts
     /// when the sender is the button itself.
     /// </summary>
-    private void OnCheckedChanged(object a, RoutedEventArgs b)
+    private void OnCheckedChanged(object sender, RoutedEventArgs e)
     {
-        if (a is SwitchToggleButton c)
+        if (sender is SwitchToggleButton toggleButton)
         {
-            SwitchToggleButton toggleButton = c;
-            toggleButton.Content = c.IsChecked ?? false ? c.CheckedContent : c.UncheckedContent;
+            toggleButton.Content = toggleButton.IsChecked ?? false ? toggleButton.CheckedContent : toggleButton.UncheckedContent;
         }
     }
 }
