@@ -432,22 +432,22 @@ public partial class RangeSpinBox : Control
         // enabled states of all buttons unchanged.
         if (GetTemplateChild("PART_IncrementButtonUpper") is RepeatButton incUpper)
         {
-            incUpper.Click += IncrementButton_Click;
+            incUpper.Click += UpperIncrementButton_Click;
         }
 
         if (GetTemplateChild("PART_DecrementButtonUpper") is RepeatButton decUpper)
         {
-            decUpper.Click += DecrementButton_Click;
+            decUpper.Click += UpperDecrementButton_Click;
         }
 
         if (GetTemplateChild("PART_IncrementButtonLower") is RepeatButton incLower)
         {
-            incLower.Click += LoweredIncrementButton_Click;
+            incLower.Click += LowerIncrementButton_Click;
         }
 
         if (GetTemplateChild("PART_DecrementButtonLower") is RepeatButton decLower)
         {
-            decLower.Click += LoweredDecrementButton_Click;
+            decLower.Click += LowerDecrementButton_Click;
         }
 
         // Runs after the handlers are attached, so the buttons start in the correct enabled state
@@ -497,77 +497,77 @@ public partial class RangeSpinBox : Control
 
     private static void OnIsCheckedPropertyChanged(object? sender, DependencyPropertyChangedEventArgs e)
     {
-        if (sender is not RangeSpinBox rs)
+        if (sender is not RangeSpinBox spinBox)
         {
             return;
         }
 
-        rs.IsCheckedChanged?.Invoke(rs, new RoutedEventArgs());
+        spinBox.IsCheckedChanged?.Invoke(spinBox, new RoutedEventArgs());
         // The buttons are re-evaluated because UpdateButtons reads IsChecked.
-        UpdateButtons(rs);
+        UpdateButtons(spinBox);
     }
 
     private static void OnIsRangeEnabledPropertyChanged(object? sender, DependencyPropertyChangedEventArgs e)
     {
-        if (sender is not RangeSpinBox rs)
+        if (sender is not RangeSpinBox spinBox)
         {
             return;
         }
 
-        rs.IsRangeEnabledChanged?.Invoke(rs, new RoutedEventArgs());
+        spinBox.IsRangeEnabledChanged?.Invoke(spinBox, new RoutedEventArgs());
         // The buttons are re-evaluated because IsRangeEnabled decides whether any of them may be
         // enabled.
-        UpdateButtons(rs);
+        UpdateButtons(spinBox);
     }
 
     private static void OnLimitPropertyChanged(object? sender, DependencyPropertyChangedEventArgs e)
     {
-        if (sender is RangeSpinBox rs)
+        if (sender is RangeSpinBox spinBox)
         {
             // Changing Minimum or Maximum clamps the current values again and refreshes the
             // buttons, then raises TagChanged.
-            OnUpperValuePropertyChanged(rs, e);
-            rs.TagChanged?.Invoke(rs, new RoutedEventArgs());
+            OnUpperValuePropertyChanged(spinBox, e);
+            spinBox.TagChanged?.Invoke(spinBox, new RoutedEventArgs());
         }
     }
 
-    private static void UpdateButtons(RangeSpinBox rs)
+    private static void UpdateButtons(RangeSpinBox spinBox)
     {
         // All four buttons must be found, or nothing is updated. This also makes the method do
         // nothing if it runs before the template is applied.
-        if (rs.GetTemplateChild("PART_IncrementButtonUpper") is not RepeatButton incButtonUpper ||
-            rs.GetTemplateChild("PART_DecrementButtonUpper") is not RepeatButton decButtonUpper ||
-            rs.GetTemplateChild("PART_IncrementButtonLower") is not RepeatButton incButtonLower ||
-            rs.GetTemplateChild("PART_DecrementButtonLower") is not RepeatButton decButtonLower)
+        if (spinBox.GetTemplateChild("PART_IncrementButtonUpper") is not RepeatButton incButtonUpper ||
+            spinBox.GetTemplateChild("PART_DecrementButtonUpper") is not RepeatButton decButtonUpper ||
+            spinBox.GetTemplateChild("PART_IncrementButtonLower") is not RepeatButton incButtonLower ||
+            spinBox.GetTemplateChild("PART_DecrementButtonLower") is not RepeatButton decButtonLower)
         {
             return;
         }
 
         // When the range is off or follows the data, all four buttons are disabled whatever the
         // values and the checked state.
-        if (!rs.IsRangeEnabled || rs.IsAutoRange)
+        if (!spinBox.IsRangeEnabled || spinBox.IsAutoRange)
         {
             incButtonUpper.IsEnabled = decButtonUpper.IsEnabled = incButtonLower.IsEnabled = decButtonLower.IsEnabled =
                                    false;
             return;
         }
 
-        var change = (rs.UseLargeChange ? rs.LargeChange : rs.SmallChange);
+        var change = (spinBox.UseLargeChange ? spinBox.LargeChange : spinBox.SmallChange);
         // The upper decrement and lower increment buttons both close the gap between the values.
         // They share one rule: the control is checked and the gap is more than one step. For
         // example, Upper 5, Lower 4.95 and step 0.01 give 4.99 > 4.95, so both buttons are
         // enabled.
-        decButtonUpper.IsEnabled = incButtonLower.IsEnabled = rs.IsChecked && rs.UpperValue - change > rs.LowerValue;
+        decButtonUpper.IsEnabled = incButtonLower.IsEnabled = spinBox.IsChecked && spinBox.UpperValue - change > spinBox.LowerValue;
         // Uses exact equality, so the button stays enabled until the value equals Maximum. The
         // IsChecked state is not considered here.
-        incButtonUpper.IsEnabled = rs.UpperValue != rs.Maximum;
-        decButtonLower.IsEnabled = rs.LowerValue != rs.Minimum;
+        incButtonUpper.IsEnabled = spinBox.UpperValue != spinBox.Maximum;
+        decButtonLower.IsEnabled = spinBox.LowerValue != spinBox.Minimum;
     }
 
     /// <summary>The event handler for clicking the lower decrement button</summary>
     /// <param name="sender">The sender of the event</param>
     /// <param name="e">The event arguments</param>
-    private void LoweredDecrementButton_Click(object sender, RoutedEventArgs e)
+    private void LowerDecrementButton_Click(object sender, RoutedEventArgs e)
     {
         // Picks the step the lower decrement button moves by, using the same large/small choice as
         // the enable check in UpdateButtons.
@@ -593,7 +593,7 @@ public partial class RangeSpinBox : Control
     /// <summary>The event handler for clicking the lower increment button</summary>
     /// <param name="sender">The sender of the event</param>
     /// <param name="e">The event arguments</param>
-    private void LoweredIncrementButton_Click(object sender, RoutedEventArgs e)
+    private void LowerIncrementButton_Click(object sender, RoutedEventArgs e)
     {
         // Mirror of the lower decrement: an off-grid value first moves up to the next multiple of
         // the step, and the lower value never passes EffectiveLowerMaximum.
@@ -610,7 +610,7 @@ public partial class RangeSpinBox : Control
     /// <summary>The event handler for clicking the upper increment button</summary>
     /// <param name="sender">The sender of the event</param>
     /// <param name="e">The event arguments</param>
-    private void IncrementButton_Click(object sender, RoutedEventArgs e)
+    private void UpperIncrementButton_Click(object sender, RoutedEventArgs e)
     {
         var change = UseLargeChange ? LargeChange : SmallChange;
         var modulo = (Math.Round(UpperValue / change, 9) % 1 + 1) % 1 * change;
@@ -625,7 +625,7 @@ public partial class RangeSpinBox : Control
     /// <summary>The event handler for clicking the upper decrement button</summary>
     /// <param name="sender">The sender of the event</param>
     /// <param name="e">The event arguments</param>
-    private void DecrementButton_Click(object sender, RoutedEventArgs e)
+    private void UpperDecrementButton_Click(object sender, RoutedEventArgs e)
     {
         var change = UseLargeChange ? LargeChange : SmallChange;
         var modulo = (Math.Round(UpperValue / change, 9) % 1 + 1) % 1 * change;

@@ -136,12 +136,12 @@ public class SelectorSpinBox : Selector
 
         if (GetTemplateChild("PART_IncrementButton") is RepeatButton increment)
         {
-            increment.Click += IncrementButton;
+            increment.Click += IncrementButton_Click;
         }
 
         if (GetTemplateChild("PART_DecrementButton") is RepeatButton decrement)
         {
-            decrement.Click += DecrementButton;
+            decrement.Click += DecrementButton_Click;
         }
 
         UpdateItemDisplay();
@@ -226,37 +226,37 @@ public class SelectorSpinBox : Selector
         set => SetValue(HeaderStyleProperty, value);
     }
 
-    private static void CheckButtonsEnabled(SelectorSpinBox b)
+    private static void CheckButtonsEnabled(SelectorSpinBox spinBox)
     {
-        RepeatButton? increment = b.GetTemplateChild("PART_IncrementButton") as RepeatButton;
-        RepeatButton? decrement = b.GetTemplateChild("PART_DecrementButton") as RepeatButton;
+        RepeatButton? increment = spinBox.GetTemplateChild("PART_IncrementButton") as RepeatButton;
+        RepeatButton? decrement = spinBox.GetTemplateChild("PART_DecrementButton") as RepeatButton;
 
         // With no items or a template lacking either button there is nothing to enable or disable,
         // so the current state is left as it is.
-        if (b.Items.Count == 0 || increment == null || decrement == null)
+        if (spinBox.Items.Count == 0 || increment == null || decrement == null)
         {
             return;
         }
-        else if(!b.Wrap)
+        else if(!spinBox.Wrap)
         {
             // Without wrapping, increment is enabled only below the last index; with 3 items and
             // SelectedIndex 2 it is disabled.
-            increment.IsEnabled = b.IsChecked ? false : b.SelectedIndex < b.Items.Count-1;
+            increment.IsEnabled = spinBox.IsChecked ? false : spinBox.SelectedIndex < spinBox.Items.Count-1;
             // SelectedIndex -1 (nothing selected) also disables decrement here.
-            decrement.IsEnabled = b.IsChecked ? false : b.SelectedIndex > 0;
+            decrement.IsEnabled = spinBox.IsChecked ? false : spinBox.SelectedIndex > 0;
         }
         else
         {
             // With wrapping both directions are always available unless IsChecked locks them.
-            increment.IsEnabled = decrement.IsEnabled = !b.IsChecked;
+            increment.IsEnabled = decrement.IsEnabled = !spinBox.IsChecked;
         }
     }
 
     private static void OnButtonsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        if (d is SelectorSpinBox b)
+        if (d is SelectorSpinBox spinBox)
         {
-            CheckButtonsEnabled(b);
+            CheckButtonsEnabled(spinBox);
         }
     }
 
@@ -264,30 +264,30 @@ public class SelectorSpinBox : Selector
 
     private static void OnIsCheckedChanged(object d, DependencyPropertyChangedEventArgs e)
     {
-        if (d is SelectorSpinBox b)
+        if (d is SelectorSpinBox spinBox)
         {
             // IsChecked locks both buttons, so their state is re-evaluated first.
-            CheckButtonsEnabled(b);
-            b._onIsCheckedChanged?.Invoke(b, new());
+            CheckButtonsEnabled(spinBox);
+            spinBox._onIsCheckedChanged?.Invoke(spinBox, new());
         }
     }
 
     private void OnItemsChanged(object? sender, EventArgs e)
     {
-        if(sender is SelectorSpinBox b)
+        if(sender is SelectorSpinBox spinBox)
         {
-            CheckButtonsEnabled(b);
+            CheckButtonsEnabled(spinBox);
         }
     }
 
-    private void IncrementButton(object sender, RoutedEventArgs e)
+    private void IncrementButton_Click(object sender, RoutedEventArgs e)
     {
         // Past the last item it wraps to 0; from -1 (no selection) it moves to 0. This runs
         // regardless of Wrap.
         this.SelectedIndex = this.SelectedIndex >= this.Items.Count - 1 ? 0 : this.SelectedIndex + 1;
     }
 
-    private void DecrementButton(object sender, RoutedEventArgs e)
+    private void DecrementButton_Click(object sender, RoutedEventArgs e)
     {
         // From 0 or -1 it wraps to the last index; with no items that is -1, which clears the
         // selection.
