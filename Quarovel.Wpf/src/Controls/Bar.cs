@@ -7,7 +7,7 @@ using System.Windows.Media;
 namespace Quarovel.Wpf.Controls;
 
 /// <summary>
-/// An object that models a <see cref="Progress.ProgressBar"/>.
+/// A column of a <see cref="RelativeBarChart"/>.
 /// </summary>
 [DefaultProperty("Value")]
 [ContentProperty("Value")]
@@ -163,7 +163,7 @@ public class Bar : FrameworkContentElement
     public string Label { get => (string)GetValue(LabelProperty); set => SetValue(LabelProperty, value); }
 
     /// <summary>
-    /// Gets or sets the <see cref="double"/> indicating the offset of the label of this <see cref="Bar"/> from the top-left corner of this <see cref="Bar"/>.
+    /// Gets or sets the <see cref="double"/> indicating how far below the chart's baseline the label of this <see cref="Bar"/> is placed.
     /// </summary>
     public double LabelOffset { get => (double)GetValue(LabelOffsetProperty); set => SetValue(LabelOffsetProperty, value); }
 
@@ -186,11 +186,11 @@ public class Bar : FrameworkContentElement
     {
         // ValueChanged is raised directly on subscribers, not routed through the element tree, so
         // only handlers attached with += receive it.
-        if (d is Bar volumeDisplayer && volumeDisplayer.ValueChanged != null)
+        if (d is Bar bar && bar.ValueChanged != null)
         {
             // The RoutedEventArgs carries no routed event and neither the old nor the new value;
             // handlers must read Value.
-            volumeDisplayer.ValueChanged(volumeDisplayer, new RoutedEventArgs());
+            bar.ValueChanged(bar, new RoutedEventArgs());
         }
     }
 

@@ -42,7 +42,7 @@ public class RelativeAxisLine : FrameworkContentElement
     /// <summary>
     /// Occurs when the <see cref="RelativePosition"/> is changed.
     /// </summary>
-    public event RoutedEventHandler? RenderTransformed;
+    public event RoutedEventHandler? RelativePositionChanged;
 
     /// <summary>
     /// Gets a <see cref="Guid"/> owning an unique ID to this <see cref="RelativeAxisLine"/>.
@@ -73,7 +73,7 @@ public class RelativeAxisLine : FrameworkContentElement
     {
         if (d is RelativeAxisLine axisLine)
         {
-            axisLine.RenderTransformed?.Invoke(axisLine, new RoutedEventArgs());
+            axisLine.RelativePositionChanged?.Invoke(axisLine, new RoutedEventArgs());
         }
     }
 }

@@ -101,13 +101,13 @@ public partial class RelativeBarChart : Control
         foreach (var bar in Bars)
         {
             AddLogicalChild(bar);
-            bar.ValueChanged += Bar_RenderTransformed;
+            bar.ValueChanged += Bar_ValueChanged;
         }
 
         foreach (var axisLine in AxisLines)
         {
             AddLogicalChild(axisLine);
-            axisLine.RenderTransformed += AxisLine_RenderTransformed;
+            axisLine.RelativePositionChanged += AxisLine_RelativePositionChanged;
         }
 
         Bars.CollectionChanged += OnBarsChanged;
@@ -224,7 +224,7 @@ public partial class RelativeBarChart : Control
                 foreach (Bar bar in e.NewItems)
                 {
                     AddLogicalChild(bar);
-                    bar.ValueChanged += Bar_RenderTransformed;
+                    bar.ValueChanged += Bar_ValueChanged;
                 }
             }
 
@@ -237,7 +237,7 @@ public partial class RelativeBarChart : Control
                     _borders.Remove(bar.Id);
                     _labels.Remove(bar.Id);
                     RemoveLogicalChild(bar);
-                    bar.ValueChanged -= Bar_RenderTransformed;
+                    bar.ValueChanged -= Bar_ValueChanged;
                 }
             }
         }
@@ -317,7 +317,7 @@ public partial class RelativeBarChart : Control
                 foreach (RelativeAxisLine axisLine in e.NewItems)
                 {
                     AddLogicalChild(axisLine);
-                    axisLine.RenderTransformed += AxisLine_RenderTransformed;
+                    axisLine.RelativePositionChanged += AxisLine_RelativePositionChanged;
                 }
             }
 
@@ -327,7 +327,7 @@ public partial class RelativeBarChart : Control
                 {
                     _axisLines.Remove(axisLine.Id);
                     RemoveLogicalChild(axisLine);
-                    axisLine.RenderTransformed -= AxisLine_RenderTransformed;
+                    axisLine.RelativePositionChanged -= AxisLine_RelativePositionChanged;
                 }
             }
         }
@@ -340,9 +340,9 @@ public partial class RelativeBarChart : Control
     /// <summary>
     /// A change to one bar alters the total weight, so all heights are recomputed.
     /// </summary>
-    private void Bar_RenderTransformed(object? sender, RoutedEventArgs e) => Render();
+    private void Bar_ValueChanged(object? sender, RoutedEventArgs e) => Render();
 
-    private void AxisLine_RenderTransformed(object? sender, RoutedEventArgs e)
+    private void AxisLine_RelativePositionChanged(object? sender, RoutedEventArgs e)
     {
         if (sender is RelativeAxisLine axisLine)
             OnAxisLineRender(axisLine);
@@ -389,7 +389,7 @@ public partial class RelativeBarChart : Control
         {
             // Each column's height is its share of the total weight times the height above the
             // baseline. For example, weights 1 and 3 with 200 px available give 50 px and 150 px.
-            var sunOfRelativeWeights = Bars.Sum(item => item.Value);
+            var sumOfRelativeWeights = Bars.Sum(item => item.Value);
 
             var availableHeight = layoutRoot.ActualHeight - BaselineOffset;
 
@@ -401,8 +401,8 @@ public partial class RelativeBarChart : Control
                 // not the raw weight. Its result is multiplied by the available height, so 1 means
                 // full height.
                 var height = Scale is not null
-                    ? availableHeight * Scale(bar.Value / sunOfRelativeWeights)
-                    : availableHeight * bar.Value / sunOfRelativeWeights;
+                    ? availableHeight * Scale(bar.Value / sumOfRelativeWeights)
+                    : availableHeight * bar.Value / sumOfRelativeWeights;
 
                 // Negative heights become 0, and so does NaN, because NaN > 0 is false. Positive
                 // heights are capped at the available height, so a Scale returning more than 1
@@ -432,14 +432,14 @@ public partial class RelativeBarChart : Control
 
         if (layoutRoot is not null)
         {
-            var baselineOffset = layoutRoot.ActualHeight - BaselineOffset;
+            var baseline = layoutRoot.ActualHeight - BaselineOffset;
 
             var line = _axisLines[axisLine.Id];
 
             // RelativePosition 0 puts the line on the baseline and 1 at the top of the canvas. For
             // example, height 220 and BaselineOffset 20 give a baseline at 200, and position 0.25
             // gives y = 150.
-            line.Y1 = line.Y2 = baselineOffset - baselineOffset * axisLine.RelativePosition;
+            line.Y1 = line.Y2 = baseline - baseline * axisLine.RelativePosition;
 
             line.X1 = 0.0;
             line.X2 = layoutRoot.ActualWidth;
