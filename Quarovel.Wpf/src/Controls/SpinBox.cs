@@ -19,7 +19,7 @@ namespace Quarovel.Wpf.Controls
         // Event handlers
         private RoutedEventHandler spinHandler;
 
-        // Dependency properies
+        // Dependency properties
         public static readonly DependencyProperty CommandProperty;
         public static readonly DependencyProperty UseLargeChangeProperty;
         public static readonly DependencyProperty DisplayUnitsProperty;
@@ -41,7 +41,7 @@ namespace Quarovel.Wpf.Controls
             DisplayUnitsProperty = DependencyProperty.Register(nameof(DisplayUnits), typeof(string), typeof(SpinBox), new PropertyMetadata(null));
             RepeatButtonStyleProperty = DependencyProperty.Register(nameof(RepeatButtonStyle), typeof(Style), typeof(SpinBox), new PropertyMetadata(null));
             ButtonStyleProperty = DependencyProperty.Register(nameof(ButtonStyle), typeof(Style), typeof(SpinBox), new PropertyMetadata(null));
-            StringFormatProviderProperty = DependencyProperty.Register(nameof(StringFormatProvider), typeof(Func<double, string>), typeof(SpinBox), new PropertyMetadata(new Func<double, string>(GetValueString), (d, e) => OnValueChanged((SpinBox)d)));
+            StringFormatProviderProperty = DependencyProperty.Register(nameof(StringFormatProvider), typeof(Func<double, string>), typeof(SpinBox), new PropertyMetadata(new Func<double, string>(GetValueString), (d, e) => UpdateValueDisplay((SpinBox)d)));
             FormatProperty = DependencyProperty.Register(nameof(Format), typeof(string), typeof(SpinBox), new PropertyMetadata("G4", OnFormatChanged));
             RightProperty = DependencyProperty.Register(nameof(Right), typeof(int), typeof(SpinBox), new PropertyMetadata(3));
             LeftProperty = DependencyProperty.Register(nameof(Left), typeof(int), typeof(SpinBox), new PropertyMetadata(6));
@@ -129,7 +129,7 @@ namespace Quarovel.Wpf.Controls
         }
 
         /// <summary>
-        /// This override is called at the entrance of the overriden System.Windows.FrameworkElement.OnApplyTemplate method, which is called when the template is applied.
+        /// This override is called at the entrance of the overridden System.Windows.FrameworkElement.OnApplyTemplate method, which is called when the template is applied.
         /// </summary>
         public override void OnApplyTemplate()
         {
@@ -163,12 +163,12 @@ namespace Quarovel.Wpf.Controls
 
             // Template children do not exist until the template is applied, so the display and
             // buttons are refreshed here as well as on each value change.
-            OnValueChanged(this);
+            UpdateValueDisplay(this);
             UpdateButtonStatus(this);
         }
 
         /// <summary>
-        /// This override is called at the entrance of the overriden RangeBase.OnValueChanged method, which is called when the value has been changed.
+        /// This override is called at the entrance of the overridden RangeBase.OnValueChanged method, which is called when the value has been changed.
         /// </summary>
         /// <param name="oldValue">The old value.</param>
         /// <param name="newValue">The new value.</param>
@@ -182,12 +182,12 @@ namespace Quarovel.Wpf.Controls
             this.SetCurrentValue(ValueProperty, (Value >= Minimum) ? Value : Minimum);
             // Refreshes the displayed text after clamping, so it shows the clamped value rather
             // than newValue.
-            OnValueChanged(this);
+            UpdateValueDisplay(this);
             UpdateButtonStatus(this);
         }
 
         /// <summary>
-        /// This override is called at the entrance of the overriden RangeBase.OnMinimumChanged method, which is called when the minimum has been changed.
+        /// This override is called at the entrance of the overridden RangeBase.OnMinimumChanged method, which is called when the minimum has been changed.
         /// </summary>
         /// <param name="oldMinimum">The old minimum.</param>
         /// <param name="newMinimum">The new minimum.</param>
@@ -203,7 +203,7 @@ namespace Quarovel.Wpf.Controls
         }
 
         /// <summary>
-        /// This override is called at the entrance of the overriden RangeBase.OnMaximumChanged method, which is called when the maximum has been changed.
+        /// This override is called at the entrance of the overridden RangeBase.OnMaximumChanged method, which is called when the maximum has been changed.
         /// </summary>
         /// <param name="oldMaximum">The old maximum.</param>
         /// <param name="newMaximum">The new maximum.</param>
@@ -248,7 +248,7 @@ namespace Quarovel.Wpf.Controls
         /// Updates the value of TextBox according to the new value.
         /// </summary>
         /// <param name="spinBox">The spin box.</param>
-        private static void OnValueChanged(SpinBox spinBox)
+        private static void UpdateValueDisplay(SpinBox spinBox)
         {
             // Without a PART_ValueDisplay TextBlock in the template, nothing is displayed and the
             // formatter is not called.
@@ -279,8 +279,8 @@ namespace Quarovel.Wpf.Controls
                     // Exact equality decides the limit, so a button stays enabled when Value
                     // differs from a bound by any fraction. Clamping sets Value to the bound
                     // itself, so a clamped value always matches.
-                    incrementButtonInstance.IsEnabled = (spinBox.Value == spinBox.Maximum) is not true;
-                    decrementButtonInstance.IsEnabled = (spinBox.Value == spinBox.Minimum) is not true;
+                    incrementButtonInstance.IsEnabled = spinBox.Value != spinBox.Maximum;
+                    decrementButtonInstance.IsEnabled = spinBox.Value != spinBox.Minimum;
                 }
             }
         }
