@@ -43,7 +43,7 @@ public class SelectorSpinBox : Selector
             typeof(SelectorSpinBox),
             new PropertyMetadata(
                 default(bool),
-                new PropertyChangedCallback(OnButtonsChanged)));
+                new PropertyChangedCallback(OnWrapChanged)));
     /// <summary>
     /// A change is forwarded to _onIsCheckedChanged when it is set; while true, CheckButtonsEnabled
     /// disables both buttons.
@@ -252,7 +252,7 @@ public class SelectorSpinBox : Selector
         }
     }
 
-    private static void OnButtonsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void OnWrapChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         if (d is SelectorSpinBox spinBox)
         {
