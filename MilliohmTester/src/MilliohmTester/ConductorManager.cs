@@ -117,15 +117,15 @@ public sealed class ConductorManager
         {
             // The dictionary entry is removed even when the collection did not hold this instance,
             // and the file is only rewritten when it did.
-            bool result = conductors.Remove(toRemove);
+            bool removed = conductors.Remove(toRemove);
             conductorDictionary.Remove(toRemove.Id);
 
-            if (result)
+            if (removed)
             {
                 _ = SaveCustomConductorsAsync();
             }
 
-            return result;
+            return removed;
         }
 
         return false;
@@ -141,7 +141,7 @@ public sealed class ConductorManager
         lock (lockObject)
         {
             // initialize from configured conductors
-            XmlSerializer mySerializer = new(typeof(Conductor[]));
+            XmlSerializer serializer = new(typeof(Conductor[]));
 
             using Stream? stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("MilliohmTester.Resources.Conductors.xml");
 
@@ -149,12 +149,12 @@ public sealed class ConductorManager
 
             // With no embedded resource, no built-in conductors are loaded and the default lookup
             // in the constructor then fails.
-            if ((xmlReader is not null) && mySerializer.Deserialize(xmlReader) is Conductor[] cs)
+            if ((xmlReader is not null) && serializer.Deserialize(xmlReader) is Conductor[] builtInConductors)
             {
-                foreach (Conductor me in cs)
+                foreach (Conductor conductor in builtInConductors)
                 {
-                    conductors.Add(me);
-                    conductorDictionary.Add(me.Id, me);
+                    conductors.Add(conductor);
+                    conductorDictionary.Add(conductor.Id, conductor);
                 }
             }
 
@@ -168,17 +168,17 @@ public sealed class ConductorManager
                 using var fs = new FileStream(path, FileMode.Open);
                 using var reader = XmlReader.Create(fs);
 
-                if (mySerializer.Deserialize(reader) is Conductor[] cs2)
+                if (serializer.Deserialize(reader) is Conductor[] customConductors)
                 {
-                    foreach (Conductor me in cs2)
+                    foreach (Conductor conductor in customConductors)
                     {
-                        conductors.Add(me);
+                        conductors.Add(conductor);
                         // A user-file entry whose id repeats a built-in one makes Add throw, which
                         // these catch blocks do not handle.
-                        conductorDictionary.Add(me.Id, me);
+                        conductorDictionary.Add(conductor.Id, conductor);
                         // IsCustom is not serialized, so it must be set again after loading or
                         // these entries would be treated as built-in and never saved.
-                        me.IsCustom = true; // bypass Conductor immutability
+                        conductor.IsCustom = true; // bypass Conductor immutability
                     }
                 }
             }
@@ -217,9 +217,9 @@ public sealed class ConductorManager
             using var fs = new FileStream(path, FileMode.Create);
             using var writer = XmlWriter.Create(fs);
 
-            XmlSerializer mySerializer = new(typeof(Conductor[]));
+            XmlSerializer serializer = new(typeof(Conductor[]));
 
-            mySerializer.Serialize(writer, saveArray);
+            serializer.Serialize(writer, saveArray);
         }
     }
 }

@@ -15,8 +15,8 @@ namespace MilliohmTester
 		{
 			// Set once a device has been handed to deviceAction; the outer loop keeps searching
 			// until then.
-			bool flag = false;
-			while (!flag)
+			bool deviceConnected = false;
+			while (!deviceConnected)
 			{
 				LogEventInfo logEvent = new LogEventInfo(LogLevel.Info, null, "Attempting to connect to Milliohm and Motor Tester Device.");
 				_monitoringLogger.Log(logEvent);
@@ -28,7 +28,7 @@ namespace MilliohmTester
 					{
 						// One device is already connected, so the rest found in this pass are
 						// disposed instead of opened.
-						if (flag)
+						if (deviceConnected)
 						{
 							device?.Dispose();
 							continue;
@@ -51,7 +51,7 @@ namespace MilliohmTester
 						// Registers are initialised before the caller gets the device.
 						device.InitialiseConfigRegisters();
 						deviceAction?.Invoke(device);
-						flag = true;
+						deviceConnected = true;
 					}
 					catch (DeviceInvalidOperationException)
 					{
@@ -62,14 +62,14 @@ namespace MilliohmTester
 						device?.Dispose();
 					}
 				}
-				if (flag)
+				if (deviceConnected)
 				{
 					continue;
 				}
 				_monitoringLogger.Warn("Failed to detect device. Retry in 1 seconds.");
 				// Cancelling the token makes this delay throw, which is the only way to leave the
 				// loop without a device.
-				await Task.Delay(TimeSpan.FromSeconds(value: 1.0), token).ConfigureAwait(continueOnCapturedContext: false);
+				await Task.Delay(TimeSpan.FromSeconds(1.0), token).ConfigureAwait(false);
 			}
 		}
 	}

@@ -9,9 +9,9 @@ public static class MotorPhaseExtensions
     /// <summary>
     /// Both directions of a phase pair share an index, 1 to 3; None and unknown values give 0.
     /// </summary>
-    public static int DividendIndex(this MotorPhase setting)
+    public static int DividendIndex(this MotorPhase phase)
     {
-        return setting switch
+        return phase switch
         {
             MotorPhase.PhaseUV or MotorPhase.PhaseVU => 1,
             MotorPhase.PhaseUW or MotorPhase.PhaseWU => 2,
@@ -20,9 +20,9 @@ public static class MotorPhaseExtensions
         };
     }
 
-    public static string GetPhaseName(this MotorPhase channel)
+    public static string GetPhaseName(this MotorPhase phase)
     {
-        return channel switch
+        return phase switch
         {
             MotorPhase.PhaseUV => Resources.PhaseNameUV,
             MotorPhase.PhaseUW => Resources.PhaseNameUW,

@@ -54,7 +54,7 @@ namespace MilliohmTester
 		{
 			// Waits 110 ms per reading, so 20 readings block for 2.2 s; the token is never checked
 			// here, so this overload cannot be cancelled.
-			Thread.Sleep(numberOfReadings * 10 * 11);
+			Thread.Sleep(numberOfReadings * 110);
 
 			return GenerateAdcReadings(numberOfReadings);
 		}
@@ -70,7 +70,7 @@ namespace MilliohmTester
 			// effect within one reading's delay.
 			for (int i = 0; i < numberOfReadings; i++)
 			{
-				Thread.Sleep(10 * 11);
+				Thread.Sleep(110);
 				token.ThrowIfCancellationRequested();
 			}
 
@@ -149,7 +149,7 @@ namespace MilliohmTester
 			CurrentRelay = channel;
 		}
 
-		protected virtual void Dispose(bool dispossing)
+		protected virtual void Dispose(bool disposing)
 		{
 		}
 	}
