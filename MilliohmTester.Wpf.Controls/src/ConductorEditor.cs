@@ -39,7 +39,7 @@ public partial class ConductorEditor
     }
 
     /// <summary>
-    /// 10キーキーボードがが表示されていたらtrue、隠されていたらfalseを返し、
+    /// 10キーキーボードが表示されていたらtrue、隠されていたらfalseを返し、
     /// trueを格納すると10キーキーボードを表示し、
     /// falseを格納すると10キーキーボードを非表示にします。
     /// </summary>
@@ -126,7 +126,6 @@ public partial class ConductorEditor
 
         //表示される10キーの値をスピンボックスと結び付ける
         var tenKeyPopupChild = (TenKey)this.TenKeyPopup.Child;
-        var valueProperty = TenKey.ValueProperty;
         // A two-way binding that updates on every change writes each keypad edit straight back
         // into the spin box. FallbackValue keeps the starting value if the path cannot be
         // resolved.
@@ -138,7 +137,7 @@ public partial class ConductorEditor
             Source = spinBox,
             FallbackValue = spinBox.Value,
         };
-        tenKeyPopupChild.SetBinding(valueProperty, valueBinding);
+        tenKeyPopupChild.SetBinding(TenKey.ValueProperty, valueBinding);
 
         this.TenKeyPopup.IsOpen = true;
         // This forces a layout pass after opening, so the new keypad has been measured inside the
@@ -171,9 +170,9 @@ public partial class ConductorEditor
     {
         // Only a custom conductor is removed (and saved); a built-in one stays in the list.
         ((ConductorEditorViewModel)this.DataContext).RemoveConductor();
-        var isAppliableConductor = ConductorManager.Current.Conductors
+        var isListedConductor = ConductorManager.Current.Conductors
                                             .Any(conductor => conductor == this.ConductorSelector.SelectedItem);
-        if (!isAppliableConductor)
+        if (!isListedConductor)
         {
             // An index of -1 clears the combo box when its selected item is no longer in
             // ConductorManager.Current.Conductors.

@@ -10,7 +10,7 @@ namespace MilliohmTester.Wpf.Controls;
 public class ElectricMotorWindingDiagram : Control
 {
     /// <summary>
-    ///     U層の線の色
+    ///     U相の線の色
     /// </summary>
     public static readonly DependencyProperty UStrokeProperty = DependencyProperty.Register(
         nameof(UStroke), typeof(Brush), typeof(ElectricMotorWindingDiagram),
@@ -18,7 +18,7 @@ public class ElectricMotorWindingDiagram : Control
             FrameworkPropertyMetadataOptions.AffectsRender));
 
     /// <summary>
-    ///     U層の領域の色
+    ///     U相の領域の色
     /// </summary>
     public static readonly DependencyProperty UBackgroundProperty = DependencyProperty.Register(
         nameof(UBackground), typeof(Brush), typeof(ElectricMotorWindingDiagram),
@@ -26,7 +26,7 @@ public class ElectricMotorWindingDiagram : Control
             FrameworkPropertyMetadataOptions.AffectsRender));
 
     /// <summary>
-    ///     V層の線の色
+    ///     V相の線の色
     /// </summary>
     public static readonly DependencyProperty VStrokeProperty = DependencyProperty.Register(
         nameof(VStroke), typeof(Brush), typeof(ElectricMotorWindingDiagram),
@@ -34,7 +34,7 @@ public class ElectricMotorWindingDiagram : Control
             FrameworkPropertyMetadataOptions.AffectsRender));
 
     /// <summary>
-    ///     V層の領域の色
+    ///     V相の領域の色
     /// </summary>
     public static readonly DependencyProperty VBackgroundProperty = DependencyProperty.Register(
         nameof(VBackground), typeof(Brush), typeof(ElectricMotorWindingDiagram),
@@ -42,7 +42,7 @@ public class ElectricMotorWindingDiagram : Control
             FrameworkPropertyMetadataOptions.AffectsRender));
 
     /// <summary>
-    ///     W層の線の色
+    ///     W相の線の色
     /// </summary>
     public static readonly DependencyProperty WStrokeProperty = DependencyProperty.Register(
         nameof(WStroke), typeof(Brush), typeof(ElectricMotorWindingDiagram),
@@ -50,7 +50,7 @@ public class ElectricMotorWindingDiagram : Control
             FrameworkPropertyMetadataOptions.AffectsRender));
 
     /// <summary>
-    ///     W層の領域の色
+    ///     W相の領域の色
     /// </summary>
     public static readonly DependencyProperty WBackgroundProperty = DependencyProperty.Register(
         nameof(WBackground), typeof(Brush), typeof(ElectricMotorWindingDiagram),
@@ -58,95 +58,95 @@ public class ElectricMotorWindingDiagram : Control
             FrameworkPropertyMetadataOptions.AffectsRender));
 
     /// <summary>
-    ///     U層の線の点線
+    ///     U相の線の点線
     /// </summary>
     public static readonly DependencyProperty UDashArrayProperty = DependencyProperty.Register(
         "UDashArray", typeof(DoubleCollection), typeof(ElectricMotorWindingDiagram),
         new PropertyMetadata(new DoubleCollection {}));
 
     /// <summary>
-    ///     V層の線の点線
+    ///     V相の線の点線
     /// </summary>
     public static readonly DependencyProperty VDashArrayProperty = DependencyProperty.Register(
         "VDashArray", typeof(DoubleCollection), typeof(ElectricMotorWindingDiagram),
         new PropertyMetadata(new DoubleCollection {}));
 
     /// <summary>
-    ///     W層の線の点線
+    ///     W相の線の点線
     /// </summary>
     public static readonly DependencyProperty WDashArrayProperty = DependencyProperty.Register(
         "WDashArray", typeof(DoubleCollection), typeof(ElectricMotorWindingDiagram),
         new PropertyMetadata(new DoubleCollection {}));
 
     /// <summary>
-    ///     U層の線の点線の両端の形式
+    ///     U相の線の点線の両端の形式
     /// </summary>
     public static readonly DependencyProperty UDashCapProperty = DependencyProperty.Register("UDashCap",
         typeof(PenLineCap), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(PenLineCap.Flat));
 
     /// <summary>
-    ///     V層の線の点線の両端の形式
+    ///     V相の線の点線の両端の形式
     /// </summary>
     public static readonly DependencyProperty VDashCapProperty = DependencyProperty.Register("VDashCap",
         typeof(PenLineCap), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(PenLineCap.Flat));
 
     /// <summary>
-    ///     W層の線の点線の両端の形式
+    ///     W相の線の点線の両端の形式
     /// </summary>
     public static readonly DependencyProperty WDashCapProperty = DependencyProperty.Register("WDashCap",
         typeof(PenLineCap), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(PenLineCap.Flat));
 
     /// <summary>
-    ///     U層の線の点線の間隔
+    ///     U相の線の点線の間隔
     /// </summary>
     public static readonly DependencyProperty UDashOffsetProperty = DependencyProperty.Register(
         "UDashOffset", typeof(double), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(0.0));
 
     /// <summary>
-    ///     V層の線の点線の間隔
+    ///     V相の線の点線の間隔
     /// </summary>
     public static readonly DependencyProperty VDashOffsetProperty = DependencyProperty.Register(
         "VDashOffset", typeof(double), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(0.0));
 
     /// <summary>
-    ///     W層の線の点線の間隔
+    ///     W相の線の点線の間隔
     /// </summary>
     public static readonly DependencyProperty WDashOffsetProperty = DependencyProperty.Register(
         "WDashOffset", typeof(double), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(0.0));
 
     /// <summary>
-    ///     U層の線の濃さ(0～1)
+    ///     U相の線の濃さ(0～1)
     /// </summary>
     public static readonly DependencyProperty UOpacityProperty = DependencyProperty.Register(
         "UOpacity", typeof(double), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(1.0));
 
     /// <summary>
-    ///     V層の線の濃さ(0～1)
+    ///     V相の線の濃さ(0～1)
     /// </summary>
     public static readonly DependencyProperty VOpacityProperty = DependencyProperty.Register(
         "VOpacity", typeof(double), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(1.0));
 
     /// <summary>
-    ///     W層の線の濃さ(0～1)
+    ///     W相の線の濃さ(0～1)
     /// </summary>
     public static readonly DependencyProperty WOpacityProperty = DependencyProperty.Register(
         "WOpacity", typeof(double), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(1.0));
 
     /// <summary>
-    ///     U層、V層、W層の線の太さ
+    ///     U相、V相、W相の線の太さ
     /// </summary>
     public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register(
         "StrokeThickness", typeof(double), typeof(ElectricMotorWindingDiagram), new PropertyMetadata(1.0));
 
     /// <summary>
-    ///     U層、V層、W層の巻線の結ばれ方
+    ///     U相、V相、W相の巻線の結ばれ方
     /// </summary>
     public static readonly DependencyProperty ConnectionProperty = DependencyProperty.Register(
         nameof(Connection), typeof(WindingConnection), typeof(ElectricMotorWindingDiagram),
         new PropertyMetadata(WindingConnection.Yn));
 
     /// <summary>
-    ///     U層の線の色
+    ///     U相の線の色
     /// </summary>
     public Brush UStroke
     {
@@ -158,7 +158,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     U層の領域の色
+    ///     U相の領域の色
     /// </summary>
     public Brush UBackground
     {
@@ -169,7 +169,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     V層の線の色
+    ///     V相の線の色
     /// </summary>
     public Brush VStroke
     {
@@ -178,7 +178,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     V層の領域の色
+    ///     V相の領域の色
     /// </summary>
     public Brush VBackground
     {
@@ -187,7 +187,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     W層の線の色
+    ///     W相の線の色
     /// </summary>
     public Brush WStroke
     {
@@ -196,7 +196,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     W層の領域の色
+    ///     W相の領域の色
     /// </summary>
     public Brush WBackground
     {
@@ -205,7 +205,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     U層の線の点線
+    ///     U相の線の点線
     /// </summary>
     public DoubleCollection UDashArray
     {
@@ -217,7 +217,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     V層の線の点線
+    ///     V相の線の点線
     /// </summary>
     public DoubleCollection VDashArray
     {
@@ -226,7 +226,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     W層の線の点線
+    ///     W相の線の点線
     /// </summary>
     public DoubleCollection WDashArray
     {
@@ -235,7 +235,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     U層の線の点線の両端の形式
+    ///     U相の線の点線の両端の形式
     /// </summary>
     public PenLineCap UDashCap
     {
@@ -246,7 +246,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     V層の線の点線の両端の形式
+    ///     V相の線の点線の両端の形式
     /// </summary>
     public PenLineCap VDashCap
     {
@@ -255,7 +255,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     W層の線の点線の両端の形式
+    ///     W相の線の点線の両端の形式
     /// </summary>
     public PenLineCap WDashCap
     {
@@ -264,7 +264,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     U層の線の点線の間隔
+    ///     U相の線の点線の間隔
     /// </summary>
     public double UDashOffset
     {
@@ -276,7 +276,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     V層の線の点線の間隔
+    ///     V相の線の点線の間隔
     /// </summary>
     public double VDashOffset
     {
@@ -285,7 +285,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     W層の線の点線の間隔
+    ///     W相の線の点線の間隔
     /// </summary>
     public double WDashOffset
     {
@@ -294,7 +294,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     U層の線の濃さ(0～1)
+    ///     U相の線の濃さ(0～1)
     /// </summary>
     public double UOpacity
     {
@@ -305,7 +305,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     V層の線の濃さ(0～1)
+    ///     V相の線の濃さ(0～1)
     /// </summary>
     public double VOpacity
     {
@@ -314,7 +314,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     W層の線の濃さ(0～1)
+    ///     W相の線の濃さ(0～1)
     /// </summary>
     public double WOpacity
     {
@@ -323,7 +323,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     U層、V層、W層の線の太さ
+    ///     U相、V相、W相の線の太さ
     /// </summary>
     public double StrokeThickness
     {
@@ -334,7 +334,7 @@ public class ElectricMotorWindingDiagram : Control
     }
 
     /// <summary>
-    ///     U層、V層、W層の巻線の結ばれ方
+    ///     U相、V相、W相の巻線の結ばれ方
     /// </summary>
     public WindingConnection Connection
     {
