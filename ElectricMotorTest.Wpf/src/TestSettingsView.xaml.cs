@@ -17,10 +17,10 @@ namespace ElectricMotorTest.Wpf
     {
         private void conductorEditControl_SelectedConductorChanged(object? sender, RoutedEventArgs e)
         {
-            // The conductor is stored before ApplyNextAction runs, so the next action sees the new
+            // The conductor is stored before SaveSettings runs, so the saved settings hold the new
             // choice rather than the old one.
             ViewModelProvider.GetElectricMotorTestViewModel().UpdateSelectedConductor(((ConductorEditor)sender!).SelectedConductor);
-            ViewModelProvider.GetElectricMotorTestViewModel().ApplyNextAction();
+            ViewModelProvider.GetElectricMotorTestViewModel().SaveSettings();
         }
 
         public TestSettingsView(Action closeCallback)

@@ -76,50 +76,50 @@ namespace ElectricMotorTest
             {
                 try
                 {
-                    var o = NLog.LogEventInfo.CreateNullEvent();
-                    o.Level = NLog.LogLevel.Info;
+                    var logEvent = NLog.LogEventInfo.CreateNullEvent();
+                    logEvent.Level = NLog.LogLevel.Info;
                     if (PerformPreTestChecks)
                     {
-                        o.Message = "Beginning connection check procedure.";
-                        log.Log(o);
-                        var m = new[] {
+                        logEvent.Message = "Beginning connection check procedure.";
+                        log.Log(logEvent);
+                        var connectionChecks = new[] {
                             new TestProgress(1f, TestType.None, null, null, TestType.UV_ConnectionCheck),
                             new TestProgress(1f, TestType.None, null, null, TestType.VW_ConnectionCheck),
                             new TestProgress(1f, TestType.None, null, null, TestType.WU_ConnectionCheck)
                         };
                         var error = ElectricMotorTest.TestProvider.ErrorChannel.None;
-                        progress.Report(m[0]);
+                        progress.Report(connectionChecks[0]);
                         var inductanceV = HasInductance(RelaySetting.DisconnectPhaseV, cancellationToken);
-                        progress.Report(m[1]);
+                        progress.Report(connectionChecks[1]);
                         var inductanceW = HasInductance(RelaySetting.DisconnectPhaseW, cancellationToken);
-                        progress.Report(m[2]);
+                        progress.Report(connectionChecks[2]);
                         var inductanceU = HasInductance(RelaySetting.DisconnectPhaseU, cancellationToken);
-                        string tMessage = string.Empty;
+                        string connectorHints = string.Empty;
                         // A connector pair is flagged only when neither of its two phases showed
                         // inductance. So one missing phase alone sets no error, and the flags
                         // combine as bits in ErrorChannel.
                         if (!inductanceV && !inductanceU)
                         {
                             error |= ElectricMotorTest.TestProvider.ErrorChannel.UV_Connector;
-                            tMessage += " " + "Please ensure both UV connectors are firmly plugged into the device.";
+                            connectorHints += " " + "Please ensure both UV connectors are firmly plugged into the device.";
                         }
                         if (!inductanceV && !inductanceW)
                         {
                             error |= ElectricMotorTest.TestProvider.ErrorChannel.VW_Connector;
-                            tMessage += " " + "Please ensure both VW connectors are firmly plugged into the device.";
+                            connectorHints += " " + "Please ensure both VW connectors are firmly plugged into the device.";
                         }
                         if (!inductanceW && !inductanceU)
                         {
                             error |= ElectricMotorTest.TestProvider.ErrorChannel.WU_Connector;
-                            tMessage += " " + "Please ensure both WU connectors are firmly plugged into the device.";
+                            connectorHints += " " + "Please ensure both WU connectors are firmly plugged into the device.";
                         }
 
                         if (error != ElectricMotorTest.TestProvider.ErrorChannel.None)
                         {
-                            var tMessageLocal = "Error detecting inductance on one or more channels. " +
+                            var errorMessage = "Error detecting inductance on one or more channels. " +
                                                 "Please check motor connections and try again." +
-                                                tMessage;
-                            progress.Report(new TestProgress(tMessageLocal, error));
+                                                connectorHints;
+                            progress.Report(new TestProgress(errorMessage, error));
                             // On a failed connection check the result carries zero temperature and
                             // zero readings, and TestCompleted is not raised. TestEnded still
                             // fires from the finally block.
@@ -135,8 +135,8 @@ namespace ElectricMotorTest
                     // When temperature is not measured the conductor's reference temperature is
                     // passed to the compensation and TestResult, so the averages stay as measured.
                     var temperature = Conductor.ReferenceTemperature;
-                    o.Message = "Starting electric motor test procedure.";
-                    log.Log(o);
+                    logEvent.Message = "Starting electric motor test procedure.";
+                    log.Log(logEvent);
                     if (MeasureTemperature)
                     {
                         progress.Report(new TestProgress(0, TestType.None, null, null, TestType.Temperature));
@@ -196,36 +196,35 @@ namespace ElectricMotorTest
 
                     await Task.Delay(50, cancellationToken).ConfigureAwait(false);
 
-                    o.Message = "Electric motor test procedure complete.";
-                    log.Log(o);
+                    logEvent.Message = "Electric motor test procedure complete.";
+                    log.Log(logEvent);
                     // The compensated values are only reported through progress. The result is
                     // built from the measured temperature and the raw averages.
-                    var r = new TestResult(Conductor, Device.DeviceInformation, temperature, averageUV, averageVW, averageWU);
+                    var result = new TestResult(Conductor, Device.DeviceInformation, temperature, averageUV, averageVW, averageWU);
                     // The delegate is copied to a local so that a handler unsubscribing between
                     // the null check and the call cannot cause a null invocation.
-                    var eh = TestCompleted;
-                    if (eh != null)
+                    var handler = TestCompleted;
+                    if (handler != null)
                     {
-                        var v = new TestCompleteEventArgs { Result = r };
-                        eh(this, v);
+                        handler(this, new TestCompleteEventArgs { Result = result });
                     }
-                    return r;
+                    return result;
                 }
                 catch (Exception err)
                 {
                     // Each branch reports the failure through progress, logs it, and then
                     // rethrows, so the awaiting caller still sees the original exception. Errors
                     // of any other type are rethrown without a progress report or log entry.
-                    var k = NLog.LogEventInfo.CreateNullEvent();
+                    var failureEvent = NLog.LogEventInfo.CreateNullEvent();
                     switch (err)
                     {
                         case DRALAVEX.DeviceModel.DeviceInvalidOperationException _:
                         case DRALAVEX.DeviceModel.DeviceDisconnectedException _:
                             {
                                 progress.Report(new TestProgress("Lost Device Connection.", ElectricMotorTest.TestProvider.ErrorChannel.None));
-                                k.Level = NLog.LogLevel.Warn;
-                                k.Message = "Lost device connection during test.";
-                                log.Log(k);
+                                failureEvent.Level = NLog.LogLevel.Warn;
+                                failureEvent.Message = "Lost device connection during test.";
+                                log.Log(failureEvent);
 
                                 throw;
                             }
@@ -236,9 +235,9 @@ namespace ElectricMotorTest
                         case OperationCanceledException _:
                             {
                                 progress.Report(new TestProgress("Test Canceled", ElectricMotorTest.TestProvider.ErrorChannel.None));
-                                k.Level = NLog.LogLevel.Info;
-                                k.Message = "Electric motor test procedure was canceled by request.";
-                                log.Log(k);
+                                failureEvent.Level = NLog.LogLevel.Info;
+                                failureEvent.Message = "Electric motor test procedure was canceled by request.";
+                                log.Log(failureEvent);
 
                                 throw;
                             }
@@ -253,10 +252,10 @@ namespace ElectricMotorTest
                     // This resets on every exit path, including early returns and rethrown
                     // exceptions.
                     IsRunning = false;
-                    var eh = TestEnded;
-                    if (eh != null)
+                    var handler = TestEnded;
+                    if (handler != null)
                     {
-                        eh(this, EventArgs.Empty);
+                        handler(this, EventArgs.Empty);
                     }
                 }
             }, cancellationToken);

@@ -192,7 +192,7 @@ namespace ElectricMotorTest
                     break;
                 }
 
-                _deviceConnectingTask = Task.Run(RegisteredAsyncDelegateCallback, _cancelSource.Token);
+                _deviceConnectingTask = Task.Run(FindDeviceAsync, _cancelSource.Token);
             }
             while (false);
 
@@ -224,7 +224,7 @@ namespace ElectricMotorTest
                     PerformPreTestChecks = Properties.Settings.Default.EnablePreCheck
                 };
 
-                TestProvider.TestCompleted += TestProvider_TestComplete;
+                TestProvider.TestCompleted += TestProvider_TestCompleted;
 
                 // Connection finished, so the search's cancel source is no longer needed; a null
                 // source is what lets a test start.
@@ -288,7 +288,7 @@ namespace ElectricMotorTest
 
         }
 
-        private void TestProvider_TestComplete(object sender, TestCompleteEventArgs e)
+        private void TestProvider_TestCompleted(object sender, TestCompleteEventArgs e)
         {
             LastResult = e.Result;
         }
@@ -303,7 +303,7 @@ namespace ElectricMotorTest
             return LastResult != null && GetPrintDocument() != null;
         }
 
-        private Task RegisteredAsyncDelegateCallback()
+        private Task FindDeviceAsync()
         {
             return MT03A.FindDevices(OnDeviceFound, _cancelSource.Token);
         }
@@ -331,7 +331,7 @@ namespace ElectricMotorTest
                     // Unhooked so a late completion from the discarded provider cannot set
                     // LastResult.
                     if (TestProvider != null)
-                        TestProvider.TestCompleted -= TestProvider_TestComplete;
+                        TestProvider.TestCompleted -= TestProvider_TestCompleted;
 
                     TestProvider = null;
 

@@ -10,9 +10,9 @@ namespace ElectricMotorTest.ViewModel
         private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// Upper temperature limit taken from the maxSpec argument.
+        /// Upper limit of a winding's resistance in milliohm, taken from the maxSpec argument.
         /// </summary>
-        private readonly double MaxTemp;
+        private readonly double MaxSpec;
 
         private MeasurementItemViewModel uvMeasurement = new();
 
@@ -28,7 +28,7 @@ namespace ElectricMotorTest.ViewModel
         {
             ArgumentNullException.ThrowIfNull(provider, nameof(provider));
 
-            MaxTemp = maxSpec;
+            MaxSpec = maxSpec;
 
             provider.TestStarting += Provider_TestStarting;
             provider.TestCompleted += Provider_TestCompleted;
@@ -76,9 +76,9 @@ namespace ElectricMotorTest.ViewModel
         /// </summary>
         public void Reset()
         {
-            UVMeasurement = new(MotorPhase.PhaseUV, MaxTemp);
-            VWMeasurement = new(MotorPhase.PhaseVW, MaxTemp);
-            WUMeasurement = new(MotorPhase.PhaseWU, MaxTemp);
+            UVMeasurement = new(MotorPhase.PhaseUV, MaxSpec);
+            VWMeasurement = new(MotorPhase.PhaseVW, MaxSpec);
+            WUMeasurement = new(MotorPhase.PhaseWU, MaxSpec);
             TempMeasurement = Properties.Settings.Default.MeasureTemperature ? new() : null;
         }
 
@@ -99,7 +99,7 @@ namespace ElectricMotorTest.ViewModel
         /// <summary>
         /// Saves the settings, so the next test and the next start use the stored choice.
         /// </summary>
-        public void ApplyNextAction() => Properties.Settings.Default.Save();
+        public void SaveSettings() => Properties.Settings.Default.Save();
 
         private void Provider_TestStarting(object? sender, TestStartingEventArgs e)
         {
