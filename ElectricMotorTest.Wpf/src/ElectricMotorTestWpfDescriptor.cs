@@ -38,13 +38,11 @@ public class ElectricMotorTestWpfDescriptor : ElectricMotorTestDescriptor, IQuar
     /// <inheritdoc/>
     public override IQuarovelPlugin GetPluginInstance()
     {
-        var result = new ElectricMotorTestWpfPlugin
+        return new ElectricMotorTestWpfPlugin
         {
             // The plugin keeps a link back to the descriptor that created it, so each call hands out a
             // fresh instance tied to this descriptor.
             Descriptor = this
         };
-
-        return result;
     }
 }

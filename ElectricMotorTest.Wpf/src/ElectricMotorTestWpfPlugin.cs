@@ -21,8 +21,8 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
     private const double threshold = 2000.0;
 
     private readonly SlidingContentControl ui;
-    private readonly SwitchToggleButton measureTemperatureButton;
-    private readonly GeometryButton printButton;
+    private readonly SwitchToggleButton startTestButton;
+    private readonly GeometryButton testSetupButton;
     private readonly InputBindingCollection inputBindings;
     private Type? currentSidePanelType;
 
@@ -36,14 +36,14 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
 
         // The toolbar: the start/stop toggle and the test setup button, both on the generated
         // commands; Enter starts or stops a test as the toggle does.
-        this.measureTemperatureButton = new SwitchToggleButton { CheckedContent = Resources.ButtonRunning, UncheckedContent = Resources.ButtonStopped, Command = this.ExecuteStartTestCommand };
-        this.measureTemperatureButton.Checked += this.MeasureTemperatureButton_Checked;
-        this.measureTemperatureButton.Unchecked += this.MeasureTemperatureButton_Unchecked;
-        this.printButton = new GeometryButton { Content = Resources.ButtonTestSetup, Command = this.TestSetupCommand };
-        this.ContextButtons = new List<object> { this.measureTemperatureButton, this.printButton };
+        this.startTestButton = new SwitchToggleButton { CheckedContent = Resources.ButtonRunning, UncheckedContent = Resources.ButtonStopped, Command = this.ExecuteStartTestCommand };
+        this.startTestButton.Checked += this.StartTestButton_Checked;
+        this.startTestButton.Unchecked += this.StartTestButton_Unchecked;
+        this.testSetupButton = new GeometryButton { Content = Resources.ButtonTestSetup, Command = this.TestSetupCommand };
+        this.ContextButtons = new List<object> { this.startTestButton, this.testSetupButton };
         this.inputBindings = new InputBindingCollection { new InputBinding(this.ExecuteStartTestCommand, new KeyGesture(Key.Enter)) };
 
-        Settings.Default.PropertyChanged += this.Descriptor_PropertyChanged;
+        Settings.Default.PropertyChanged += this.Settings_PropertyChanged;
         this.BeginDeviceConnection();
     }
 
@@ -124,7 +124,7 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
     protected override void Dispose(bool disposing)
     {
         // The settings outlive the plug-in, so their handler is taken off.
-        Settings.Default.PropertyChanged -= this.Descriptor_PropertyChanged;
+        Settings.Default.PropertyChanged -= this.Settings_PropertyChanged;
         base.Dispose(disposing);
     }
 
@@ -133,7 +133,7 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
     {
         // Test setup needs the test view (a found device) and stays disabled while the start/stop
         // button is checked; unchecked or null both allow it.
-        return this.ui.Content is TestView && this.measureTemperatureButton.IsChecked != true;
+        return this.ui.Content is TestView && this.startTestButton.IsChecked != true;
     }
 
     /// <inheritdoc/>
@@ -152,7 +152,7 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
         this.currentSidePanelType = typeof(TestSettingsView);
         // Focus moves to the main content before the panel opens; the panel gets a callback that
         // clears the tracked type when it closes itself.
-        FocusManager.SetFocusedElement(FocusManager.GetFocusScope(this.printButton), this.ui);
+        FocusManager.SetFocusedElement(FocusManager.GetFocusScope(this.testSetupButton), this.ui);
         this.ShowSidePanel(new TestSettingsView(this.UpdateSidePanelType));
     }
 
@@ -177,19 +177,19 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
             this.currentSidePanelType = null;
         }
 
-        // With no device, starting a test triggers a reconnect instead and resets the temperature
+        // With no device, starting a test triggers a reconnect instead and resets the start
         // button.
         if (this.Device is null)
         {
             this.BeginDeviceConnection(true);
-            this.measureTemperatureButton.IsChecked = false;
+            this.startTestButton.IsChecked = false;
             return;
         }
 
         base.ExecuteStartTest();
     }
 
-    private void Descriptor_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    private void Settings_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         // Every change made in the settings panel is saved, so the settings persist.
         Settings.Default.Save();
@@ -198,9 +198,7 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
         // provider reads the saved settings when it is made.
         if (e.PropertyName == "MeasureTemperature")
         {
-            AsyncTestProvider? provider = this.TestProvider;
-
-            if (provider is not null)
+            if (this.TestProvider is not null)
             {
                 this.TestProvider.MeasureTemperature = Settings.Default.MeasureTemperature;
                 return;
@@ -229,7 +227,7 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
     /// </summary>
     private void TestProvider_TestStarting(object? sender, TestStartingEventArgs e)
     {
-        this.measureTemperatureButton.IsChecked = true;
+        this.startTestButton.IsChecked = true;
         var progressView = new TestInProgressView();
         ((Progress<TestProgress>)e.Progress).ProgressChanged += (s, progress) => progressView.DataContext = progress;
         ((TestView)this.ui.Content).ResultArea.ReplaceContent(progressView);
@@ -243,7 +241,7 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
     {
         Application.Current.Dispatcher.InvokeAsync(() =>
         {
-            this.measureTemperatureButton.IsChecked = false;
+            this.startTestButton.IsChecked = false;
 
             if (this.ui.Content is TestView view && view.ResultArea.Content is TestInProgressView progressView)
             {
@@ -252,7 +250,7 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
         });
     }
 
-    private void MeasureTemperatureButton_Checked(object? sender, RoutedEventArgs e)
+    private void StartTestButton_Checked(object? sender, RoutedEventArgs e)
     {
         // Both toggle handlers only refresh whether test setup can run, which depends on
         // IsChecked; the refresh runs on the UI thread.
@@ -264,7 +262,7 @@ public class ElectricMotorTestWpfPlugin : ElectricMotorTestPlugin, IQuarovelWpfP
         this.TestSetupCommand.NotifyCanExecuteChanged();
     }
 
-    private void MeasureTemperatureButton_Unchecked(object? sender, RoutedEventArgs e)
+    private void StartTestButton_Unchecked(object? sender, RoutedEventArgs e)
     {
         Application.Current.Dispatcher.Invoke(this.RefreshAfterUnchecked);
     }

@@ -52,7 +52,7 @@ public partial class PrintDocumentTemplate : FlowDocument
     /// <summary>
     /// Gets the local reference temperature formatted for the current culture.
     /// </summary>
-    public string LocalReferenceTemeprature => this.localRefTemp;
+    public string LocalReferenceTemperature => this.localRefTemp;
 
     /// <summary>
     /// Gets the reference temperature formatted for the current culture.

@@ -15,7 +15,7 @@ namespace ElectricMotorTest.Wpf
     /// </summary>
     public partial class TestSettingsView : Border, ISidePanel
     {
-        private void conductorEditControl_SelectedConductorChanged(object? sender, RoutedEventArgs e)
+        private void ConductorEditControl_SelectedConductorChanged(object? sender, RoutedEventArgs e)
         {
             // The conductor is stored before SaveSettings runs, so the saved settings hold the new
             // choice rather than the old one.

@@ -18,8 +18,7 @@ namespace ElectricMotorTest.Wpf
                 // the dispatcher thread before touching ResultArea.
                 Dispatcher.Invoke(() =>
                 {
-                    TestViewModel viewModel;
-                    viewModel = (TestViewModel)DataContext;
+                    TestViewModel viewModel = (TestViewModel)DataContext;
                     // Only a change of LastTestResults rebuilds the chart; other property changes
                     // are ignored.
                     if (e.PropertyName == nameof(TestViewModel.LastTestResults))
