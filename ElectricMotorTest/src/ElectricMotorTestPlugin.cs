@@ -40,7 +40,7 @@ namespace ElectricMotorTest
         public Func<bool> CanExecutePrint
         {
             // Printability is computed each time from the current result.
-            get { return new Func<bool>(IsPrintable); }
+            get { return IsPrintable; }
         }
 
         public override IEnumerable<object> ContextButtons
