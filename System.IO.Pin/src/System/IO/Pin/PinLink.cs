@@ -10,7 +10,7 @@ namespace System.IO.Pin
         private EventHandler targetChangingInternalEventHandlers;
         private EventHandler targetChangedInternalEventHandlers;
 
-        /// <summary>The managed pin interfaced wit hthe systems GPIO hardware pin.</summary>
+        /// <summary>The managed pin interfaced with the system GPIO hardware pin.</summary>
         public IPin Target
         {
             get => target;
@@ -150,7 +150,7 @@ namespace System.IO.Pin
         /// <summary>
         ///     Where inheriting classes can do work before the targeting logic runs.
         ///     <br />
-        ///     Unhandled errors will be caught, traced, and continue execution. Errors will not propogate.
+        ///     Unhandled errors will be caught, traced, and continue execution. Errors will not propagate.
         /// </summary>
         protected virtual void OnTargetChanging(object sender, EventArgs args)
         {
@@ -184,7 +184,7 @@ namespace System.IO.Pin
         /// <summary>
         ///     Where inheriting classes can do work after the targeting logic has run.
         ///     <br />
-        ///     Unhandled errors will be caught, traced, and continue execution. Errors will not propogate.
+        ///     Unhandled errors will be caught, traced, and continue execution. Errors will not propagate.
         /// </summary>
         protected virtual void OnTargetChanged(object sender, EventArgs args)
         {
