@@ -18,9 +18,7 @@ namespace System.IO.I2C
 		public Bus(IBusAccess access,bool registerEvents)
 		{
 			busAccess=access;
-			var t0=new DeviceCollection();
-			var t1=t0;
-			devices=t1;
+			devices=new DeviceCollection();
 			if(registerEvents)
 			{
 				busAccess.I2CTransaction+=this.busAccess_I2CTransaction;
@@ -89,17 +87,17 @@ namespace System.IO.I2C
 		{
 			if(scanDefinedOnly)
 			{
-				// collect all scanableDevices an test them for availability, add them or remove them from devices
-				var b=new byte[deviceTypes.Keys.Count];
-				deviceTypes.Keys.CopyTo(b,0);
-				RemoveDevices(b);
-				AddScanableDevices(this.busAccess.Scan(b));
+				// collect all defined devices and test them for availability, add them or remove them from devices
+				var addresses=new byte[deviceTypes.Keys.Count];
+				deviceTypes.Keys.CopyTo(addresses,0);
+				MarkDevicesAsProblems(addresses);
+				AddScannedDevices(this.busAccess.Scan(addresses));
 				RemoveProblemDevices(problemList);
 			}
 			else
 			{
-				AddAllDevices();
-				AddScanableDevices(this.busAccess.Scan());
+				MarkAllDevicesAsProblems();
+				AddScannedDevices(this.busAccess.Scan());
 				RemoveProblemDevices(problemList);
 			}
 		}
@@ -109,8 +107,8 @@ namespace System.IO.I2C
 		/// </summary>
 		public void Scan(params Byte[] addressMasks)
 		{
-			RemoveDevices(addressMasks);
-			AddScanableDevices(this.busAccess.Scan(addressMasks));
+			MarkDevicesAsProblems(addressMasks);
+			AddScannedDevices(this.busAccess.Scan(addressMasks));
 			RemoveProblemDevices(problemList);
 		}
 
@@ -131,27 +129,23 @@ namespace System.IO.I2C
 
 	    public bool Write(Byte deviceAddress, Byte[] data, Int32 offset, Int32 count)
 	    {
-	        bool r;
-	        r=busAccess.Write(deviceAddress,data,offset,count);
-	        if(!r)
+	        bool success;
+	        success=busAccess.Write(deviceAddress,data,offset,count);
+	        if(!success)
 	        {
-	            Byte[] t=new Byte[1];
-	            t[0]=deviceAddress;
-	            Scan(t);
+	            Scan(deviceAddress);
 	        }
-	        return r;
+	        return success;
 	    }
 	    public bool Read(Byte deviceAddress,Byte[] data,Int32 offset,Int32 count)
         {
-            bool r;
-            r=busAccess.Read(deviceAddress,data,offset,count);
-            if(!r)
+            bool success;
+            success=busAccess.Read(deviceAddress,data,offset,count);
+            if(!success)
             {
-                Byte[] t=new Byte[1];
-                t[0]=deviceAddress;
-                Scan(t);
+                Scan(deviceAddress);
             }
-            return r;
+            return success;
         }
         byte[] IBusAccess.Scan()
         {
@@ -176,7 +170,7 @@ namespace System.IO.I2C
             busAccess.Flush();
         }
 
-		private void AddScanableDevices(Byte[] addresses)
+		private void AddScannedDevices(Byte[] addresses)
 		{
 			for(int i=0;i<addresses.Length;i++)
 			{
@@ -201,9 +195,9 @@ namespace System.IO.I2C
 
 						if(devices[deviceAddress]==null)
 						{
-							var d=Device.Create(deviceAddress,declType);
-							devices.Add(d);
-							d.Bus=this;
+							var device=Device.Create(deviceAddress,declType);
+							devices.Add(device);
+							device.Bus=this;
 							return;
 						}
 						problemList.Remove(devices[deviceAddress]);
@@ -212,31 +206,31 @@ namespace System.IO.I2C
 					{
 						if(devices[deviceAddress]==null)
 						{
-							var d=Device.Create(deviceAddress,declType);
-							devices.Add(d);
-							d.Bus=this;
+							var device=Device.Create(deviceAddress,declType);
+							devices.Add(device);
+							device.Bus=this;
 							return;
 						}
 						problemList.Remove(devices[deviceAddress]);
 					}
 		}
-		private void AddAllDevices()
+		private void MarkAllDevicesAsProblems()
 		{
-			foreach(var i in devices)
+			foreach(var device in devices)
 			{
-				problemList.Add(i);
+				problemList.Add(device);
 			}
 		}
-		private void RemoveDevices(params Byte[] scanableDevices)
+		private void MarkDevicesAsProblems(params Byte[] addresses)
 		{
-			if(scanableDevices!=null)
+			if(addresses!=null)
 			{
 
-				for(int i=0;i<scanableDevices.Length;i++)
+				for(int i=0;i<addresses.Length;i++)
 				{
-				    if(this.Devices[scanableDevices[i]]!=null)
+				    if(this.Devices[addresses[i]]!=null)
 				    {
-				        problemList.Add(Devices[scanableDevices[i]]);
+				        problemList.Add(Devices[addresses[i]]);
 				    }
 				}
 
@@ -271,14 +265,14 @@ namespace System.IO.I2C
 
 			try
 			{
-				var de = this.I2CTransaction;
+				var handler = this.I2CTransaction;
 
-				if(de==null)
+				if(handler==null)
 				{
 					return;
 				}
 
-				de(this,args);
+				handler(this,args);
 			}
 			catch(Exception x)
 			{

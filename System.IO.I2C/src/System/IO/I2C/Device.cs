@@ -14,23 +14,22 @@ namespace System.IO.I2C
 
 		public static T Create<T>(Byte address) where T:Device
 		{
-			var t =typeof(T);
-			return (T)Activator.CreateInstance(t,address);
+			return (T)Activator.CreateInstance(typeof(T),address);
 		}
-		public static Device Create(Byte address,Type t)
+		public static Device Create(Byte address,Type type)
 		{
-			return (Device)Activator.CreateInstance(t,address);
+			return (Device)Activator.CreateInstance(type,address);
 		}
 		public static Device Create(Byte address, DeviceDescriptor descriptor)
 		{
 			Device device;
 			if(descriptor.Args!=null)
 			{
-				var a=new Object[1+descriptor.Args.Length];
-				a[0]=address;
+				var constructorArgs=new Object[1+descriptor.Args.Length];
+				constructorArgs[0]=address;
 
-				Array.Copy(descriptor.Args,0,a,1,descriptor.Args.Length);
-				device=(Device)Activator.CreateInstance(descriptor.Type,a);
+				Array.Copy(descriptor.Args,0,constructorArgs,1,descriptor.Args.Length);
+				device=(Device)Activator.CreateInstance(descriptor.Type,constructorArgs);
 			}
 			else
 			{
@@ -137,9 +136,9 @@ namespace System.IO.I2C
 		{
 
 		}
-		void IDeviceEvents.Transaction(TransactionEventArgs t)
+		void IDeviceEvents.Transaction(TransactionEventArgs args)
 		{
-		    this.OnTransaction(t);
+		    this.OnTransaction(args);
 		}
 		protected virtual void OnTransaction(TransactionEventArgs args)
 		{

@@ -19,11 +19,11 @@ namespace System.IO.I2C
 			this.pinIndex = pinIndex;
 
 			// Subscribes only to later changes; a device already on the bus is not picked up here.
-			bus.Devices.DeviceAdded += root_DeviceAdded;
-			bus.Devices.DeviceRemoved += root_DeviceRemoved;
+			bus.Devices.DeviceAdded += Devices_DeviceAdded;
+			bus.Devices.DeviceRemoved += Devices_DeviceRemoved;
 		}
 
-		private void root_DeviceAdded(object sender, DeviceEventArgs e)
+		private void Devices_DeviceAdded(object sender, DeviceEventArgs e)
 		{
 			// Non-expanders at the address are logged and leave Target unchanged.
 			if (e.Device.Address != address) return;
@@ -37,7 +37,7 @@ namespace System.IO.I2C
 			// pinIndex beyond the expander's pins fails inside the event and is only logged.
 			Target = expander.Pins[pinIndex];
 		}
-		private void root_DeviceRemoved(object sender, DeviceEventArgs e)
+		private void Devices_DeviceRemoved(object sender, DeviceEventArgs e)
 		{
 			if (e.Device.Address == address) Target = null;
 		}

@@ -241,12 +241,12 @@ namespace System.IO.I2C.List
                     handler(sender, args);
                 }
 
-                EventHandler handler2 = this.changed;
-                if (handler2 != null)
+                EventHandler changedHandler = this.changed;
+                if (changedHandler != null)
                 {
                     // Changed is raised with null arguments rather than EventArgs.Empty, so
                     // handlers must not dereference the args.
-                    handler2(sender, null);
+                    changedHandler(sender, null);
                 }
             }
             catch (Exception)
@@ -265,10 +265,10 @@ namespace System.IO.I2C.List
                     handler(sender, args);
                 }
 
-                EventHandler handler2 = this.changed;
-                if (handler2 != null)
+                EventHandler changedHandler = this.changed;
+                if (changedHandler != null)
                 {
-                    handler2(sender, null);
+                    changedHandler(sender, null);
                 }
             }
             catch (Exception)
