@@ -18,6 +18,6 @@ public interface IQuarovelPluginPrintable {
     /// <summary>
     /// The callback to run to signal a plugin's ability to print has changed.
     /// </summary>
-    /// <param name="callback">The callback to run to signal a plugin's abilit to print has changed.</param>
+    /// <param name="callback">The callback to run to signal a plugin's ability to print has changed.</param>
     void RegisterNotifyCanExecutePrintChanged(Action callback);
 }

@@ -89,27 +89,27 @@ public abstract class QuarovelPlugin : IQuarovelPlugin
     {
       // Lock-free add: combines with the snapshot and retries if another thread changed the field
       // between the read and the swap.
-      EventHandler? eventHandler2, eventHandler1 = _vehicleInformationCallbackReady;
+      EventHandler? original, current = _vehicleInformationCallbackReady;
       do
       {
-        eventHandler2 = eventHandler1;
-        var eventHandler3 = (EventHandler)Delegate.Combine(eventHandler2, value);
-        eventHandler1 = Interlocked.CompareExchange(ref _vehicleInformationCallbackReady, eventHandler3, eventHandler2);
+        original = current;
+        var combined = (EventHandler)Delegate.Combine(original, value);
+        current = Interlocked.CompareExchange(ref _vehicleInformationCallbackReady, combined, original);
       }
-      while (eventHandler1 != eventHandler2);
+      while (current != original);
     }
     remove
     {
-      EventHandler? eventHandler2, eventHandler1 = _vehicleInformationCallbackReady;
+      EventHandler? original, current = _vehicleInformationCallbackReady;
       do
       {
-        eventHandler2 = eventHandler1;
+        original = current;
         // Removing a handler that was never added leaves the delegate unchanged, so the swap still
         // succeeds.
-        var eventHandler3 = (EventHandler)Delegate.Remove(eventHandler2, value);
-        eventHandler1 = Interlocked.CompareExchange(ref _vehicleInformationCallbackReady, eventHandler3, eventHandler2);
+        var removed = (EventHandler)Delegate.Remove(original, value);
+        current = Interlocked.CompareExchange(ref _vehicleInformationCallbackReady, removed, original);
       }
-      while (eventHandler1 != eventHandler2);
+      while (current != original);
     }
   }
 }

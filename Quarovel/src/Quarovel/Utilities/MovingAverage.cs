@@ -38,7 +38,7 @@ public sealed class MovingAverage
   private double average;
 
   /// <summary>
-  /// Time counter (number of pushed values exluding NaNs).
+  /// Time counter (number of pushed values excluding NaNs).
   /// </summary>
   private int time;
 
@@ -48,7 +48,7 @@ public sealed class MovingAverage
   private readonly double[] values;
 
   /// <summary>
-  /// Size of the moving average (adding more that this value starts to push out old values).
+  /// Size of the moving average (adding more than this value starts to push out old values).
   /// </summary>
   private readonly long nSize;
 
@@ -287,12 +287,11 @@ public sealed class MovingAverage
   {
     if (values != null)
     {
-      using var en = values.GetEnumerator();
-      while (en.MoveNext())
+      using var enumerator = values.GetEnumerator();
+      while (enumerator.MoveNext())
       {
-        double value = en.Current;
         // Stops at the first NaN with an exception; values pushed before it stay in the window.
-        Push(value);
+        Push(enumerator.Current);
       }
     }
   }

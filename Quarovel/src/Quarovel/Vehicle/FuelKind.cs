@@ -59,7 +59,7 @@ public static class FuelKindExtensions
   /// <summary>
   /// Anything not matched, including Other itself and undefined values, maps to the Other string.
   /// </summary>
-  public static string GetLocalizedString(this FuelKind config) => config switch
+  public static string GetLocalizedString(this FuelKind fuel) => fuel switch
   {
     FuelKind.Gasoline => Resources.VehicleFuelGasoline,
     FuelKind.Diesel => Resources.VehicleFuelDiesel,

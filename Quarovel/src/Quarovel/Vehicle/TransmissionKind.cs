@@ -40,7 +40,7 @@ public static class TransmissionKindExtensions
   /// Unknown or out-of-range values fall back to the Other string, so this never throws for a bad
   /// enum value.
   /// </summary>
-  public static string GetLocalizedString(this TransmissionKind config) => config switch
+  public static string GetLocalizedString(this TransmissionKind transmission) => transmission switch
   {
     TransmissionKind.Manual => Resources.VehicleTransmissionManual,
     TransmissionKind.Automatic => Resources.VehicleTransmissionAutomatic,

@@ -55,15 +55,15 @@ namespace Quarovel.Plugins.Generic
         private readonly ReadOnlyObservableCollection<DirectoryInfo> mReadonlyPluginPaths;
 
         private Logger mLogger;
-        private EventHandler mPluginPathsChanged;
+        private EventHandler mPluginsChanged;
         private IEqualityComparer<IQuarovelPluginDescriptor> mComparer;
         #endregion
 
         #region Events
         public event EventHandler PluginsChanged
         {
-            add { mPluginPathsChanged += value; }
-            remove { mPluginPathsChanged -= value; }
+            add { mPluginsChanged += value; }
+            remove { mPluginsChanged -= value; }
         }
         #endregion
 
@@ -160,7 +160,7 @@ namespace Quarovel.Plugins.Generic
                 mPluginPaths.Add(path);
             }
 
-            mPluginPathsChanged?.Invoke(this, EventArgs.Empty);
+            mPluginsChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void LoadPlugins(IEnumerable<DirectoryInfo> paths)
@@ -208,7 +208,7 @@ namespace Quarovel.Plugins.Generic
                 throw new InvalidOperationException("Source contains no objects.");
             }
 
-            return Plugins.First() as IQuarovelPluginDescriptor;
+            return Plugins.First();
         }
         #endregion
         #endregion
