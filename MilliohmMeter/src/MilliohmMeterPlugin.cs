@@ -25,14 +25,14 @@ namespace MilliohmMeter {
         private Task _refreshTask;
         private CancellationTokenSource _cancelTokenSource;
         private MotorPhase _Phase;
-        private IEnumerable<object> _ContextButton;
+        private IEnumerable<object> _ContextButtons;
         private IQuarovel _Device;
         private QuarovelUnidirectionalDataCollector _DataCollector;
         private bool _IsDisposed;
 
         public override IEnumerable<object> ContextButtons {
-            get { return _ContextButton; }
-            protected set { _ContextButton = value; }
+            get { return _ContextButtons; }
+            protected set { _ContextButtons = value; }
         }
 
         protected IQuarovel Device {

@@ -53,7 +53,7 @@ namespace MilliohmMeter
         public event EventHandler<ChannelChangedEventArgs>? ChannelChanged;
 
         /// <summary>
-        /// Gets whether or not the active <see cref="QuarovelHvm"/> is currently capturing data.
+        /// Gets whether or not this collector is currently capturing data.
         /// </summary>
         public bool IsCapturing => _cancellationTokenSource is not null;
 
@@ -69,7 +69,7 @@ namespace MilliohmMeter
 
         /// <summary>
         /// Gets or sets the inductance pass count. This is the number of consecutive inductance
-        /// points that just have to bet within the tolerance before the inductance is considered stable
+        /// points that just have to be within the tolerance before the inductance is considered stable
         /// and the test is ended.
         /// </summary>
         public int InductancePassCount
@@ -224,11 +224,11 @@ namespace MilliohmMeter
             var workingPulse = GetWorkingPulse(Phase);
             // Row 0 is the holding pulse. It is subtracted from the phase's working-pulse row,
             // then the result is averaged and scaled by WorkingDataMultiplier.
-            var totalDataPoint = GetAverage(Subtract(data[workingPulse], data[0])) * WorkingDataMultiplier;
+            var dataPoint = GetAverage(Subtract(data[workingPulse], data[0])) * WorkingDataMultiplier;
 
             DataCaptured?.Invoke(this, new DataCapturedEventArgs
             {
-                DataPoint = totalDataPoint,
+                DataPoint = dataPoint,
                 Temperature = temperature,
                 Conductor = Conductor,
             });

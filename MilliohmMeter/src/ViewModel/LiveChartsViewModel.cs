@@ -253,7 +253,7 @@ public partial class LiveChartsViewModel
                 // Spec limits take priority: OutOfBounds compares the moving-average extremes to
                 // the spec fields and is set in every mode except Off. Comparisons with a null
                 // extreme are false, so an empty average reports no error.
-                ResistanceError = maxResistance > maximumResistance || minResistance < minimumResistance
+                ResistanceError = maxResistance > MaximumResistance || minResistance < MinimumResistance
                     ? ChartSeriesErrorKind.OutOfBounds
                     : ChartSeriesErrorKind.None;
             }
@@ -283,7 +283,7 @@ public partial class LiveChartsViewModel
             double? minTemperature = temperatures.Min;
             if (temperatureRangeMode != RangeMode.Off)
             {
-                TemperatureError = maxTemperature > maximumTemperature || minTemperature < minimumTemperature
+                TemperatureError = maxTemperature > MaximumTemperature || minTemperature < MinimumTemperature
                     ? ChartSeriesErrorKind.OutOfBounds
                     : ChartSeriesErrorKind.None;
             }

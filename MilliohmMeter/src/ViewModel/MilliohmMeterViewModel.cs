@@ -27,7 +27,7 @@ namespace MilliohmMeter.ViewModel
             ArgumentNullException.ThrowIfNull(collector, nameof(collector));
             _temperatureMeasurement = TemperatureService.GetTemperatureMeasurement(MinimumVoltageTemperature);
             _isTemperatureVisible = Settings.Default.TemperatureRangeMode != RangeMode.Off;
-            Settings.Default.PropertyChanged += EditingService_PropertyChanged;
+            Settings.Default.PropertyChanged += Settings_PropertyChanged;
             _phase = collector.Phase;
             OnPhaseChanged(_phase);
         }
@@ -48,7 +48,7 @@ namespace MilliohmMeter.ViewModel
         }
 
 
-        private void EditingService_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void Settings_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(Settings.TemperatureRangeMode))
             {
