@@ -47,8 +47,7 @@ namespace MilliohmMeter.Wpf
             // ContentControl named "Chart" whose content is a LiveChartsView; any other layout
             // makes these casts throw.
             LiveChartsView chartView = (LiveChartsView)((ContentControl)((MilliohmMeterView)contentControl.Content).FindName("Chart")).Content;
-            ImagePrintDocument pd = new(chartView.CaptureImage());
-            return pd;
+            return new ImagePrintDocument(chartView.CaptureImage());
         }
 
         #endregion
@@ -108,7 +107,7 @@ namespace MilliohmMeter.Wpf
             {
                 activeSettingsView = typeof(ChannelSettingsView);
 
-                ShowSidePanel(new ChannelSettingsView((ICollectionView)channelSelector.Items, new Action(OnChannelSettingsViewClosed)));
+                ShowSidePanel(new ChannelSettingsView(channelSelector.Items, new Action(OnChannelSettingsViewClosed)));
             }
 
             // Focus goes back to the content area within the toolbar's focus scope, which keeps
@@ -141,7 +140,7 @@ namespace MilliohmMeter.Wpf
         /// Opens the temperature panel, or closes it when it is open.
         /// </summary>
         [RelayCommand()]
-        private void ShowTemepratureSettingsView()
+        private void ShowTemperatureSettingsView()
         {
             if (activeSettingsView == typeof(TemperatureSettingsView))
             {
@@ -202,12 +201,12 @@ namespace MilliohmMeter.Wpf
         {
             if (e.PropertyName == "WindingConductor")
             {
-                Conductor con = ConductorManager.Current.Get(Settings.Default.WindingConductor);
+                Conductor conductor = ConductorManager.Current.Get(Settings.Default.WindingConductor);
 
                 // A conductor is only swapped onto a collector that already has one, and an
                 // unknown conductor name is ignored rather than clearing it.
-                if (DataCollector != null && DataCollector.Conductor != null && con != null)
-                    DataCollector.Conductor = con;
+                if (DataCollector != null && DataCollector.Conductor != null && conductor != null)
+                    DataCollector.Conductor = conductor;
                 Settings.Default.Save();
             }
 
@@ -281,18 +280,18 @@ namespace MilliohmMeter.Wpf
                 new () {Phase = MotorPhase.PhaseUW}
             });
             inputBindings = new();
-            List<object> a = new();
+            List<object> contextButtons = new();
 
             startStopButton.Command = ExecuteStartStopCommand;
-            a.Add(startStopButton);
+            contextButtons.Add(startStopButton);
 
             InputBindings.Add(new InputBinding(ExecuteStartStopCommand, new KeyGesture(Key.Enter)));
 
             channelSelector.ItemsSource = channels;
             channelSelector.Command = ShowChannelSettingsViewCommand;
-            a.Add(channelSelector);
+            contextButtons.Add(channelSelector);
             resistanceRangeSelector.Command = ShowResistanceSettingsViewCommand;
-            a.Add(resistanceRangeSelector);
+            contextButtons.Add(resistanceRangeSelector);
 
             // Throws when the "MeasurementUnits" application property is missing or is not a
             // MeasurementUnits value; it has to be set before the plugin is built.
@@ -315,10 +314,10 @@ namespace MilliohmMeter.Wpf
                 temperatureRangeSelector.UnitsSuffix = "";
             }
 
-            temperatureRangeSelector.Command = ShowTemepratureSettingsViewCommand;
-            a.Add(temperatureRangeSelector);
+            temperatureRangeSelector.Command = ShowTemperatureSettingsViewCommand;
+            contextButtons.Add(temperatureRangeSelector);
 
-            ContextButtons = a;
+            ContextButtons = contextButtons;
 
             // Handlers are attached only after every control is set up, so events cannot reach
             // half-initialized fields.

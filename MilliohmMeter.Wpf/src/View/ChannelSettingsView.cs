@@ -31,7 +31,7 @@ namespace MilliohmMeter.Wpf.View
 
         #endregion
 
-        #region Public Contructors
+        #region Public Constructors
 
         /// <summary>
         /// Checks the current channel's button and follows later moves of the current channel.
@@ -52,7 +52,7 @@ namespace MilliohmMeter.Wpf.View
         /// <summary>
         /// Caption of the sidepanel
         /// </summary>
-        public string Caption => Strings.CHANNel;
+        public string Caption => Strings.Channel;
 
         #endregion
 

@@ -22,7 +22,7 @@ namespace MilliohmMeter.Wpf.View
     /// </summary>
     internal partial class LiveChartsView : Border
     {
-        #region Public Contructors
+        #region Public Constructors
 
         /// <summary>
         /// Initializes a new instance of the <see cref="LiveChartsView" /> class.
@@ -31,7 +31,7 @@ namespace MilliohmMeter.Wpf.View
         public LiveChartsView(IQuarovelDataCollector dataCollector,
                             RangeSpinBox resistanceSpinBox,
                             RangeSpinBox temperatureSpinBox,
-                            double numPoints)
+                            double maxSpec)
         {
             // All three arguments are used at once below, so they are checked before any binding
             // is made.
@@ -43,7 +43,7 @@ namespace MilliohmMeter.Wpf.View
 
             // The view model starts from the bounds the spin boxes already show, so the chart
             // opens on the toolbar's current range rather than its own defaults.
-            var viewModel = new LiveChartsViewModel(dataCollector, numPoints)
+            var viewModel = new LiveChartsViewModel(dataCollector, maxSpec)
             {
                 MeasurementUnits = (MeasurementUnits)Settings.Default["MeasurementUnits"],
                 MinimumResistance = resistanceSpinBox.Minimum,

@@ -24,7 +24,7 @@ namespace MilliohmMeter.Wpf.View
 
         #endregion
 
-        #region Public Contructors
+        #region Public Constructors
 
         /// <summary>
         /// Initializes a new instance of the <see cref="MilliohmMeterView" /> class.
@@ -34,7 +34,7 @@ namespace MilliohmMeter.Wpf.View
                             SelectorSpinBox chanSpinbox,
                             RangeSpinBox resSpinBox,
                             RangeSpinBox tempSpinBox,
-                            double numPoints)
+                            double maxSpec)
         {
             ArgumentNullException.ThrowIfNull(dataCollector, "collector");
             ArgumentNullException.ThrowIfNull(chanSpinbox, nameof(chanSpinbox));
@@ -43,13 +43,13 @@ namespace MilliohmMeter.Wpf.View
 
             this.InitializeComponent();
 
-            // Casting Items to ICollectionView means the channel spin box shares its current-item
+            // Using Items as ICollectionView means the channel spin box shares its current-item
             // tracking with this view, so moving the toolbar selection raises CurrentChanged here.
-            this.selectChannelView = (ICollectionView)chanSpinbox.Items;
+            this.selectChannelView = chanSpinbox.Items;
             this.selectChannelView.CurrentChanged += this.SelectedChannelView_CurrentChanged;
 
-            this.Chart.Content = new LiveChartsView(dataCollector, resSpinBox, tempSpinBox, numPoints);
-            var viewModel = new MilliohmMeterViewModel(dataCollector, numPoints);
+            this.Chart.Content = new LiveChartsView(dataCollector, resSpinBox, tempSpinBox, maxSpec);
+            var viewModel = new MilliohmMeterViewModel(dataCollector, maxSpec);
             // Taken from CurrentItem at construction because CurrentChanged is raised only on
             // later moves; a null current item here throws.
             viewModel.Phase = ((Channel)this.selectChannelView.CurrentItem).Phase;

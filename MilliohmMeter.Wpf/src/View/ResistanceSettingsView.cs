@@ -23,7 +23,7 @@ namespace MilliohmMeter.Wpf.View
 
         #endregion
 
-        #region Public Contructors
+        #region Public Constructors
 
         /// <summary>
         /// Shows the saved mode checked; the conductor list is bound to the saved conductor.
