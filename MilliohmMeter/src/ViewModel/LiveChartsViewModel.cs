@@ -360,13 +360,13 @@ public partial class LiveChartsViewModel
         ((IdentifiableLineSeries<TimeSpanPoint>)Series[seriesId]).Stroke = new SolidColorPaint(color, 1F);
         ((IdentifiableLineSeries<TimeSpanPoint>)Series[seriesId]).GeometryStroke = new SolidColorPaint(color, 1F);
         ((IdentifiableLineSeries<TimeSpanPoint>)Series[seriesId]).GeometryFill = new SolidColorPaint(color, 1F);
-        ((Axis)YAxes[axisId]).NamePaint = new SolidColorPaint
+        YAxes[axisId].NamePaint = new SolidColorPaint
         {
             Color = color,
             FontFamily = fontFamily,
             StrokeThickness = 1F
         };
-        ((Axis)YAxes[axisId]).LabelsPaint = new SolidColorPaint
+        YAxes[axisId].LabelsPaint = new SolidColorPaint
         {
             Color = color,
             FontFamily = fontFamily,
