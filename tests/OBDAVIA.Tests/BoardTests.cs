@@ -76,7 +76,7 @@ public class BoardTests
 		quarovel.SetRelays(RelaySetting.CH_AB);
 
 		// The data-ready polls and the sample frame are answered; the sign mask of its words is a
-		// hidden constant (Quarovel.Class.cs MaskSignBits), as is the tolerance scale polling needs
+		// hidden constant (Quarovel.AdcFrames.cs MaskSignBits), as is the tolerance scale polling needs
 		// first (ScaleToInt).
 		Assert.Equal("hidden constant 257", Assert.Throws<NotSupportedException>(() => quarovel.GetAdcReadings(1)).Message);
 		Assert.Equal(20, Assert.Single(frames).Length);
