@@ -6,7 +6,7 @@ namespace Velbebex.Development.Devices;
 public struct CalibrationResult {
 
     const double cov = 0.16;
-    const double tot = 8388607.998;
+    const double FullScaleCount = 8388607.998;
 
     readonly int channel;
     readonly double avgPosVolt;
@@ -18,15 +18,15 @@ public struct CalibrationResult {
     /// Rejects a channel below the decoded lower bound before any field is assigned, so no
     /// partially built result escapes.
     /// </summary>
-    internal CalibrationResult(int channel, int[] averageValues, int[] minValues) {
+    internal CalibrationResult(int channel, int[] positiveReadings, int[] negativeReadings) {
         if (channel < ConstantDecoder.byd(0)) {
             throw new ArgumentOutOfRangeException(StringResources.GetString(15778), StringResources.GetString(15804));
         }
         this.channel = channel;
         // Both voltage averages must be computed before the coefficients, because the coefficient
         // lines read them.
-        avgPosVolt = ToDouble(CalculateClipped(averageValues));
-        avgNegVolt = ToDouble(CalculateClipped(minValues));
+        avgPosVolt = ToDouble(CalculateClipped(positiveReadings));
+        avgNegVolt = ToDouble(CalculateClipped(negativeReadings));
         // Coefficient divides by a high-minus-low difference; equal readings would give infinity
         // or NaN rather than an exception.
         coeff = ConstantDecoder.eib(7) / (AveragePositiveVolts - AverageNegativeVolts);
@@ -42,9 +42,9 @@ public struct CalibrationResult {
     /// <summary>
     /// The gain as a 24-bit register code: the coefficient times the full-scale count, truncated.
     /// </summary>
-    public static explicit operator int(CalibrationResult result) => (int)(result.gainCoeff * tot);
+    public static explicit operator int(CalibrationResult result) => (int)(result.gainCoeff * FullScaleCount);
 
-    static int CalculateClipped(int[] averages) => ClipValue((int)averages.Average());
+    static int CalculateClipped(int[] readings) => ClipValue((int)readings.Average());
 
     static int ClipValue(int average) {
         if ((average & ConstantDecoder.byd(257)) == ConstantDecoder.byd(257)) {
@@ -53,5 +53,5 @@ public struct CalibrationResult {
         return average & ConstantDecoder.byd(258);
     }
 
-    static double ToDouble(int low) => ClipValue(low) * ConstantDecoder.eib(9);
+    static double ToDouble(int value) => ClipValue(value) * ConstantDecoder.eib(9);
 }

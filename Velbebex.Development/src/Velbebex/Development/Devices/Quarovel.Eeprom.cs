@@ -157,10 +157,10 @@ namespace Velbebex.Development.Devices
             public override int GetHashCode()
             {
                 int result = 0;
-                var identity = (byte[])this;
-                for (int bytes = 0; bytes < identity.Length; bytes++)
+                var bytes = (byte[])this;
+                for (int i = 0; i < bytes.Length; i++)
                 {
-                    result += identity[bytes];
+                    result += bytes[i];
                 }
                 return result;
             }
@@ -211,16 +211,16 @@ namespace Velbebex.Development.Devices
             {
                 byte[] bytes;
                 byte[][] arrays;
-                int length, count;
+                int i, block;
 
                 uint result = 0;
                 if (data.Length > 0)
                 {
-                    for (arrays = data, count = 0; count < arrays.Length; count++)
+                    for (arrays = data, block = 0; block < arrays.Length; block++)
                     {
-                        for (bytes = arrays[count], length = 0; length < bytes.Length; length++)
+                        for (bytes = arrays[block], i = 0; i < bytes.Length; i++)
                         {
-                            var index = (result >> 8) ^ bytes[length];
+                            var index = (result >> 8) ^ bytes[i];
                             index ^= index >> 4;
                             result = 0xFFFF & ((result << 8) ^ (index << 12) ^ (index << 5) ^ index);
                         }
@@ -286,7 +286,7 @@ namespace Velbebex.Development.Devices
         /// </summary>
         public class CheckSumRSA : ICheckSumAlgorithm
         {
-            private static string keyContainer;
+            private static string privateKey;
 
             #region Constructors
 
@@ -327,12 +327,12 @@ namespace Velbebex.Development.Devices
             {
                 var provider = new System.Security.Cryptography.RSACryptoServiceProvider();
                 var array = data.SelectMany(buffer => buffer).ToArray();
-                if (string.IsNullOrEmpty(keyContainer))
+                if (string.IsNullOrEmpty(privateKey))
                 {
-                    keyContainer = "RSA_PRIVATE_KEY_PLACEHOLDER".Decode();
+                    privateKey = "RSA_PRIVATE_KEY_PLACEHOLDER".Decode();
                 }
 
-                provider.FromXmlString(keyContainer);
+                provider.FromXmlString(privateKey);
 
                 return provider.SignData(array, new SHA256CryptoServiceProvider());
             }
@@ -346,10 +346,10 @@ namespace Velbebex.Development.Devices
             /// <returns><see langword="true"/> if no manipulation was made; otherwise, <see langword="false"/>.</returns>
             public bool VerifyCheckSum(byte[] checksum, params byte[][] data)
             {
-                var pubKey = "cHVibGljLmtleQ==";
+                var publicKey = "cHVibGljLmtleQ==";
                 var array = data.SelectMany(buffer => buffer).ToArray();
                 var provider = new System.Security.Cryptography.RSACryptoServiceProvider();
-                provider.FromXmlString(pubKey);
+                provider.FromXmlString(publicKey);
                 System.Array.Resize(ref checksum, Length);
                 return provider.VerifyData(array, new SHA256CryptoServiceProvider(), checksum);
             }

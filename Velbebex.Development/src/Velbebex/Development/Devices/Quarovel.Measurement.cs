@@ -21,8 +21,8 @@ namespace Velbebex.Development.Devices
             // Values and register selectors alternate in this layout: 0x83 is followed by the OSR
             // setting, and 0x84 is followed by 0x0, 0 and then the gain-calibration delay.
             int[] command = { 0x83, (int)osrSet, 0x84, 0x0, 0, (int)gcDelay };
-            var hold = new CHENGDU_WRITE_ADC_SPI(command.Select(value => (byte)value).ToArray());
-            IssueIoCommands(hold);
+            var configCommand = new CHENGDU_WRITE_ADC_SPI(command.Select(value => (byte)value).ToArray());
+            IssueIoCommands(configCommand);
         }
         /// <summary>
         /// Pulls back <paramref name="numberOfReadings"/> reading from the ADC channel on the Quarovel
@@ -105,9 +105,9 @@ namespace Velbebex.Development.Devices
             // Writing the same 0b0001_1111 as both value and second field drives the five low GPCR
             // bits high; releaseFreq above restores them under the same 0b0001_1111 field, so the
             // two commands must keep matching bit patterns.
-            int[] ocrSet = { (int)FX2LP_REGISTERS.GPCR, 0b0001_1111, 0b0001_1111 };
+            int[] driveFreqFields = { (int)FX2LP_REGISTERS.GPCR, 0b0001_1111, 0b0001_1111 };
             var driveFreq = new IO_COMMAND_WRITE_REGISTER(
-                (FX2LP_REGISTERS)ocrSet[0], (byte)ocrSet[1], (byte)ocrSet[2]);
+                (FX2LP_REGISTERS)driveFreqFields[0], (byte)driveFreqFields[1], (byte)driveFreqFields[2]);
             
             IssueIoCommands(new[] { driveFreq });
 
@@ -161,16 +161,16 @@ namespace Velbebex.Development.Devices
 
             int[][] retVal;
 
-            int[] ocrSet = { (int)FX2LP_REGISTERS.GPCR, 0b0001_1111, 0b0001_1111 };
+            int[] driveFreqFields = { (int)FX2LP_REGISTERS.GPCR, 0b0001_1111, 0b0001_1111 };
             var driveFreq = new IO_COMMAND_WRITE_REGISTER(
-                (FX2LP_REGISTERS)ocrSet[0], (byte)ocrSet[1], (byte)ocrSet[2]);
+                (FX2LP_REGISTERS)driveFreqFields[0], (byte)driveFreqFields[1], (byte)driveFreqFields[2]);
             
             IssueIoCommands(new[] { driveFreq });
 
             // Unlike the overload that takes calibration arguments, this path performs no zero
             // calibration and sends this command before reading instead.
-            var adcCommand = new IO_COMMAND_DELAY_MS(10, false);
-            IssueIoCommands(new[] { adcCommand });
+            var settleDelay = new IO_COMMAND_DELAY_MS(10, false);
+            IssueIoCommands(new[] { settleDelay });
 
             //service the ADC from the VELBEBEX
 
@@ -206,36 +206,35 @@ namespace Velbebex.Development.Devices
             DataReady callback, int inductancePassCount, 
             double inductanceTolerance, TimeSpan inductanceTimeout, CancellationToken ct)
         {
-            // inductanceTolerance is passed through as Level and delay as Duration.
-            var allowsBetterPerformance = new PollArguments
+            var pollArguments = new PollArguments
             {
-                ChannelCount = readingsPerPoll,
+                ReadingsPerPoll = readingsPerPoll,
                 Device = this,
-                Level = inductanceTolerance,
+                Tolerance = inductanceTolerance,
                 ReadyHandler = callback,
                 PassCount = inductancePassCount,
-                Duration = delay,
+                Delay = delay,
                 Timeout = inductanceTimeout,
                 CancelToken = ct
 
             };
             
-            // A new polling configuration is refused while isFirmwareLoaded is set (the polling
+            // A new polling configuration is refused while isPolling is set (the polling
             // loop sets it while it runs); the check happens before the readings-per-poll value is
             // validated.
-            if (this.isFirmwareLoaded)
+            if (this.isPolling)
             {
                 throw new InvalidOperationException("Wait for the device to stop polling before attempting to configure a new polling properties");
             }
 
-            if (allowsBetterPerformance.ChannelCount <= 0)
+            if (pollArguments.ReadingsPerPoll <= 0)
             {
                 throw new ArgumentOutOfRangeException(nameof(readingsPerPoll), "Bad value supplied for readings per poll");
             }
 
             // The token reaches Task.Run and is also stored in the arguments; a token cancelled
             // before start prevents the task from running at all.
-            return Task.Run(new Action(allowsBetterPerformance.ExecuteCommands), allowsBetterPerformance.CancelToken);
+            return Task.Run(new Action(pollArguments.Poll), pollArguments.CancelToken);
         }
 
         public IEnumerable<CalibrationResult> ADCCalibration()
@@ -278,8 +277,8 @@ namespace Velbebex.Development.Devices
 
             // The tolerance check depends on each CalibrationResult's explicit conversion to int;
             // the array returned to the caller holds the unconverted results.
-            var toArray = result.Select(selectionResult => (int) selectionResult).ToArray();
-            if (!this.VerifyBlockTransfer(toArray))
+            var gainCodes = result.Select(calibration => (int) calibration).ToArray();
+            if (!this.VerifyBlockTransfer(gainCodes))
             {
                 throw new Exception("Calibration of the ADC failed; ");
             }
@@ -309,12 +308,12 @@ namespace Velbebex.Development.Devices
         }
         public void SetRelays(RelaySetting channel)
         {
-            var holdGpcr = new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.GPCR);
+            var readGpcr = new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.GPCR);
             // Only the low five GPCR bits are kept, so an all-ones reading of 0b11111 is treated
             // as an invalid relay state before any relay is switched.
-            var reportGpcr = IssueIoCommands(new[] { holdGpcr })[0] & 0b11111;
+            var relayBits = IssueIoCommands(new[] { readGpcr })[0] & 0b11111;
 
-            if (reportGpcr == 0b11111)
+            if (relayBits == 0b11111)
             {
                 throw new Exception("Relay controller reports an invalid state");
             }
@@ -344,8 +343,8 @@ namespace Velbebex.Development.Devices
                     IssueIoCommands(new[] { setGpcr });
 
                     //SEG 2
-                    var strtGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 1, 1);
-                    IssueIoCommands(new[] { strtGpcr });
+                    var setReg0B = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 1, 1);
+                    IssueIoCommands(new[] { setReg0B });
 
                     break;
                 }
@@ -359,8 +358,8 @@ namespace Velbebex.Development.Devices
                     IssueIoCommands(new[] { setGpcr });
 
                     //SEG 2
-                    var strtGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 2, 2);
-                    IssueIoCommands(new[] { strtGpcr });
+                    var setReg0B = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 2, 2);
+                    IssueIoCommands(new[] { setReg0B });
 
                     break;
                 }
@@ -369,12 +368,12 @@ namespace Velbebex.Development.Devices
                 {
                     zeroRelays();
                     //SEG 1
-                    var strtGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 2, 2);
-                    IssueIoCommands(new[] { strtGpcr });
+                    var setReg0B = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 2, 2);
+                    IssueIoCommands(new[] { setReg0B });
 
                     //SEG 2
-                    var setGpio = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b1101, 0b1101);
-                    IssueIoCommands(new[] { setGpio });
+                    var setReg35 = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b1101, 0b1101);
+                    IssueIoCommands(new[] { setReg35 });
 
                     break;
                 }
@@ -382,20 +381,20 @@ namespace Velbebex.Development.Devices
                 {
                     zeroRelays();
                     //SEG 1
-                    var strtGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 1, 1);
-                    IssueIoCommands(new[] { strtGpcr });
+                    var setReg0B = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_0B, 1, 1);
+                    IssueIoCommands(new[] { setReg0B });
 
                     //SEG 2
-                    var setGpio = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b11111, 0b11111);
-                    IssueIoCommands(new[] { setGpio });
+                    var setReg35 = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b11111, 0b11111);
+                    IssueIoCommands(new[] { setReg35 });
                     break;
                 }
                 case RelaySetting.CH_CA:
                 {
                     zeroRelays();
                     //SEG 1
-                    var setGpio = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b11111, 0b11111);
-                    IssueIoCommands(new[] { setGpio });
+                    var setReg35 = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b11111, 0b11111);
+                    IssueIoCommands(new[] { setReg35 });
 
                     //SEG 2
                     var setGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, 0x37, 0x37);
@@ -407,8 +406,8 @@ namespace Velbebex.Development.Devices
                 {
                     zeroRelays();
                     //SEG 1
-                    var setGpio = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b1101, 0b1101);
-                    IssueIoCommands(new[] { setGpio });
+                    var setReg35 = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.REG_35, 0b1101, 0b1101);
+                    IssueIoCommands(new[] { setReg35 });
 
                     //SEG 2
                     var setGpcr = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPCR, 0xB, 0xB);

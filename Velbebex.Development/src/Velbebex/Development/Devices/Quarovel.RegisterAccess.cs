@@ -82,7 +82,7 @@ namespace Velbebex.Development.Devices
             IO_COMMAND firstRead = new CHENGDU_READ_WRITE_ADC_SPI(PackHeader(7, 17, 1));
             IssueIoCommands(new[] { firstRead });
             IO_COMMAND firstFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
-            byte[] output = IssueIoCommands(new[] { firstFetch });
+            byte[] firstReply = IssueIoCommands(new[] { firstFetch });
 
             int[] secondPackage = new int[2];
             secondPackage[0] = values[1] >> 13;
@@ -92,7 +92,7 @@ namespace Velbebex.Development.Devices
             IO_COMMAND secondRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 32, 1));
             IssueIoCommands(new[] { secondRead });
             IO_COMMAND secondFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
-            byte[] outputZero = IssueIoCommands(new[] { secondFetch });
+            byte[] secondReply = IssueIoCommands(new[] { secondFetch });
 
             int[] thirdPackage = new int[2];
             thirdPackage[0] = values[2] >> 13;
@@ -102,7 +102,7 @@ namespace Velbebex.Development.Devices
             IO_COMMAND thirdRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 37, 1));
             IssueIoCommands(new[] { thirdRead });
             IO_COMMAND thirdFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
-            byte[] outputOne = IssueIoCommands(new[] { thirdFetch });
+            byte[] thirdReply = IssueIoCommands(new[] { thirdFetch });
 
             int[] fourthPackage = new int[2];
             fourthPackage[0] = values[4] >> 13;
@@ -112,21 +112,21 @@ namespace Velbebex.Development.Devices
             IO_COMMAND fourthRead = new CHENGDU_WRITE_ADC_SPI(PackHeader(7, 24, 1));
             IssueIoCommands(new[] { fourthRead });
             IO_COMMAND fourthFetch = new CHENGDU_READ_WRITE_ADC_SPI(BuildFrame(1));
-            byte[] control = IssueIoCommands(new[] { fourthFetch });
+            byte[] fourthReply = IssueIoCommands(new[] { fourthFetch });
 
             // The four comparisons are joined with &&, so every register must match. Each fetch
             // reply must hold at least 6 bytes.
             bool valueVerification
-                = ((firstPackage[0] & 97) == (output[4] << 13 | output[5]))
-                && ((secondPackage[0] & 97) == (outputZero[4] << 13 | outputZero[5]))
-                && ((thirdPackage[0] & 97) == (outputOne[4] << 13 | outputOne[5]))
-                && ((fourthPackage[0] & 97) == (control[4] << 13 | control[5]));
+                = ((firstPackage[0] & 97) == (firstReply[4] << 13 | firstReply[5]))
+                && ((secondPackage[0] & 97) == (secondReply[4] << 13 | secondReply[5]))
+                && ((thirdPackage[0] & 97) == (thirdReply[4] << 13 | thirdReply[5]))
+                && ((fourthPackage[0] & 97) == (fourthReply[4] << 13 | fourthReply[5]));
 
             bool controlVerification
-                = ((firstPackage[1] & 251) == output[3] << 13)
-                && ((secondPackage[1] & 251) == outputZero[3] << 13)
-                && ((thirdPackage[1] & 251) == outputOne[3] << 13)
-                && ((fourthPackage[1] & 251) == control[3] << 13);
+                = ((firstPackage[1] & 251) == firstReply[3] << 13)
+                && ((secondPackage[1] & 251) == secondReply[3] << 13)
+                && ((thirdPackage[1] & 251) == thirdReply[3] << 13)
+                && ((fourthPackage[1] & 251) == fourthReply[3] << 13);
 
             // Both the value check and the control check must pass. Both were already fully
             // evaluated above.
@@ -138,10 +138,10 @@ namespace Velbebex.Development.Devices
             IO_COMMAND recoveryCommand = new IO_COMMAND_DELAY_MS(1, false);
             // There is one row per channel slot and one column per sample. The rows are indexed by
             // slot, not filled in array order.
-            var TESTREGISTERSSLG = new int[5][];
+            var table = new int[5][];
             for (int i = 0; i < 5; i++)
             {
-                TESTREGISTERSSLG[i] = new int[sampleCount];
+                table[i] = new int[sampleCount];
             }
             for (int j = 0; j < sampleCount; j++)
             {
@@ -174,17 +174,17 @@ namespace Velbebex.Development.Devices
                     }
                 }
 
-                byte[] I2CReadCommands = IssueIoCommands(new[] { ControlCommand });
+                byte[] frame = IssueIoCommands(new[] { ControlCommand });
                 // Each value is one 24-bit word of three reply bytes, high byte first; the words
                 // start at bytes 5, 8, 11, 14 and 17, so the control reply must hold at least 20
                 // bytes.
-                TESTREGISTERSSLG[4][j] = MaskSignBits(I2CReadCommands[17] << 16 | I2CReadCommands[18] << 8 | I2CReadCommands[19]);
-                TESTREGISTERSSLG[0][j] = MaskSignBits(I2CReadCommands[5] << 16 | I2CReadCommands[6] << 8 | I2CReadCommands[7]);
-                TESTREGISTERSSLG[3][j] = MaskSignBits(I2CReadCommands[8] << 16 | I2CReadCommands[9] << 8 | I2CReadCommands[10]);
-                TESTREGISTERSSLG[2][j] = MaskSignBits(I2CReadCommands[14] << 16 | I2CReadCommands[15] << 8 | I2CReadCommands[16]);
-                TESTREGISTERSSLG[1][j] = MaskSignBits(I2CReadCommands[11] << 16 | I2CReadCommands[12] << 8 | I2CReadCommands[13]);
+                table[4][j] = MaskSignBits(frame[17] << 16 | frame[18] << 8 | frame[19]);
+                table[0][j] = MaskSignBits(frame[5] << 16 | frame[6] << 8 | frame[7]);
+                table[3][j] = MaskSignBits(frame[8] << 16 | frame[9] << 8 | frame[10]);
+                table[2][j] = MaskSignBits(frame[14] << 16 | frame[15] << 8 | frame[16]);
+                table[1][j] = MaskSignBits(frame[11] << 16 | frame[12] << 8 | frame[13]);
             }
-            return TESTREGISTERSSLG;
+            return table;
         }
 
         private void WaitForDataReady(int requiredCount, int tolerance, TimeSpan timeout, CancellationToken cancellationToken)

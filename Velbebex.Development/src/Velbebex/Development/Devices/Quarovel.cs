@@ -21,7 +21,7 @@ namespace Velbebex.Development.Devices
     /// </summary>
     public sealed partial class Quarovel : GenericFirmwareDevice, IQuarovel, IDisposable
     {
-        private const string EmptyText = "";
+        private const string FirmwareFilePath = "";
 
         /// <summary>
         /// The name of the firmware image.
@@ -39,14 +39,14 @@ namespace Velbebex.Development.Devices
         /// <summary>
         /// The firmware version.
         /// </summary>
-        private static readonly Version FirmwareVersion2 = new(1, 0, 2);
+        private static readonly Version ExpectedFirmwareVersion = new(1, 0, 2);
 
         #region Commands
         private readonly IO_COMMAND StatusCommand;
         private readonly IO_COMMAND ControlCommand;
         #endregion
 
-        private bool isFirmwareLoaded;
+        private bool isPolling;
 
         /// <summary>
         /// The USB eeprom.
@@ -128,35 +128,35 @@ namespace Velbebex.Development.Devices
 
         /// <summary>
         /// One polling run: readings and the temperature go to the handler round after round, with
-        /// Duration milliseconds between rounds, until the token is cancelled.
+        /// Delay milliseconds between rounds, until the token is cancelled.
         /// </summary>
         private sealed class PollArguments
         {
-            public int ChannelCount;
+            public int ReadingsPerPoll;
             public Quarovel Device;
-            public double Level;
+            public double Tolerance;
             public DataReady ReadyHandler;
             public int PassCount;
-            public int Duration;
+            public int Delay;
             public TimeSpan Timeout;
             public CancellationToken CancelToken;
 
-            public void ExecuteCommands()
+            public void Poll()
             {
-                this.Device.isFirmwareLoaded = true;
+                this.Device.isPolling = true;
                 try
                 {
                     while (true)
                     {
-                        int[][] data = this.Device.GetAdcReadings(this.ChannelCount, this.PassCount, this.Level, this.Timeout, this.CancelToken);
+                        int[][] data = this.Device.GetAdcReadings(this.ReadingsPerPoll, this.PassCount, this.Tolerance, this.Timeout, this.CancelToken);
                         this.ReadyHandler(data, this.Device.GetTemperatureReading());
-                        this.CancelToken.WaitHandle.WaitOne(this.Duration);
+                        this.CancelToken.WaitHandle.WaitOne(this.Delay);
                         this.CancelToken.ThrowIfCancellationRequested();
                     }
                 }
                 finally
                 {
-                    this.Device.isFirmwareLoaded = false;
+                    this.Device.isPolling = false;
                 }
             }
         }
@@ -345,36 +345,36 @@ namespace Velbebex.Development.Devices
             string message = string.Concat(this.GetType().Name, StringResources.GetString(16083));
             Trace.WriteLine(message);
 
-            // With EmptyText empty this branch is never taken, so the embedded image is always
+            // With FirmwareFilePath empty this branch is never taken, so the embedded image is always
             // used.
-            if (!string.IsNullOrEmpty(EmptyText) && File.Exists(EmptyText))
+            if (!string.IsNullOrEmpty(FirmwareFilePath) && File.Exists(FirmwareFilePath))
             {
-                this.DownloadFirmware(EmptyText);
+                this.DownloadFirmware(FirmwareFilePath);
             }
             else
             {
                 // The message is only written when a file path was configured but the file does
                 // not exist.
-                if (!string.IsNullOrEmpty(EmptyText))
+                if (!string.IsNullOrEmpty(FirmwareFilePath))
                     this.log(StringResources.GetString(16121));
 
                 Assembly assembly = Assembly.GetExecutingAssembly();
 
                 // A null stream means the resource name does not match an embedded resource in
                 // this assembly.
-                Stream? hxStream = assembly.GetManifestResourceStream(FirmwareResourceName);
-                if (hxStream is null)
+                Stream? hexStream = assembly.GetManifestResourceStream(FirmwareResourceName);
+                if (hexStream is null)
                     throw new InvalidOperationException("Unable to obtain the firmware image.");
 
-                this.DownloadFirmware(FirmwareResourceName, hxStream);
+                this.DownloadFirmware(FirmwareResourceName, hexStream);
             }
 
             // The version is read back after the download; any mismatch with 1.0.2 (the revision
             // is not compared) throws, so a successful return means the expected firmware is running.
             Version version = this.FirmwareVersion;
 
-            if (new Version(version.Major, version.Minor, version.Build) != FirmwareVersion2)
-                throw new InvalidOperationException(String.Format("The firmware version is {0} not {1}", version, FirmwareVersion2));
+            if (new Version(version.Major, version.Minor, version.Build) != ExpectedFirmwareVersion)
+                throw new InvalidOperationException(String.Format("The firmware version is {0} not {1}", version, ExpectedFirmwareVersion));
         }
         #region API
 
@@ -455,23 +455,23 @@ namespace Velbebex.Development.Devices
         {
             for (int i = 0; i < blinks; ++i)
             {
-                // Each blink writes off, a 10-unit no-op, red, and another no-op; the no-ops are
-                // queued as commands, not host-side sleeps.
+                // Each blink writes off, a 10 ms delay, red, and another delay; the delays are
+                // queued as device commands, not host-side sleeps.
                 IO_COMMAND ledOffGpioRegCmd = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x02);
 
                 this.WriteAsync(ledOffGpioRegCmd);
 
-                IO_COMMAND noop = new IO_COMMAND_DELAY_MS(10, false);
+                IO_COMMAND delay = new IO_COMMAND_DELAY_MS(10, false);
 
-                this.WriteAsync(noop);
+                this.WriteAsync(delay);
 
                 IO_COMMAND ledRedGpioRegCmd = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, (byte)0x02);
 
                 this.WriteAsync(ledRedGpioRegCmd);
 
-                noop = new IO_COMMAND_DELAY_MS(10, false);
+                delay = new IO_COMMAND_DELAY_MS(10, false);
 
-                this.WriteAsync(noop);
+                this.WriteAsync(delay);
             }
         }
 
@@ -510,7 +510,7 @@ namespace Velbebex.Development.Devices
 
             IO_COMMAND off = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x06);
 
-            IO_COMMAND state_on = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x06);
+            IO_COMMAND on = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x06);
 
             // The task is not awaited, so SetLed returns at once. Cancellation ends the waits at
             // once, so after Cancel no further off/on write follows the one already under way.
@@ -526,7 +526,7 @@ namespace Velbebex.Development.Devices
                     // 100 gives 100 ms off then 100 ms on, a 200 ms blink period.
                     await this.WriteAsync(off);
                     await Task.Delay(flashRate, ct);
-                    await this.WriteAsync(state_on);
+                    await this.WriteAsync(on);
                     await Task.Delay(flashRate, ct);
                 }
 
