@@ -122,7 +122,7 @@ namespace Velbebex.Development.Devices
 
                 retVal = this.ReadSampleTable(numberOfReadings, token);
             }
-            catch (TimeoutException te)
+            catch (TimeoutException)
             {
                 // Without this write a timeout would leave the GPCR bits driven high, because the
                 // normal release further down is skipped when the exception propagates.
@@ -134,7 +134,7 @@ namespace Velbebex.Development.Devices
 
             IssueIoCommands(new[] { releaseFreq });
 
-            this.SetLed((LedState)0b00, 0); //stop D1
+            this.SetLed(LedState.Off, 0); //stop D1
 
             // Cancellation is checked only after the frequency is released and the LED is stopped,
             // so a cancelled call still leaves the hardware in its slow state before throwing.
@@ -180,7 +180,7 @@ namespace Velbebex.Development.Devices
                 // the release write and leaves the GPCR bits driven high.
                 retVal = this.ReadSampleTable(numberOfReadings, ct);
             }
-            catch (TimeoutException te)
+            catch (TimeoutException)
             {
                 
                 IssueIoCommands(new[] { releaseFreq });
@@ -192,7 +192,7 @@ namespace Velbebex.Development.Devices
             IssueIoCommands(new[] { releaseFreq });
 
             //stop D1
-            this.SetLed((LedState)0b00, 0);
+            this.SetLed(LedState.Off, 0);
 
             // As in the overload that calibrates, cancellation is raised only after the release
             // write and the LED stop have been sent.

@@ -254,10 +254,7 @@ namespace Velbebex.Development.Devices
 
         public double GetTemperatureReading()
         {
-            var cachedTemperatureSensor = temperatureSensor;
-            // The sensor state is updated through a local copy taken before the field is read
-            // again below.
-            cachedTemperatureSensor.UpdateState();
+            temperatureSensor.UpdateState();
 
             double temperatureValue = Convert.ToDouble(temperatureSensor.Temp_Count);
 
