@@ -16,11 +16,11 @@ namespace Velbebex.Development.Support.I2C
         private Secure_IC sec_chip = null;                          // The detected secure chip
         private bool attached;                                      // Detected?
         private bool hadReset;                                      // Has Reset a Problem, Since the Last Probing?
-        private bool temperatrueError;                              // Has the Temperature Module a Problem?
+        private bool temperatureError;                              // Has the Temperature Module a Problem?
 
         #region Constants
 
-                                        // The I2C-Adress
+                                        // The I2C-Address
         private static readonly byte I2C_ADDRESS = 0x29;
                                
                                         // I²C-ID of the EFM8 Check-IC
@@ -69,7 +69,7 @@ namespace Velbebex.Development.Support.I2C
         public Bus I2C { get { return i2c; } }
 
         /// <summary>
-        /// Get the Raw Input, the PWM - FET shoud get
+        /// Get the Raw Input, the PWM - FET should get
         /// </summary>
         public UInt16 Temp_Count { get { if (!sec_chip.IsInBootloader) { return sec_chip.ReadInputBuffer()[0]; } else { return 0; } } }
 
@@ -79,24 +79,24 @@ namespace Velbebex.Development.Support.I2C
         public bool Temp_New { get { if (!sec_chip.IsInBootloader) { return (sec_chip.ReadInputBuffer()[2] & 0x01) != 0; } else { return false; } } }
 
         /// <summary>
-        /// The Temperaturre Fan PWM Output State
+        /// The Temperature Fan PWM Output State
         /// </summary>
         public UInt16 Temp_PWM { get { if (!sec_chip.IsInBootloader) { return sec_chip.ReadInputBuffer()[1]; } else { return 0; } } }
 
         /// <summary>
-        /// The Chip is attachedd
+        /// The Chip is attached
         /// </summary>
         public bool Attached { get { return attached; } }
 
         /// <summary>
-        /// The EFM8 has been resetted
+        /// The EFM8 has been reset
         /// </summary>
         public bool HasReset { get { return hadReset; } }
 
         /// <summary>
-        /// The Target has a Critical Temperture, and was shuted down
+        /// The Target has a Critical Temperature, and was shut down
         /// </summary>
-        public bool HasTemperatureError { get { return temperatrueError; } }
+        public bool HasTemperatureError { get { return temperatureError; } }
 
         /// <summary>
         /// Firmware Version of the Check IC
@@ -118,10 +118,10 @@ namespace Velbebex.Development.Support.I2C
         /// <param name="i2c">I2C-Bus to Connect</param>
         public static bool AutoDetect(Bus i2c)
         {
-            bool dmy;               // Dummy
+            bool power_12v_req;               // Dummy
 
             // Uses the overload that restores state, and discards the power requirement.
-            return EFM8_Temperature.AutoDetect(i2c, out dmy);
+            return EFM8_Temperature.AutoDetect(i2c, out power_12v_req);
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace Velbebex.Development.Support.I2C
         /// <param name="high_power_req">Needs the Target High-power enabled</param>
         public static bool AutoDetect(Bus i2c, bool restoreState, out bool high_power_req)
         {
-            Secure_IC check;                                                                        // The Dectected Chip
+            Secure_IC check;                                                                        // The Detected Chip
 
             high_power_req = false;                                                                 // Say we may not need any high power
 
@@ -153,7 +153,7 @@ namespace Velbebex.Development.Support.I2C
                 // below.
                 i2c.Adapter.Flush();
 
-                #region Prepair & Apporach Target
+                #region Prepare & Approach Target
 
                 i2c.Scan(I2C_ADDRESS);
 
@@ -235,10 +235,10 @@ namespace Velbebex.Development.Support.I2C
         /// </summary>
         /// <param name="sender">Sender of the Event</param>
         /// <param name="e">Event Arguments</param>
-        private void probeState(object sender, EventArgs e)
+        private void OnProbeState(object sender, EventArgs e)
         {
             // Raises ProbeState only when it has subscribers. Nothing in this class attaches
-            // probeState itself.
+            // OnProbeState itself.
             if (ProbeState == null) { return; }
             else { ProbeState(sender, e); }
         }
@@ -278,9 +278,9 @@ namespace Velbebex.Development.Support.I2C
                 this.hadReset = this.sec_chip.ProcessResetRequest();
 
                 // Only index 0 of the ADC shutdown states is used as the temperature error.
-                this.temperatrueError = this.sec_chip.ADC_Shutdown_States[0];
+                this.temperatureError = this.sec_chip.ADC_Shutdown_States[0];
             }
-            else { this.hadReset = false; this.temperatrueError = false; }          // The Powerloss, can be done inside bootloader while the tempature did not collapsed, or nothing did. No Thermo-Event was possible
+            else { this.hadReset = false; this.temperatureError = false; }          // The Powerloss, can be done inside bootloader while the temperature did not collapse, or nothing did. No Thermo-Event was possible
 
             this.sec_chip.ClearCommand();                                                                                                                   // Clear the Register
 
@@ -299,7 +299,7 @@ namespace Velbebex.Development.Support.I2C
         /// <summary>
         /// Perform a Command Sequence, defined by the User.
         /// </summary>
-        /// <param name="code_message">Commad Sequenz, to perform</param>
+        /// <param name="code_message">Command Sequence, to perform</param>
         public void Perform_Encrypted_Sequence(Secure_IC.Encrypted_Code_Message[] code_message)
         {
             // Puts the chip into its bootloader first, because the encrypted message is only

@@ -9,7 +9,7 @@ namespace Velbebex.Development.Support.I2C
     /// Wraps the boot loader device that sits at a fixed I2C address on the passed bus and forwards
     /// to it.
     /// </summary>
-    public class EFM8_Bootbootloader
+    public class EFM8_Bootloader
     {
         readonly static byte addr = 41;
 
@@ -17,33 +17,33 @@ namespace Velbebex.Development.Support.I2C
 
         readonly Bus i2c;
         bool is_attached = false;
-        Secure_IC BL;
-        EventHandler ReportUsbCommand;
+        Secure_IC bootLoader;
+        EventHandler probeState;
 
 
         /// <summary>
-        /// Constructs the CypressEFM8BootbootLoader object 
+        /// Constructs the EFM8_Bootloader object 
         /// Uses specified bus passed in.
         /// </summary>
         /// <param name="access">Bus required for interface.</param>
-        public EFM8_Bootbootloader(Bus access)
+        public EFM8_Bootloader(Bus access)
         {
             i2c = access;
 
-            Secure_IC.feature_set ver = new Secure_IC.feature_set();
+            Secure_IC.feature_set features = new Secure_IC.feature_set();
             // Registers the descriptor only when the address is free, so a descriptor left by
             // AutoDetect or another owner is reused, not replaced.
             if (!i2c.DeviceTypes.ContainsKey(addr)) i2c.DeviceTypes.Add(addr,
                 new DeviceDescriptor(
-                    "EFM8 boot loader", typeof(Secure_IC), ver));
+                    "EFM8 boot loader", typeof(Secure_IC), features));
 
             // The cast yields null when the registered device is not a Secure_IC; Initialize
-            // repeats this lookup when BL is null.
-            BL = i2c.Devices[addr] as Secure_IC;
+            // repeats this lookup when bootLoader is null.
+            bootLoader = i2c.Devices[addr] as Secure_IC;
         }
 
         /// <summary>
-        /// Gets the Bus the CypressEFM8BootbootLoader object is using.
+        /// Gets the Bus the EFM8_Bootloader object is using.
         /// </summary>
         public Bus I2C { get { return i2c; } }
 
@@ -56,7 +56,7 @@ namespace Velbebex.Development.Support.I2C
         /// <summary>
         /// Gets the cached Cypress EFM8 BootLoader version Major.Minor.Build tuple.
         /// </summary>
-        public Version SecureIC_Version { get { return BL.FirmwareVersion; } }
+        public Version SecureIC_Version { get { return bootLoader.FirmwareVersion; } }
 
         /// <summary>
         /// Gets the cached Cypress EFM8 Product ID code.
@@ -65,7 +65,7 @@ namespace Velbebex.Development.Support.I2C
         {
             // Byte 7 of the model data is the product code that AutoDetect compares against
             // DevType.
-            get { return BL.GetFirmwareInformation()[7]; }
+            get { return bootLoader.GetFirmwareInformation()[7]; }
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace Velbebex.Development.Support.I2C
         /// </summary>
         public bool IsInBootloader
         {
-            get { return BL.IsInBootloader; }
+            get { return bootLoader.IsInBootloader; }
         }
 
         /// <summary>
@@ -134,20 +134,20 @@ namespace Velbebex.Development.Support.I2C
                     // Scans again so the bus creates the device from the descriptor just added.
                     i2c.Scan(new byte[] { addr });
 
-                    Secure_IC bl = i2c.Devices[addr] as Secure_IC;
+                    Secure_IC loader = i2c.Devices[addr] as Secure_IC;
 
                     // Reads the model before the product code is checked.
-                    bl.GetFlag(0, 0);
+                    loader.GetFlag(0, 0);
 
                     // In boot loader mode the device is sent idle and then read again, so the
                     // product code comes from a second read.
-                    if (bl.IsInBootloader)
+                    if (loader.IsInBootloader)
                     {
-                        bl.Initialize();
-                        bl.GetFlag(0, 0);
+                        loader.Initialize();
+                        loader.GetFlag(0, 0);
                     }
 
-                    if (bl.GetFirmwareInformation()[7] != DevType)
+                    if (loader.GetFirmwareInformation()[7] != DevType)
                     {
                         attached = false;
                     }
@@ -188,12 +188,12 @@ namespace Velbebex.Development.Support.I2C
             // the read and the exchange.
             add
             {
-                EventHandler a, b;
+                EventHandler handler, previous;
                 do
                 {
-                    a = ReportUsbCommand;
-                    b = System.Threading.Interlocked.CompareExchange(ref ReportUsbCommand, a + value, a);
-                    if (a == b) break;
+                    handler = probeState;
+                    previous = System.Threading.Interlocked.CompareExchange(ref probeState, handler + value, handler);
+                    if (handler == previous) break;
                 } while (true);
             }
 
@@ -201,47 +201,47 @@ namespace Velbebex.Development.Support.I2C
             // handlers.
             remove
             {
-                EventHandler a, b;
+                EventHandler handler, previous;
                 do
                 {
-                    a = ReportUsbCommand;
-                    b = System.Threading.Interlocked.CompareExchange(ref ReportUsbCommand, a - value, a);
-                    if (a == b) break;
+                    handler = probeState;
+                    previous = System.Threading.Interlocked.CompareExchange(ref probeState, handler - value, handler);
+                    if (handler == previous) break;
                 } while (true);
             }
         }
 
-        void OnReportUsbCommand(object sender, EventArgs transaction)
+        void OnProbeState(object sender, EventArgs transaction)
         {
             // Copies the delegate first so a concurrent unsubscribe cannot null it between the
             // check and the call.
-            EventHandler a = ReportUsbCommand;
+            EventHandler handler = probeState;
 
-            if (a == null)
+            if (handler == null)
             {
                 return;
             }
 
-            a(sender, transaction);
+            handler(sender, transaction);
         }
 
         /// <summary>
-        /// Must be called before CypressEFM8BootbootLoader object is used.
+        /// Must be called before EFM8_Bootloader object is used.
         /// </summary>
         public void Initialize()
         {
-            if (BL == null) BL = I2C.Devices[addr] as Secure_IC;
+            if (bootLoader == null) bootLoader = I2C.Devices[addr] as Secure_IC;
             // Marks the loader attached without polling the bus.
             is_attached = true;
         }
 
         /// <summary>
-        /// Synchronizes the CypressEFM8BootBootLoader object with the model,
-        /// once synchronized it will independantly monitor for changes.
+        /// Synchronizes the EFM8_Bootloader object with the model,
+        /// once synchronized it will independently monitor for changes.
         /// </summary>
         public void UpdateState()
         {
-            BL.Update();
+            bootLoader.Update();
         }
 
         /// <summary>
@@ -253,22 +253,22 @@ namespace Velbebex.Development.Support.I2C
         public void Perform_Encrypted_Sequence(Secure_IC.Encrypted_Code_Message[] code_message)
         {
             // Tries to enter boot loader mode only when the device is not already in it.
-            if (!BL.IsInBootloader)
+            if (!bootLoader.IsInBootloader)
             {
-                BL.EnterBootloader();
+                bootLoader.EnterBootloader();
             }
 
             // If entering failed the sequence is refused rather than sent to a device outside the
             // boot loader.
-            if (!BL.IsInBootloader)
+            if (!bootLoader.IsInBootloader)
             {
                 throw new Exception("Device is Null Mode. Requires boot sequence.");
             }
 
-            BL.Set_Encrypted_Message(code_message);
+            bootLoader.Set_Encrypted_Message(code_message);
             // Returns the device to idle after the messages are issued; an exception from Set_Encrypted_Message
             // skips this.
-            BL.Initialize();
+            bootLoader.Initialize();
         }
 
     }
