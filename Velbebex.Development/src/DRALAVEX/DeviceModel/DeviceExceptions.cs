@@ -15,11 +15,11 @@ namespace DRALAVEX.DeviceModel
         {
         }
 
-        public DeviceException(string str) : base(str)
+        public DeviceException(string message) : base(message)
         {
         }
 
-        public DeviceException(string str, Exception innerException) : base(str, innerException)
+        public DeviceException(string message, Exception innerException) : base(message, innerException)
         {
         }
 
@@ -69,11 +69,11 @@ namespace DRALAVEX.DeviceModel
         {
         }
 
-        public DeviceDriverException(string str) : base(str)
+        public DeviceDriverException(string message) : base(message)
         {
         }
 
-        public DeviceDriverException(string str, Exception innerException) : base(str, innerException)
+        public DeviceDriverException(string message, Exception innerException) : base(message, innerException)
         {
         }
 
@@ -88,11 +88,11 @@ namespace DRALAVEX.DeviceModel
         {
         }
 
-        public DeviceDriverNotFoundException(string str) : base(str)
+        public DeviceDriverNotFoundException(string message) : base(message)
         {
         }
 
-        public DeviceDriverNotFoundException(string str, Exception innerException) : base(str, innerException)
+        public DeviceDriverNotFoundException(string message, Exception innerException) : base(message, innerException)
         {
         }
 
@@ -107,11 +107,11 @@ namespace DRALAVEX.DeviceModel
         {
         }
 
-        public DeviceDriverErrorException(string str) : base(str)
+        public DeviceDriverErrorException(string message) : base(message)
         {
         }
 
-        public DeviceDriverErrorException(string str, Exception innerException) : base(str, innerException)
+        public DeviceDriverErrorException(string message, Exception innerException) : base(message, innerException)
         {
         }
 
@@ -130,11 +130,11 @@ namespace DRALAVEX.DeviceModel
         {
         }
 
-        public DeviceInvalidOperationException(string str) : base(str)
+        public DeviceInvalidOperationException(string message) : base(message)
         {
         }
 
-        public DeviceInvalidOperationException(string str, Exception innerException) : base(str, innerException)
+        public DeviceInvalidOperationException(string message, Exception innerException) : base(message, innerException)
         {
         }
 
@@ -153,11 +153,11 @@ namespace DRALAVEX.DeviceModel
         {
         }
 
-        public DeviceDisconnectedException(string str) : base(str)
+        public DeviceDisconnectedException(string message) : base(message)
         {
         }
 
-        public DeviceDisconnectedException(string str, Exception innerException) : base(str, innerException)
+        public DeviceDisconnectedException(string message, Exception innerException) : base(message, innerException)
         {
         }
 
