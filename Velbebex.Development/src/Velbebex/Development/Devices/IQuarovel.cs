@@ -83,7 +83,7 @@ public enum ADCWriteContents
 }
 
 /// <summary>
-/// One array per channel presumably, read together with a temperature sample.
+/// One array per channel, read together with a temperature sample.
 /// </summary>
 public delegate void DataReady(int[][] data, double temperature);
 
@@ -102,7 +102,7 @@ public interface IQuarovel : IDisposable
 
     /// <summary>
     /// Pulls back <paramref name="numberOfReadings"/> reading from the ADC channel on the Quarovel<br/>
-    /// Assigns driver frequency for OSR and and ADC misc. configuration
+    /// Assigns driver frequency for OSR and ADC misc. configuration
     /// </summary>
     /// <remarks>
     /// The readings are returned to the client as raw 4-byte readings converted to <see cref="int"/>s<br/> 
@@ -115,7 +115,7 @@ public interface IQuarovel : IDisposable
     int[][] GetAdcReadings(int numberOfReadings);
     /// <summary>
     /// Pulls back <paramref name="numberOfReadings"/> reading from the ADC channel on the Quarovel
-    /// Assigns driver frequency for OSR and and ADC misc. configuration
+    /// Assigns driver frequency for OSR and ADC misc. configuration
     /// </summary>
     /// <remarks>
     /// The readings are returned to the client as raw 4-byte readings converted to <see cref="int"/>s<br/>

@@ -28,13 +28,11 @@ namespace Velbebex.Development.Devices
         /// </summary>
         private const string FirmwareResourceName = "Velbebex.Development.Devices.Quarovel.Quarovel.hex";
 
-        private const ushort ProductId2 = 0x1700;
-
         /// <summary>
         /// The USB identifiers the board enumerates with.
         /// </summary>
         private const int VendorId = VelbebexUsbId.VENDOR_ID_VELBEBEX_TECHNOLOGY;
-        private const ushort ProductId = ProductId2;
+        private const ushort ProductId = 0x1700;
 
         /// <summary>
         /// The firmware version.
