@@ -198,7 +198,7 @@ namespace Velbebex.Development.Devices
         }
 
         /// <remarks>
-        /// Virtual method, overriden from <see cref="Disposable"/>.
+        /// Virtual method, overridden from <see cref="Disposable"/>.
         /// </remarks>
         protected override void Dispose(bool disposing)
         {
