@@ -7,7 +7,7 @@ namespace Velbebex.Development
     {
         public bool ReadEEPROM_I2C_Scrambled(byte eepromAddress, int address, int count, byte[] buffer, int offset)
         {
-            var blockSize = Math.Min(ConstantDecoder.byd(11), _commandTimeout - ConstantDecoder.byd(5));
+            var blockSize = Math.Min(ConstantDecoder.byd(11), _maxPacketSize - ConstantDecoder.byd(5));
 
             while (count > 0)
             {

@@ -19,14 +19,14 @@ namespace Velbebex.Development
             {
                 EventHandler handler, handlerOld;
 
-                handler = _stateChangedHandler;
+                handler = _firmwareVersionChangedHandler;
                 do
                 {
                     handlerOld = handler;
                     // Combine onto the snapshot and publish only if the field still holds that
                     // snapshot; CompareExchange returns the value it found, so a mismatch means
                     // another thread changed the list and the loop retries with the newer one.
-                    handler = Interlocked.CompareExchange(ref _stateChangedHandler, handlerOld + value, handlerOld);
+                    handler = Interlocked.CompareExchange(ref _firmwareVersionChangedHandler, handlerOld + value, handlerOld);
                 }
                 while (handler != handlerOld);
             }
@@ -34,21 +34,21 @@ namespace Velbebex.Development
             {
                 EventHandler handler, handlerOld;
 
-                handler = _stateChangedHandler;
+                handler = _firmwareVersionChangedHandler;
                 do
                 {
                     handlerOld = handler;
                     // Removing a handler that was never added leaves the list unchanged, and
                     // removing the last one sets the field to null, so callers of the backing
                     // field must check for null before invoking.
-                    handler = Interlocked.CompareExchange(ref _stateChangedHandler, handlerOld - value, handlerOld);
+                    handler = Interlocked.CompareExchange(ref _firmwareVersionChangedHandler, handlerOld - value, handlerOld);
                 }
                 while (handler != handlerOld);
             }
         }
         /// <summary>
-        /// This event keeps its subscribers in _firmwareLoadedHandler; code raising it must read
-        /// that field, not one named after the event.
+        /// This event keeps its subscribers in _firmwareIdChangedHandler, which OnFirmwareIdChanged
+        /// raises.
         /// </summary>
         public event EventHandler FirmwareIdChanged
         {
@@ -56,11 +56,11 @@ namespace Velbebex.Development
             {
                 EventHandler handler, handlerOld;
 
-                handler = _firmwareLoadedHandler;
+                handler = _firmwareIdChangedHandler;
                 do
                 {
                     handlerOld = handler;
-                    handler = Interlocked.CompareExchange(ref _firmwareLoadedHandler, handlerOld + value, handlerOld);
+                    handler = Interlocked.CompareExchange(ref _firmwareIdChangedHandler, handlerOld + value, handlerOld);
                 }
                 while (handler != handlerOld);
             }
@@ -68,17 +68,17 @@ namespace Velbebex.Development
             {
                 EventHandler handler, handlerOld;
 
-                handler = _firmwareLoadedHandler;
+                handler = _firmwareIdChangedHandler;
                 do
                 {
                     handlerOld = handler;
-                    handler = Interlocked.CompareExchange(ref _firmwareLoadedHandler, handlerOld - value, handlerOld);
+                    handler = Interlocked.CompareExchange(ref _firmwareIdChangedHandler, handlerOld - value, handlerOld);
                 }
                 while (handler != handlerOld);
             }
         }
         /// <summary>
-        /// Subscribers to this event are stored in _connectedHandler, so raising it means invoking
+        /// Subscribers to this event are stored in _logChangedHandler, so raising it means invoking
         /// that field.
         /// </summary>
         public event EventHandler LogChanged
@@ -87,11 +87,11 @@ namespace Velbebex.Development
             {
                 EventHandler handler, handlerOld;
 
-                handler = _connectedHandler;
+                handler = _logChangedHandler;
                 do
                 {
                     handlerOld = handler;
-                    handler = Interlocked.CompareExchange(ref _connectedHandler, handlerOld + value, handlerOld);
+                    handler = Interlocked.CompareExchange(ref _logChangedHandler, handlerOld + value, handlerOld);
                 }
                 while (handler != handlerOld);
             }
@@ -99,11 +99,11 @@ namespace Velbebex.Development
             {
                 EventHandler handler, handlerOld;
 
-                handler = _connectedHandler;
+                handler = _logChangedHandler;
                 do
                 {
                     handlerOld = handler;
-                    handler = Interlocked.CompareExchange(ref _connectedHandler, handlerOld - value, handlerOld);
+                    handler = Interlocked.CompareExchange(ref _logChangedHandler, handlerOld - value, handlerOld);
                 }
                 while (handler != handlerOld);
             }

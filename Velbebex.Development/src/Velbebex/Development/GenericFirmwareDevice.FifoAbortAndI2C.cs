@@ -362,7 +362,7 @@ namespace Velbebex.Development
         {
             get
             {
-                return busSpeed;
+                return _busSpeed;
             }
             set
             {
@@ -388,7 +388,7 @@ namespace Velbebex.Development
                     // The cached speed is updated only after the device command goes through. Any
                     // failure, including an unsupported speed or controller, is rethrown as
                     // UsbCommunicationsException and leaves the cache unchanged.
-                    busSpeed = value;
+                    _busSpeed = value;
                 }
                 catch (Exception)
                 {

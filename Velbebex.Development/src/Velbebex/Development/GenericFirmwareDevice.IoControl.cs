@@ -131,13 +131,13 @@ namespace Velbebex.Development
             IssueIoCommands(new IO_COMMAND_SET_FIFO_PKT_SIZE(DATA_PIPE_IN, (short)size));
             // The size is cached and returned by GetReadFifoPacketSize without reading the device
             // back.
-            _deviceIndex = size;
+            _readFifoPacketSize = size;
         }
 
         /// <summary>
         /// Returns the current read-FIFO packet size for the device
         /// </summary>
-        public int GetReadFifoPacketSize() => _deviceIndex;
+        public int GetReadFifoPacketSize() => _readFifoPacketSize;
 
         /// <summary>
         /// Resets the REG_READ_FIFO_MAX_XFER_SIZE or packet size to its default
@@ -149,7 +149,7 @@ namespace Velbebex.Development
                 IssueIoCommands(new IO_COMMAND_SET_FIFO_PKT_SIZE(DATA_PIPE_IN));
                 // FX2LP boards get the command with no size, and the cached value is set to the
                 // computed maximum packet size.
-                _deviceIndex = GetReadFifoMaxPacketSize();
+                _readFifoPacketSize = GetReadFifoMaxPacketSize();
             }
             else
             {

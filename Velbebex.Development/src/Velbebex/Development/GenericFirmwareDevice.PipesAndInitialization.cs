@@ -339,8 +339,8 @@ namespace Velbebex.Development
 				Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(OnStateChanged)}()");
 			}
 
-			// State changes are reported through the data-received handler.
-			_dataReceivedHandler?.Invoke(this, null);
+			// Raises StateChanged.
+			_stateChangedHandler?.Invoke(this, null);
 		}
 
 		protected virtual void OnFirmwareDownload()
@@ -397,24 +397,24 @@ namespace Velbebex.Development
 
 		protected virtual void OnFirmwareStatusChanged()
 		{
-			_dataSentHandler?.Invoke(this, null);
+			_firmwareStatusChangedHandler?.Invoke(this, null);
 
 			OnStateChanged(this, null);
 		}
 
 		protected virtual void OnFirmwareVersionChanged()
 		{
-			_stateChangedHandler?.Invoke(this, null);
+			_firmwareVersionChangedHandler?.Invoke(this, null);
 		}
 
 		protected virtual void OnFirmwareIdChanged()
 		{
-			_firmwareLoadedHandler?.Invoke(this, null);
+			_firmwareIdChangedHandler?.Invoke(this, null);
 		}
 
 		protected virtual void OnLogChanged()
 		{
-			_connectedHandler?.Invoke(this, null);
+			_logChangedHandler?.Invoke(this, null);
 		}
 
 		protected virtual void OnIoCommandTransaction(IO_COMMAND_TRANSACTION transaction)
@@ -492,7 +492,7 @@ namespace Velbebex.Development
 			ChipIo.Initialize();
 			OnInitializeFirmware();
 			SpiState = DedicatedFlashCommandsAvailable;
-			_commandTimeout = GetMaxPacketSize();
+			_maxPacketSize = GetMaxPacketSize();
 		}
 
 		public int GetMaxPacketSize()
@@ -515,7 +515,7 @@ namespace Velbebex.Development
 			{
 			}
 
-			_commandTimeout = maxPacketSize;
+			_maxPacketSize = maxPacketSize;
 
 			return maxPacketSize;
 		}

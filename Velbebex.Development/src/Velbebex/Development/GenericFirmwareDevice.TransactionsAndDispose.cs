@@ -47,14 +47,14 @@ namespace Velbebex.Development
                 case DeviceTypes.FX2:
                     // Bit 0 of the I2CS register selects fast mode; any other device type is
                     // reported as standard mode without querying.
-                    busSpeed = (((IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.I2CS)))[0] & 0b001) != 0) ? BusSpeed.I2C_400k : BusSpeed.I2C_100k;
+                    _busSpeed = (((IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.I2CS)))[0] & 0b001) != 0) ? BusSpeed.I2C_400k : BusSpeed.I2C_100k;
                     break; 
                 default:
-                    busSpeed = BusSpeed.I2C_100k;
+                    _busSpeed = BusSpeed.I2C_100k;
                     break;
             }
             
-            log("FIRMWARE SPEED " + ((busSpeed == BusSpeed.I2C_400k) ? "FAST_MODE" : "STANDARD_MODE"));
+            log("FIRMWARE SPEED " + ((_busSpeed == BusSpeed.I2C_400k) ? "FAST_MODE" : "STANDARD_MODE"));
         }
         private static VelbebexStatus PassThroughStatus(VelbebexStatus s)
         {
@@ -182,7 +182,7 @@ namespace Velbebex.Development
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (!_isInitialized)
+            if (!_disposed)
             {
                 if (disposing)
                 {
@@ -199,7 +199,7 @@ namespace Velbebex.Development
                     }
                 }
 
-                _isInitialized = true;
+                _disposed = true;
             }
         }
         /// <summary>
@@ -210,20 +210,20 @@ namespace Velbebex.Development
         {
             add
             {
-                EventHandler current = _dataReceivedHandler, previous;
+                EventHandler current = _stateChangedHandler, previous;
                 do
                 {
                     previous = current;
-                    current = Interlocked.CompareExchange(ref _dataReceivedHandler, (EventHandler)Delegate.Combine(previous, value), previous);
+                    current = Interlocked.CompareExchange(ref _stateChangedHandler, (EventHandler)Delegate.Combine(previous, value), previous);
                 } while (current != previous);
             }
             remove
             {
-                EventHandler current = _dataReceivedHandler, previous;
+                EventHandler current = _stateChangedHandler, previous;
                 do
                 {
                     previous = current;
-                    current = Interlocked.CompareExchange(ref _dataReceivedHandler, (EventHandler)Delegate.Remove(previous, value), previous);
+                    current = Interlocked.CompareExchange(ref _stateChangedHandler, (EventHandler)Delegate.Remove(previous, value), previous);
                 } while (current != previous);
             }
         }
@@ -234,20 +234,20 @@ namespace Velbebex.Development
         {
             add
             {
-                EventHandler current = _dataSentHandler, previous;
+                EventHandler current = _firmwareStatusChangedHandler, previous;
                 do
                 {
                     previous = current;
-                    current = Interlocked.CompareExchange(ref _dataSentHandler, (EventHandler)Delegate.Combine(previous, value), previous);
+                    current = Interlocked.CompareExchange(ref _firmwareStatusChangedHandler, (EventHandler)Delegate.Combine(previous, value), previous);
                 } while (current != previous);
             }
             remove
             {
-                EventHandler current = _dataSentHandler, previous;
+                EventHandler current = _firmwareStatusChangedHandler, previous;
                 do
                 {
                     previous = current;
-                    current = Interlocked.CompareExchange(ref _dataSentHandler, (EventHandler)Delegate.Remove(previous, value), previous);
+                    current = Interlocked.CompareExchange(ref _firmwareStatusChangedHandler, (EventHandler)Delegate.Remove(previous, value), previous);
                 } while (current != previous);
             }
         }

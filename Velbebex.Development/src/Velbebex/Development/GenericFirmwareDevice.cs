@@ -195,7 +195,7 @@ namespace Velbebex.Development
         private DriverInformation _driverInformation;
 
         protected bool _traceEnabled;
-        private bool _isInitialized;
+        private bool _disposed;
 
         private const string GenericHexResourceName = "Velbebex.Development.Devices.Generic.Generic.hex";
         private const string Fx3ImageResourceName = "Velbebex.Development.Devices.Generic.FX3_Generic.img";
@@ -226,8 +226,8 @@ namespace Velbebex.Development
         protected int _eepromScrambledSectionOffset = 0x40;
         protected int _eepromTableOffset = 0x40;
 
-        private int _deviceIndex = -1;
-        private int _commandTimeout = 0x40;
+        private int _readFifoPacketSize = -1;
+        private int _maxPacketSize = 0x40;
         private bool _useProperBlockingFifoWrite;
         protected readonly object _deviceFifoOperationLock = new object();
         protected FifoOperation _deviceFifoOperation;
@@ -241,7 +241,7 @@ namespace Velbebex.Development
         private double _usbClockFrequency;
         protected UsbChipIo _io;
         private readonly DefaultSpiBus _spiBus;
-        private BusSpeed busSpeed;
+        private BusSpeed _busSpeed;
         protected Bus _i2cBus;
         protected IBusEvents _i2cEvents;
         protected byte _eepromAddress;
@@ -257,11 +257,11 @@ namespace Velbebex.Development
 
         #region Device Event Declarations
         private EventHandler
-            _dataReceivedHandler,
-            _dataSentHandler,
             _stateChangedHandler,
-            _firmwareLoadedHandler,
-            _connectedHandler;
+            _firmwareStatusChangedHandler,
+            _firmwareVersionChangedHandler,
+            _firmwareIdChangedHandler,
+            _logChangedHandler;
 
         private EventHandler<IoCommandTransactionEventArgs> _ioCommandTransactionHandler;
         private EventHandler<TransactionEventArgs> _i2cTransactionHandler;
