@@ -15,7 +15,7 @@ namespace Velbebex.Development
         #region USBIO
         public virtual void SetGPIFFrequency(double value)
         {
-            byte _frequency=0x00;
+            byte frequencyCode=0x00;
 
             // Only this USB chip type supports setting the interface frequency. Any other type
             // throws before a command is sent.
@@ -27,10 +27,10 @@ namespace Velbebex.Development
             switch (value)
             {
                 case (double)Freq.SPEED_10MHZ:
-                    _frequency = 0x00;
+                    frequencyCode = 0x00;
                     break;
                 case (double)Freq.SPEED_6MHZ:
-                    _frequency = 0x04;
+                    frequencyCode = 0x04;
                     break;
                 default:
                     throw new Exception("Invalid setting");
@@ -40,7 +40,7 @@ namespace Velbebex.Development
             // Command 193 carries the frequency code and is followed by a second command in the
             // same batch. The GPIF frequency is only stored after the commands return, so a throwing
             // send leaves the stored value unchanged.
-            this.IssueIoCommands(new IO_COMMAND[2] { new USB_IO_WRITE_GPIF_FREQ(_frequency), new IO_COMMAND_DELAY_MS(1, false) });
+            this.IssueIoCommands(new IO_COMMAND[2] { new USB_IO_WRITE_GPIF_FREQ(frequencyCode), new IO_COMMAND_DELAY_MS(1, false) });
             this._gpifClockFrequency = value;
         }
 
@@ -90,7 +90,7 @@ namespace Velbebex.Development
                             // On this device, without event-based blocking, a fixed pause follows
                             // the start command so the device is ready before the data transfer
                             // begins.
-                            Thread.Sleep(69);
+                            Thread.Sleep(FIFO_START_DELAY);
                         }
                     }
                     
@@ -135,14 +135,14 @@ namespace Velbebex.Development
                 VelbebexStatus status = default(VelbebexStatus);
                 // A WinUsb-backed device takes the pipe transfer directly. Any other device first
                 // needs command 243 on the command pipe before the transfer on pipe 2.
-                VelbebexUsbDevice2_WinUsb bus = this._device as VelbebexUsbDevice2_WinUsb;
-                if (!(bus != null))
+                VelbebexUsbDevice2_WinUsb winUsbDevice = this._device as VelbebexUsbDevice2_WinUsb;
+                if (winUsbDevice == null)
                 {
                     this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
                     status = this._device.AbortOperation(2);
                 }
                 else
-                    status = bus.AbortOperation(2);
+                    status = winUsbDevice.AbortOperation(2);
                 // Status codes map to exceptions: a bus read error becomes TimeoutException, a
                 // disconnect becomes ObjectDisposedException, and anything else becomes
                 // IOException.
@@ -171,11 +171,11 @@ namespace Velbebex.Development
                 throw new InvalidOperationException("The current operation progress is independent from the number of times");
             lock(_deviceCommandPipeLock)
             {
-                VelbebexUsbDevice2_WinUsb bus = this._device as VelbebexUsbDevice2_WinUsb;
+                VelbebexUsbDevice2_WinUsb winUsbDevice = this._device as VelbebexUsbDevice2_WinUsb;
                 // The transfer status is ignored here, so a failed stop still returns the state to
                 // Idle.
-                if (bus != null)
-                    bus.AbortOperation(2);
+                if (winUsbDevice != null)
+                    winUsbDevice.AbortOperation(2);
                 else
                 {
                     //Get Pipe 2 to stop
@@ -286,14 +286,14 @@ namespace Velbebex.Development
                     // command pipe during the transfer.
                     lock (_deviceCommandPipeLock)
                     {
-                        VelbebexUsbDevice2_WinUsb bus = this._device as VelbebexUsbDevice2_WinUsb;
-                        if (bus == null)
+                        VelbebexUsbDevice2_WinUsb winUsbDevice = this._device as VelbebexUsbDevice2_WinUsb;
+                        if (winUsbDevice == null)
                         {
                             this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
                             status = this._device.AbortOperation(2);
                         }
                         else
-                            status = bus.AbortOperation(2);
+                            status = winUsbDevice.AbortOperation(2);
 
                         if (status != VelbebexStatus.VELBEBEX_OK)
                         {
@@ -352,14 +352,14 @@ namespace Velbebex.Development
                 {
                     lock (_deviceCommandPipeLock)
                     {
-                        VelbebexUsbDevice2_WinUsb bus = this._device as VelbebexUsbDevice2_WinUsb;
-                        if (bus == null)
+                        VelbebexUsbDevice2_WinUsb winUsbDevice = this._device as VelbebexUsbDevice2_WinUsb;
+                        if (winUsbDevice == null)
                         {
                             this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
                             status = this._device.AbortOperation(2);
                         }
                         else
-                            status = bus.AbortOperation(2);
+                            status = winUsbDevice.AbortOperation(2);
 
                         if (status != VelbebexStatus.VELBEBEX_OK)
                         {

@@ -45,9 +45,9 @@ namespace Velbebex.Development
                     {
                         // The WinUSB device skips the update-UI packet that the other transport
                         // gets before its active commands.
-                        if (_device is VelbebexUsbDevice2_WinUsb usbDevice2_WinUsb)
+                        if (_device is VelbebexUsbDevice2_WinUsb winUsbDevice)
                         {
-                            status = usbDevice2_WinUsb.AbortOperation(2);
+                            status = winUsbDevice.AbortOperation(2);
                         }
                         else
                         {
@@ -157,7 +157,7 @@ namespace Velbebex.Development
         /// </summary>
         public void AbortFifoReadSameHandle()
         {
-            AbortFifoReadSameHandle((byte)0);
+            AbortFifoReadSameHandle(0);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace Velbebex.Development
         /// </summary>
         public void AbortFifoRead()
         {
-            AbortFifoRead((byte)0);
+            AbortFifoRead(0);
         }
 
         /// <summary>
@@ -308,12 +308,12 @@ namespace Velbebex.Development
         {
             // Only the requested slice is copied, so the command carries exactly count bytes. An
             // out-of-range offset or count makes Array.Copy throw.
-            byte[] fromArray = new byte[count];
-            Array.Copy(data, offset, fromArray, 0, count);
+            byte[] payload = new byte[count];
+            Array.Copy(data, offset, payload, 0, count);
 
-            byte[] inData = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_I2C(deviceAddress, fromArray) });
+            byte[] reply = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_I2C(deviceAddress, payload) });
             // The first reply byte is the acknowledge flag. Any non-zero value counts as ACK'd.
-            return inData[0] > 0;
+            return reply[0] > 0;
         }
 
         /// <summary>
@@ -347,15 +347,15 @@ namespace Velbebex.Development
 
         private static byte ToSpeedCode(BusSpeed speed)
         {
-            byte b;
+            byte code;
             switch (speed)
             {
-                case BusSpeed.I2C_100k: b = 0; break;
-                case BusSpeed.I2C_400k: b = 1; break;
-                case BusSpeed.I2C_1000k: b = 2; break;
+                case BusSpeed.I2C_100k: code = 0; break;
+                case BusSpeed.I2C_400k: code = 1; break;
+                case BusSpeed.I2C_1000k: code = 2; break;
                 default: throw new ArgumentException("cannot manage fast-fast mode yet");
             }
-            return b;
+            return code;
         }
 
         BusSpeed IBusAccess.Speed
@@ -424,17 +424,17 @@ namespace Velbebex.Development
         /// <returns>If access to given address was ACK'd</returns>
         public bool ScanI2C(byte address)
         {
-            byte[] inData;
+            byte[] reply;
             // FX3 firmware from 1.4.2 on is probed with a one-byte read that returns the ACK
             // state. Older FX3 and FX2LP are probed with a zero-length write instead.
             if (DeviceType == DeviceTypes.FX3 && FirmwareVersion >= new Version(1, 4, 2))
             {
-                inData = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_READ_I2C_WITH_STATUS(address, 1) });
-                return inData[0] > 0;
+                reply = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_READ_I2C_WITH_STATUS(address, 1) });
+                return reply[0] > 0;
             }
 
-            inData = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_I2C(address, new byte[0]) });
-            return inData[0] > 0;
+            reply = IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_I2C(address, new byte[0]) });
+            return reply[0] > 0;
         }
 
         /// <summary>

@@ -43,44 +43,44 @@ namespace Velbebex.Development
             }
             // The collection is split into packets of at most COMMAND_PACKET_SIZE; each packet
             // carries its own expected response length.
-            IO_COMMAND_PACKET[] synccmds = cmds.GetIoCommandPackets(COMMAND_PACKET_SIZE);
-            List<byte> deviceresponsedata = new List<byte>();
+            IO_COMMAND_PACKET[] packets = cmds.GetIoCommandPackets(COMMAND_PACKET_SIZE);
+            List<byte> responseData = new List<byte>();
 
             #region Synchronized Block
             // Holding the pipe lock across the whole batch keeps each command packet paired with
             // its own control-endpoint read when several threads issue commands.
             lock (_deviceCommandPipeLock)
             {
-                foreach (var item in synccmds)
+                foreach (var packet in packets)
                 {
-                    byte[] pkt = item.ToArray();
-                    VelbebexStatus st = WriteCommand(pkt);
-                    if (st != VelbebexStatus.Success) throw new InvalidOperationException();
-                    byte[] res = new byte[item.ResponseLength];
-                    uint transfercount = (uint)res.Length;
+                    byte[] packetBytes = packet.ToArray();
+                    VelbebexStatus status = WriteCommand(packetBytes);
+                    if (status != VelbebexStatus.Success) throw new InvalidOperationException();
+                    byte[] response = new byte[packet.ResponseLength];
+                    uint transferCount = (uint)response.Length;
                     // Packets that expect no reply skip the endpoint read and add nothing to the
                     // response buffer.
-                    if (transfercount == 0) continue;
-                    st = ReadCommand(res, ref transfercount);
+                    if (transferCount == 0) continue;
+                    status = ReadCommand(response, ref transferCount);
                     // InvalidParameter throws InvalidOperationException and any other failing
                     // status (PipeError, a time-out, ...) IOException, so an unread buffer is
                     // never returned as a reply.
-                    if (st != VelbebexStatus.Success)
+                    if (status != VelbebexStatus.Success)
                     {
-                        if (st == VelbebexStatus.InvalidParameter) throw new InvalidOperationException();
+                        if (status == VelbebexStatus.InvalidParameter) throw new InvalidOperationException();
                         throw new IOException();
                     }
-                    deviceresponsedata.AddRange(res);
+                    responseData.AddRange(response);
                 }
             }
             #endregion
-            ExecuteCommandPackets(synccmds, deviceresponsedata.ToArray());
+            ExecuteCommandPackets(packets, responseData.ToArray());
 
             // The firmware-ID read is always the first command, so its response bytes lead the
             // buffer and are stripped here; callers get only the replies to their own commands.
-            int startindex = cmds[0].ResponseLength;
-            byte[] retval = new byte[deviceresponsedata.Count - startindex];
-            Array.Copy(deviceresponsedata.ToArray(), startindex, retval, 0, retval.Length);
+            int startIndex = cmds[0].ResponseLength;
+            byte[] retval = new byte[responseData.Count - startIndex];
+            Array.Copy(responseData.ToArray(), startIndex, retval, 0, retval.Length);
             return retval;
         }
         
@@ -305,15 +305,15 @@ namespace Velbebex.Development
                 {
                     // Sample size comes from the array element type, so the byte count sent to the
                     // firmware scales with it; for example 100 ushort elements give 200 bytes.
-                    int samplesize = Marshal.SizeOf(data.GetType().GetElementType());
-                    int bytecount = count * samplesize;
+                    int sampleSize = Marshal.SizeOf(data.GetType().GetElementType());
+                    int byteCount = count * sampleSize;
                     if (DeviceType == DeviceTypes.FX3 && _useProperBlockingFifoWrite)
                     {
-                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.Blocking));
+                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)byteCount, waveform, IO_COMMAND_FIFO_FLAGS.Blocking));
                     }
                     else
                     {
-                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)bytecount, waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking));
+                        IssueIoCommands(new IO_COMMAND_WRITE_FIFO((uint)byteCount, waveform, IO_COMMAND_FIFO_FLAGS.NonBlocking));
                         if (DeviceType == DeviceTypes.FX3)
                         {
                             // Without blocking mode, FX3 boards get FIFO_START_DELAY after the

@@ -108,7 +108,7 @@ namespace Velbebex.Development
 
             lock (_deviceCommandPipeLock)
             {
-               uint util = 0;
+               uint replyLength = 0;
 
                Velbebex.IO.VelbebexStatus ret = this.WriteCommand(buf, 1);
                if (ret == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
@@ -116,8 +116,8 @@ namespace Velbebex.Development
                if (ret != Velbebex.IO.VelbebexStatus.SUCCESS)
                   throw new DeviceDriverException();
 
-               util = 13;
-               ret = this.ReadCommand(buf, ref util);
+               replyLength = 13;
+               ret = this.ReadCommand(buf, ref replyLength);
                if (ret == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
                   throw new DeviceDisconnectedException();
                if (ret != Velbebex.IO.VelbebexStatus.SUCCESS)
@@ -125,7 +125,7 @@ namespace Velbebex.Development
 
                // Success means that exactly 13 bytes came back, and a shorter reply returns false
                // without throwing.
-               return (util == 13);
+               return (replyLength == 13);
             }
          }
          return false;
@@ -145,8 +145,8 @@ namespace Velbebex.Development
 
       public int GetPipeMaxTransferSize(int pipeNumber)
       {
-         DeviceTypes devType = this.DeviceType;
-         if (devType == DeviceTypes.FX3 &&
+         DeviceTypes deviceType = this.DeviceType;
+         if (deviceType == DeviceTypes.FX3 &&
             (pipeNumber == 0 || pipeNumber == 1))
          {
             // For FX3, pipes 0 and 1 report a fixed 55 bytes in place of the pipe's
@@ -171,13 +171,13 @@ namespace Velbebex.Development
 
       public virtual void DownloadFirmware()
       {
-         ushort PID = (UInt16)_device.GetPID();
-         const int femptyPID = 83;
-         string femptyFirmwareResourceName = "Velbebex.Services.Driver.V5.emptyFirmware.hex";
-         string mfirmwareResourceName = @"Velbebex.Services.Driver.V5.micro_firmware.hex";
+         ushort pid = (UInt16)_device.GetPID();
+         const int emptyFirmwarePid = 83;
+         string emptyFirmwareResourceName = "Velbebex.Services.Driver.V5.emptyFirmware.hex";
+         string microFirmwareResourceName = @"Velbebex.Services.Driver.V5.micro_firmware.hex";
          // PID 83 selects the empty firmware resource, and every other PID gets the micro
          // firmware.
-         string firmwareResourceName = PID == femptyPID ? femptyFirmwareResourceName : mfirmwareResourceName;
+         string firmwareResourceName = pid == emptyFirmwarePid ? emptyFirmwareResourceName : microFirmwareResourceName;
          System.IO.Stream stream = Assembly.GetAssembly(typeof(GenericFirmwareDevice)).GetManifestResourceStream(firmwareResourceName);
 
          if (stream != null)
@@ -314,10 +314,10 @@ namespace Velbebex.Development
                ((Usb.VelbebexUsbDevice2)_device).ResetPipe(i);
             }
 
-            TimeSpan elapsed2 = (TimeSpan)(DateTime.Now - fwTimer);
+            TimeSpan totalElapsed = DateTime.Now - fwTimer;
             if (_traceEnabled)
             {
-               Trace.WriteLine($"Firmware Download complete in {elapsed2.TotalSeconds} seconds.");
+               Trace.WriteLine($"Firmware Download complete in {totalElapsed.TotalSeconds} seconds.");
             }
 
             this.PollFirmwareStatus();
@@ -342,9 +342,9 @@ namespace Velbebex.Development
 
       protected void VelbebexResetFX3()
       {
-         DeviceTypes devType = this.DeviceType;
+         DeviceTypes deviceType = this.DeviceType;
 
-         if (devType != DeviceTypes.FX3)
+         if (deviceType != DeviceTypes.FX3)
          {
             return;
          }
@@ -389,9 +389,9 @@ namespace Velbebex.Development
 
       private static bool HasWriteFifoCommand(IO_COMMAND_COLLECTION commands)
       {
-         foreach (IO_COMMAND ci in commands)
+         foreach (IO_COMMAND command in commands)
          {
-            IO_COMMAND_WRITE_FIFO fifo = ci as IO_COMMAND_WRITE_FIFO;
+            IO_COMMAND_WRITE_FIFO fifo = command as IO_COMMAND_WRITE_FIFO;
             if (fifo != null)
             {
                // Only a write FIFO command whose Flags have bit 0 set counts. An empty collection
