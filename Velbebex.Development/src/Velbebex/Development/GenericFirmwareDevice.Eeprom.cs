@@ -154,7 +154,7 @@ namespace Velbebex.Development
 
             if (count > 0)
             {
-                return VerifyBytesAndAck(eepromAddress, address, count, buffer, offset);
+                return WriteEepromBytewise(eepromAddress, address, count, buffer, offset);
             }
 
             return true;
@@ -215,11 +215,11 @@ namespace Velbebex.Development
             return true;
         }
 
-        private bool VerifyBytesAndAck(byte eepromAddress, int address, int count, byte[] buffer, int offset)
+        private bool WriteEepromBytewise(byte eepromAddress, int address, int count, byte[] buffer, int offset)
         {
             for (var i = 0; i < count; i++)
             {
-                if (!SendI2cWrite(eepromAddress, address + i, buffer[offset + i]))
+                if (!WriteEepromByte(eepromAddress, address + i, buffer[offset + i]))
                 {
                     return false;
                 }
@@ -228,20 +228,20 @@ namespace Velbebex.Development
             return CheckWriteStatus(eepromAddress);
         }
 
-        private bool SendI2cWrite(byte eepromAddress, int address, byte value)
+        private bool WriteEepromByte(byte eepromAddress, int address, byte value)
         {
             byte[] data;
-            var flag = false;
+            var singleByteAddress = false;
 
             if (DeviceType != DeviceTypes.FX3 || eepromAddress != ConstantDecoder.byd(56))
             {
                 if (eepromAddress == ConstantDecoder.byd(56) || eepromAddress == ConstantDecoder.byd(96))
                 {
-                    flag = true;
+                    singleByteAddress = true;
                 }
             }
 
-            if (flag)
+            if (singleByteAddress)
             {
                 var payload = new byte[] { (byte)address, value };
                 data = IssueIoCommands(new IO_COMMAND[]

@@ -14,14 +14,14 @@ namespace Velbebex.Development
 			if (DeviceType != DeviceTypes.FX2)
 				throw new NotSupportedException("Unable to enable SOFstrobe on anything besides the FX2LP");
 
-			FX2LP_REGISTERS pinstrobe = MapRegisterAddress(pinReg);
+			FX2LP_REGISTERS strobeRegister = MapRegisterAddress(pinReg);
 
 			// The pin mask is the bit of pinIndex within its port (0-7).
-			byte pinVal = (byte)(1 << (pinIndex & 0x07));
+			byte pinMask = (byte)(1 << (pinIndex & 0x07));
 
 			// The strobe pin is driven through an IO command before the enable packet on the data
 			// pipe tells the device which register and mask to strobe.
-			IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_REGISTER(pinstrobe, pinVal, pinVal) });
+			IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_WRITE_REGISTER(strobeRegister, pinMask, pinMask) });
 
 			byte[] args = new byte[4];
 			bool enable = true;
@@ -31,7 +31,7 @@ namespace Velbebex.Development
 			args[0] = 0x07;
 			args[1] = (byte)(enable ? 1 : 0);
 			args[2] = (byte)pinReg;
-			args[3] = pinVal;
+			args[3] = pinMask;
 
 			WriteData(args, 0, args.Length);
 		}
@@ -54,15 +54,15 @@ namespace Velbebex.Development
 			return true;
 		}
 
-		protected void log(string str)
+		protected void log(string message)
 		{
-			Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(log)}({str})");
+			Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(log)}({message})");
 
 			// Logging must never throw into device code, so failures in appending or in
 			// log-changed handlers are swallowed.
 			try
 			{
-				_logStringBuilder.Append(str);
+				_logStringBuilder.Append(message);
 				_logStringBuilder.Append("\n");
 
 				// The log keeps only its last 2000 characters, dropping the oldest text from the
@@ -81,14 +81,12 @@ namespace Velbebex.Development
 
 		protected Version GetFirmwareVersion()
 		{
-			var traceEnabled = _traceEnabled;
-
-			if (traceEnabled)
+			if (_traceEnabled)
 			{
 				Debug.WriteLine($"{nameof(GetFirmwareVersion)}() - enter");
 			}
 
-			VelbebexStatus ps;
+			VelbebexStatus status;
 			var state = _device.DeviceState;
 
 			if (state != DeviceStates.Open)
@@ -102,48 +100,48 @@ namespace Velbebex.Development
 
 			firmwareVersionCommand[0] = 0x01;
 
-			uint bytes = 0;
+			uint replyLength = 0;
 
 			// Write and read share the lock so another command cannot slip between the request and
 			// its reply on pipes 0 and 1.
 			lock (_deviceCommandPipeLock)
 			{
-				if ((ps = WriteCommand(firmwareVersionCommand, 1)) != VelbebexStatus.Success)
+				if ((status = WriteCommand(firmwareVersionCommand, 1)) != VelbebexStatus.Success)
 				{
-					if (ps == VelbebexStatus.NotConnected)
+					if (status == VelbebexStatus.NotConnected)
 					{
 						throw new Exception($"{nameof(GetFirmwareVersion)}() Failed.");
 					}
 
-					if (ps == VelbebexStatus.Timedout)
+					if (status == VelbebexStatus.Timedout)
 					{
 						throw new TimeoutException();
 					}
 
-					throw new Exception($"{nameof(GetFirmwareVersion)}() Failed. Winusb Error: {ps}");
+					throw new Exception($"{nameof(GetFirmwareVersion)}() Failed. Winusb Error: {status}");
 				}
 
 				// The reply is expected to fill a full 64-byte packet into the same buffer, which
 				// must therefore hold at least 64 bytes.
-				bytes = 64;
-				if ((ps = ReadCommand(firmwareVersionCommand, ref bytes)) != VelbebexStatus.Success)
+				replyLength = 64;
+				if ((status = ReadCommand(firmwareVersionCommand, ref replyLength)) != VelbebexStatus.Success)
 				{
-					if (ps == VelbebexStatus.NotConnected)
+					if (status == VelbebexStatus.NotConnected)
 					{
 						throw new Exception($"{nameof(GetFirmwareVersion)}() Failed.");
 					}
 
-					if (ps == VelbebexStatus.Timedout)
+					if (status == VelbebexStatus.Timedout)
 					{
 						throw new TimeoutException();
 					}
 
-					throw new Exception($"{nameof(GetFirmwareVersion)}() Failed. Winusb Error: {ps}");
+					throw new Exception($"{nameof(GetFirmwareVersion)}() Failed. Winusb Error: {status}");
 				}
 			}
 
 			// A short reply is reported as a timeout rather than a failure.
-			if (bytes != 64)
+			if (replyLength != 64)
 			{
 				throw new TimeoutException();
 			}
@@ -152,14 +150,12 @@ namespace Velbebex.Development
 			// text id ending at the first zero byte or at the buffer end.
 			FirmwareVersion = new Version(firmwareVersionCommand[0], firmwareVersionCommand[1], firmwareVersionCommand[2], firmwareVersionCommand[3]);
 
-			byte[] resultBuffer = firmwareVersionCommand;
-
 			var chars = new List<char>();
-			for (int i = 4; i < resultBuffer.Length; ++i)
+			for (int i = 4; i < firmwareVersionCommand.Length; ++i)
 			{
 				// Each byte is widened straight to a char, so the id is read as single-byte text
 				// with no decoding.
-				var ch = (char)resultBuffer[i];
+				var ch = (char)firmwareVersionCommand[i];
 				if (ch == '\0')
 				{
 					break;
@@ -168,71 +164,63 @@ namespace Velbebex.Development
 				chars.Add(ch);
 			}
 
-			var str = new string(chars.ToArray());
+			var firmwareId = new string(chars.ToArray());
 
-			FirmwareId = str;
+			FirmwareId = firmwareId;
 
 			if (_traceEnabled)
 			{
 				Debug.WriteLine("Firmware version: " + FirmwareVersion.ToString());
 			}
 
-			if (string.IsNullOrEmpty(str))
+			if (string.IsNullOrEmpty(firmwareId))
 			{
 				return FirmwareVersion;
 			}
 
 			if (_traceEnabled)
 			{
-				Debug.WriteLine("Firmware id: {0}", new object[] { str });
+				Debug.WriteLine("Firmware id: {0}", new object[] { firmwareId });
 			}
 
 			return FirmwareVersion;
 		}
 
-		public static string ArrayToHexString(byte[] a, uint len)
+		public static string ArrayToHexString(byte[] buffer, uint length)
 		{
-			if (a == null)
-				throw new ArgumentNullException("a");
+			if (buffer == null)
+				throw new ArgumentNullException("buffer");
 
 			// The dump is capped at the buffer length and at 10 bytes; with a 64-byte buffer the
 			// result is ten hex pairs followed by "...".
-			len = Math.Min(len, (uint)a.Length);
-			len = Math.Min(len, 10);
+			length = Math.Min(length, (uint)buffer.Length);
+			length = Math.Min(length, 10);
 
-			var str = BitConverter.ToString(a, 0, (int)len).Replace("-", " ");
+			var hex = BitConverter.ToString(buffer, 0, (int)length).Replace("-", " ");
 
-			if (len < a.Length)
+			if (length < buffer.Length)
 			{
-				str = str + "...";
+				hex = hex + "...";
 			}
 
-			return str;
+			return hex;
 		}
 
 		protected VelbebexStatus WriteCommand(byte[] buf)
 		{
-			bool traceEnabled = _traceEnabled;
-
-			VelbebexStatus ps;
-			if (traceEnabled)
+			if (_traceEnabled)
 			{
 				Debug.WriteLine($"{nameof(WriteCommand)}(buf={ArrayToHexString(buf, 10)})");
 			}
 
 			// Pipe 0 carries commands out, pipe 1 their replies, pipe 4 data out and pipe 2 data
 			// in.
-			ps = (VelbebexStatus)_device.WritePipe(0, buf, 0, buf.Length);
-
-			return ps;
+			return _device.WritePipe(0, buf, 0, buf.Length);
 		}
 
 		protected VelbebexStatus WriteCommand(byte[] buf, uint size)
 		{
-			bool traceEnabled = _traceEnabled;
-
-			VelbebexStatus ps;
-			if (traceEnabled)
+			if (_traceEnabled)
 			{
 				Debug.WriteLine($"{nameof(WriteCommand)}"
 					+ $"(buf={ArrayToHexString(buf, size)}"
@@ -240,96 +228,74 @@ namespace Velbebex.Development
 					+ $")");
 			}
 
-			ps = (VelbebexStatus)_device.WritePipe(0, buf, 0, (int)size);
-
-			return ps;
+			return _device.WritePipe(0, buf, 0, (int)size);
 		}
 
 		protected VelbebexStatus ReadCommand(byte[] buf, ref uint size)
 		{
-			var traceEnabled = _traceEnabled;
-
-			VelbebexStatus ps;
-			if (traceEnabled)
+			if (_traceEnabled)
 			{
 				Debug.WriteLine($"{nameof(ReadCommand)}(buf={ArrayToHexString(buf, size)})");
 			}
 
-			ps = (VelbebexStatus)_device.ReadPipe(1, buf, 0, (int)size);
-
-			return ps;
+			return _device.ReadPipe(1, buf, 0, (int)size);
 		}
 
 		protected VelbebexStatus WriteData(Array buf, int offset, int count)
 		{
-			var ps = (VelbebexStatus)_device.BulkOut(4, buf, offset, count);
-			return ps;
+			return _device.BulkOut(4, buf, offset, count);
 		}
 
 		protected VelbebexStatus RawWriteData(Array buf, int offset, int count, int pipe)
 		{
-			var ps = (VelbebexStatus)_device.BulkOut(pipe, buf, offset, count);
-			return ps;
+			return _device.BulkOut(pipe, buf, offset, count);
 		}
 
 		protected VelbebexStatus WriteData(byte[] buf, int offset, int count)
 		{
 			log($"Sending {count} packets...");
-			var ps = (VelbebexStatus)_device.WritePipe(4, buf, offset, count);
-			return ps;
+			return _device.WritePipe(4, buf, offset, count);
 		}
 
 		protected VelbebexStatus WriteData(byte[] buf, uint size)
 		{
 			log($"Sending {size} packets...");
 
-			var ps = (VelbebexStatus)_device.WritePipe(4, buf, 0, (int)size);
-
-			return ps;
+			return _device.WritePipe(4, buf, 0, (int)size);
 		}
 
 		protected VelbebexStatus RawReadData(Array buf, int offset, int count, int pipe)
 		{
-			var ps = (VelbebexStatus)_device.BulkIn(pipe, buf, offset, count);
-			return ps;
+			return _device.BulkIn(pipe, buf, offset, count);
 		}
 
 		protected VelbebexStatus ReadData(byte[] buf, int offset, int count)
 		{
-			var ps = (VelbebexStatus)_device.ReadPipe(2, buf, offset, count);
-
-			return ps;
+			return _device.ReadPipe(2, buf, offset, count);
 		}
 
 		protected VelbebexStatus ReadData(sbyte[] buf, int offset, int count)
 		{
-			var ps = (VelbebexStatus)_device.BulkIn(2, buf, offset, count);
-			return ps;
+			return _device.BulkIn(2, buf, offset, count);
 		}
 
 		protected VelbebexStatus ReadData(ushort[] buf, int offset, int count)
 		{
-			VelbebexStatus ps;
-
-			ps = (VelbebexStatus)_device.BulkIn(2, buf, offset, count);
+			VelbebexStatus status = _device.BulkIn(2, buf, offset, count);
 
 			log($"Reading {count} packets...");
 
-			return ps;
+			return status;
 		}
 
 		protected VelbebexStatus ReadData(short[] buf, int offset, int count)
 		{
-			var ps = (VelbebexStatus)_device.BulkIn(2, buf, offset, count);
-
-			return ps;
+			return _device.BulkIn(2, buf, offset, count);
 		}
 
 		protected VelbebexStatus ResetReadData(int pipe)
 		{
-			var ps = (VelbebexStatus)_device.FlushPipe(pipe);
-
-			return ps;
+			return _device.FlushPipe(pipe);
 		}
 
 		protected virtual void OnStateChanged(object sender, EventArgs args)
@@ -443,9 +409,7 @@ namespace Velbebex.Development
 
 		private void InitializeDevice()
 		{
-			bool traceEnabled = _traceEnabled;
-
-			if (traceEnabled)
+			if (_traceEnabled)
 			{
 				Debug.WriteLine($"{nameof(GenericFirmwareDevice)}::{nameof(InitializeDevice)}() - enter");
 			}

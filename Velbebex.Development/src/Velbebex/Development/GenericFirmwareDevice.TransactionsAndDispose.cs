@@ -16,8 +16,8 @@ namespace Velbebex.Development
         public ulong ReadUniqueDeviceId()
         {
             byte[] buf=null;
-            var dt=DeviceType;
-            if (dt == DeviceTypes.FX2) //Pro
+            var deviceType=DeviceType;
+            if (deviceType == DeviceTypes.FX2) //Pro
             {
                 buf= IssueIoCommands(new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID1_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID2_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID3_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID4_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID5_EEPROM_0), new IO_COMMAND_READ_EXTENDED_REGISTER(FX2LP_EXTENDED_REGISTERS.ID6_EEPROM_0));
                 // Six single-register reads give six bytes, but ToUInt64 needs eight from offset
@@ -35,7 +35,7 @@ namespace Velbebex.Development
             else
             {
                 // Any type other than the two handled ones has no known ID registers.
-                throw new NotSupportedException($"Device type {dt} is not supported.");
+                throw new NotSupportedException($"Device type {deviceType} is not supported.");
             }
         }
         
@@ -56,26 +56,26 @@ namespace Velbebex.Development
             
             log("FIRMWARE SPEED " + ((_busSpeed == BusSpeed.I2C_400k) ? "FAST_MODE" : "STANDARD_MODE"));
         }
-        private static VelbebexStatus PassThroughStatus(VelbebexStatus s)
+        private static VelbebexStatus PassThroughStatus(VelbebexStatus status)
         {
-            return s;
+            return status;
         }
 
         /// <summary>
         /// Slices one shared buffer across every command of every packet in order, so the buffer
         /// must hold at least the sum of all reply lengths; each slice is raised as a transaction.
         /// </summary>
-        private void ExecuteCommandPackets(IO_COMMAND_PACKET[] p, byte[] buffer)
+        private void ExecuteCommandPackets(IO_COMMAND_PACKET[] packets, byte[] buffer)
         {
             var offset = 0;
-            for (var f = 0; f < p.Length; f++)
+            for (var i = 0; i < packets.Length; i++)
             {
-                foreach (var c in p[f])
+                foreach (var command in packets[i])
                 {
-                    var transaction = new IO_COMMAND_TRANSACTION(c, buffer, offset, c.ResponseLength);
+                    var transaction = new IO_COMMAND_TRANSACTION(command, buffer, offset, command.ResponseLength);
                     OnIoCommandTransaction(transaction);
                     ProcessTransaction(transaction);
-                    offset += c.ResponseLength;
+                    offset += command.ResponseLength;
                 }
             }
         }
@@ -83,28 +83,28 @@ namespace Velbebex.Development
          /// Turns a completed I2C command into a Transaction event; the SPI-tunnelled I2C variants
          /// and non-I2C commands raise nothing.
          /// </summary>
-         private void ProcessTransaction(IO_COMMAND_TRANSACTION response)
+         private void ProcessTransaction(IO_COMMAND_TRANSACTION transaction)
         {
-            var msg = response.Command as IO_COMMAND_I2C;
+            var i2cCommand = transaction.Command as IO_COMMAND_I2C;
             
-            if (msg != null)
+            if (i2cCommand != null)
             {
                 // Handler or data errors are traced and swallowed so one faulty transaction does
                 // not break response processing.
-                if (!(response.Command is IO_COMMAND_WRITE_I2C_VIA_SPI) && !(response.Command is IO_COMMAND_READ_I2C_VIA_SPI))
+                if (!(transaction.Command is IO_COMMAND_WRITE_I2C_VIA_SPI) && !(transaction.Command is IO_COMMAND_READ_I2C_VIA_SPI))
                 {
                     try
                     {
-                        if (response.Command is IO_COMMAND_WRITE_I2C)
+                        if (transaction.Command is IO_COMMAND_WRITE_I2C)
                         {
-                            var cmd = (response.Command as IO_COMMAND_WRITE_I2C);
+                            var cmd = (transaction.Command as IO_COMMAND_WRITE_I2C);
                             var e = new TransactionEventArgs
                             {
-                                Address = msg.DeviceAddress,
+                                Address = i2cCommand.DeviceAddress,
                                 Direction = Directions.Write,
                                 Data = (byte[])cmd.Data.Clone(),
                                 Offset = 0,
-                                Acknowledged = response.Response[0] > 0,
+                                Acknowledged = transaction.Response[0] > 0,
 
                             };
                             // Count follows the copied data, so a write always reports its whole
@@ -113,33 +113,33 @@ namespace Velbebex.Development
 
                             OnI2CTransaction(e);
                         }
-                        else if (response.Command is IO_COMMAND_READ_I2C)
+                        else if (transaction.Command is IO_COMMAND_READ_I2C)
                         {
                             var e = new TransactionEventArgs
                             {
-                                Address = msg.DeviceAddress,
+                                Address = i2cCommand.DeviceAddress,
                                 Direction = Directions.Read,
-                                Data = response.Response,
+                                Data = transaction.Response,
                                 Offset = 0,
-                                Count = (response.Command as IO_COMMAND_READ_I2C).ResponseLength,
+                                Count = (transaction.Command as IO_COMMAND_READ_I2C).ResponseLength,
                                 Acknowledged = true
                             };
 
                             OnI2CTransaction(e);
                         }
-                        else if (response.Command is IO_COMMAND_READ_I2C_WITH_STATUS)
+                        else if (transaction.Command is IO_COMMAND_READ_I2C_WITH_STATUS)
                         {
-                            var cmd = response.Command as IO_COMMAND_READ_I2C_WITH_STATUS;
+                            var cmd = transaction.Command as IO_COMMAND_READ_I2C_WITH_STATUS;
                             var e = new TransactionEventArgs
                             {
-                                Address = msg.DeviceAddress,
+                                Address = i2cCommand.DeviceAddress,
                                 Direction = Directions.Read,
-                                Data = new byte[response.Response.Length - 1],
+                                Data = new byte[transaction.Response.Length - 1],
                                 Offset = 0,
                                 Count = cmd.ResponseLength - 1,
-                                Acknowledged = response.Response[0] > 0
+                                Acknowledged = transaction.Response[0] > 0
                             };
-                            Array.Copy(response.Response, 1, e.Data, 0, e.Data.Length);
+                            Array.Copy(transaction.Response, 1, e.Data, 0, e.Data.Length);
 
                             OnI2CTransaction(e);
 
@@ -148,7 +148,7 @@ namespace Velbebex.Development
                         {
                             var e = new TransactionEventArgs
                             {
-                                Address = msg.DeviceAddress
+                                Address = i2cCommand.DeviceAddress
                             };
 
                             OnI2CTransaction(e);
