@@ -48,7 +48,7 @@ namespace Velbebex.Development
             {
                 // Pin directions are only set for the default device type; other types still get
                 // marked initialized, so this runs at most once per bus instance.
-                if (firmwareDevice.DeviceType == default(DeviceTypes))
+                if (firmwareDevice.DeviceType == DeviceTypes.FX2)
                 {
                     var io = (FX2_Io)firmwareDevice.ChipIo;
                     // CL_0 drives as output and CL_1..CL_3 float as inputs, so only one
@@ -84,12 +84,10 @@ namespace Velbebex.Development
             {
                 // Each call starts from a fresh collection, so commands from earlier batches are
                 // never resent.
-                IO_COMMAND_COLLECTION transaction, emptyTransaction = new IO_COMMAND_COLLECTION();
+                IO_COMMAND_COLLECTION transaction = new IO_COMMAND_COLLECTION();
 
                 if (!initialized)
                     ConfigurePins();
-
-                transaction = emptyTransaction;
 
                 for (int i = 0; i < data.Length; i++)
                     transaction.Add(new IO_COMMAND_READ_WRITE_SPI(data[i]));

@@ -522,9 +522,9 @@ namespace Velbebex.Development
 
             // Detection runs again even when a type is supplied. A caller cannot force a type that
             // differs from the hardware, because a mismatch throws.
-            DeviceTypes velbebexType = DetectCypressDeviceType((VelbebexUsbDevice2)device);
-            if (deviceType != velbebexType)
-                throw new ArgumentException(string.Format("Unsupported device type applied: deviceType={0}, detectedType={1}", deviceType, velbebexType), "deviceType");
+            DeviceTypes detectedType = DetectCypressDeviceType((VelbebexUsbDevice2)device);
+            if (deviceType != detectedType)
+                throw new ArgumentException(string.Format("Unsupported device type applied: deviceType={0}, detectedType={1}", deviceType, detectedType), "deviceType");
 
             _deviceType = deviceType;
             // The chip IO helper must match the generation. It is created before the I2C and SPI
