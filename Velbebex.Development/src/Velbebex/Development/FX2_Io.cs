@@ -322,12 +322,10 @@ namespace Velbebex.Development
 
         public override void Initialize()
         {
-            var device = Firmware;
-
             // Every OE and IO register is cleared with a full 0xFF mask, making all pins inputs
             // with an output latch of 0. As executed commands, these writes can also update the
             // cache through OnIoCommandTransaction.
-            device.IssueIoCommands
+            Firmware.IssueIoCommands
             (
                 new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.OEA, 0x00, 0xFF),
                 new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.OEB, 0x00, 0xFF),
@@ -401,9 +399,7 @@ namespace Velbebex.Development
         /// </summary>
         private void CommitRegister(FX2LP_REGISTERS register, byte value, byte mask)
         {
-            var device = Firmware;
-
-            device.IssueIoCommands
+            Firmware.IssueIoCommands
             (
                 new IO_COMMAND_WRITE_REGISTER(register, value, mask)
             );
@@ -411,15 +407,13 @@ namespace Velbebex.Development
 
         private byte FetchRegister(FX2LP_REGISTERS register)
         {
-            var device = Firmware;
-
-            var commands = device.IssueIoCommands
+            var response = Firmware.IssueIoCommands
             (
                 new IO_COMMAND_READ_REGISTER(register)
             );
 
             // The first byte of the result is taken as the register value.
-            return commands[0];
+            return response[0];
         }
 
         /// <summary>
@@ -597,7 +591,7 @@ namespace Velbebex.Development
                 switch (transaction.Command)
                 {
                     case IO_COMMAND_WRITE_REGISTER write:
-                        UpdateCachedRegister((FX2LP_REGISTERS)write.Register, write.RegisterData, write.RegisterDataMask);
+                        UpdateCachedRegister(write.Register, write.RegisterData, write.RegisterDataMask);
                         // Keeps only the Mask bits of the write, e.g. cache 0x0F, Value 0xFF, Mask
                         // 0x10 gives 0x1F. The pins under the changed bits then fetch their new
                         // direction or state from the cache.
@@ -606,17 +600,17 @@ namespace Velbebex.Development
                         // The response byte replaces the whole cached register, so every bit that
                         // differs from the cache refreshes its pin. This is how a pin's Update
                         // call reaches the pin's own Direction or State.
-                        FetchCachedRegister((FX2LP_REGISTERS)(byte)read.Register, transaction.Response[0]);
+                        FetchCachedRegister(read.Register, transaction.Response[0]);
                         break;
                 }
             }
-            catch (Exception oops)
+            catch (Exception ex)
             {
                 // Exceptions are only logged and never rethrown. The cache can miss a write or a
                 // read that failed partway, and later compares are made against the stale value.
                 Debug.WriteLine
                 (
-                    "{0}.OnIoCommandTransaction() Exception: {1}{1}{2}", GetType().Name, oops.GetType().Name, oops.Message
+                    "{0}.OnIoCommandTransaction() Exception: {1}{1}{2}", GetType().Name, ex.GetType().Name, ex.Message
                 );
             }
         }

@@ -682,27 +682,27 @@ namespace Velbebex.Development
 
                 switch (transaction.Command)
                 {
-                    case IO_COMMAND_FX3_CONFIG_GPIO gpio_parameters:
+                    case IO_COMMAND_FX3_CONFIG_GPIO configCommand:
 
                         OnGpioConfigured(
-                            (PinNames)gpio_parameters.GPIO_No,
-                            gpio_parameters.ImpHiState,
-                            gpio_parameters.ImpLoState,
-                            gpio_parameters.Direction
+                            (PinNames)configCommand.GPIO_No,
+                            configCommand.ImpHiState,
+                            configCommand.ImpLoState,
+                            configCommand.Direction
                         );
 
                         break;
 
-                    case IO_COMMAND_FX3_WRITE_GPIO write_command:
+                    case IO_COMMAND_FX3_WRITE_GPIO writeCommand:
                         OnGpioStateWritten(
-                            (PinNames)write_command.GPIO_No,
-                            write_command.State
+                            (PinNames)writeCommand.GPIO_No,
+                            writeCommand.State
                         );
                         break;
 
-                    case IO_COMMAND_FX3_READ_GPIO read_command:
+                    case IO_COMMAND_FX3_READ_GPIO readCommand:
                         OnGpioStateRead(
-                            (PinNames)read_command.GPIO_No,
+                            (PinNames)readCommand.GPIO_No,
                             (PinState)transaction.Response[0]
                         );
                         break;
@@ -725,20 +725,20 @@ namespace Velbebex.Development
         }
 
         /// <summary>
-        /// False sends the plain toggle command and true sends the toggle-high command.
+        /// False releases the pin with the unuse command and true claims it with the use command.
         /// </summary>
-        void TogglePin(PinNames pinName, bool state)
+        void SetPinEnabled(PinNames pinName, bool enabled)
         {
-            if (state == false)
+            if (enabled == false)
             {
-                IO_COMMAND_FX3_UNUSE_GPIO toggle_gpio = new IO_COMMAND_FX3_UNUSE_GPIO((byte)pinName);
+                IO_COMMAND_FX3_UNUSE_GPIO unuseGpio = new IO_COMMAND_FX3_UNUSE_GPIO((byte)pinName);
 
-                Firmware.IssueIoCommands(toggle_gpio);
+                Firmware.IssueIoCommands(unuseGpio);
             }
             else
             {
-                IO_COMMAND_FX3_USE_GPIO high = new IO_COMMAND_FX3_USE_GPIO((byte)pinName);
-                Firmware.IssueIoCommands(high);
+                IO_COMMAND_FX3_USE_GPIO useGpio = new IO_COMMAND_FX3_USE_GPIO((byte)pinName);
+                Firmware.IssueIoCommands(useGpio);
             }
         }
 
@@ -746,7 +746,7 @@ namespace Velbebex.Development
         /// The state passed in is sent together with the direction in a single configuration
         /// command.
         /// </summary>
-        void OnGpioConfigChanged(PinNames pinName, PinDirection direction, PinState state, PinDriveType driveType, PinPull pinPull)
+        void ConfigureGpio(PinNames pinName, PinDirection direction, PinState state, PinDriveType driveType, PinPull pinPull)
         {
             // Bit 1 of the drive type selects the drive flag and bit 0 the impedance flag, each
             // reduced to 0 or 1. For example, a drive type of 3 gives drive 1 and impedance 1, and
@@ -755,24 +755,24 @@ namespace Velbebex.Development
 
             PinImpedance pinImpedance = (PinImpedance)(((int)driveType & 0x01) != 0 ? 1 : 0);
 
-            IO_COMMAND_FX3_CONFIG_GPIO config_gpio = new IO_COMMAND_FX3_CONFIG_GPIO((byte)pinName, direction, state, pinDrive, pinImpedance, pinPull);
+            IO_COMMAND_FX3_CONFIG_GPIO configCommand = new IO_COMMAND_FX3_CONFIG_GPIO((byte)pinName, direction, state, pinDrive, pinImpedance, pinPull);
 
-            Firmware.IssueIoCommands(config_gpio);
+            Firmware.IssueIoCommands(configCommand);
         }
 
-        void OnGpioWriteTransaction(PinNames pinName, PinState state)
+        void WriteGpio(PinNames pinName, PinState state)
         {
-            IO_COMMAND_FX3_WRITE_GPIO command_fx3_write_gpio = new IO_COMMAND_FX3_WRITE_GPIO((byte)pinName, state);
+            IO_COMMAND_FX3_WRITE_GPIO writeCommand = new IO_COMMAND_FX3_WRITE_GPIO((byte)pinName, state);
 
-            Firmware.IssueIoCommands(command_fx3_write_gpio);
+            Firmware.IssueIoCommands(writeCommand);
         }
 
-        PinState OnGpioReadTransaction(PinNames ioPin)
+        PinState ReadGpio(PinNames pinName)
         {
-            IO_COMMAND_FX3_READ_GPIO command_fx3_Read_gpio = new IO_COMMAND_FX3_READ_GPIO((byte)ioPin);
+            IO_COMMAND_FX3_READ_GPIO readCommand = new IO_COMMAND_FX3_READ_GPIO((byte)pinName);
 
             // The pin level is the first byte of the command's response.
-            return (PinState)Firmware.IssueIoCommands(command_fx3_Read_gpio)[0];
+            return (PinState)Firmware.IssueIoCommands(readCommand)[0];
         }
 
         /// <summary>
@@ -780,17 +780,17 @@ namespace Velbebex.Development
         /// </summary>
         void OnGpioConfigured(PinNames pinName, PinImpedance drive, PinImpedance impedance, PinDirection direction)
         {
-            pins[pinName].RequestDirection(direction);
+            pins[pinName].SetCachedDirection(direction);
         }
 
         void OnGpioStateWritten(PinNames pinName, PinState state)
         {
-            pins[pinName].RequestState(state);
+            pins[pinName].SetCachedState(state);
         }
 
         void OnGpioStateRead(PinNames pinName, PinState state)
         {
-            pins[pinName].RequestState(state);
+            pins[pinName].SetCachedState(state);
         }
 
         internal class GpioPin : PinBase
@@ -810,22 +810,22 @@ namespace Velbebex.Development
                 }
                 set
                 {
-                    // This acts only on a real change, so repeated enables send no more toggle
+                    // This acts only on a real change, so repeated enables send no more use
                     // commands.
                     if (enabled != value)
                     {
-                        SetLatchedValue(value);
+                        SetEnabled(value);
 
                         OnPinEvent(this, null);
                     }
                 }
             }
 
-            protected void SetLatchedValue(bool value)
+            protected void SetEnabled(bool value)
             {
-                // The toggle command goes out before the flag is updated. If it throws, enabled
+                // The use or unuse command goes out before the flag is updated. If it throws, enabled
                 // keeps its old value.
-                parent.TogglePin(pinName, value);
+                parent.SetPinEnabled(pinName, value);
 
                 enabled = value;
 
@@ -923,7 +923,7 @@ namespace Velbebex.Development
 
             protected override void CommitDirection()
             {
-                // The pin has already been enabled when this runs from SetLatchedValue, so this
+                // The pin has already been enabled when this runs from SetEnabled, so this
                 // line does nothing in that path.
                 IsEnabled = true;
 
@@ -931,7 +931,7 @@ namespace Velbebex.Development
 
                 // Reading State here goes through the getter, which issues a read command before
                 // the configuration is sent.
-                parent.OnGpioConfigChanged(pinName, base.Direction, State, driveType, pinPull);
+                parent.ConfigureGpio(pinName, base.Direction, State, driveType, pinPull);
             }
 
             /// <summary>
@@ -942,7 +942,7 @@ namespace Velbebex.Development
             {
                 IsEnabled = true;
 
-                parent.OnGpioReadTransaction(pinName);
+                parent.ReadGpio(pinName);
             }
 
             /// <summary>
@@ -950,14 +950,14 @@ namespace Velbebex.Development
             /// </summary>
             protected override void CommitState()
             {
-                parent.OnGpioWriteTransaction(pinName, base.State);
+                parent.WriteGpio(pinName, base.State);
             }
 
             /// <summary>
             /// This sets the cache only. It does not call CommitDirection, so echoing a completed
             /// command sends no new command to the device.
             /// </summary>
-            public void RequestDirection(PinDirection direction)
+            public void SetCachedDirection(PinDirection direction)
             {
                 CachedDirection = direction;
             }
@@ -965,7 +965,7 @@ namespace Velbebex.Development
             /// <summary>
             /// This sets the cache only, without CommitState, for the same reason.
             /// </summary>
-            public void RequestState(PinState state)
+            public void SetCachedState(PinState state)
             {
                 CachedState = state;
             }

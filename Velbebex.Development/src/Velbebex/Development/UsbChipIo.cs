@@ -30,7 +30,7 @@ namespace Velbebex.Development
         {
         }
 
-        protected virtual void OnIoCommandTransaction(object sender, IoCommandTransactionEventArgs transaction)
+        protected virtual void OnIoCommandTransaction(object sender, IoCommandTransactionEventArgs args)
         {
         }
 
