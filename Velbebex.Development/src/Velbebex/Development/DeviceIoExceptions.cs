@@ -15,11 +15,11 @@ namespace Velbebex.Development
         {
         }
 
-        public UsbCommunicationsException(string str) : base(str)
+        public UsbCommunicationsException(string message) : base(message)
         {
         }
 
-        public UsbCommunicationsException(string str, Exception innerException) : base(str, innerException)
+        public UsbCommunicationsException(string message, Exception innerException) : base(message, innerException)
         {
         }
 
@@ -38,11 +38,11 @@ namespace Velbebex.Development
         {
         }
 
-        public IOSystemException(string str) : base(str)
+        public IOSystemException(string message) : base(message)
         {
         }
 
-        public IOSystemException(string str, Exception innerException) : base(str, innerException)
+        public IOSystemException(string message, Exception innerException) : base(message, innerException)
         {
         }
 

@@ -12,13 +12,13 @@ namespace Velbebex.Development
         /// <summary>
         /// Values outside 0 to 65535 wrap when cast, so 70000 becomes 4464.
         /// </summary>
-        public IO_COMMAND_DELAY_MS(int DelayTime, Boolean GetResponse) : this((UInt16)DelayTime, GetResponse)
+        public IO_COMMAND_DELAY_MS(int DelayTime, Boolean withResponse) : this((UInt16)DelayTime, withResponse)
         { }
 
-        public IO_COMMAND_DELAY_MS(UInt16 DelayTime, Boolean GetResponse)
+        public IO_COMMAND_DELAY_MS(UInt16 DelayTime, Boolean withResponse)
         {
             this.DelayTime = DelayTime;
-            WithResponse = GetResponse;
+            WithResponse = withResponse;
         }
 
         public override byte[] ToArray()

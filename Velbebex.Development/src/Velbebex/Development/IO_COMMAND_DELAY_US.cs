@@ -12,10 +12,10 @@ namespace Velbebex.Development
         readonly Boolean WithResponse;
         public override int ResponseLength => (WithResponse ? (1) : (0));
 
-        public IO_COMMAND_DELAY_US(Int16 DelayTime, Boolean GetResponse)
+        public IO_COMMAND_DELAY_US(Int16 DelayTime, Boolean withResponse)
         {
             this.DelayTime = DelayTime;
-            WithResponse = GetResponse;
+            WithResponse = withResponse;
         }
 
         public override byte[] ToArray()

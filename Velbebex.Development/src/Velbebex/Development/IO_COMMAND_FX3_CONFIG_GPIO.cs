@@ -71,7 +71,7 @@ namespace Velbebex.Development
             var data = new byte[8];
             data[0] = 0x1D;
             data[1] = 0x05;
-            data[2] = (byte)number;
+            data[2] = number;
             data[3] = (byte)impLoState;
             data[4] = (byte)impHiState;
             data[5] = (byte)state;

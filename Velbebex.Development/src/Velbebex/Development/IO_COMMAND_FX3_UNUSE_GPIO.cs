@@ -23,7 +23,7 @@ namespace Velbebex.Development
             var data = new byte[3];
             data[0] = 0x20;
             data[1] = 0x01;
-            data[2] = (byte)GPIO;
+            data[2] = GPIO;
 
             return data;
         }

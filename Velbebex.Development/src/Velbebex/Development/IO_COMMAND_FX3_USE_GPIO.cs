@@ -30,7 +30,7 @@ namespace Velbebex.Development
             var data = new byte[4];
             data[0] = 0x79;
             data[1] = 0x02;
-            data[2] = (byte)number;
+            data[2] = number;
             data[3] = (isSimple ? (byte)0x01 : (byte)0x00);
 
             return data;

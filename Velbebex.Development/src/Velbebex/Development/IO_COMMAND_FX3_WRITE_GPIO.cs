@@ -26,7 +26,7 @@ namespace Velbebex.Development
             var data = new byte[4];
             data[0] = 0x7B;
             data[1] = 0x02;
-            data[2] = (byte)GPIO;
+            data[2] = GPIO;
             data[3] = (byte)outVal;
 
             return data;

@@ -195,7 +195,7 @@ namespace Velbebex.Development
         /// <summary>Checks that the passed command and its response fit into this packet.</summary>
         /// <param name="item">Command to check.</param>
         /// <exception cref="Exception"></exception>
-        public void checkSpaceWhenAddingCommand(IO_COMMAND item)
+        public void CheckSpaceWhenAddingCommand(IO_COMMAND item)
         {
             // Each command is checked against the whole packet size on its own and then together
             // with the commands already held.
@@ -234,7 +234,7 @@ namespace Velbebex.Development
         /// <exception cref="Exception"></exception>
         public void Add(IO_COMMAND item)
         {
-            checkSpaceWhenAddingCommand(item);
+            CheckSpaceWhenAddingCommand(item);
             Commands.Add(item);
         }
 
@@ -271,7 +271,7 @@ namespace Velbebex.Development
         public void AddRange(IO_COMMAND item)
         {
             // Checked before adding, so a rejected command leaves the packet as it was.
-            checkSpaceWhenAddingCommand(item);
+            CheckSpaceWhenAddingCommand(item);
             Commands.Add(item);
         }
 
@@ -305,7 +305,7 @@ namespace Velbebex.Development
         {
             // Inserting uses the same space checks as adding; setting through the indexer does not
             // check at all.
-            checkSpaceWhenAddingCommand(item);
+            CheckSpaceWhenAddingCommand(item);
             Commands.Insert(index, item);
         }
 

@@ -4,13 +4,13 @@ namespace Velbebex.Development
 {
     public class IO_COMMAND_READ_XDATA : IO_COMMAND
     {
-        private readonly UInt16 register;
+        private readonly UInt16 address;
 
         public override int ResponseLength => 1;
 
         public IO_COMMAND_READ_XDATA(UInt16 address)
         {
-            this.register = address;
+            this.address = address;
         }
 
         /// <summary>
@@ -22,8 +22,8 @@ namespace Velbebex.Development
             var retValue = new byte[4];
             retValue[0] = (byte)COMMAND.READ_XDATA;
             retValue[1] = 2;  // Length = 2 byte
-            retValue[2] = (byte)(register & 0xFF);
-            retValue[3] = (byte)((register >> 8) & 0xFF);
+            retValue[2] = (byte)(address & 0xFF);
+            retValue[3] = (byte)((address >> 8) & 0xFF);
 
             return retValue;
         }

@@ -37,7 +37,7 @@ namespace Velbebex.Development
             // Length counts the address byte plus data, e.g. 2 data bytes give 3; it wraps past
             // 254 data bytes.
             byteList.Add((byte)(data.Length + 1));
-            byteList.Add((byte)(deviceAddress));
+            byteList.Add(deviceAddress);
             byteList.AddRange(data);
 
             return byteList.ToArray();
