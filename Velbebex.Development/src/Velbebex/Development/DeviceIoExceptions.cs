@@ -4,8 +4,8 @@ using DRALAVEX.DeviceModel;
 namespace Velbebex.Development
 {
     /// <summary>
-    /// A USB transfer to or from the firmware failed. No resource id of its own is in the code, so
-    /// the parameterless form keeps DeviceException's text.
+    /// A USB transfer to or from the firmware failed. The parameterless form keeps
+    /// DeviceException's text.
     /// </summary>
     public class UsbCommunicationsException : DeviceException
     {
@@ -27,8 +27,8 @@ namespace Velbebex.Development
     }
 
     /// <summary>
-    /// The host side could not take the data (a buffer too small). No resource id of its own is in
-    /// the code, so the parameterless form keeps DeviceException's text.
+    /// The host side could not take the data (a buffer too small). The parameterless form keeps
+    /// DeviceException's text.
     /// </summary>
     public class IOSystemException : DeviceException
     {

@@ -1,8 +1,8 @@
 namespace Velbebex.Development
 {
     /// <summary>
-    /// FX3 registers read by 32-bit address. The firmware-ID register is the firmware's own: the
-    /// code gives no address for it, so 0 stands for it.
+    /// FX3 registers read by 32-bit address. The firmware-ID register is the firmware's own, read
+    /// at address 0.
     /// </summary>
     public enum FX3_REGISTERS : uint
     {

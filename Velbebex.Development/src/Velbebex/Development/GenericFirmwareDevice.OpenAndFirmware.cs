@@ -110,17 +110,17 @@ namespace Velbebex.Development
             {
                uint replyLength = 0;
 
-               Velbebex.IO.VelbebexStatus ret = this.WriteCommand(buf, 1);
-               if (ret == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
+               Velbebex.IO.VelbebexStatus status = this.WriteCommand(buf, 1);
+               if (status == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
                   throw new DeviceDisconnectedException();
-               if (ret != Velbebex.IO.VelbebexStatus.SUCCESS)
+               if (status != Velbebex.IO.VelbebexStatus.SUCCESS)
                   throw new DeviceDriverException();
 
                replyLength = 13;
-               ret = this.ReadCommand(buf, ref replyLength);
-               if (ret == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
+               status = this.ReadCommand(buf, ref replyLength);
+               if (status == Velbebex.IO.VelbebexStatus.DEVICE_NOT_CONNECTED)
                   throw new DeviceDisconnectedException();
-               if (ret != Velbebex.IO.VelbebexStatus.SUCCESS)
+               if (status != Velbebex.IO.VelbebexStatus.SUCCESS)
                   throw new DeviceDriverException();
 
                // Success means that exactly 13 bytes came back, and a shorter reply returns false

@@ -387,14 +387,14 @@ namespace Velbebex.Development
 		{
 			try
 			{
-				var ev = _ioCommandTransactionHandler;
+				var handler = _ioCommandTransactionHandler;
 
-				if (ev == null)
+				if (handler == null)
 				{
 					return;
 				}
 
-				ev(this, new IoCommandTransactionEventArgs(transaction));
+				handler(this, new IoCommandTransactionEventArgs(transaction));
 			}
 			catch (Exception ex)
 			{
