@@ -139,10 +139,10 @@ namespace Velbebex.Development
                 if (winUsbDevice == null)
                 {
                     this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
-                    status = this._device.AbortOperation(2);
+                    status = this._device.AbortOperation(DATA_PIPE_IN);
                 }
                 else
-                    status = winUsbDevice.AbortOperation(2);
+                    status = winUsbDevice.AbortOperation(DATA_PIPE_IN);
                 // Status codes map to exceptions: a bus read error becomes TimeoutException, a
                 // disconnect becomes ObjectDisposedException, and anything else becomes
                 // IOException.
@@ -175,12 +175,12 @@ namespace Velbebex.Development
                 // The transfer status is ignored here, so a failed stop still returns the state to
                 // Idle.
                 if (winUsbDevice != null)
-                    winUsbDevice.AbortOperation(2);
+                    winUsbDevice.AbortOperation(DATA_PIPE_IN);
                 else
                 {
                     //Get Pipe 2 to stop
                     this.IssueIoCommands(new IO_COMMAND[1] { new IO_COMMAND_ABORT_READ_FIFO() });
-                    this._device.AbortOperation(2);
+                    this._device.AbortOperation(DATA_PIPE_IN);
                 }
             }
             this.SetFifoOperation(GenericFirmwareDevice.FifoOperation.Idle);
@@ -290,10 +290,10 @@ namespace Velbebex.Development
                         if (winUsbDevice == null)
                         {
                             this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
-                            status = this._device.AbortOperation(2);
+                            status = this._device.AbortOperation(DATA_PIPE_IN);
                         }
                         else
-                            status = winUsbDevice.AbortOperation(2);
+                            status = winUsbDevice.AbortOperation(DATA_PIPE_IN);
 
                         if (status != VelbebexStatus.VELBEBEX_OK)
                         {
@@ -356,10 +356,10 @@ namespace Velbebex.Development
                         if (winUsbDevice == null)
                         {
                             this.IssueIoCommands(new IO_COMMAND_ABORT_READ_FIFO());
-                            status = this._device.AbortOperation(2);
+                            status = this._device.AbortOperation(DATA_PIPE_IN);
                         }
                         else
-                            status = winUsbDevice.AbortOperation(2);
+                            status = winUsbDevice.AbortOperation(DATA_PIPE_IN);
 
                         if (status != VelbebexStatus.VELBEBEX_OK)
                         {

@@ -47,13 +47,13 @@ namespace Velbebex.Development
                         // gets before its active commands.
                         if (_device is VelbebexUsbDevice2_WinUsb winUsbDevice)
                         {
-                            status = winUsbDevice.AbortOperation(2);
+                            status = winUsbDevice.AbortOperation(DATA_PIPE_IN);
                         }
                         else
                         {
                             IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
 
-                            status = _device.AbortOperation(2);
+                            status = _device.AbortOperation(DATA_PIPE_IN);
                         }
                         // Status mapping: BUFFER_TOO_SMALL raises IOSystemException,
                         // TOO_MANY_SAMPLES raises OutOfMemoryException, and any other failure
@@ -132,8 +132,8 @@ namespace Velbebex.Development
                 }
                 newDevice.IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
                 // The pipe reset and active-command flush act on the new handle, not on _device.
-                newHandle.ResetPipe(2);
-                newHandle.AbortOperation(2);
+                newHandle.ResetPipe(DATA_PIPE_IN);
+                newHandle.AbortOperation(DATA_PIPE_IN);
                 if (_pendingOperationCount == 0)
                 {
                     OnAborted(true, newDevice);
@@ -178,7 +178,7 @@ namespace Velbebex.Development
 
             // Pipe 2 is the read pipe in ReadFifo and the abort methods, and pipe 4 is the one
             // used by AbortFifoWrite.
-            ResetReadData(2);
+            ResetReadData(DATA_PIPE_IN);
 
             // A Capture stream never sent the update-UI packet, so it is not sent here either.
             if (waveform != GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO)
@@ -186,8 +186,8 @@ namespace Velbebex.Development
                 IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
             }
 
-            _device.ResetPipe(2);
-            _device.AbortOperation(2);
+            _device.ResetPipe(DATA_PIPE_IN);
+            _device.AbortOperation(DATA_PIPE_IN);
             // The FIFO state goes back to Idle here, since this can be called from outside
             // ReadFifo's finally block.
             SetFifoOperation(FifoOperation.Idle);

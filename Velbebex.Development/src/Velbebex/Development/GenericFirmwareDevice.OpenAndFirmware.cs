@@ -42,8 +42,8 @@ namespace Velbebex.Development
             // command can slip in between and read stale data.
             lock (_deviceCommandPipeLock)
             {
-               _device.ResetPipe(0);
-               _device.ResetPipe(1);
+               _device.ResetPipe(COMMAND_PIPE_OUT);
+               _device.ResetPipe(COMMAND_PIPE_IN);
                this.Flush();
             }
 
@@ -147,7 +147,7 @@ namespace Velbebex.Development
       {
          DeviceTypes deviceType = this.DeviceType;
          if (deviceType == DeviceTypes.FX3 &&
-            (pipeNumber == 0 || pipeNumber == 1))
+            (pipeNumber == COMMAND_PIPE_OUT || pipeNumber == COMMAND_PIPE_IN))
          {
             // For FX3, pipes 0 and 1 report a fixed 55 bytes in place of the pipe's
             // MaxPacketSize.

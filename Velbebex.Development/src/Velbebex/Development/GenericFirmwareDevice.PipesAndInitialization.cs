@@ -215,7 +215,7 @@ namespace Velbebex.Development
 
 			// Pipe 0 carries commands out, pipe 1 their replies, pipe 4 data out and pipe 2 data
 			// in.
-			return _device.WritePipe(0, buf, 0, buf.Length);
+			return _device.WritePipe(COMMAND_PIPE_OUT, buf, 0, buf.Length);
 		}
 
 		protected VelbebexStatus WriteCommand(byte[] buf, uint size)
@@ -228,7 +228,7 @@ namespace Velbebex.Development
 					+ $")");
 			}
 
-			return _device.WritePipe(0, buf, 0, (int)size);
+			return _device.WritePipe(COMMAND_PIPE_OUT, buf, 0, (int)size);
 		}
 
 		protected VelbebexStatus ReadCommand(byte[] buf, ref uint size)
@@ -238,7 +238,7 @@ namespace Velbebex.Development
 				Debug.WriteLine($"{nameof(ReadCommand)}(buf={ArrayToHexString(buf, size)})");
 			}
 
-			return _device.ReadPipe(1, buf, 0, (int)size);
+			return _device.ReadPipe(COMMAND_PIPE_IN, buf, 0, (int)size);
 		}
 
 		protected VelbebexStatus WriteData(Array buf, int offset, int count)
@@ -271,17 +271,17 @@ namespace Velbebex.Development
 
 		protected VelbebexStatus ReadData(byte[] buf, int offset, int count)
 		{
-			return _device.ReadPipe(2, buf, offset, count);
+			return _device.ReadPipe(DATA_PIPE_IN, buf, offset, count);
 		}
 
 		protected VelbebexStatus ReadData(sbyte[] buf, int offset, int count)
 		{
-			return _device.BulkIn(2, buf, offset, count);
+			return _device.BulkIn(DATA_PIPE_IN, buf, offset, count);
 		}
 
 		protected VelbebexStatus ReadData(ushort[] buf, int offset, int count)
 		{
-			VelbebexStatus status = _device.BulkIn(2, buf, offset, count);
+			VelbebexStatus status = _device.BulkIn(DATA_PIPE_IN, buf, offset, count);
 
 			log($"Reading {count} packets...");
 
@@ -290,7 +290,7 @@ namespace Velbebex.Development
 
 		protected VelbebexStatus ReadData(short[] buf, int offset, int count)
 		{
-			return _device.BulkIn(2, buf, offset, count);
+			return _device.BulkIn(DATA_PIPE_IN, buf, offset, count);
 		}
 
 		protected VelbebexStatus ResetReadData(int pipe)
@@ -416,7 +416,7 @@ namespace Velbebex.Development
 
 			// The command packet must fit the larger of the two command pipes' packet sizes, and
 			// GetFirmwareVersion below depends on it.
-			COMMAND_PACKET_SIZE = Math.Max(GetPipeMaxPacketSize(0), GetPipeMaxPacketSize(1));
+			COMMAND_PACKET_SIZE = Math.Max(GetPipeMaxPacketSize(COMMAND_PIPE_OUT), GetPipeMaxPacketSize(COMMAND_PIPE_IN));
 
 			GetFirmwareVersion();
 
@@ -432,8 +432,8 @@ namespace Velbebex.Development
 				// pipe 4 is reset for every device type.
 				if (DeviceType == DeviceTypes.FX3)
 				{
-					_device.FlushPipe(2);
-					_device.ResetPipe(2);
+					_device.FlushPipe(DATA_PIPE_IN);
+					_device.ResetPipe(DATA_PIPE_IN);
 					DetectBusSpeed();
 				}
 

@@ -281,8 +281,8 @@ namespace Velbebex.Development
         {
             lock (_deviceCommandPipeLock)
             {
-                _device.FlushPipe(0);
-                _device.FlushPipe(1);
+                _device.FlushPipe(COMMAND_PIPE_OUT);
+                _device.FlushPipe(COMMAND_PIPE_IN);
             }
         }
 
