@@ -396,7 +396,7 @@ namespace Velbebex.Development
             {
                // Only a write FIFO command whose Flags have bit 0 set counts. An empty collection
                // returns false.
-               if (((byte)fifo.Flags & 0x01) > 0)
+               if ((fifo.Flags & IO_COMMAND_FIFO_FLAGS.Blocking) > 0)
                {
                   return true;
                }

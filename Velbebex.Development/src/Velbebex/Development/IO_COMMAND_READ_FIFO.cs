@@ -13,7 +13,7 @@ namespace Velbebex.Development
         /// One response byte is expected only when bit 0x02 of the flags is set; other flag bits
         /// never change the count.
         /// </summary>
-        public override int ResponseLength => ((((byte)Flags & 0x02) != 0) ? 1 : 0);
+        public override int ResponseLength => (((Flags & IO_COMMAND_FIFO_FLAGS.ReturnStatus) != 0) ? 1 : 0);
 
         public IO_COMMAND_READ_FIFO(UInt32 transactionCounter, Byte waveform, IO_COMMAND_FIFO_FLAGS flags)
         {

@@ -12,7 +12,7 @@ namespace Velbebex.Development
         /// <summary>
         /// As with the read command, a response byte is expected only when flag bit 0x02 is set.
         /// </summary>
-        public override int ResponseLength => ((((byte)flags & 0x02) != 0) ? 1 : 0);
+        public override int ResponseLength => (((flags & IO_COMMAND_FIFO_FLAGS.ReturnStatus) != 0) ? 1 : 0);
 
         public IO_COMMAND_FIFO_FLAGS Flags => flags;
 
