@@ -34,7 +34,7 @@ namespace Velbebex.IO
 		const int _maximumInternalBufferSize = 1 * 1024 * 1024; //1MB
 
 		//async I/O temporary storages
-		object[] _writeSyncObjects;
+		object[] _bulkInSyncObjects;
 		byte[][] _asyncBuffers;
 
 		/// <summary>Operations that can be running on a pipe.</summary>
@@ -276,7 +276,7 @@ namespace Velbebex.IO
 				if (_pipeOperations[pipeNumber] == PipeOperations.Idle)
 					return VelbebexStatus.Success; //success
 
-				//abort simplly if this operation is atomic
+				//abort simply if this operation is atomic
 				if (_pipeOperations[pipeNumber] == PipeOperations.Abort)
 				{
 					AbortPipe(pipeNumber);
@@ -358,10 +358,10 @@ namespace Velbebex.IO
 		public VelbebexStatus BulkIn(int pipeNumber, Array buf, int offset, int count)
 		{
 			//locking
-			object sync_obj = _writeSyncObjects[pipeNumber];
+			object sync_obj = _bulkInSyncObjects[pipeNumber];
 
 			//use async buffer for unknown use cases
-			//only one read operation per pipe is permmitted
+			//only one read operation per pipe is permitted
 			bool locked = false;
 			try
 			{
@@ -541,7 +541,7 @@ namespace Velbebex.IO
 			_syncObjects = new object[_pipeCount];
 			_pipeOperations = new PipeOperations[_pipeCount];
 
-			_writeSyncObjects = new object[_pipeCount];
+			_bulkInSyncObjects = new object[_pipeCount];
 			_asyncBuffers = new byte[_pipeCount][];
 
 			for (int i = 0; i < _pipeCount; i++)
@@ -550,7 +550,7 @@ namespace Velbebex.IO
 
 				_pipeOperations[i] = PipeOperations.Idle;
 
-				_writeSyncObjects[i] = new object();
+				_bulkInSyncObjects[i] = new object();
 
 				_asyncBuffers[i] = null; //reset when read async is called
 			}
