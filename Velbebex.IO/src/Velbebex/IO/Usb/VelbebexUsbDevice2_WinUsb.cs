@@ -39,7 +39,7 @@ namespace Velbebex.IO.Usb
         bool serialStringKept;
         string serialString;
         SafeFileHandle deviceHandle;
-        WinUsbInterfaceHandle winusb_deviceHandle;
+        WinUsbInterfaceHandle interfaceHandle;
 
 
         #region Global/Static Methods
@@ -369,7 +369,7 @@ namespace Velbebex.IO.Usb
 
                 // WinUsb_Initialize needs the overlapped file handle from CreateFile; a failure
                 // here throws into the outer catch, which calls Dispose.
-                if (!WinUsb.Initialize(deviceHandle, out winusb_deviceHandle))
+                if (!WinUsb.Initialize(deviceHandle, out interfaceHandle))
                 {
                     throw new IOException(Strings.GetText(15917));
                 }
@@ -443,10 +443,10 @@ namespace Velbebex.IO.Usb
                 {
                     Trace.TraceInformation(Strings.GetText(15587));
 
-                    if (WinUsb.GetAssociatedInterface(winusb_deviceHandle, 0, out associatedHandle))
+                    if (WinUsb.GetAssociatedInterface(interfaceHandle, 0, out associatedHandle))
                     {
-                        WinUsb.Free(winusb_deviceHandle);
-                        winusb_deviceHandle = associatedHandle;
+                        WinUsb.Free(interfaceHandle);
+                        interfaceHandle = associatedHandle;
                     }
                     else
                     {
@@ -750,7 +750,7 @@ namespace Velbebex.IO.Usb
                 Buffer.BlockCopy(buffer, offset, data, 0, count);
             }
 
-            bool success = WinUsb.ControlTransfer(winusb_deviceHandle, packet, data, packet.Length, out transferred, IntPtr.Zero);
+            bool success = WinUsb.ControlTransfer(interfaceHandle, packet, data, packet.Length, out transferred, IntPtr.Zero);
 
             if (offset > 0 && (requestType & RequestTypes.DeviceToHost) != 0)
             {
@@ -811,7 +811,7 @@ namespace Velbebex.IO.Usb
                     Array.Copy(buf, offset, data, 0, count);
                 }
 
-                if (WinUsb.WritePipe(winusb_deviceHandle, pipeId, data, (uint)count, out written, IntPtr.Zero))
+                if (WinUsb.WritePipe(interfaceHandle, pipeId, data, (uint)count, out written, IntPtr.Zero))
                 {
                     // A partial write is an IOError, not a retry; the caller must resend the rest.
                     if (written != count)
@@ -845,7 +845,7 @@ namespace Velbebex.IO.Usb
 
             byte pipeId = GetPipeId(pipeNumber);
 
-            if (WinUsb.FlushPipe(winusb_deviceHandle, pipeId))
+            if (WinUsb.FlushPipe(interfaceHandle, pipeId))
             {
                 return VelbebexStatus.Success;
             }
@@ -864,7 +864,7 @@ namespace Velbebex.IO.Usb
 
             byte pipeId = GetPipeId(pipeNumber);
 
-            if (WinUsb.AbortPipe(winusb_deviceHandle, pipeId))
+            if (WinUsb.AbortPipe(interfaceHandle, pipeId))
             {
                 return VelbebexStatus.Success;
             }
@@ -883,7 +883,7 @@ namespace Velbebex.IO.Usb
 
             byte pipeId = GetPipeId(pipeNumber);
 
-            if (WinUsb.ResetPipe(winusb_deviceHandle, pipeId))
+            if (WinUsb.ResetPipe(interfaceHandle, pipeId))
             {
                 return VelbebexStatus.Success;
             }
@@ -905,8 +905,8 @@ namespace Velbebex.IO.Usb
             // while it was open, so its handles are still held.
             if (DeviceState == DeviceStates.DeviceOpen || DeviceState == DeviceStates.DeviceClosed || instanceGuard != null)
             {
-                WinUsb.Free(winusb_deviceHandle);
-                winusb_deviceHandle = default(WinUsbInterfaceHandle);
+                WinUsb.Free(interfaceHandle);
+                interfaceHandle = default(WinUsbInterfaceHandle);
                 deviceHandle?.Close();
                 ReleaseInstanceGuard();
             }
@@ -973,7 +973,7 @@ namespace Velbebex.IO.Usb
                         chunk = (uint)inputBufferSize;
                     }
 
-                    failed = !WinUsb.ReadPipe(winusb_deviceHandle, pipeId, buffer + total, chunk, out bytesRead, IntPtr.Zero);
+                    failed = !WinUsb.ReadPipe(interfaceHandle, pipeId, buffer + total, chunk, out bytesRead, IntPtr.Zero);
 
                     // Bytes from a short or failed transfer still count toward total, so the next
                     // pass continues right after the data already received.
@@ -1097,7 +1097,7 @@ namespace Velbebex.IO.Usb
                 status = VelbebexStatus.Success;
                 pipeId = GetPipeId(pipeNumber);
 
-                if (WinUsb.WritePipe(winusb_deviceHandle, pipeId, buffer, (uint)count, out written, IntPtr.Zero))
+                if (WinUsb.WritePipe(interfaceHandle, pipeId, buffer, (uint)count, out written, IntPtr.Zero))
                 {
                     if (written != count)
                     {
@@ -1266,7 +1266,7 @@ namespace Velbebex.IO.Usb
 
         bool SetAlternateSetting(byte altSetting)
         {
-            return WinUsb.SetCurrentAlternateSetting(winusb_deviceHandle, altSetting);
+            return WinUsb.SetCurrentAlternateSetting(interfaceHandle, altSetting);
         }
 
 
@@ -1275,7 +1275,7 @@ namespace Velbebex.IO.Usb
             USB_DEVICE_DESCRIPTOR deviceDesc = default(USB_DEVICE_DESCRIPTOR);
             uint transferred = 0;
 
-            if (!WinUsb.GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_DEVICE_DESCRIPTOR_TYPE, 0, 0,
+            if (!WinUsb.GetDescriptor(interfaceHandle, USB_DESCRIPTOR_TYPES.USB_DEVICE_DESCRIPTOR_TYPE, 0, 0,
                 (IntPtr)(&deviceDesc), (uint)Marshal.SizeOf(deviceDesc), out transferred))
             {
                 throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
@@ -1295,7 +1295,7 @@ namespace Velbebex.IO.Usb
             USB_CONFIGURATION_DESCRIPTOR configDesc = default(USB_CONFIGURATION_DESCRIPTOR);
             uint transferred = 0;
 
-            if (!WinUsb.GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_CONFIGURATION_DESCRIPTOR_TYPE, (byte)configIndex, 0,
+            if (!WinUsb.GetDescriptor(interfaceHandle, USB_DESCRIPTOR_TYPES.USB_CONFIGURATION_DESCRIPTOR_TYPE, (byte)configIndex, 0,
                 (IntPtr)(&configDesc), (uint)Marshal.SizeOf(configDesc), out transferred))
             {
                 throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
@@ -1316,7 +1316,7 @@ namespace Velbebex.IO.Usb
             IntPtr ptr = Marshal.AllocHGlobal(size);
             uint transferred = 0;
 
-            if (!WinUsb.GetDescriptor(winusb_deviceHandle, USB_DESCRIPTOR_TYPES.USB_STRING_DESCRIPTOR_TYPE, (byte)stringIndex, 0,
+            if (!WinUsb.GetDescriptor(interfaceHandle, USB_DESCRIPTOR_TYPES.USB_STRING_DESCRIPTOR_TYPE, (byte)stringIndex, 0,
                 ptr, (uint)size, out transferred))
             {
                 throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
@@ -1349,7 +1349,7 @@ namespace Velbebex.IO.Usb
             USB_INTERFACE_DESCRIPTOR interfaceDesc = default(USB_INTERFACE_DESCRIPTOR);
             interfaceDesc.bLength = (byte)Marshal.SizeOf(interfaceDesc);
 
-            if (!WinUsb.QueryInterfaceSettings(winusb_deviceHandle, altSetting, ref interfaceDesc))
+            if (!WinUsb.QueryInterfaceSettings(interfaceHandle, altSetting, ref interfaceDesc))
             {
                 throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
@@ -1367,7 +1367,7 @@ namespace Velbebex.IO.Usb
         {
             WinUsbPipeInformation pipeInfo = default(WinUsbPipeInformation);
 
-            if (!WinUsb.QueryPipe(winusb_deviceHandle, 0, (byte)pipeIndex, ref pipeInfo))
+            if (!WinUsb.QueryPipe(interfaceHandle, 0, (byte)pipeIndex, ref pipeInfo))
             {
                 throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
