@@ -31,9 +31,9 @@ namespace Velbebex.IO.Usb
             return VelbebexUsbDevice2_WinUsb.Enumerate().Length;
         }
 
-        internal static int CountDevicesMatching(params ushort[] vidPids)
+        internal static int CountDevicesMatching(params ushort[] productIds)
         {
-            return VelbebexUsbDevice2_WinUsb.FindDevices(vidPids).Length;
+            return VelbebexUsbDevice2_WinUsb.FindDevices(productIds).Length;
         }
 
         internal static VelbebexUsbDevice2[] GetAllDevices()
@@ -43,10 +43,10 @@ namespace Velbebex.IO.Usb
             return rval.ToArray();
         }
 
-        internal static VelbebexUsbDevice2[] GetDevicesMatching(params ushort[] vidPids)
+        internal static VelbebexUsbDevice2[] GetDevicesMatching(params ushort[] productIds)
         {
             var rval = new List<VelbebexUsbDevice2>();
-            rval.AddRange(VelbebexUsbDevice2_WinUsb.FindDevices(vidPids));
+            rval.AddRange(VelbebexUsbDevice2_WinUsb.FindDevices(productIds));
             return rval.ToArray();
         }
 
@@ -75,31 +75,31 @@ namespace Velbebex.IO.Usb
 
         public override Version GetUsbVersion()
         {
-            ushort value = GetDeviceDescriptorInternal().bcdUSB;
+            ushort bcdUsb = GetDeviceDescriptorInternal().bcdUSB;
             // bcdUSB is BCD: the high byte is the major version and bits 4-7 the minor. For
             // example, 0x0200 gives 2.0 and 0x0210 gives 2.1.
-            return new Version((value >> 8) & 0xff, (value >> 4) & 0x0f);
+            return new Version((bcdUsb >> 8) & 0xff, (bcdUsb >> 4) & 0x0f);
         }
 
         internal virtual DeviceDescriptorInfo GetDeviceInfo()
         {
-            DeviceDescriptorInfo rval = default(DeviceDescriptorInfo);
-            USB_DEVICE_DESCRIPTOR tempDesc = GetDeviceDescriptorInternal();
-            rval.Length = tempDesc.bLength;
-            rval.DescriptorType = tempDesc.bDescriptorType;
-            rval.UsbVersion = tempDesc.bcdUSB;
-            rval.DeviceClass = tempDesc.bDeviceClass;
-            rval.DeviceSubClass = tempDesc.bDeviceSubClass;
-            rval.DeviceProtocol = tempDesc.bDeviceProtocol;
-            rval.MaxPacketSize0 = tempDesc.bMaxPacketSize0;
-            rval.VendorId = tempDesc.idVendor;
-            rval.ProductId = tempDesc.idProduct;
-            rval.DeviceVersion = tempDesc.bcdDevice;
-            rval.ManufacturerIndex = tempDesc.iManufacturer;
-            rval.ProductIndex = tempDesc.iProduct;
-            rval.SerialNumberIndex = tempDesc.iSerialNumber;
-            rval.NumConfigurations = tempDesc.bNumConfigurations;
-            return rval;
+            DeviceDescriptorInfo info = default(DeviceDescriptorInfo);
+            USB_DEVICE_DESCRIPTOR descriptor = GetDeviceDescriptorInternal();
+            info.Length = descriptor.bLength;
+            info.DescriptorType = descriptor.bDescriptorType;
+            info.UsbVersion = descriptor.bcdUSB;
+            info.DeviceClass = descriptor.bDeviceClass;
+            info.DeviceSubClass = descriptor.bDeviceSubClass;
+            info.DeviceProtocol = descriptor.bDeviceProtocol;
+            info.MaxPacketSize0 = descriptor.bMaxPacketSize0;
+            info.VendorId = descriptor.idVendor;
+            info.ProductId = descriptor.idProduct;
+            info.DeviceVersion = descriptor.bcdDevice;
+            info.ManufacturerIndex = descriptor.iManufacturer;
+            info.ProductIndex = descriptor.iProduct;
+            info.SerialNumberIndex = descriptor.iSerialNumber;
+            info.NumConfigurations = descriptor.bNumConfigurations;
+            return info;
         }
 
         /// <summary>
