@@ -62,16 +62,16 @@ namespace Velbebex.IO.Usb
 
             // Single byte written to CPUCS: 1 holds the processor in reset, and it is set to 0
             // later to release it.
-            byte[] status = new byte[1] { 1 };
+            byte[] cpucs = new byte[1] { 1 };
 
             //put the processor in reset mode
-            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status) != VelbebexStatus.Success)
+            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_CPUCS, 0, cpucs) != VelbebexStatus.Success)
             {
                 Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                 return VelbebexStatus.FILE_NOT_LOADED;
             }
             //put the processor in reset mode
-            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_FX3_CPUCS, 0, status) != VelbebexStatus.Success)
+            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_FX3_CPUCS, 0, cpucs) != VelbebexStatus.Success)
             {
                 Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                 return VelbebexStatus.FILE_NOT_LOADED;
@@ -91,14 +91,14 @@ namespace Velbebex.IO.Usb
             }
 
             //remove processor from reset mode
-            status[0] = 0;
-            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status) != VelbebexStatus.Success)
+            cpucs[0] = 0;
+            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_CPUCS, 0, cpucs) != VelbebexStatus.Success)
             {
                 Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                 return VelbebexStatus.FILE_NOT_LOADED;
             }
             //remove processor from reset mode
-            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_FX3_CPUCS, 0, status) != VelbebexStatus.Success)
+            if (device.SendRequest(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.HostToDevice, _VM_REQUEST_ACTION, _REG_FX3_CPUCS, 0, cpucs) != VelbebexStatus.Success)
             {
                 Trace.TraceError(new Win32Exception(Marshal.GetLastWin32Error()).Message);
                 return VelbebexStatus.FILE_NOT_LOADED;
@@ -132,9 +132,9 @@ namespace Velbebex.IO.Usb
         private static bool DownloadImage(VelbebexUsbDevice2 device, ref byte[] data, ref uint size)
         {
             uint address = 0;
-            uint cnt = 0;
+            uint count = 0;
             uint dataAddress = 0;
-            uint len = 0x3d;
+            uint maxChunkLength = 0x3d;
 
             if (data[0] != 'C' || data[1] != 'Y')
             {
@@ -143,25 +143,25 @@ namespace Velbebex.IO.Usb
 
             // Skips the 4-byte header so the first read lands on the first section's word count.
             dataAddress += 4;
-            byte[] buffer = new byte[len];
+            byte[] buffer = new byte[maxChunkLength];
             do
             {
-                ReadUInt32(ref cnt, ref data, ref dataAddress);
+                ReadUInt32(ref count, ref data, ref dataAddress);
                 dataAddress += 4;
-                if (cnt == 0)
+                if (count == 0)
                     break;
                 // Converts words to bytes; for example, a count of 0x100 words becomes 0x400
                 // bytes.
-                cnt = cnt << 2;
+                count = count << 2;
 
                 ReadUInt32(ref address, ref data, ref dataAddress);
                 dataAddress += 4;
 
-                while (cnt > 0)
+                while (count > 0)
                 {
-                    // Chunks are capped at len (0x3d = 61 bytes); for example, 0x400 bytes go out
+                    // Chunks are capped at maxChunkLength (0x3d = 61 bytes); for example, 0x400 bytes go out
                     // as 16 full chunks and one 48-byte chunk.
-                    uint chunkLength = Math.Min(cnt, len);
+                    uint chunkLength = Math.Min(count, maxChunkLength);
                     for (uint retry = 2; retry > 0; retry--)
                     {
                         if (!WriteMemory(device, ref data, (int)dataAddress, (int)chunkLength, address))
@@ -192,7 +192,7 @@ namespace Velbebex.IO.Usb
                     }
                     address += chunkLength;
                     dataAddress += chunkLength;
-                    cnt -= chunkLength;
+                    count -= chunkLength;
                 }
             } while (dataAddress < size);
 
@@ -213,22 +213,22 @@ namespace Velbebex.IO.Usb
         /// </summary>
         public static bool CheckDeviceTypeFX3FX2(VelbebexUsbDevice2 device)
         {
-            byte[] status = new byte[2];
-            return device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.DeviceToHost, _VM_REQUEST_ACTION, _REG_CPUCS, 0, status, 1, 1) == VelbebexStatus.Success;
+            byte[] cpucs = new byte[2];
+            return device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | VelbebexUsbDevice2.RequestTypes.DeviceToHost, _VM_REQUEST_ACTION, _REG_CPUCS, 0, cpucs, 1, 1) == VelbebexStatus.Success;
         }
 
         #endregion "Public"
 
         #region "Helpers"
 
-        private static bool TransferMemory(VelbebexUsbDevice2 device, ref byte[] data, int offset, int length, bool device_to_host, byte bRequest, uint address)
+        private static bool TransferMemory(VelbebexUsbDevice2 device, ref byte[] data, int offset, int length, bool deviceToHost, byte bRequest, uint address)
         {
             // Splits the 32-bit address: the low 16 bits go to wValue and the high 16 bits to
             // wIndex. For example, 0x00401000 gives wValue 0x1000 and wIndex 0x0040.
             ushort addressLow = (ushort)(address & 0x0000ffff);
             ushort addressHigh = (ushort)((address & 0xffff0000) >> 0x10);
 
-            return device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | (device_to_host ? VelbebexUsbDevice2.RequestTypes.DeviceToHost : VelbebexUsbDevice2.RequestTypes.HostToDevice), bRequest, addressLow, addressHigh, data, offset, length) == VelbebexStatus.Success;
+            return device.ControlTransfer(VelbebexUsbDevice2.RequestTypes.Vendor | (deviceToHost ? VelbebexUsbDevice2.RequestTypes.DeviceToHost : VelbebexUsbDevice2.RequestTypes.HostToDevice), bRequest, addressLow, addressHigh, data, offset, length) == VelbebexStatus.Success;
         }
 
         // Abbreviated method signatures
