@@ -47,11 +47,11 @@ internal partial struct IntelHexRecord
         using (TextReader textReader = new StreamReader(stream, leaveOpen: true))
         {
             // Reading stops after the end-of-file record, so any later lines are never parsed.
-            for (string item = textReader.ReadLine(); item != null; item = textReader.ReadLine())
+            for (string line = textReader.ReadLine(); line != null; line = textReader.ReadLine())
             {
                 // Each line becomes one record and is added before its type is checked, so the
                 // end-of-file record is part of the result.
-                IntelHexRecord record = new IntelHexRecord(item);
+                IntelHexRecord record = new IntelHexRecord(line);
                 list.Add(record);
                 if (record.RecordType == INTEL_HEX_RECORD_TYPES.EndOfFile)
                     break;

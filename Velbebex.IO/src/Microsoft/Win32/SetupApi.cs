@@ -198,7 +198,7 @@ namespace Microsoft.Win32
     /// keeps every call in this file. Even then, nothing is written unless Debug_Flag is set.
     /// </summary>
     [Conditional("TRACE")]
-    private static unsafe void Debug(string value, params object[] objects)
+    private static unsafe void Debug(string text, params object[] objects)
     {
       if (!SetupApi.Debug_Flag)
         return;
@@ -207,34 +207,33 @@ namespace Microsoft.Win32
         lock (SetupApi.Debug_Lock)
         {
           // Each line is the message text, "; len=", then the arguments separated by commas.
-          string str = value + "; len=";
+          string line = text + "; len=";
           // The first argument is formatted without its own try. If it is null, the outer catch
           // drops the whole line.
           if (objects.Length != 0)
-            str += objects[0].ToString();
+            line += objects[0].ToString();
           for (int index = 1; index < objects.Length; ++index)
           {
-            string text;
+            string argumentText;
             try
             {
-              text = objects[index].ToString();
+              argumentText = objects[index].ToString();
             }
             catch (Exception ex)
             {
               // If an argument's ToString throws, only the exception's type name is logged, so the
               // remaining arguments still appear.
-              text = "[Exp:" + (ex.GetType() == null ? null : ex.GetType().ToString()) + "]";
+              argumentText = "[Exp:" + (ex.GetType() == null ? null : ex.GetType().ToString()) + "]";
             }
-            str = str + "," + text;
+            line = line + "," + argumentText;
           }
-          string s = str + "\n";
           // Flushing after every write keeps the log complete even if the process dies inside a
           // native call.
-          SetupApi.Debug_Writer.Write(s);
+          SetupApi.Debug_Writer.Write(line + "\n");
           SetupApi.Debug_Writer.Flush();
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
@@ -252,7 +251,7 @@ namespace Microsoft.Win32
           SetupApi.Debug_Writer.Flush();
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
@@ -270,7 +269,7 @@ namespace Microsoft.Win32
           SetupApi.Debug_Writer.Flush();
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
@@ -282,9 +281,9 @@ namespace Microsoft.Win32
         return;
       try
       {
-        string str = text + "; len=";
+        string line = text + "; len=";
         if (objects.Length != 0)
-          str += objects[0].ToString();
+          line += objects[0].ToString();
         for (int index = 1; index < objects.Length; ++index)
         {
           string argumentText;
@@ -296,18 +295,18 @@ namespace Microsoft.Win32
           {
             argumentText = "[Exp:" + (ex.GetType() == null ? null : ex.GetType().ToString()) + "]";
           }
-          str = str + "," + argumentText;
+          line = line + "," + argumentText;
         }
         // This method formats outside the lock and holds the lock only for the write, so other
         // threads wait less. The "!!!!" suffix marks these lines.
-        string markedLine = str + "!!!!";
+        string markedLine = line + "!!!!";
         lock (SetupApi.Debug_Lock)
         {
           SetupApi.Debug_Writer.WriteLine(markedLine);
           SetupApi.Debug_Writer.Flush();
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
@@ -326,13 +325,13 @@ namespace Microsoft.Win32
           SetupApi.Debug_Writer.Flush();
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
 
     [Conditional("TRACE")]
-    private static void Debug(object obj)
+    private static void Debug(object result)
     {
       if (!SetupApi.Debug_Flag)
         return;
@@ -342,11 +341,11 @@ namespace Microsoft.Win32
         {
           // Results are prefixed "[[[" so they can be paired with the call line written before
           // them.
-          SetupApi.Debug_Writer.WriteLine("[[[" + obj.ToString());
+          SetupApi.Debug_Writer.WriteLine("[[[" + result.ToString());
           SetupApi.Debug_Writer.Flush();
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
@@ -365,12 +364,12 @@ namespace Microsoft.Win32
           SetupApi.Debug_Writer.Flush();
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
 
-    private static unsafe string HandleToString(void* h) => "hDevInfo=0x" + ((int) h).ToString("X16", CultureInfo.InvariantCulture);
+    private static unsafe string HandleToString(void* handle) => "hDevInfo=0x" + ((int) handle).ToString("X16", CultureInfo.InvariantCulture);
 
     [StructLayout(LayoutKind.Sequential)]
     public struct HDEVINFO
