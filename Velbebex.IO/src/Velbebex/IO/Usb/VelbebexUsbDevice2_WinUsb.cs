@@ -31,10 +31,10 @@ namespace Velbebex.IO.Usb
         string devicePath;
         SingleInstanceGuard instanceGuard;
         string deviceHardwareId;
-        string deviceDesc;
+        string deviceDescription;
         string deviceFriendlyName;
         bool isWin32;
-        USB_DEVICE_DESCRIPTOR desc;
+        USB_DEVICE_DESCRIPTOR deviceDescriptor;
         WinUsbPipeInformation[] pipeInfos;
         bool serialStringKept;
         string serialString;
@@ -308,7 +308,7 @@ namespace Velbebex.IO.Usb
             // Upper-casing with the invariant culture keeps the fixed-offset parsing of the
             // hardware ID independent of the current culture.
             deviceHardwareId = hardwareId.ToUpper(CultureInfo.InvariantCulture);
-            deviceDesc = description;
+            deviceDescription = description;
             deviceFriendlyName = friendlyName;
             DeviceState = DeviceStates.DeviceNull;
         }
@@ -378,7 +378,7 @@ namespace Velbebex.IO.Usb
 
                 try
                 {
-                    desc = GetDeviceDescriptorInternal();
+                    deviceDescriptor = GetDeviceDescriptorInternal();
                 }
                 catch (Exception)
                 {
@@ -386,7 +386,7 @@ namespace Velbebex.IO.Usb
                     // retried once after a pause; a second failure propagates to the outer catch
                     // and leaves the device in DeviceNull.
                     Thread.Sleep(Blobs.GetInt(73));
-                    desc = GetDeviceDescriptorInternal();
+                    deviceDescriptor = GetDeviceDescriptorInternal();
                 }
 
                 Trace.TraceInformation(Strings.GetText(16119));
@@ -399,19 +399,19 @@ namespace Velbebex.IO.Usb
                 // A string index of 0 means the device has no such string, so only nonzero indexes
                 // are read; the product and manufacturer strings are read but their values are not
                 // kept.
-                if (desc.iProduct > 0)
+                if (deviceDescriptor.iProduct > 0)
                 {
-                    ReadStringDescriptor(desc.iProduct);
+                    ReadStringDescriptor(deviceDescriptor.iProduct);
                 }
 
-                if (desc.iManufacturer > 0)
+                if (deviceDescriptor.iManufacturer > 0)
                 {
-                    ReadStringDescriptor(desc.iManufacturer);
+                    ReadStringDescriptor(deviceDescriptor.iManufacturer);
                 }
 
-                if (desc.iSerialNumber > 0)
+                if (deviceDescriptor.iSerialNumber > 0)
                 {
-                    serialFound = (serial = ReadStringDescriptor(desc.iSerialNumber)) != null;
+                    serialFound = (serial = ReadStringDescriptor(deviceDescriptor.iSerialNumber)) != null;
                 }
 
                 // The serial string is captured only on the first successful open; a later ReOpen
@@ -560,7 +560,7 @@ namespace Velbebex.IO.Usb
                         // the PID fallbacks reflect the reattached device.
                         devicePath = devices[i].devicePath;
                         deviceHardwareId = devices[i].deviceHardwareId.ToUpper(CultureInfo.InvariantCulture);
-                        deviceDesc = devices[i].deviceDesc;
+                        deviceDescription = devices[i].deviceDescription;
                         deviceFriendlyName = devices[i].deviceFriendlyName;
                         Open();
 
@@ -602,7 +602,7 @@ namespace Velbebex.IO.Usb
 
             if (isWin32)
             {
-                return desc.idVendor;
+                return deviceDescriptor.idVendor;
             }
 
             return ParseVendorId();
@@ -618,7 +618,7 @@ namespace Velbebex.IO.Usb
 
             if (isWin32)
             {
-                return desc.idProduct;
+                return deviceDescriptor.idProduct;
             }
 
             return ParseProductId();
@@ -634,7 +634,7 @@ namespace Velbebex.IO.Usb
 
             if (isWin32)
             {
-                return desc.bcdDevice;
+                return deviceDescriptor.bcdDevice;
             }
 
             return ParseDeviceRevision();
@@ -924,9 +924,9 @@ namespace Velbebex.IO.Usb
                 return deviceFriendlyName;
             }
 
-            if (deviceDesc != null)
+            if (deviceDescription != null)
             {
-                return deviceDesc;
+                return deviceDescription;
             }
 
             return Strings.GetText(14495);
@@ -1272,21 +1272,21 @@ namespace Velbebex.IO.Usb
 
         protected internal override unsafe USB_DEVICE_DESCRIPTOR GetDeviceDescriptorInternal()
         {
-            USB_DEVICE_DESCRIPTOR deviceDesc = default(USB_DEVICE_DESCRIPTOR);
+            USB_DEVICE_DESCRIPTOR descriptor = default(USB_DEVICE_DESCRIPTOR);
             uint transferred = 0;
 
             if (!WinUsb.GetDescriptor(interfaceHandle, USB_DESCRIPTOR_TYPES.USB_DEVICE_DESCRIPTOR_TYPE, 0, 0,
-                (IntPtr)(&deviceDesc), (uint)Marshal.SizeOf(deviceDesc), out transferred))
+                (IntPtr)(&descriptor), (uint)Marshal.SizeOf(descriptor), out transferred))
             {
                 throw new Exception(new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
 
-            if (deviceDesc.bDescriptorType != USB_DESCRIPTOR_TYPES.USB_DEVICE_DESCRIPTOR_TYPE)
+            if (descriptor.bDescriptorType != USB_DESCRIPTOR_TYPES.USB_DEVICE_DESCRIPTOR_TYPE)
             {
                 throw new Exception(Strings.GetText(9594));
             }
 
-            return deviceDesc;
+            return descriptor;
         }
 
 
