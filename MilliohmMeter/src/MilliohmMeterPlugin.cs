@@ -22,7 +22,7 @@ namespace MilliohmMeter {
 
         private readonly object _lockObject = new();
 
-        private Task _refreshTask;
+        private Task _deviceSearchTask;
         private CancellationTokenSource _cancelTokenSource;
         private MotorPhase _Phase;
         private IEnumerable<object> _ContextButtons;
@@ -116,10 +116,10 @@ namespace MilliohmMeter {
 
                 // Waits for the device search to finish after cancellation, so the device is not
                 // disposed while the search can still report one.
-                SpinWait.SpinUntil(() => _refreshTask == null
-                    || _refreshTask.IsCompleted
-                    || _refreshTask.IsCanceled
-                    || _refreshTask.IsFaulted);
+                SpinWait.SpinUntil(() => _deviceSearchTask == null
+                    || _deviceSearchTask.IsCompleted
+                    || _deviceSearchTask.IsCanceled
+                    || _deviceSearchTask.IsFaulted);
 
                 if (_cancelTokenSource is CancellationTokenSource cst) {
                     cst.Dispose();
@@ -160,15 +160,15 @@ namespace MilliohmMeter {
                 logger.Log(logEvent);
 
                 // A demo device is reported at once on the calling thread, so no search task is
-                // started and _refreshTask keeps any earlier value.
+                // started and _deviceSearchTask keeps any earlier value.
                 OnDeviceFound(new QuarovelDemoDevice());
                 return;
             }
 
-            _refreshTask = Task.Run(_refreshAsync, _cancelTokenSource.Token);
+            _deviceSearchTask = Task.Run(FindDeviceAsync, _cancelTokenSource.Token);
         }
 
-        private Task _refreshAsync() {
+        private Task FindDeviceAsync() {
             return MT03A.FindDevices(OnDeviceFound, _cancelTokenSource.Token);
         }
 
