@@ -107,7 +107,7 @@ namespace MilliohmMeter.Wpf
             {
                 activeSettingsView = typeof(ChannelSettingsView);
 
-                ShowSidePanel(new ChannelSettingsView(channelSelector.Items, new Action(OnChannelSettingsViewClosed)));
+                ShowSidePanel(new ChannelSettingsView(channelSelector.Items, OnChannelSettingsViewClosed));
             }
 
             // Focus goes back to the content area within the toolbar's focus scope, which keeps
@@ -130,7 +130,7 @@ namespace MilliohmMeter.Wpf
             {
                 activeSettingsView = typeof(ResistanceSettingsView);
 
-                ShowSidePanel(new ResistanceSettingsView(new Action(OnResistanceSettingsViewClosed)));
+                ShowSidePanel(new ResistanceSettingsView(OnResistanceSettingsViewClosed));
             }
 
             FocusManager.SetFocusedElement(FocusManager.GetFocusScope(resistanceRangeSelector), contentControl);
@@ -151,7 +151,7 @@ namespace MilliohmMeter.Wpf
             {
                 activeSettingsView = typeof(TemperatureSettingsView);
 
-                ShowSidePanel(new TemperatureSettingsView(new Action(OnTemperatureSettingsViewClosed)));
+                ShowSidePanel(new TemperatureSettingsView(OnTemperatureSettingsViewClosed));
             }
 
             FocusManager.SetFocusedElement(FocusManager.GetFocusScope(temperatureRangeSelector), contentControl);
@@ -321,8 +321,8 @@ namespace MilliohmMeter.Wpf
 
             // Handlers are attached only after every control is set up, so events cannot reach
             // half-initialized fields.
-            channels.CurrentChanged += new EventHandler(OnChannelCurrentChanged);
-            Settings.Default.PropertyChanged += new PropertyChangedEventHandler(OnSettingsPropertyChanged);
+            channels.CurrentChanged += OnChannelCurrentChanged;
+            Settings.Default.PropertyChanged += OnSettingsPropertyChanged;
             // The toolbar starts configurable and stays so until collection starts.
             IsConfigurable = true;
 

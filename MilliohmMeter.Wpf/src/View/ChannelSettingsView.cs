@@ -25,7 +25,7 @@ namespace MilliohmMeter.Wpf.View
         /// Shared view of channels whose current item is the selected channel; both the radio
         /// buttons and CurrentChanged go through it.
         /// </summary>
-        private readonly ICollectionView _selectedChannel;
+        private readonly ICollectionView _channels;
 
         private readonly Action CloseAction;
 
@@ -36,13 +36,13 @@ namespace MilliohmMeter.Wpf.View
         /// <summary>
         /// Checks the current channel's button and follows later moves of the current channel.
         /// </summary>
-        public ChannelSettingsView(ICollectionView selectedChannel, Action closeAction)
+        public ChannelSettingsView(ICollectionView channels, Action closeAction)
         {
             this.InitializeComponent();
-            this._selectedChannel = selectedChannel;
+            this._channels = channels;
             this.CloseAction = closeAction;
-            this.SelectPhase(((Channel)selectedChannel.CurrentItem).Phase);
-            this._selectedChannel.CurrentChanged += this.SelectedChannelView_CurrentChanged;
+            this.SelectPhase(((Channel)channels.CurrentItem).Phase);
+            this._channels.CurrentChanged += this.Channels_CurrentChanged;
         }
 
         #endregion
@@ -81,17 +81,17 @@ namespace MilliohmMeter.Wpf.View
             if (radioButton != null
              && radioButton.IsChecked != null
              && (bool)radioButton.IsChecked
-             && ((Channel)this._selectedChannel.CurrentItem).Phase != (MotorPhase)radioButton.Tag)
+             && ((Channel)this._channels.CurrentItem).Phase != (MotorPhase)radioButton.Tag)
             {
                 // First throws if no channel in the source collection has this phase, so every
                 // radio button's Tag must match a channel.
-                this._selectedChannel.MoveCurrentTo(this._selectedChannel.SourceCollection.Cast<Channel>().First(c => c.Phase == (MotorPhase)radioButton.Tag));
+                this._channels.MoveCurrentTo(this._channels.SourceCollection.Cast<Channel>().First(c => c.Phase == (MotorPhase)radioButton.Tag));
             }
         }
 
-        private void SelectedChannelView_CurrentChanged(object sender, System.EventArgs e)
+        private void Channels_CurrentChanged(object sender, System.EventArgs e)
         {
-            this.SelectPhase(((Channel)this._selectedChannel.CurrentItem).Phase);
+            this.SelectPhase(((Channel)this._channels.CurrentItem).Phase);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace MilliohmMeter.Wpf.View
         {
             foreach (var item in this.SourceGrid.Children.OfType<RadioButton>())
             {
-                if (this._selectedChannel != null && (MotorPhase)item.Tag == phase)
+                if (this._channels != null && (MotorPhase)item.Tag == phase)
                 {
                     item.IsChecked = true;
                     return;
