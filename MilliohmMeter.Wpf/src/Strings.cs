@@ -10,5 +10,5 @@ internal static class Strings
     public static ResourceManager ResourceManager { get; } = new("MilliohmMeter.Wpf.Strings", typeof(Strings).Assembly);
 
     /// <summary>The caption of the channel panel.</summary>
-    public static string Channel => ResourceManager.GetString(nameof(Channel))!;
+    public static string Channel => ResourceManager.GetString("CHANNel")!;
 }
