@@ -21,8 +21,8 @@ public partial class RangeSpinBox : Control
     /// <summary>The range enabled changed event</summary>
     public event RoutedEventHandler? IsRangeEnabledChanged;
 
-    /// <summary>The tag changed event</summary>
-    public event RoutedEventHandler? TagChanged;
+    /// <summary>The limits changed event</summary>
+    public event RoutedEventHandler? LimitsChanged;
 
     /// <summary>The style of the repeatButton</summary>
     public static readonly DependencyProperty RepeatButtonStyleProperty = DependencyProperty.Register(
@@ -525,9 +525,9 @@ public partial class RangeSpinBox : Control
         if (sender is RangeSpinBox spinBox)
         {
             // Changing Minimum or Maximum clamps the current values again and refreshes the
-            // buttons, then raises TagChanged.
+            // buttons, then raises LimitsChanged.
             OnUpperValuePropertyChanged(spinBox, e);
-            spinBox.TagChanged?.Invoke(spinBox, new RoutedEventArgs());
+            spinBox.LimitsChanged?.Invoke(spinBox, new RoutedEventArgs());
         }
     }
 
