@@ -49,8 +49,8 @@ public class AlignableWrapPanel : Panel
     /// The first arranged row's offset and spacing are cached here; later rows reuse them unless
     /// IndependentAlignment is set.
     /// </summary>
-    private Point? _prev = null;
-    private double prevIncrement;
+    private Point? _firstRowStart = null;
+    private double firstRowIncrement;
 
     #region Public Properties
 
@@ -103,10 +103,10 @@ public class AlignableWrapPanel : Panel
 
         // rows that are not aligned independently reuse the offset and spacing of the first row
         if (!IndependentAlignment
-                && _prev.HasValue)
+                && _firstRowStart.HasValue)
         {
-            spreadX = _prev.Value.X;
-            increment = prevIncrement;
+            spreadX = _firstRowStart.Value.X;
+            increment = firstRowIncrement;
         }
         else
         {
@@ -134,11 +134,11 @@ public class AlignableWrapPanel : Panel
             }
         }
 
-        //prevents updating prev each time component is rearranged
-        if (!_prev.HasValue)
+        //prevents updating _firstRowStart each time component is rearranged
+        if (!_firstRowStart.HasValue)
         {
-            _prev = new Point(spreadX, y);
-            prevIncrement = increment;
+            _firstRowStart = new Point(spreadX, y);
+            firstRowIncrement = increment;
         }
 
         //equally spreads each sibling element within the panel, mimicking the appearance of CSS "space-around"

@@ -345,7 +345,7 @@ public partial class RelativeBarChart : Control
     private void AxisLine_RelativePositionChanged(object? sender, RoutedEventArgs e)
     {
         if (sender is RelativeAxisLine axisLine)
-            OnAxisLineRender(axisLine);
+            RenderAxisLine(axisLine);
     }
 
     private void LayoutColumns()
@@ -422,11 +422,11 @@ public partial class RelativeBarChart : Control
     {
         foreach (var axisLine in AxisLines)
         {
-            OnAxisLineRender(axisLine);
+            RenderAxisLine(axisLine);
         }
     }
 
-    private void OnAxisLineRender(RelativeAxisLine axisLine)
+    private void RenderAxisLine(RelativeAxisLine axisLine)
     {
         var layoutRoot = GetTemplateChild("LayoutRoot") as Canvas;
 
@@ -488,9 +488,9 @@ public partial class RelativeBarChart : Control
 
             _axisLines.Clear();
 
-            foreach (var axisItem in AxisLines)
+            foreach (var axisLine in AxisLines)
             {
-                OnAxisLineAdded(axisItem);
+                OnAxisLineAdded(axisLine);
             }
         }
     }
@@ -543,13 +543,13 @@ public partial class RelativeBarChart : Control
         label.SetBinding(FontWeightProperty, new Binding("FontWeight") { Source = this });
     }
 
-    private void BuildAxisLineVisual(RelativeAxisLine axisItem)
+    private void BuildAxisLineVisual(RelativeAxisLine axisLine)
     {
-        var axis = _axisLines[axisItem.Id];
+        var line = _axisLines[axisLine.Id];
 
-        axis.SetBinding(Shape.StrokeProperty, new Binding("Stroke") { Source = axisItem });
-        axis.SetBinding(Shape.StrokeThicknessProperty, new Binding("StrokeThickness") { Source = axisItem });
-        axis.SetBinding(Shape.StrokeDashArrayProperty, new Binding("StrokeDashArray") { Source = axisItem });
+        line.SetBinding(Shape.StrokeProperty, new Binding("Stroke") { Source = axisLine });
+        line.SetBinding(Shape.StrokeThicknessProperty, new Binding("StrokeThickness") { Source = axisLine });
+        line.SetBinding(Shape.StrokeDashArrayProperty, new Binding("StrokeDashArray") { Source = axisLine });
     }
 
     #region Property Holders

@@ -17,7 +17,7 @@ public class SwitchToggleButton : ToggleButton
                     nameof(CheckedContent),
                     typeof(object),
                     typeof(SwitchToggleButton),
-                    new PropertyMetadata(OnCheckedChanged));
+                    new PropertyMetadata(OnContentChanged));
 
     /// <summary>
     /// The property on which this <see cref="UIElement"/> is unchecked.
@@ -27,7 +27,7 @@ public class SwitchToggleButton : ToggleButton
                     nameof(UncheckedContent),
                     typeof(object),
                     typeof(SwitchToggleButton),
-                    new PropertyMetadata(OnCheckedChanged));
+                    new PropertyMetadata(OnContentChanged));
 
     /// <summary>
     /// The same property as SlidingContentControl's; the button has no animation of its own.
@@ -74,10 +74,10 @@ public class SwitchToggleButton : ToggleButton
     }
 
     /// <summary>
-    /// Both overloads pick CheckedContent only when IsChecked is true; false and null (the
+    /// Both handlers pick CheckedContent only when IsChecked is true; false and null (the
     /// indeterminate state) both show UncheckedContent.
     /// </summary>
-    private static void OnCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         if (d is SwitchToggleButton toggleButton)
         {
