@@ -80,9 +80,9 @@ public partial class App : Application
         }
         // The message is formatted with the invariant culture so the log text does not depend on
         // the culture being chosen.
-        var msg = new LogEventInfo(NLog.LogLevel.Info, null, string.Format(CultureInfo.InvariantCulture, format, culture));
-        msg.Properties["category"] = "ApplicationInfo";
-        _logger.Log(msg);
+        var logEvent = new LogEventInfo(NLog.LogLevel.Info, null, string.Format(CultureInfo.InvariantCulture, format, culture));
+        logEvent.Properties["category"] = "ApplicationInfo";
+        _logger.Log(logEvent);
         Thread.CurrentThread.CurrentCulture = culture;
         Thread.CurrentThread.CurrentUICulture = culture;
         _culture = culture;

@@ -8,13 +8,13 @@ namespace OBDAVIA.Wpf.Dialogs
     {
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            if (container is FrameworkElement e && item is VehicleInformation vehicle)
+            if (container is FrameworkElement element && item is VehicleInformation vehicle)
             {
                 // A known generation gets the full template, unless it is the base vehicle
                 // generation.
                 return vehicle.Generation != null && vehicle.Generation != Labor.VehicleGenerationNames.BaseVehicle ?
-                    (DataTemplate)e.FindResource("VehicleInfoTemplate") :
-                    (DataTemplate)e.FindResource("VehicleInfoTemplate_NoGeneration");
+                    (DataTemplate)element.FindResource("VehicleInfoTemplate") :
+                    (DataTemplate)element.FindResource("VehicleInfoTemplate_NoGeneration");
             }
 
             // Items that are not VehicleInformation get no template.

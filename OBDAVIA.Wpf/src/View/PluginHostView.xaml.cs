@@ -32,7 +32,7 @@ namespace OBDAVIA.Wpf.View {
       // Subscribe to events
       this.Loaded += this.PluginHostView_Loaded;
       // Reapplies the custom style when the dispatcher begins shutting down.
-      this.Dispatcher.ShutdownStarted += this.CustomWindowStyle_Loaded;
+      this.Dispatcher.ShutdownStarted += this.Dispatcher_ShutdownStarted;
     }
     #endregion
     #region Event Handlers
@@ -118,7 +118,7 @@ namespace OBDAVIA.Wpf.View {
     private void PluginHostView_Loaded(object sender, RoutedEventArgs e) {
       this.SetResourceReference(Window.StyleProperty, "CustomWindowStyle");
     }
-    private void CustomWindowStyle_Loaded(object? sender, EventArgs e) {
+    private void Dispatcher_ShutdownStarted(object? sender, EventArgs e) {
       this.SetResourceReference(Window.StyleProperty, "CustomWindowStyle");
     }
     #endregion

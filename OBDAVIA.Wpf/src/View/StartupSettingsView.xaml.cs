@@ -11,11 +11,11 @@ namespace OBDAVIA.Wpf.View;
 internal partial class StartupSettingsView : TabItem
 {
 
-	public StartupSettingsView(PluginSelectionViewModel context)
+	public StartupSettingsView(PluginSelectionViewModel viewModel)
 	{
 		// InitializeComponent must run before DataContext is set so the named elements exist when
 		// bindings first resolve.
 		this.InitializeComponent();
-		this.DataContext = context;
+		this.DataContext = viewModel;
 	}
 }
