@@ -11,7 +11,7 @@ namespace OBDAVIA.Wpf.Dialogs {
         private readonly MessageBoxResult defaultResult;
         /// <summary>
         /// Starts as the default MessageBoxResult value, None. The click handlers below are the
-        /// only writers shown here, so closing the window without clicking a button leaves Result
+        /// only writers of it, so closing the window without clicking a button leaves Result
         /// as None.
         /// </summary>
         private MessageBoxResult result;

@@ -7,7 +7,7 @@ namespace OBDAVIA.Wpf.ViewModel;
 #pragma warning disable CA1506
 
 /// <summary>
-/// ViewModel of the view which allows user to choose startup settings
+/// ViewModel of the view which allows user to choose the language
 /// </summary>
 [ObservableObject]
 public partial class LanguageSettingsViewModel
