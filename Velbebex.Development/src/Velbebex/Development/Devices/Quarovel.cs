@@ -382,25 +382,25 @@ namespace Velbebex.Development.Devices
         /// Sets the on-board <b>Red</b> led to high.
         /// </summary>
         [Obsolete("Use SetLed(LedState.Red) instead.")]
-        public void RedHi() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, (byte)0x02));
+        public void RedHi() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, 0x02));
 
         /// <summary>
         /// Sets the on-board red led to low.
         /// </summary>
         [Obsolete("Use SetLed(LedState.Off) instead.")]
-        public void RedLo() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x02));
+        public void RedLo() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, 0x02));
 
         /// <summary>
         /// Sets the on-board <b>green</b> led to high.
         /// </summary>
         [Obsolete("Use SetLed(LedState.Green) instead.")]
-        public void SetGreenHigh() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Green, (byte)0x05));
+        public void SetGreenHigh() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Green, 0x05));
 
         /// <summary>
         /// Sets the on-board <b>green</b> led to low.
         /// </summary>
         [Obsolete("Use SetLed(LedState.Off) instead.")]
-        public void SetGreenLow() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x05));
+        public void SetGreenLow() => this.WriteAsync(new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, 0x05));
 
         /// <summary>
         /// Turns on/off the red LED.
@@ -416,9 +416,9 @@ namespace Velbebex.Development.Devices
             IO_COMMAND setRegisterCommand;
 
             if (on)
-                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, (byte)0x02);
+                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, 0x02);
             else
-                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x02);
+                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, 0x02);
 
             this.WriteAsync(setRegisterCommand);
         }
@@ -435,9 +435,9 @@ namespace Velbebex.Development.Devices
             IO_COMMAND setRegisterCommand;
 
             if (on)
-                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Green, (byte)0x05);
+                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Green, 0x05);
             else
-                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x05);
+                setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, 0x05);
 
             this.WriteAsync(setRegisterCommand);
         }
@@ -455,7 +455,7 @@ namespace Velbebex.Development.Devices
             {
                 // Each blink writes off, a 10 ms delay, red, and another delay; the delays are
                 // queued as device commands, not host-side sleeps.
-                IO_COMMAND ledOffGpioRegCmd = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x02);
+                IO_COMMAND ledOffGpioRegCmd = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, 0x02);
 
                 this.WriteAsync(ledOffGpioRegCmd);
 
@@ -463,7 +463,7 @@ namespace Velbebex.Development.Devices
 
                 this.WriteAsync(delay);
 
-                IO_COMMAND ledRedGpioRegCmd = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, (byte)0x02);
+                IO_COMMAND ledRedGpioRegCmd = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Red, 0x02);
 
                 this.WriteAsync(ledRedGpioRegCmd);
 
@@ -496,7 +496,7 @@ namespace Velbebex.Development.Devices
             {
                 // need both gotten together because they could be on different registers
                 // otherwise 2 operations would be simpler
-                var setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x06);
+                var setRegisterCommand = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, 0x06);
                 this.WriteAsync(setRegisterCommand);
                 return;
             }
@@ -506,9 +506,9 @@ namespace Velbebex.Development.Devices
             this.flashCancelSource = new CancellationTokenSource();
             var ct = this.flashCancelSource.Token;
 
-            IO_COMMAND off = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, (byte)0x06);
+            IO_COMMAND off = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)LedState.Off, 0x06);
 
-            IO_COMMAND on = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, (byte)0x06);
+            IO_COMMAND on = new IO_COMMAND_WRITE_REGISTER(FX2LP_REGISTERS.GPIOA, (byte)state, 0x06);
 
             // The task is not awaited, so SetLed returns at once. Cancellation ends the waits at
             // once, so after Cancel no further off/on write follows the one already under way.
