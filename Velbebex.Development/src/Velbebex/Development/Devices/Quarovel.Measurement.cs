@@ -248,7 +248,7 @@ namespace Velbebex.Development.Devices
                 throw new Exception("Critical hardware failure, the ADC should not be calibrated already.");
             }
 
-            if (!this.VerifyChannelWrite(3))
+            if (!this.VerifyChannelWrite((int)ADCWriteContents.CHx_NegTestSig))
             {
                 throw new Exception("Failed to calibrate span of the ADC");
             }
@@ -259,7 +259,7 @@ namespace Velbebex.Development.Devices
             // index error.
             var before = this.GetAdcReadings(69);
 
-            if (!this.VerifyChannelWrite(2))
+            if (!this.VerifyChannelWrite((int)ADCWriteContents.CHx_PosTestSig))
             {
                 throw new Exception("Failed to calibrate gain of the ADC");
             }
@@ -294,9 +294,9 @@ namespace Velbebex.Development.Devices
                 throw new Exception("Critical hardware failure, the ADC should be calibrated for span");
             }
 
-            // VerifyChannelWrite(0) must succeed as the last step; the results are returned only
+            // VerifyChannelWrite(CHx_ADCInputs) must succeed as the last step; the results are returned only
             // after it does.
-            if (this.VerifyChannelWrite(0))
+            if (this.VerifyChannelWrite((int)ADCWriteContents.CHx_ADCInputs))
             {
 
             }
