@@ -120,15 +120,15 @@ namespace Velbebex.Development.Devices
 		}
 
 		/// <summary>
-		/// The control command is sent twice, and only the second call's response is returned.
+		/// The frame read is sent twice, and only the second call's response is returned.
 		/// </summary>
 		private byte[] ExecuteCommand()
 		{
 			IO_COMMAND[] first = new IO_COMMAND[ConstantDecoder.byd(1)];
-			first[ConstantDecoder.byd(0)] = ControlCommand;
+			first[ConstantDecoder.byd(0)] = ReadFrameCommand;
 			IssueIoCommands(first);
 			IO_COMMAND[] second = new IO_COMMAND[ConstantDecoder.byd(1)];
-			second[ConstantDecoder.byd(0)] = ControlCommand;
+			second[ConstantDecoder.byd(0)] = ReadFrameCommand;
 			return IssueIoCommands(second);
 		}
 

@@ -174,9 +174,9 @@ namespace Velbebex.Development.Devices
                     }
                 }
 
-                byte[] frame = IssueIoCommands(new[] { ControlCommand });
+                byte[] frame = IssueIoCommands(new[] { ReadFrameCommand });
                 // Each value is one 24-bit word of three reply bytes, high byte first; the words
-                // start at bytes 5, 8, 11, 14 and 17, so the control reply must hold at least 20
+                // start at bytes 5, 8, 11, 14 and 17, so the frame reply must hold at least 20
                 // bytes.
                 table[4][j] = MaskSignBits(frame[17] << 16 | frame[18] << 8 | frame[19]);
                 table[0][j] = MaskSignBits(frame[5] << 16 | frame[6] << 8 | frame[7]);

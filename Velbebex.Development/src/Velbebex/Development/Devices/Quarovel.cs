@@ -41,7 +41,7 @@ namespace Velbebex.Development.Devices
 
         #region Commands
         private readonly IO_COMMAND StatusCommand;
-        private readonly IO_COMMAND ControlCommand;
+        private readonly IO_COMMAND ReadFrameCommand;
         #endregion
 
         private bool isPolling;
@@ -95,10 +95,10 @@ namespace Velbebex.Development.Devices
         /// <param name="open">Opens the USB device first when it is still closed; the search hands on open ones.</param>
         private Quarovel(VelbebexDevice device, bool open) : base(OpenIfClosed(device, open))
         {
-            // The status read answers with the ADC's data-ready lines; the control read clocks one
+            // The status read answers with the ADC's data-ready lines; the frame read clocks one
             // 20-byte sample frame out of the ADC.
             this.StatusCommand = new IO_COMMAND_READ_REGISTER(FX2LP_REGISTERS.IOA);
-            this.ControlCommand = new CHENGDU_READ_WRITE_ADC_SPI(new byte[20]);
+            this.ReadFrameCommand = new CHENGDU_READ_WRITE_ADC_SPI(new byte[20]);
         }
 
         private static VelbebexDevice OpenIfClosed(VelbebexDevice device, bool open)
