@@ -179,8 +179,8 @@ namespace Velbebex.Development.Support.I2C
         }
 
         /// <summary>
-        /// Occurs when USB Command messages are put out, and the 
-        /// responses are returned to the caller.
+        /// Occurs when the state of the boot loader has been probed;
+        /// nothing in this class raises it.
         /// </summary>
         public event EventHandler ProbeState
         {
@@ -211,7 +211,7 @@ namespace Velbebex.Development.Support.I2C
             }
         }
 
-        void OnProbeState(object sender, EventArgs transaction)
+        void OnProbeState(object sender, EventArgs e)
         {
             // Copies the delegate first so a concurrent unsubscribe cannot null it between the
             // check and the call.
@@ -222,7 +222,7 @@ namespace Velbebex.Development.Support.I2C
                 return;
             }
 
-            handler(sender, transaction);
+            handler(sender, e);
         }
 
         /// <summary>

@@ -39,12 +39,12 @@ namespace Velbebex.Development.Support.I2C
             i2c = access;
             // The same feature set is used in AutoDetect. Both places must stay equal, or the
             // descriptor registered here differs from the one that was probed.
-            Secure_IC.feature_set feats = new Secure_IC.feature_set(true, false, true, false, 0xCE);
+            Secure_IC.feature_set features = new Secure_IC.feature_set(true, false, true, false, 0xCE);
 
             #region Test Device
 
             // Update Feature Set, Before add the description Feature Set
-            i2c.DeviceTypes[I2C_ADDRESS] = new DeviceDescriptor("EFM8 Check IC", typeof(Secure_IC), new object[] { feats });
+            i2c.DeviceTypes[I2C_ADDRESS] = new DeviceDescriptor("EFM8 Check IC", typeof(Secure_IC), new object[] { features });
 
             // The 12 V supply is switched on before the chip is addressed.
             BootLoaderControl.SetPower_12V(i2c, true);                                                                                                        // Enable the High-Power
@@ -166,10 +166,10 @@ namespace Velbebex.Development.Support.I2C
                 byte[] code = new byte[1];
                 if (i2c.Read(I2C_ADDRESS, code, 0, 1) && code[0] == 1)                                                                // The first Byte is the Code, this Device Belongs to? 
                 {
-                    Secure_IC.feature_set feats = new Secure_IC.feature_set(true, false, true, false, 0xCE);
+                    Secure_IC.feature_set features = new Secure_IC.feature_set(true, false, true, false, 0xCE);
 
                     // Update Feature Set, Before add the description Feature Set 
-                    i2c.DeviceTypes[I2C_ADDRESS] = new DeviceDescriptor("EFM8 Check IC", typeof(Secure_IC), new object[] { feats });
+                    i2c.DeviceTypes[I2C_ADDRESS] = new DeviceDescriptor("EFM8 Check IC", typeof(Secure_IC), new object[] { features });
 
                     i2c.Scan(I2C_ADDRESS);
 
