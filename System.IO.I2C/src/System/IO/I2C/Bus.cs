@@ -179,14 +179,14 @@ namespace System.IO.I2C
 		}
 		private void AddDevice(byte deviceAddress)
 		{
-			var declType=new DeviceDescriptor();
+			var descriptor=new DeviceDescriptor();
 			if(deviceTypes.ContainsKey(deviceAddress))
 					{
-						declType=deviceTypes[deviceAddress];
+						descriptor=deviceTypes[deviceAddress];
 						// Teste obs schon ein deklariertes Device gibt oder es durch ein falsches vorhanden ist
 						if(devices[deviceAddress]!=null)
 						{
-							if(devices[deviceAddress].GetType()!=declType.Type)
+							if(devices[deviceAddress].GetType()!=descriptor.Type)
 							{
 								problemList.Remove(devices[deviceAddress]);
 								devices.Remove(devices[deviceAddress]);
@@ -195,7 +195,7 @@ namespace System.IO.I2C
 
 						if(devices[deviceAddress]==null)
 						{
-							var device=Device.Create(deviceAddress,declType);
+							var device=Device.Create(deviceAddress,descriptor);
 							devices.Add(device);
 							device.Bus=this;
 							return;
@@ -206,7 +206,7 @@ namespace System.IO.I2C
 					{
 						if(devices[deviceAddress]==null)
 						{
-							var device=Device.Create(deviceAddress,declType);
+							var device=Device.Create(deviceAddress,descriptor);
 							devices.Add(device);
 							device.Bus=this;
 							return;
