@@ -5,17 +5,17 @@ namespace Velbebex.Development
 {
     public class IO_COMMAND_READ_I2C_VIA_SPI : IO_COMMAND_I2C
     {
-        readonly Byte Length;
+        readonly Byte count;
         /// <summary>
         /// One byte more than the requested length is expected back.
         /// </summary>
-        public override int ResponseLength => (Length + 1);
+        public override int ResponseLength => (count + 1);
             
 
         public IO_COMMAND_READ_I2C_VIA_SPI(byte address, byte length)
         {
             this.deviceAddress = address;
-            Length = length;
+            count = length;
         }
 
 
@@ -26,7 +26,7 @@ namespace Velbebex.Development
             data[0] = 0x75;
             data[1] = 0x02;
             data[2] = this.deviceAddress;
-            data[3] = Length;
+            data[3] = count;
             return data;
         }
 

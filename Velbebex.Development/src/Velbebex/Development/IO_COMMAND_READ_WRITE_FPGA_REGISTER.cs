@@ -11,7 +11,7 @@ namespace Velbebex.Development
     public class IO_COMMAND_READ_WRITE_FPGA_REGISTER : IO_COMMAND
     {
         readonly ushort Address;
-        readonly ushort Length;
+        readonly ushort length;
         readonly byte[] data = null;
 
         public override int ResponseLength
@@ -19,14 +19,14 @@ namespace Velbebex.Development
             get
             {
                 // Rounded up, so a length of 10 gives 3 and any length from 1 to 4 gives 1.
-                return (int)Math.Ceiling(Length / 4D);
+                return (int)Math.Ceiling(length / 4D);
             }
         }
 
         public IO_COMMAND_READ_WRITE_FPGA_REGISTER(ushort address, ushort length)
         {
             Address = address;
-            Length = length;
+            this.length = length;
         }
 
         // create a command for set
@@ -34,7 +34,7 @@ namespace Velbebex.Development
         {
             Address = address;
             // set the length
-            this.Length = length;
+            this.length = length;
             // set the data
             this.data = data;
         }
@@ -51,9 +51,9 @@ namespace Velbebex.Development
             // Address and length are sent low byte first.
             commandBuff.Add((byte)(Address & 0xFF));
             commandBuff.Add((byte)((Address >> 0x08) & 0xFF));
-            commandBuff.Add((byte)(Length & 0xFF));
-            commandBuff.Add((byte)((Length >> 0x08) & 0xFF));
-            // The data length is not checked against Length; whatever array was passed is sent
+            commandBuff.Add((byte)(length & 0xFF));
+            commandBuff.Add((byte)((length >> 0x08) & 0xFF));
+            // The data length is not checked against length; whatever array was passed is sent
             // whole.
             if (data != null)
             {
@@ -64,7 +64,7 @@ namespace Velbebex.Development
 
         public override String ToString()
         {
-            return String.Concat("WRITE <REG: ", Address.ToString("X4"), " , LEN: ", Length.ToString("X4"), ">");
+            return String.Concat("WRITE <REG: ", Address.ToString("X4"), " , LEN: ", length.ToString("X4"), ">");
 
 
         }
