@@ -731,14 +731,11 @@ namespace Velbebex.Development
         {
             if (enabled == false)
             {
-                IO_COMMAND_FX3_UNUSE_GPIO unuseGpio = new IO_COMMAND_FX3_UNUSE_GPIO((byte)pinName);
-
-                Firmware.IssueIoCommands(unuseGpio);
+                Firmware.IssueIoCommands(new IO_COMMAND_FX3_UNUSE_GPIO((byte)pinName));
             }
             else
             {
-                IO_COMMAND_FX3_USE_GPIO useGpio = new IO_COMMAND_FX3_USE_GPIO((byte)pinName);
-                Firmware.IssueIoCommands(useGpio);
+                Firmware.IssueIoCommands(new IO_COMMAND_FX3_USE_GPIO((byte)pinName));
             }
         }
 
@@ -755,24 +752,18 @@ namespace Velbebex.Development
 
             PinImpedance pinImpedance = (PinImpedance)(((int)driveType & 0x01) != 0 ? 1 : 0);
 
-            IO_COMMAND_FX3_CONFIG_GPIO configCommand = new IO_COMMAND_FX3_CONFIG_GPIO((byte)pinName, direction, state, pinDrive, pinImpedance, pinPull);
-
-            Firmware.IssueIoCommands(configCommand);
+            Firmware.IssueIoCommands(new IO_COMMAND_FX3_CONFIG_GPIO((byte)pinName, direction, state, pinDrive, pinImpedance, pinPull));
         }
 
         void WriteGpio(PinNames pinName, PinState state)
         {
-            IO_COMMAND_FX3_WRITE_GPIO writeCommand = new IO_COMMAND_FX3_WRITE_GPIO((byte)pinName, state);
-
-            Firmware.IssueIoCommands(writeCommand);
+            Firmware.IssueIoCommands(new IO_COMMAND_FX3_WRITE_GPIO((byte)pinName, state));
         }
 
         PinState ReadGpio(PinNames pinName)
         {
-            IO_COMMAND_FX3_READ_GPIO readCommand = new IO_COMMAND_FX3_READ_GPIO((byte)pinName);
-
             // The pin level is the first byte of the command's response.
-            return (PinState)Firmware.IssueIoCommands(readCommand)[0];
+            return (PinState)Firmware.IssueIoCommands(new IO_COMMAND_FX3_READ_GPIO((byte)pinName))[0];
         }
 
         /// <summary>

@@ -121,7 +121,7 @@ namespace Velbebex.Development
                                 Direction = Directions.Read,
                                 Data = transaction.Response,
                                 Offset = 0,
-                                Count = (transaction.Command as IO_COMMAND_READ_I2C).ResponseLength,
+                                Count = transaction.Command.ResponseLength,
                                 Acknowledged = true
                             };
 
@@ -129,14 +129,13 @@ namespace Velbebex.Development
                         }
                         else if (transaction.Command is IO_COMMAND_READ_I2C_WITH_STATUS)
                         {
-                            var cmd = transaction.Command as IO_COMMAND_READ_I2C_WITH_STATUS;
                             var e = new TransactionEventArgs
                             {
                                 Address = i2cCommand.DeviceAddress,
                                 Direction = Directions.Read,
                                 Data = new byte[transaction.Response.Length - 1],
                                 Offset = 0,
-                                Count = cmd.ResponseLength - 1,
+                                Count = transaction.Command.ResponseLength - 1,
                                 Acknowledged = transaction.Response[0] > 0
                             };
                             Array.Copy(transaction.Response, 1, e.Data, 0, e.Data.Length);
