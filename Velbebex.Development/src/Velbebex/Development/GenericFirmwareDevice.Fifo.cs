@@ -98,14 +98,14 @@ namespace Velbebex.Development
                     this.WriteData(data, offset, count);
                     if ((this.DeviceType == DeviceTypes.FX2) && this._useProperBlockingFifoWrite)
                     {
-                        byte[] buf = default(byte[]);
+                        byte[] status = default(byte[]);
                         // Polls one event at a time until the device reports the value 1. There is
                         // no timeout or retry limit, so a device that never reports 1 keeps this
                         // loop spinning while the write lock is held.
                         while (true)
                         {
-                            buf = this.IssueIoCommands(new USB_IO_IS_GPIF_DONE());//Get event (GET_EVENTS)
-                            if (buf[0] == 1)
+                            status = this.IssueIoCommands(new USB_IO_IS_GPIF_DONE());//Get event (GET_EVENTS)
+                            if (status[0] == 1)
                                 break;
                         }
                     }
