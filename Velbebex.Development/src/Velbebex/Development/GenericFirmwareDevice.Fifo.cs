@@ -201,7 +201,7 @@ namespace Velbebex.Development
 
                 try
                 {
-                    //send pipe to RawResetReadFifo
+                    //flush the pipe through ResetReadData
                     status = this.ResetReadData(pipe);
                     if (status != VelbebexStatus.VELBEBEX_OK)
                     {

@@ -22,8 +22,8 @@ namespace Velbebex.Development
         /// <param name="count">the number of values (not bytes) to be retrieved from the FIFO</param>
         public void ReadFifo(byte waveform, short[] data, int offset, int count)
         {
-            // Capture is the only waveform rejected here; every other value, including 0, is
-            // passed through to the device unchecked.
+            // The 2-bit slave FIFO is the only waveform rejected here; every other value,
+            // including 0, is passed through to the device unchecked.
             if (waveform == GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO)
             {
                 throw new ArgumentException("waveform invalid: only 1, 2 and 5 are valid here");
@@ -33,7 +33,7 @@ namespace Velbebex.Development
             {
                 VelbebexStatus status = VelbebexStatus.VELBEBEX_OK;
                 // Reading resets the count that the abort methods raise, so a following abort runs
-                // the oscillator configure and restore steps again.
+                // the OnAborting and OnAborted hooks again.
                 _pendingOperationCount = 0;
 
                 // Setting the operation back sits in the finally block, so the FIFO state is cleared even
@@ -43,8 +43,8 @@ namespace Velbebex.Development
                 {
                     lock (_deviceCommandPipeLock)
                     {
-                        // The WinUSB device skips the update-UI packet that the other transport
-                        // gets before its active commands.
+                        // The WinUSB device skips the abort-read-FIFO command that the other
+                        // transport gets before its pipe abort.
                         if (_device is VelbebexUsbDevice2_WinUsb winUsbDevice)
                         {
                             status = winUsbDevice.AbortOperation(DATA_PIPE_IN);
@@ -124,14 +124,14 @@ namespace Velbebex.Development
 
             try
             {
-                // The oscillator is configured only when no abort has run since the last ReadFifo.
-                // The same check comes before the restore, so the two steps stay paired.
+                // OnAborting runs only when no abort has run since the last ReadFifo. The same
+                // check comes before OnAborted, so the two hooks stay paired.
                 if (_pendingOperationCount == 0)
                 {
                     OnAborting(true, newDevice);
                 }
                 newDevice.IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
-                // The pipe reset and active-command flush act on the new handle, not on _device.
+                // The pipe reset and abort act on the new handle, not on _device.
                 newHandle.ResetPipe(DATA_PIPE_IN);
                 newHandle.AbortOperation(DATA_PIPE_IN);
                 if (_pendingOperationCount == 0)
@@ -180,7 +180,8 @@ namespace Velbebex.Development
             // used by AbortFifoWrite.
             ResetReadData(DATA_PIPE_IN);
 
-            // A Capture stream never sent the update-UI packet, so it is not sent here either.
+            // A 2-bit slave FIFO stream never sent the abort-read-FIFO command, so it is not
+            // sent here either.
             if (waveform != GPIF_WAVEFORM_VELBEBEX_2BIT_SLAVE_FIFO)
             {
                 IssueIoCommands(new IO_COMMAND[] { new IO_COMMAND_ABORT_READ_FIFO() });
@@ -219,7 +220,7 @@ namespace Velbebex.Development
 
             AbortFifoReadSameHandle(waveform);
 
-            // The counter goes up after the abort, so the oscillator steps run only on the first
+            // The counter goes up after the abort, so the abort hooks run only on the first
             // abort after a read. Later aborts skip them until ReadFifo resets the counter to 0.
             _pendingOperationCount++;
         }
@@ -238,7 +239,7 @@ namespace Velbebex.Development
             _device.ResetPipe(4);
             _device.AbortOperation(4);
             // Counted the same way as AbortFifoRead, so a following same-handle read abort skips
-            // the oscillator steps.
+            // the abort hooks.
             _pendingOperationCount++;
         }
 

@@ -12,7 +12,7 @@ using Usb = Velbebex.IO.Usb;
 namespace Velbebex.Development
 {
     /// <summary>
-    /// Implements commons IO control and operation across all firmware devices
+    /// Implements common IO control and operation across all firmware devices
     /// </summary>
     public partial class GenericFirmwareDevice : IDisposable, IBusAccess
     {
@@ -276,7 +276,7 @@ namespace Velbebex.Development
                 finally
                 {
                     // Restoring Idle in finally wakes any thread blocked in
-                    // SetFifoOperationWaitForIdle, even when the kernel write fails.
+                    // SetFifoOperationWaitForIdle, even when the write fails.
                     SetFifoOperation(FifoOperation.Idle);
                 }
             }

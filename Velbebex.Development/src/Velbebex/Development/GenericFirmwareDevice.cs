@@ -99,8 +99,8 @@ namespace Velbebex.Development
                             }
                         }
 
-                        // The device is kept even when Open or Load did not bring it to Open, so
-                        // callers must check State.
+                        // The device is kept even when Open or DownloadFirmware did not bring it
+                        // to Open, so callers must check State.
                         firmwareDevices.Add(device);
                         // Clearing the slot hands ownership to the wrapper, so the cleanup loop
                         // below does not close a device that is being returned.

@@ -3,7 +3,7 @@ using System.IO.Pin;
 namespace Velbebex.Development
 {
     /// <summary>
-    /// Abtract Base of a ChipIo to encapsulate a device driver. A device driver
+    /// Abstract Base of a ChipIo to encapsulate a device driver. A device driver
     /// makes use of OSes that provide a driver to make the USB comms, and provides
     /// as much support as the chip-io implementation, which can make use of as much
     /// info provided by the driver as it wants, or manually respond to the USB 
