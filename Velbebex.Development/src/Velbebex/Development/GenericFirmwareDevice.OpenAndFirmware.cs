@@ -145,8 +145,7 @@ namespace Velbebex.Development
 
       public int GetPipeMaxTransferSize(int pipeNumber)
       {
-         DeviceTypes deviceType = this.DeviceType;
-         if (deviceType == DeviceTypes.FX3 &&
+         if (this.DeviceType == DeviceTypes.FX3 &&
             (pipeNumber == COMMAND_PIPE_OUT || pipeNumber == COMMAND_PIPE_IN))
          {
             // For FX3, pipes 0 and 1 report a fixed 55 bytes in place of the pipe's
@@ -342,9 +341,7 @@ namespace Velbebex.Development
 
       protected void VelbebexResetFX3()
       {
-         DeviceTypes deviceType = this.DeviceType;
-
-         if (deviceType != DeviceTypes.FX3)
+         if (this.DeviceType != DeviceTypes.FX3)
          {
             return;
          }

@@ -87,9 +87,7 @@ namespace Velbebex.Development
 			}
 
 			VelbebexStatus status;
-			var state = _device.DeviceState;
-
-			if (state != DeviceStates.Open)
+			if (_device.DeviceState != DeviceStates.Open)
 			{
 				throw new InvalidOperationException();
 			}
